@@ -1,0 +1,222 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using ChartFX.WinForms.Internal;
+using ChartFX.WinForms.Internal.Highlight;
+using SysaVo.WinForms.Internal;
+
+namespace ChartFX.WinForms
+{
+  internal sealed partial class ChartOverlayController : IHitTest, IHighlightSource, IVisualHitTestElement, IDockableBarMouse, IDisposable, IMacroExpander
+  {
+    private sealed partial class ZoomOverlayItem : OverlayItemBase, IOverlayItem
+    {
+      public ZoomOverlayItem(ChartOverlayController ca) : base()
+      {
+        this.bds = ca.bcy.b(ChartStyles.CenteredZoom);
+        this.bdu = ca.bda.m_plotAreaBounds;
+        this.d = ((IDisplayAmbient)ca.bcz).GetElementColor(ElementColor.CustomGridLines);
+        this.e = ca;
+      }
+
+      [global::System.Runtime.CompilerServices.SpecialName]
+      public override HitType GetHitType()
+      {
+        return HitType.Zoom;
+      }
+
+      public override UITrackDirection StartTrack(int dj, int dk)
+      {
+        base.BeginMouseTrack(dj, dk);
+        // Start with a zero-size rectangle so that a paint before the first resize draws nothing
+        // of any size.
+        this.bdt = new Rectangle(dj, dk, 0, 0);
+        return UITrackDirection.None;
+      }
+
+      public override void ResizeTrack(int dh, int di)
+      {
+        base.MouseTracking(dh, di);
+        this.e.c();
+        // From here on dh and di are offsets from the point returned by base.g(), not screen
+        // coordinates.
+        dh = dh - base.g().X;
+        di = di - base.g().Y;
+        // Holding Shift gives a square: both offsets take the one with the smaller magnitude, sign
+        // included. For example, dh = 30 and di = -10 both become -10.
+        if ((Control.ModifierKeys & Keys.Shift) != 0)
+        {
+          if (Math.Abs(dh) >= Math.Abs(di))
+          {
+            dh = di;
+          }
+          else
+          {
+            di = dh;
+          }
+        }
+
+        // A centred zoom spans the anchor on both sides. For example, anchor (100, 50) with
+        // offsets 5 and -3 gives the rectangle (95, 47, 10, 6).
+        if (this.bds)
+        {
+          dh = Math.Abs(dh);
+          di = Math.Abs(di);
+          this.bdt = new Rectangle(base.g().X - dh, base.g().Y - di, dh * 2, di * 2);
+        }
+        else
+        {
+          // Negative drags are normalised so width and height never go negative. For example,
+          // anchor X 100 with dh = -20 gives X 80 and width 20.
+          this.bdt = new Rectangle(dh < 0 ? base.g().X + dh : base.g().X, di < 0 ? base.g().Y + di : base.g().Y, Math.Abs(dh), Math.Abs(di));
+        }
+
+        // Clip to the plot-area bounds taken at construction. A rectangle with no overlap becomes
+        // empty.
+        this.bdt.Intersect(this.bdu);
+        this.e.bcy.a(RepaintFlags.OverlayItems);
+      }
+
+      public override void EndTrack(int dh, int di)
+      {
+        base.EndMouseTrack(dh, di);
+        // The zoom is applied only when the two points differ, so a click without a drag does not
+        // zoom.
+        if (!base.g().Equals(base.e()))
+        {
+          this.e.bcy.a(this.bdt.X, this.bdt.Y, this.bdt.Right, this.bdt.Bottom);
+        }
+      }
+
+      public void Paint(IGraphicsEx edr)
+      {
+        Pen pen = new Pen(this.d);
+        try
+        {
+          edr.PaintRectangle(null, pen, this.bdt);
+        }
+        finally
+        {
+          if (pen != null)
+          {
+            ((IDisposable)pen).Dispose();
+          }
+        }
+      }
+
+      /// <summary>
+      /// The setter ignores its value; this item always reports true.
+      /// </summary>
+      bool IOverlayItem.DrawingAsOverlay
+      {
+        get
+        {
+          return true;
+        }
+
+        set
+        {
+        }
+      }
+    }
+
+    private sealed partial class CrosshairOverlayItem : OverlayItemBase, IOverlayItem
+    {
+      public CrosshairOverlayItem(ChartOverlayController ca) : base()
+      {
+        this.d = ca;
+        this.bdv = ((IDisplayAmbient)ca.bcz).GetElementColor(ElementColor.CustomGridLines);
+        this.bdw = ca.bda.m_chartAreaBounds;
+        this.c = ca.bcy.ToolTips;
+      }
+
+      [global::System.Runtime.CompilerServices.SpecialName]
+      public override HitType GetHitType()
+      {
+        return HitType.Crosshair;
+      }
+
+      public override void UpdateToolTip(int x, int y)
+      {
+        base.MouseTracking(x, y);
+        if (this.c)
+        {
+          if (this.d.bda.m_horizontalChart)
+          {
+            // For horizontal charts, x and y are adjusted by reference before they are turned into
+            // axis values.
+            BorderColors.a(ref x, ref y);
+          }
+
+          string s = string.Format(this.d.bcy.Culture, "{0}, {1}", this.d.bcy.AxisX.w().FormatNumber(this.d.bcy.AxisX.PixelToValue(x)), this.d.bcy.AxisY.w().FormatNumber(this.d.bcy.AxisY.PixelToValue(y)));
+          // With GetTipDrag set, the host may replace the text through the GetTip event.
+          if (this.d.bcy.b(ChartStyles.GetTipDrag))
+          {
+            GetTipEventArgs gtea = new GetTipEventArgs(this, s);
+            this.d.bcy.OnGetTip(gtea);
+            s = gtea.Text;
+          }
+
+          // The tooltip is shown only inside the chart area, but the overlay is repainted either
+          // way.
+          if (this.bdw.Contains(x, y))
+          {
+            this.d.a(s);
+          }
+        }
+
+        this.d.bcy.a(RepaintFlags.OverlayItems);
+      }
+
+      public override void EndTrack(int x, int y)
+      {
+        base.EndMouseTrack(x, y);
+        if (this.c)
+        {
+          this.d.n();
+        }
+
+        this.d.bcy.a(RepaintFlags.OverlayItems);
+      }
+
+      public void Paint(IGraphicsEx edr)
+      {
+        Brush brush = new SolidBrush(this.bdv);
+        try
+        {
+          Point point = base.e();
+          // Each line is drawn only while the pointer lies within the chart area, with both edges
+          // included.
+          if (point.Y >= this.bdw.Y && point.Y <= this.bdw.Bottom)
+          {
+            edr.PaintRectangle(brush, null, this.bdw.Left, point.Y, this.bdw.Width, 1);
+          }
+
+          if (point.X >= this.bdw.X && point.X <= this.bdw.Right)
+          {
+            edr.PaintRectangle(brush, null, point.X, this.bdw.Top, 1, this.bdw.Height);
+          }
+        }
+        finally
+        {
+          if (brush != null)
+          {
+            ((IDisposable)brush).Dispose();
+          }
+        }
+      }
+
+      bool IOverlayItem.DrawingAsOverlay
+      {
+        get
+        {
+          return true;
+        }
+
+        set
+        {
+        }
+      }
+    }
+  }
+}

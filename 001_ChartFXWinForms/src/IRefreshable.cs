@@ -1,0 +1,8 @@
+namespace ChartFX.WinForms {
+	/// <summary>
+	/// Requests a refresh.
+	/// </summary>
+	internal interface IRefreshable {
+		void Refresh();
+	}
+}

@@ -1,0 +1,8 @@
+namespace ChartFX.WinForms.Internal {
+	/// <summary>
+	/// Called to end an edit session on a collection.
+	/// </summary>
+	public interface ICollectionEditable {
+		void EndEdit();
+	}
+}

@@ -1,0 +1,12 @@
+namespace ChartFX.WinForms {
+	/// <summary>
+	/// Custom follows Both, so keep this order.
+	/// </summary>
+	internal enum TrackMode {
+		Off,
+		Horizontal,
+		Vertical,
+		Both,
+		Custom
+	}
+}

@@ -1,0 +1,14 @@
+namespace ObviRo.Utility.Properties {
+
+    internal sealed partial class Settings {
+
+        public Settings() {
+        }
+
+        private void SettingChangingEventHandler(object sender, System.Configuration.SettingChangingEventArgs e) {
+        }
+
+        private void SettingsSavingEventHandler(object sender, System.ComponentModel.CancelEventArgs e) {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace SysaVo.WinForms.Data.Internal {
+  using System.ComponentModel;
+  using System.Windows.Forms;
+  using System.Resources;
+  using SysaVo.WinForms;
+  using SysaVo.WinForms.Designers;
+  using SysaVo.WinForms.Data;
+  using SysaVo.WinForms.Internal;
+  
+  [EditorBrowsable (EditorBrowsableState.Never)]
+  internal class NumericEqualEditor : NumericConditionEditor<ConditionEditorBase.EqualFilteringCondition<double>>
+  {
+    public override string DisplayString
+    {
+      get {return Resources.FilterConditionEqual;}
+    }
+  }
+}

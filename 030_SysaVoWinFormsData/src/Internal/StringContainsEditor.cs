@@ -1,0 +1,38 @@
+namespace SysaVo.WinForms.Data.Internal {
+  using System.ComponentModel;
+  using System.Windows.Forms;
+  using System.Resources;
+  using SysaVo.WinForms;
+  using SysaVo.WinForms.Designers;
+  using SysaVo.WinForms.Data;
+  using SysaVo.WinForms.Internal;
+  
+  [EditorBrowsable (EditorBrowsableState.Never)]
+  internal class StringContainsEditor : StringConditionEditor<StringContainsEditor.ContainsCondition>
+  {
+    public override string DisplayString
+    {
+      get {return Resources.FilterConditionContains;}
+    }
+    
+    internal sealed class ContainsCondition : TypedTreeFieldFilteringCondition<string>
+    {
+      /// <summary>
+      /// The new() constraint on StringConditionEditor&lt;T&gt; requires this constructor, because
+      /// CreateCondition creates instances through it.
+      /// </summary>
+      public ContainsCondition()
+      {          
+      }
+      public ContainsCondition (DataField field, string value) : base (field, value)
+      {
+      }
+      protected override SysaVo.WinForms.Data.Expressions.IOperand<bool> TreeProtected
+      {
+        // The cast throws if DataField is not a StringDataField, so this condition fits only text
+        // fields.
+        get {return new SysaVo.WinForms.Data.Expressions.StringContains ((StringDataField)DataField, Value);}
+      }
+    }
+  }
+}
