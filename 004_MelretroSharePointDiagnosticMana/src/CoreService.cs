@@ -2,7 +2,6 @@ using Melretro.SharePoint.DiagnosticManager.CoreServices;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Database;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Service;
 
-using Melretro.SharePoint.DiagnosticManager.Libraries;
 
 using System;
 using System.ComponentModel;
@@ -79,7 +78,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CollectionService
                 string sFilePath = string.Empty;
 
                 var sAsmName = System.Reflection.Assembly.GetEntryAssembly().GetName().Name;
-                var asmVer = Brabefen.DiagnosticManager.DiagnosticManagerEnvironment.GetDiagnosticManagerVersion(System.Reflection.Assembly.GetEntryAssembly());
+                var asmVer = Brabefen.DiagnosticManager.DiagnosticManagerWeb.GetDiagnosticManagerVersion(System.Reflection.Assembly.GetEntryAssembly());
 
                 // The dump goes next to the binary log file and is named
                 // assembly_version_timestamp.dmp; the timestamp has 14 digits and one-second
@@ -199,7 +198,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CollectionService
                 bool interactive = (Environment.UserInteractive || (args.Length > 0 && args[0].ToLower().Equals("true")));
 
                 log.InfoFormat("Started {0}, Version {1}, {2}", "Brabefen Diagnostic Manager Collection Service",
-                                Brabefen.DiagnosticManager.DiagnosticManagerEnvironment.GetDiagnosticManagerVersionAsString(),
+                                Brabefen.DiagnosticManager.DiagnosticManagerWeb.GetDiagnosticManagerVersionAsString(),
                                 (interactive ? "as a Console application" : "as a Windows Service"));
 
                 try
