@@ -33,6 +33,6 @@ case "${1:-}" in
             name=$(basename "$proj" .csproj)
             dlls+=("out/bin/$name/$name.dll")
         done
-        xvfb-run -a mono "$runner" "${dlls[@]}" -parallel none
+        xvfb-run -a mono "$runner" "${dlls[@]}" -parallel none -noshadow
         ;;
 esac

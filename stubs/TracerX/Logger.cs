@@ -141,7 +141,7 @@ namespace TracerX
         public static readonly BinaryFile DefaultBinaryFile = new BinaryFile
         {
             Directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TracerX"),
-            Name = AppDomain.CurrentDomain.FriendlyName.Replace(".exe", "")
+            Name = Path.GetFileNameWithoutExtension(AppDomain.CurrentDomain.FriendlyName)
         };
 
         private void Write(TraceLevel level, string message)
