@@ -9,6 +9,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Xml;
+using SPWebApplication = Microsoft.SharePoint.Administration.SPWebApplication;
 
 namespace PageUtil
 {
@@ -269,7 +270,7 @@ namespace PageUtil
             if (!options.ContainsKey("farm"))
             {
                 showUsing();
-                Console.WriteLine("Missing -f ID to ExportPages");
+                Console.WriteLine("Missing -f ID to ImportPages");
                 return;
             }
 

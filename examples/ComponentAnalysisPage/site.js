@@ -1,0 +1,1 @@
+/* example page script */ function exampleInit() { return true; }
