@@ -1,6 +1,6 @@
 using Brabefen.DiagnosticManager.Reporting.Entities;
 using Brabefen.DiagnosticManager.Reporting.Interfaces;
-using Brabefen.DiagnosticManager.ServerAPI.API;
+using Brabefen.DiagnosticManager.ServerAPI;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -4,7 +4,7 @@ using System.Data;
 using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using Brabefen.DiagnosticManager.Reporting.Entities;
 using Brabefen.DiagnosticManager.Reporting.Interfaces;
-using Brabefen.DiagnosticManager.ServerAPI.API;
+using Brabefen.DiagnosticManager.ServerAPI;
 using ReportParameter = Telerik.Reporting.ReportParameter;
 using ReportParameterType = Telerik.Reporting.ReportParameterType;
 

@@ -7,6 +7,7 @@ using Melretro.SharePoint.DiagnosticManager.CoreServices.Objects;
 using System.Data;
 using Telerik.Reporting;
 using Microsoft.Reporting.WinForms;
+using Report = Brabefen.DiagnosticManager.Reporting.Interfaces.Report;
 
 namespace Brabefen.DiagnosticManager.Reporting.Operations
 {

@@ -9,7 +9,6 @@ using Brabefen.DiagnosticManager.ServerAPI;
 using System.Collections;
 using Telerik.Reporting;
 using Microsoft.Reporting.WinForms;
-using Brabefen.DiagnosticManager.Reporting.Prerequisites;
 using Melretro.SharePoint.DiagnosticManager.CoreServices;
 
 namespace Brabefen.DiagnosticManager.Reporting.Operations

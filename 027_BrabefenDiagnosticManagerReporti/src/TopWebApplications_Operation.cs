@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using System.Data;
 using Brabefen.DiagnosticManager.Reporting.Entities;
 using Brabefen.DiagnosticManager.Reporting.Interfaces;
-using Brabefen.DiagnosticManager.ServerAPI.API;
+using static Brabefen.DiagnosticManager.ServerAPI.API;
 using Telerik.Reporting;
+using Report = Brabefen.DiagnosticManager.Reporting.Interfaces.Report;
 
 namespace Brabefen.DiagnosticManager.Reporting.Operations
 {

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using Brabefen.DiagnosticManager.Reporting.Entities;
 using Brabefen.DiagnosticManager.Reporting.Interfaces;
-using Brabefen.DiagnosticManager.ServerAPI.API;
+using static Brabefen.DiagnosticManager.ServerAPI.API;
 using Telerik.Reporting;
 using System;
+using Report = Brabefen.DiagnosticManager.Reporting.Interfaces.Report;
 
 namespace Brabefen.DiagnosticManager.Reporting.Operations
 {
