@@ -18,6 +18,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 
         private TcpChannel channel;
         private ServiceEngineRemoteControl2 remoteControl;
+        private CoreWebService coreWeb;
 
         public static ServiceEngine Instance { get { return instance.Value; } }
 
@@ -41,6 +42,8 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                     ChannelServices.RegisterChannel(channel, false);
                     remoteControl = new ServiceEngineRemoteControl2();
                     RemotingServices.Marshal(remoteControl, typeof(ServiceEngineRemoteControl2).Name);
+                    coreWeb = new CoreWebService();
+                    RemotingServices.Marshal(coreWeb, CoreWeb.Constants.CoreWebRemoteURI);
                     State = EngineState.Running;
                     StatusMessage = "Running";
                     logX.InfoFormat("Remote control published at tcp://{0}:{1}/{2}", Environment.MachineName, CoreGlobals.CollectionService_DefaultTcpPort, typeof(ServiceEngineRemoteControl2).Name);
@@ -61,6 +64,9 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
                 if (remoteControl != null)
                     RemotingServices.Disconnect(remoteControl);
                 remoteControl = null;
+                if (coreWeb != null)
+                    RemotingServices.Disconnect(coreWeb);
+                coreWeb = null;
                 if (channel != null)
                 {
                     channel.StopListening(null);

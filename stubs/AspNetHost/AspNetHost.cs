@@ -88,6 +88,11 @@ namespace AspNetHost
             }
         }
 
+        // Mono's SimpleWorkerRequest takes what follows the page's first folder as path info: here the whole path is the file.
+        public override string GetUriPath() { return Uri.UnescapeDataString(context.Request.Url.AbsolutePath); }
+        public override string GetFilePath() { return GetUriPath(); }
+        public override string GetPathInfo() { return string.Empty; }
+        public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, GetUriPath().TrimStart('/')); }
         public override string GetHttpVerbName() { return context.Request.HttpMethod; }
         public override string GetHttpVersion() { return "HTTP/" + context.Request.ProtocolVersion; }
         public override string GetRawUrl() { return context.Request.RawUrl; }

@@ -121,10 +121,11 @@ namespace Service.Tests
 
         private static string FindRepoRoot()
         {
-            var dir = new DirectoryInfo(BinDir);
-            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "stubs", "sc")))
-                dir = dir.Parent;
-            return dir.FullName;
+            foreach (var start in new[] { BinDir, Environment.CurrentDirectory })
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                    if (File.Exists(Path.Combine(dir.FullName, "stubs", "sc")))
+                        return dir.FullName;
+            throw new InvalidOperationException("stubs/sc not found above " + BinDir);
         }
     }
 

@@ -38,7 +38,7 @@ namespace ObviRo.WebParts.AlertList {
 				//Test Connection
 				var errorHeading = string.Empty;
 				var errorDescription = string.Empty;
-				if (Helper.ConnectToCollectionService(ref errorHeading, ref errorDescription)) {
+				if (Helper.ConnectToCollectionService(out errorHeading, out errorDescription)) {
 					// The drop-down must be bound first, because LoadServerDetails and BindGrid
 					// both read ddlServer.SelectedValue.
 					LoadDropDownLists();

@@ -106,7 +106,7 @@ namespace ObviRo.WebParts.CSConfiguration
             //Check if can connect to CS
             string errorHeading = string.Empty;
             string errorDescription = string.Empty;
-            bool canConnect = Helper.ConnectToCollectionService(ref errorHeading, ref errorDescription);
+            bool canConnect = Helper.ConnectToCollectionService(out errorHeading, out errorDescription);
             if (canConnect)
             {
                 lblConnectToCollectionService.Text = "Yes";

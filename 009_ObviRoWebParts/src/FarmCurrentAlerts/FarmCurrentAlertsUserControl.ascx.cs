@@ -18,7 +18,7 @@ namespace ObviRo.WebParts.FarmCurrentAlerts
             //Get CS Server and port from property bag
             string errorHeading = string.Empty;
             string errorDescription = string.Empty;
-            bool canConnect = Helper.ConnectToCollectionService(ref errorHeading, ref errorDescription);
+            bool canConnect = Helper.ConnectToCollectionService(out errorHeading, out errorDescription);
             if (canConnect)
             {
                 //Display the information

@@ -19,7 +19,7 @@ namespace ObviRo.WebParts.FarmOverview
             //Get CS Server and port from property bag
             string errorHeading = string.Empty;
             string errorDescription = string.Empty;
-            bool canConnect = Helper.ConnectToCollectionService(ref errorHeading, ref errorDescription);
+            bool canConnect = Helper.ConnectToCollectionService(out errorHeading, out errorDescription);
             if (canConnect)
             {
                 //Display the information
@@ -58,7 +58,7 @@ namespace ObviRo.WebParts.FarmOverview
             CollectionServiceProxy webProxy = Helper.GetCollectionServiceProxy();
             string LoginName = Helper.GetUserAccountEncrypted();
             DataSet data = webProxy.CSWeb.GetFarmOverview(Helper.GetSPFarmID(), LoginName);
-            Guid farmId = Helper.GetSPFarmID();
+            int farmId = Helper.GetSPFarmID();
             if (data.Tables[0].Rows.Count > 0)
             {
 

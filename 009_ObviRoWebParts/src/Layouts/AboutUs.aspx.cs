@@ -4,7 +4,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Microsoft.SharePoint.WebControls;
 using System.Web;
-using Brabefen.Data.DataServices.Configuration;
 using Microsoft.SharePoint;
 using ObviRo.Utility;
 
