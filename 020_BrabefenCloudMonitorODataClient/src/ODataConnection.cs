@@ -45,7 +45,7 @@ namespace Brabefen.Cloud.Monitor.OData.Client
 		{
 			try
 			{
-				var _authClient = new AuthenticationServiceClient(clientId, new Uri(this.tokenUri), null);
+				var _authClient = new AuthenticationServiceClient(clientId, new Uri(this.tokenUri), (string)null);
 				var response = await _authClient.AuthenticateAsync(user, password);
 				var token = response.Token;
 
@@ -119,7 +119,7 @@ namespace Brabefen.Cloud.Monitor.OData.Client
 
 			try
 			{
-				var _authClient = new AuthenticationServiceClient(this.clientId, new Uri(this.tokenUri), null);
+				var _authClient = new AuthenticationServiceClient(this.clientId, new Uri(this.tokenUri), (string)null);
 
 				// Blocks on the async call through Result; a failure arrives wrapped in an
 				// AggregateException.

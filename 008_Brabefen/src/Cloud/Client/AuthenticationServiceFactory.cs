@@ -3,6 +3,7 @@ using Brabefen.Cloud.Core.Interfaces;
 using Brabefen.Cloud.Core.Server.Interfaces;
 using Brabefen.Cloud.Core.Server.Interfaces.Utilities;
 using Brabefen.Cloud.Core.Web;
+using Brabefen.CloudHelper.ServiceContext;
 
 namespace Brabefen.Cloud.Client
 {
