@@ -67,7 +67,7 @@ namespace SysaVo.WinForms.Internal
 		{
 			// The chosen command id becomes the selected index, and the repaint runs before
 			// listeners hear of the change.
-			nCurIndex = b.CommandId;
+			nCurIndex = b.nID;
 			Refresh();
 			OnSelectionChangeCommitted(EventArgs.Empty);
 		}

@@ -14,9 +14,9 @@ namespace SysaVo.WinForms.Internal
 
     public CommandEventNotify nNotify;
     public int nPos;
-    public int CommandId;
+    public int nID;
     public int nPos2;
-    public int SubCommandId;
+    public int nID2;
     public object control;
     public Size size;
     public ICommandContext context;
@@ -28,8 +28,8 @@ namespace SysaVo.WinForms.Internal
     public CommandsEventArgs(int commandId, int subCommandIdex)
     {
       nNotify = CommandEventNotify.Click;
-      CommandId = commandId;
-      SubCommandId = subCommandIdex;
+      nID = commandId;
+      nID2 = subCommandIdex;
       // This constructor has no source or positions, so both positions are -1 and control is null.
       nPos = nPos2 = -1;
       control = null;
@@ -37,8 +37,8 @@ namespace SysaVo.WinForms.Internal
     public CommandsEventArgs(object source, int commandPosition, int commandId, int subCommandPosition, int subCommandId)
     {
       nNotify = CommandEventNotify.Click;
-      CommandId = commandId;
-      SubCommandId = subCommandId;
+      nID = commandId;
+      nID2 = subCommandId;
       nPos = commandPosition;
       nPos2 = subCommandPosition;
       control = source;

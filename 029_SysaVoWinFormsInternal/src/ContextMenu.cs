@@ -1236,9 +1236,9 @@ namespace SysaVo.WinForms.Internal
 
             Assembly internalCache = null;
 
-            if (ContextMenu._LoadedAssemblies.ContainsKey(resolvedType[1]))
+            if (_LoadedAssemblies.ContainsKey(resolvedType[1]))
             {
-                internalCache = ContextMenu._LoadedAssemblies[resolvedType[1]];
+                internalCache = _LoadedAssemblies[resolvedType[1]];
             }
             else
             {
@@ -1257,7 +1257,7 @@ namespace SysaVo.WinForms.Internal
                     }
 
                     internalCache = a;
-                    ContextMenu._LoadedAssemblies[resolvedType[1]] = internalCache;
+                    _LoadedAssemblies[resolvedType[1]] = internalCache;
                     break;
                 }
             }

@@ -209,6 +209,20 @@ namespace SysaVo.WinForms.Internal
 		}
 
 		/// <summary>
+		/// Escape closes the popup, as a click outside it does.
+		/// </summary>
+		protected override bool ProcessDialogKey(Keys keyData)
+		{
+			if (keyData == Keys.Escape)
+			{
+				Close();
+				return true;
+			}
+
+			return base.ProcessDialogKey(keyData);
+		}
+
+		/// <summary>
 		/// The isClosing check skips a second Close when deactivation happens during closing.
 		/// </summary>
 		protected override void OnDeactivate(EventArgs e)

@@ -31,6 +31,16 @@ namespace SysaVo.WinForms.Internal
     }
 
     /// <summary>
+    /// Creates indexable enumerable from a generic list
+    /// </summary>
+    /// <param name="list">List of items</param>
+    /// <returns>IIndexableEnumerable interface</returns>
+    public static IIndexableEnumerable<T> FromList(List<T> list)
+    {
+      return new ListEnumerable(list);
+    }
+
+    /// <summary>
     /// Creates indexable enumerable from list of items
     /// </summary>
     /// <param name="list">Any class thet supports IList interface</param>

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using SysaVo.WinForms.Imaging;
 
 namespace SysaVo.WinForms.Internal {
 	/// <summary>

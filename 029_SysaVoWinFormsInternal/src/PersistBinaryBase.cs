@@ -19,6 +19,11 @@ namespace SysaVo.WinForms.Internal
 		public PersistBinaryBase()
 		{}
 
+		public override bool UsingBinaryFormatter
+		{
+			get {return true;}
+		}
+
 		/// <summary>
 		/// Element boundaries are not tracked by default, so opening always succeeds.
 		/// </summary>

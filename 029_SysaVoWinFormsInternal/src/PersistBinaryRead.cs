@@ -91,6 +91,30 @@ namespace SysaVo.WinForms.Internal {
             return true;
         }
 
+        /// <summary>Reads data with the specified name to a CultureInfo variable.</summary>
+        /// <param name="propertyName">The name of the data.</param>
+        /// <param name="value">The variable to read the data into.</param>
+        /// <returns>Returns true if the data was successfully read; otherwise, false.</returns>
+        public bool Read(string propertyName, ref System.Globalization.CultureInfo value) {
+            string name = null;
+            Read(propertyName, ref name);
+            if(name == null) value = null;
+            else {
+                string s = null;
+                int n = 0;
+                value = new System.Globalization.CultureInfo(name);
+                Read(propertyName, ref s);
+                value.NumberFormat.NumberGroupSeparator = s;
+                Read(propertyName, ref n);
+                value.NumberFormat.NumberNegativePattern = n;
+                Read(propertyName, ref s);
+                value.NumberFormat.CurrencySymbol = s;
+                Read(propertyName, ref n);
+                value.NumberFormat.CurrencyNegativePattern = n;
+            }
+            return true;
+        }
+
         /// <summary>Reads data with the specified name to a Type variable.</summary>
         /// <param name="propertyName">The name of the data.</param>
         /// <param name="value">The variable to read the data into.</param>

@@ -261,7 +261,7 @@ namespace SysaVo.WinForms.Internal
 			if (color.IsNamedColor)
 				_WriteElement(propertyName, color.Name);
 			else
-				_WriteElement(propertyName, "#"+color.Name);
+				_WriteElement(propertyName, "#"+color.ToArgb().ToString("x8"));
 		}
 
 		public void Write(string propertyName, Font font)

@@ -18,7 +18,7 @@ namespace SysaVo.WinForms.Internal
         private readonly string[] _propertyNames;
         private EventHandler<PropertyManagerChangeEventArgs> _propertyChanging;
 
-        public PropertyManager(string[] propertyNames, int[] untracedProperties)
+        public PropertyManager(string[] propertyNames, params int[] untracedProperties)
         {
             _propertyNames = propertyNames;
             _untracedProperties = 0;
@@ -175,12 +175,9 @@ namespace SysaVo.WinForms.Internal
             {
                 dataSize = LoadStateHeader(savedPropertyManagers, out smLevel, out smIndex);
                 savedPropertyManagers.BaseStream.Seek(dataSize, SeekOrigin.Current);
-                // Skipping the last record leaves the stream at its end, so a match that is the
-                // final record is reported as false.
-                if (savedPropertyManagers.BaseStream.Position == savedPropertyManagers.BaseStream.Length)
-                    return false;
             }
-            while (smLevel > level || (smLevel == level && smIndex < index));
+            while ((smLevel > level || (smLevel == level && smIndex < index))
+                && savedPropertyManagers.BaseStream.Position != savedPropertyManagers.BaseStream.Length);
 
             // Rewinds over the whole record just read (payload plus the two UInt16 fields and the
             // Int32 size, which sum to two ints), so a caller that gets true starts at that
@@ -304,11 +301,11 @@ namespace SysaVo.WinForms.Internal
 
             public void ResolveNestedProperties(BinaryWriter savedPropertyManagers, int level, int index, bool reverseOperations, out bool isAnyPropertySet, out bool isAnyPropertyDirty)
             {
+                // An empty header, also for a null collection, gives RestorePropertyManagers a
+                // matching record for its level and index.
+                PropertyManager.SaveStateHeader(savedPropertyManagers, level, index, 0);
                 if (_collection == null)
                 {
-                    // A null collection still writes an empty header so that a matching record
-                    // exists for its level and index.
-                    PropertyManager.SaveStateHeader(savedPropertyManagers, level, index, 0);
                     isAnyPropertyDirty = isAnyPropertySet = false;
                     return;
                 }

@@ -70,6 +70,14 @@ namespace SysaVo.WinForms.Internal
 			set{m_SerializationType = value;}
 		}
 
+		/// <summary>
+		/// True for the binary readers and writers.
+		/// </summary>
+		public virtual bool UsingBinaryFormatter
+		{
+			get{return false;}
+		}
+
 		private EventHandler m_CreateObjectDelegate;
 		public EventHandler CreateObjectDelegate
 		{

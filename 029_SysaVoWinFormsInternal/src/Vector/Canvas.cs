@@ -201,15 +201,15 @@ namespace SysaVo.WinForms.Internal.Vector
           // A string goes through Unit.Parse. Any other value only replaces the numeric Value and
           // keeps the existing unit.
           if (v is string)
-            shape.m_location.ln = Unit.Parse((string)v);
+            shape.m_location.X = Unit.Parse((string)v);
           else
-            shape.m_location.ln.Value = Convert.ToSingle(v);
+            shape.m_location.X.Value = Convert.ToSingle(v);
           break;
         case "Top":
           if (v is string)
-            shape.m_location.b = Unit.Parse((string)v);
+            shape.m_location.Y = Unit.Parse((string)v);
           else
-            shape.m_location.b.Value = Convert.ToSingle(v);
+            shape.m_location.Y.Value = Convert.ToSingle(v);
           break;
         default:
           return false;
@@ -229,7 +229,7 @@ namespace SysaVo.WinForms.Internal.Vector
         var child_space = child.Bounds(ref arrange);
         var new_space = child_space;
 
-        var p = child.m_location.a(arrange.Size);
+        var p = child.m_location.Resolve(arrange.Size);
         child_space.Offset(p);
 
         var child_margin = child.Margin;
@@ -278,7 +278,7 @@ namespace SysaVo.WinForms.Internal.Vector
         // directly.
         Dock dock = (Dock)child.m_parentData;
         SD.RectangleF child_space = arrange;
-        var sizef = child.m_size.a(arrange);
+        var sizef = child.m_size.ResolveSize(arrange);
         if ((dock & Dock.Vertical) != 0)
         {
           float width = sizef.Width;

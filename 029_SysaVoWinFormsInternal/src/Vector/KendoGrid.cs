@@ -272,7 +272,7 @@ namespace SysaVo.WinForms.Internal.Vector
         RectangleF rect = child.Bounds(ref def);
         RectangleF calcbounds = rect;
 
-        PointF point = child.m_location.Apply(def.Size);
+        PointF point = child.m_location.Resolve(def.Size);
         rect.Offset(point);
 
         rect = VectorUtils.ApplyMargin(rect, child.m_margins);
@@ -331,7 +331,7 @@ namespace SysaVo.WinForms.Internal.Vector
         RectangleF rect = child.Bounds(ref def);
         RectangleF calcbounds = rect;
 
-        PointF point = child.m_location.Apply(def.Size);
+        PointF point = child.m_location.Resolve(def.Size);
         rect.Offset(point);
 
         rect = VectorUtils.ApplyMargin(rect, child.m_margins);

@@ -3,9 +3,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using SysaVo.WinForms.Internal.Base;
-using SysaVo.WinForms.Internal.Base.Symbols;
-using SysaVo.WinForms.Internal.Vector.Symbols;
 
 namespace SysaVo.WinForms.Internal.Vector
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using SmoothFlags = SysaVo.WinForms.Internal.Vector.SmoothFlags;
+using SmoothFlags = SysaVo.WinForms.Internal.SmoothFlags;
 
 namespace SysaVo.WinForms.Internal.Vector
 {

@@ -1,0 +1,229 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using SysaVo.WinForms.Internal;
+using Xunit;
+
+namespace ChartBase.Tests
+{
+	public class PersistenceTests
+	{
+		const string Signature = "CFX";
+
+		static Sample Changed()
+		{
+			Sample s = new Sample();
+			s.Count = 7;
+			s.Name = "hello";
+			s.On = false;
+			s.Back = Color.FromArgb(10, 20, 30, 40);
+			s.When = new DateTime(2021, 5, 6, 7, 8, 9, DateTimeKind.Local);
+			s.Shade = Shade.Dark;
+			s.Font = new Font(FontFamily.GenericSansSerif, 12f, FontStyle.Italic);
+			CultureInfo culture = (CultureInfo)CultureInfo.GetCultureInfo("de-DE").Clone();
+			culture.NumberFormat.CurrencySymbol = "DM";
+			s.Culture = culture;
+			s.Part.Label = "p2";
+			s.Part.Weight = 2.25;
+			s.Extra = new Part { Label = "extra" };
+			s.Values.Add(4);
+			s.Values.Add(5);
+			s.Numbers = new[] { 9, 8, 7 };
+			return s;
+		}
+
+		static void AssertSame(Sample expected, Sample actual)
+		{
+			Assert.Equal(expected.Count, actual.Count);
+			Assert.Equal(expected.Name, actual.Name);
+			Assert.Equal(expected.On, actual.On);
+			Assert.Equal(expected.Back.ToArgb(), actual.Back.ToArgb());
+			Assert.Equal(expected.When, actual.When);
+			Assert.Equal(expected.When.Kind, actual.When.Kind);
+			Assert.Equal(expected.Shade, actual.Shade);
+			Assert.Equal(expected.Font.Name, actual.Font.Name);
+			Assert.Equal(expected.Font.Size, actual.Font.Size);
+			Assert.Equal(expected.Font.Style, actual.Font.Style);
+			Assert.Equal(expected.Culture.Name, actual.Culture.Name);
+			Assert.Equal("DM", actual.Culture.NumberFormat.CurrencySymbol);
+			Assert.Equal(expected.Part.Label, actual.Part.Label);
+			Assert.Equal(expected.Part.Weight, actual.Part.Weight);
+			Assert.Equal("extra", Assert.IsType<Part>(actual.Extra).Label);
+			Assert.Equal(expected.Values, actual.Values);
+			Assert.Equal(expected.Numbers, actual.Numbers);
+		}
+
+		[Fact]
+		public void BinaryWriterAndReaderRoundTripAnObject()
+		{
+			Sample saved = Changed();
+			MemoryStream stream = new MemoryStream();
+			using (PersistBinaryWrite writer = new PersistBinaryWrite(stream))
+			{
+				writer.Start(saved, Signature);
+				writer.WriteObject("Main", saved, typeof(Sample));
+			}
+
+			stream.Position = 0;
+			Sample loaded = new Sample();
+			using (PersistBinaryRead reader = new PersistBinaryRead(stream))
+			{
+				Assert.True(reader.Start(loaded, Signature));
+				bool read;
+				Assert.Same(loaded, reader.ReadObject("Main", loaded, typeof(Sample), out read));
+			}
+			AssertSame(saved, loaded);
+		}
+
+		[Fact]
+		public void XmlWriterAndReaderRoundTripAnObject()
+		{
+			Sample saved = Changed();
+			MemoryStream stream = new MemoryStream();
+			PersistXmlWrite writer = new PersistXmlWrite(stream, CultureInfo.InvariantCulture);
+			writer.Start(saved, Signature);
+			writer.WriteObject("Main", saved, typeof(Sample));
+			writer.Dispose();
+
+			string xml = Encoding.UTF8.GetString(stream.ToArray());
+			// A colour without a name is written as eight hex digits, alpha first.
+			Assert.Contains("<back>#0a141e28</back>", xml);
+			// An object written without a declared type carries its type.
+			Assert.Contains("type=\"ChartBase.Tests.Part\"", xml);
+
+			stream.Position = 0;
+			Sample loaded = new Sample();
+			using (PersistXmlRead reader = new PersistXmlRead(stream, CultureInfo.InvariantCulture))
+			{
+				reader.Start(loaded, Signature);
+				bool read;
+				reader.ReadObject("Main", loaded, typeof(Sample), out read);
+			}
+			AssertSame(saved, loaded);
+		}
+
+		[Fact]
+		public void PersistInitResetsObjectsToTheirDefaults()
+		{
+			Sample sample = Changed();
+			sample.Part.Label = "changed";
+			using (PersistInit reader = new PersistInit())
+			{
+				bool read;
+				reader.ReadObject("Main", sample, typeof(Sample), out read);
+				Assert.False(read);
+			}
+			Assert.Equal("part", sample.Part.Label);
+			Assert.Equal(1.5, sample.Part.Weight);
+			Assert.False(sample.Part.Properties.IsAnySet);
+			Assert.Empty(sample.Values);
+		}
+
+		[Fact]
+		public void PersistInitKeepingOldValuesLeavesThemAlone()
+		{
+			Part part = new Part { Label = "kept" };
+			using (PersistInit reader = new PersistInit(PersistableStyle.KeepOldValues))
+			{
+				bool read;
+				reader.ReadObject("Part", part, typeof(Part), out read);
+			}
+			Assert.Equal("kept", part.Label);
+		}
+
+		[Fact]
+		public void BinaryReaderRefusesAnotherSignature()
+		{
+			MemoryStream stream = new MemoryStream();
+			using (PersistBinaryWrite writer = new PersistBinaryWrite(stream))
+				writer.Start(new Sample(), Signature);
+			stream.Position = 0;
+			using (PersistBinaryRead reader = new PersistBinaryRead(stream))
+				Assert.False(reader.Start(new Sample(), "XYZ"));
+		}
+
+		[Fact]
+		public void ObjectWrittenTwiceIsReadBackAsOneObject()
+		{
+			Sample saved = new Sample();
+			saved.Extra = saved.Part;
+			MemoryStream stream = new MemoryStream();
+			using (PersistBinaryWrite writer = new PersistBinaryWrite(stream))
+			{
+				writer.Start(saved, Signature);
+				writer.WriteObject("Main", saved, typeof(Sample));
+			}
+			stream.Position = 0;
+			Sample loaded = new Sample();
+			using (PersistBinaryRead reader = new PersistBinaryRead(stream))
+			{
+				reader.Start(loaded, Signature);
+				bool read;
+				reader.ReadObject("Main", loaded, typeof(Sample), out read);
+			}
+			Assert.Same(loaded.Part, loaded.Extra);
+		}
+
+		[Fact]
+		public void OnlySetPropertiesAreWrittenAndReadBack()
+		{
+			Part saved = new Part { Weight = 4 };
+			MemoryStream stream = new MemoryStream();
+			using (PersistBinaryWrite writer = new PersistBinaryWrite(stream))
+			{
+				writer.SerializationType = SerializationType.SerializeSetProperties;
+				writer.Start(saved, Signature);
+				writer.WriteObject("Part", saved, typeof(Part));
+			}
+			stream.Position = 0;
+			Part loaded = new Part { Label = "old" };
+			using (PersistBinaryRead reader = new PersistBinaryRead(stream))
+			{
+				reader.Start(loaded, Signature);
+				bool read;
+				reader.ReadObject("Part", loaded, typeof(Part), out read);
+			}
+			// Label was not set, so it was not written and goes back to its default.
+			Assert.Equal(4, loaded.Weight);
+			Assert.Equal("part", loaded.Label);
+			Assert.True(loaded.Properties.IsSet(1));
+			Assert.False(loaded.Properties.IsSet(0));
+		}
+
+		[Fact]
+		public void KeepingOldValuesUndoesListOperationsBeforeOverlayingTheStream()
+		{
+			Sample saved = new Sample();
+			saved.Values.Add(10);
+			saved.Values.Add(20);
+			MemoryStream stream = new MemoryStream();
+			using (PersistBinaryWrite writer = new PersistBinaryWrite(stream))
+			{
+				writer.Start(saved, Signature);
+				writer.WriteObject("Main", saved, typeof(Sample));
+			}
+
+			Sample target = new Sample();
+			target.Values.Add(1);
+			target.Values.Add(2);
+			target.Values.Add(3);
+			target.Values.ClearOperations();
+			// Changed since its contents last matched a stream.
+			target.Values.RemoveAt(0);
+			target.Values.Add(99);
+
+			stream.Position = 0;
+			using (PersistBinaryRead reader = new PersistBinaryRead(stream))
+			{
+				reader.Style = PersistableStyle.KeepOldValues;
+				reader.Start(target, Signature);
+				bool read;
+				reader.ReadObject("Main", target, typeof(Sample), out read);
+			}
+			// Back to 1, 2, 3, then the two stored values over the first two.
+			Assert.Equal(new[] { 10, 20, 3 }, target.Values);
+		}
+	}
+}
