@@ -13,10 +13,8 @@ using System.Collections.Generic;
 using Debug = SysaVo.WinForms.Internal.TraceManager;
 
 using SysaVo.WinForms;
-using SysaVo.WinForms.Collections;
 using SysaVo.WinForms.Internal;
 using SysaVo.WinForms.Data.Internal;
-using SysaVo.WinForms.Data.Internal.Query;
 using SysaVo.WinForms.Data.Expressions;
 
 namespace SysaVo.WinForms.Data
@@ -1870,7 +1868,7 @@ namespace SysaVo.WinForms.Data
 			{
 				Properties.Load(reader);
 
-				bool setDefaults = (reader.Style & PersistStyle.Expression) == 0;
+				bool setDefaults = (reader.Style & PersistableStyle.KeepOldValues) == 0;
 				bool foundProperty = false;
 
 				if (this.Properties.ShouldSerialize(reader, PropertyIndex.ColumnIndex))
@@ -2433,7 +2431,7 @@ namespace SysaVo.WinForms.Data
 
 			// Expression-style loads change only the properties present. Any other load resets
 			// every missing property to its default.
-			bool setDefaults = (reader.Style & PersistStyle.Expression) == 0;
+			bool setDefaults = (reader.Style & PersistableStyle.KeepOldValues) == 0;
 			bool foundProperty = false;
 
 			if (this.Properties.ShouldSerialize(reader, PropertyIndex.Pivoting))

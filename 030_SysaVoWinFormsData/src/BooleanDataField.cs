@@ -4,7 +4,6 @@ using System.Reflection;
 
 using SysaVo.WinForms.Data.Expressions;
 using SysaVo.WinForms.Data.Internal;
-using SysaVo.WinForms.Forms;
 using SysaVo.WinForms.Internal;
 using DBNull=System.DBNull;
 using TypeCode=System.TypeCode;
@@ -180,7 +179,7 @@ namespace SysaVo.WinForms.Data
 			if( CLR10BUG_CompilerOptimization && writer.UsingBinaryFormatter ) return;
 			Properties.Save( writer );
 
-			PersistStyle style = writer.Style;
+			PersistableStyle style = writer.Style;
 			if(Properties.ShouldSerialize( writer, PropertyIndex.AggregationMethod ))
 				writer.WriteObject( "AggregationMethod", m_aggregationMethod, null );
 			if(Properties.ShouldSerialize( writer, PropertyIndex.GroupMembership ))
@@ -195,9 +194,9 @@ namespace SysaVo.WinForms.Data
 			if( CLR10BUG_CompilerOptimization && reader.UsingBinaryFormatter ) return;
 			Properties.Load( reader );
 
-			PersistStyle style = reader.Style;
-			// This is true when the DesignFormat flag is absent, despite the name.
-			bool isDesignFormat = (style & PersistStyle.DesignFormat) == 0;
+			PersistableStyle style = reader.Style;
+			// This is true when the KeepOldValues flag is absent, despite the name.
+			bool isDesignFormat = (style & PersistableStyle.KeepOldValues) == 0;
 
 		{
 			bool propertyLoaded = false;

@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using SysaVo.WinForms.Data.Internal;
 using System.Globalization;
 using System.Data;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data
 {
@@ -174,19 +175,12 @@ namespace SysaVo.WinForms.Data
             if (provider != null)
                 return provider;
             Type dataSourceType = dataSource.GetType();
-            // The queryable provider is loaded by name from a sibling assembly, so this assembly
-            // does not need a direct reference to LINQ query types.
+            // The queryable provider is created by name, so this code needs no direct reference
+            // to LINQ query types; it is built into this assembly (031 with 030).
             Type implementsQueryable = dataSourceType.GetInterface("System.Linq.IQueryable");
             if (implementsQueryable != null)
             {
-                AssemblyName local = Assembly.GetExecutingAssembly().GetName();
-                // Example with assumed names: "A.B.Data" plus suffix becomes "A.B.Data", then
-                // "A.B." plus "QueryableProvider" plus the suffix. Everything after the last dot
-                // is replaced.
-                local.Name = local.Name.Replace(LibraryInfo.VersionSuffix, "");
-                local.Name = local.Name.Substring(0, local.Name.LastIndexOf('.') + 1) +
-                    "QueryableProvider" + LibraryInfo.VersionSuffix;
-                var assembly = Assembly.Load(local);
+                var assembly = typeof(DataConsumer).Assembly;
                 return assembly.CreateInstance(
                     typeof(DataConsumer).Namespace + Type.Delimiter +
                     "QueryableProvider", false, BindingFlags.CreateInstance,
@@ -770,9 +764,9 @@ namespace SysaVo.WinForms.Data
             // Resolve all saved nested properties
             Properties.Load(reader);
 
-            // Despite its name, this is true when the Reset style is absent. In that case, a
+            // Despite its name, this is true when the KeepOldValues style is absent. In that case, a
             // collection the reader did not supply is reset to its default.
-            bool reseting = (reader.Style & PersistenceStyle.Reset) == 0;
+            bool reseting = (reader.Style & PersistableStyle.KeepOldValues) == 0;
             bool isBiFlags = false;
 
             if (Properties.ShouldSerialize(reader, PropertyIndex.DataFields))

@@ -14,6 +14,7 @@ using SysaVo.WinForms.Internal;
 using SysaVo.WinForms.Data.Internal;
 using SysaVo.WinForms.Data.Expressions;
 using SysaVo.WinForms.Data.Expressions.Internal;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data
 {
@@ -897,7 +898,7 @@ namespace SysaVo.WinForms.Data
 
 		string IStringAmbient.GetStringFromTable(string key)
 		{
-			return StringManager.GetString(key, Culture);
+			return Resources.ResourceManager.GetString(key, Culture);
 		}
 
 		#endregion
@@ -1030,7 +1031,7 @@ namespace SysaVo.WinForms.Data
 
 			Properties.Save(writer);
 
-			PersistStyle style = writer.Style;
+			PersistableStyle style = writer.Style;
 
 			writer.Write("Type", m_type);
 
@@ -1078,10 +1079,10 @@ namespace SysaVo.WinForms.Data
 
 			Properties.Load(reader);
 
-			PersistStyle style = reader.Style;
+			PersistableStyle style = reader.Style;
 			// Outside the default style, a property missing from the stream is reset to its
 			// default rather than left unchanged.
-			bool resetMissingProperties = (style & PersistStyle.DefaultStyle) == 0;
+			bool resetMissingProperties = (style & PersistableStyle.KeepOldValues) == 0;
 			bool isPropertyRead = false;
 
 			// special property pre-processing
@@ -2126,7 +2127,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyle style = writer.Style;
+				PersistableStyle style = writer.Style;
 
 				if (Properties.ShouldSerialize(writer, PropertyIndex.Title)) writer.Write("Title", this.Title);
 				
@@ -2149,8 +2150,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyle style = reader.Style;
-				bool resetMissingProperties = (style & PersistStyle.DefaultStyle) == 0;
+				PersistableStyle style = reader.Style;
+				bool resetMissingProperties = (style & PersistableStyle.KeepOldValues) == 0;
 				bool isPropertyRead = false;
 
 				// standard properties
@@ -2687,7 +2688,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyle style = writer.Style;
+				PersistableStyle style = writer.Style;
 
 				writer.WriteObject("StringExpander", this.StringExpander, typeof(FormatStringExpander));
 			}
@@ -2704,8 +2705,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyle style = reader.Style;
-				bool resetMissingProperties = (style & PersistStyle.DefaultStyle) == 0;
+				PersistableStyle style = reader.Style;
+				bool resetMissingProperties = (style & PersistableStyle.KeepOldValues) == 0;
 				bool isPropertyRead = false;
 
 				if (Properties.ShouldSerialize(reader, PropertyIndex.StringExpander))
@@ -3214,7 +3215,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyle style = writer.Style;
+				PersistableStyle style = writer.Style;
 
 				SerializationExtenders.WriteGeneric(writer, "Origin", m_origin, typeof(T));
 
@@ -3237,8 +3238,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyle style = reader.Style;
-				bool resetMissingProperties = (style & PersistStyle.DefaultStyle) == 0;
+				PersistableStyle style = reader.Style;
+				bool resetMissingProperties = (style & PersistableStyle.KeepOldValues) == 0;
 				bool isPropertyRead = false;
 
 				if (Properties.ShouldSerialize(reader, PropertyIndex.Origin))
@@ -3543,7 +3544,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyle style = writer.Style;
+				PersistableStyle style = writer.Style;
 
 				SerializationExtenders.WriteGeneric(writer, "Size", m_size, typeof(TSize));
 			}
@@ -3560,8 +3561,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyle style = reader.Style;
-				bool resetMissingProperties = (style & PersistStyle.DefaultStyle) == 0;
+				PersistableStyle style = reader.Style;
+				bool resetMissingProperties = (style & PersistableStyle.KeepOldValues) == 0;
 				bool isPropertyRead = false;
 
 				// standard properties
@@ -3680,7 +3681,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyle style = writer.Style;
+				PersistableStyle style = writer.Style;
 
 				if (Properties.ShouldSerialize(writer, PropertyIndex.LowerGroupTitle)) writer.Write("LowerGroupTitle", m_lowerGroupTitle);
 				if (Properties.ShouldSerialize(writer, PropertyIndex.UpperGroupTitle)) writer.Write("UpperGroupTitle", m_upperGroupTitle);
@@ -3700,8 +3701,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyle style = reader.Style;
-				bool resetMissingProperties = (style & PersistStyle.DefaultStyle) == 0;
+				PersistableStyle style = reader.Style;
+				bool resetMissingProperties = (style & PersistableStyle.KeepOldValues) == 0;
 				bool isPropertyRead = false;
 
 				// standard properties
@@ -4292,7 +4293,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyle style = writer.Style;
+				PersistableStyle style = writer.Style;
 				SerializationExtenders.WriteGeneric(writer, "Size", m_size, typeof(T));
 
 				if (Properties.ShouldSerialize(writer, PropertyIndex.Title)) writer.Write("Title", m_title);
@@ -4312,8 +4313,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyle style = reader.Style;
-				bool resetMissingProperties = (style & PersistStyle.DefaultStyle) == 0;
+				PersistableStyle style = reader.Style;
+				bool resetMissingProperties = (style & PersistableStyle.KeepOldValues) == 0;
 				bool isPropertyRead = false;
 
 				// standard properties

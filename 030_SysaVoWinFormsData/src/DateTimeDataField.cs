@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using SysaVo.WinForms.Data.Internal;
 using SysaVo.WinForms.Data.Expressions;
 using SysaVo.WinForms.Internal;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data
 {
@@ -161,7 +162,7 @@ namespace SysaVo.WinForms.Data
 				throw new ArgumentException("value cannot be null", "value");
 
 			if (value is VariableDateTime)
-				return ((VariableDateTime)value).GetLeaf();
+				return (ILeafOperand)((VariableDateTime)value).GetLeaf();
 
 			DateTimeLeaf leaf = new DateTimeLeaf();
 			try
@@ -294,7 +295,7 @@ namespace SysaVo.WinForms.Data
 
 		#region ContentType
 		[NotifyParentProperty(true)]
-		[SfxDescription("DateTimeDataField.ContentType")]
+		[XmlDocDescription("DateTimeDataField.ContentType")]
 		public DateTimeContent ContentType
 		{
 			get
@@ -329,7 +330,7 @@ namespace SysaVo.WinForms.Data
 	        
 		#region Precision
 		[NotifyParentProperty(true)]
-		[SfxDescription("DateTimeDataField.Precision")]
+		[XmlDocDescription("DateTimeDataField.Precision")]
 		[DefaultValue(DateTimePrecision.Minute)]
 		public DateTimePrecision Precision
 		{
@@ -411,7 +412,7 @@ namespace SysaVo.WinForms.Data
 
 			Properties.Save(writer);
 
-			PersistStyles Style = writer.Style;
+			PersistableStyle Style = writer.Style;
 			if (Properties.ShouldSerialize(writer, PropertyIndex.AggregationMethod))     writer.WriteObject   ("AggregationMethod", m_aggregationMethod,   null);
 			if (Properties.ShouldSerialize(writer, PropertyIndex.GroupMembership))       writer.WriteObject   ("GroupMembership",   m_groupMembership,     null);
 			if (Properties.ShouldSerialize(writer, PropertyIndex.ContentType))           writer.WriteEnum     ("ContentType",       (ulong)m_contentType,  typeof(DateTimeContent));
@@ -429,10 +430,10 @@ namespace SysaVo.WinForms.Data
 
 			Properties.Load(reader);
 
-			PersistStyles Style = reader.Style;
-			// Reset is flagged when the Reset style bit is clear, and then each property not found
+			PersistableStyle Style = reader.Style;
+			// Reset is flagged when the KeepOldValues style bit is clear, and then each property not found
 			// in the stream is reset to its default.
-			bool Resetting = (Style & PersistStyles.Reset) == 0, Loaded;
+			bool Resetting = (Style & PersistableStyle.KeepOldValues) == 0, Loaded;
 			Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.AggregationMethod)) {var V = (IAggregationMethod<DateTime?>)reader.ReadObject    ("AggregationMethod", m_aggregationMethod,  null, out Loaded); if (Loaded) m_aggregationMethod  = Properties.Set(V, PropertyIndex.AggregationMethod); } if (Resetting && !Loaded) ResetAggregationMethod();
 			Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.GroupMembership)  ) {var V = (IGroupMembership<DateTime?>)reader.ReadObject    ("GroupMembership",   m_groupMembership,    null, out Loaded); if (Loaded) m_groupMembership    = Properties.Set(V, PropertyIndex.GroupMembership);   } if (Resetting && !Loaded) ResetGroupMembership();
 			Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.ContentType)      ) {var V = (DateTimeContent)reader.ReadEnum       ("ContentType",       typeof(DateTimeContent), out Loaded);     if (Loaded) m_contentType        = Properties.Set(V, PropertyIndex.ContentType);       } if (Resetting && !Loaded) ResetContentType();
@@ -985,7 +986,7 @@ namespace SysaVo.WinForms.Data
 			protected override DataField.GroupDefinition CreateGroupFromKey(DateTime? key, SortDirection sortDirection, FormatStringExpander formatStringExpander, DataFieldCollection dataFields)
 			{
 				formatStringExpander.ParseXmlIfNeeded();
-				formatStringExpander = (FormatStringExpander)formatStringExpander.Clone();
+				formatStringExpander = (FormatStringExpander)((ICloneable)formatStringExpander).Clone();
 				return new EqualDateGroupDefinition(key, formatStringExpander, dataFields, this);
 			}
 			protected override IGroupingExpression GetGroupExpression(IEnumerable<DataField> dataFields, SortDirection sortDirection, out bool supported)
@@ -1417,7 +1418,7 @@ namespace SysaVo.WinForms.Data
 			protected override GroupDefinition CreateGroupFromKey(int? key, SortDirection sortDirection, FormatStringExpander formatStringExpander, DataFieldCollection dataFields)
 			{
 				formatStringExpander.ParseXmlIfNeeded();
-				formatStringExpander = (FormatStringExpander)formatStringExpander.Clone();
+				formatStringExpander = (FormatStringExpander)((ICloneable)formatStringExpander).Clone();
 				return new DateTimeGroupDefinition(this, key, formatStringExpander, dataFields, this);
 			}
 			protected override string DefaultTitle
@@ -1498,7 +1499,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyles Style = writer.Style;
+				PersistableStyle Style = writer.Style;
 				if (Properties.ShouldSerialize(writer, PropertyIndex.MergeYears)) writer.Write("MergeYears", m_mergeYears);
 			}
 			[CLSCompliant(false)]
@@ -1513,8 +1514,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyles Style = reader.Style;
-				bool Resetting = (Style & PersistStyles.Reset) == 0, Loaded;
+				PersistableStyle Style = reader.Style;
+				bool Resetting = (Style & PersistableStyle.KeepOldValues) == 0, Loaded;
 				Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.MergeYears)) { var V = false;    Loaded = reader.Read("MergeYears", ref V);       if (Loaded) m_mergeYears = Properties.Set(V, PropertyIndex.MergeYears); } if (Resetting && !Loaded) ResetMergeYears();
 			}
 			[Obfuscation(Exclude = true)]
@@ -1589,7 +1590,7 @@ namespace SysaVo.WinForms.Data
 							{
 								Operand = new DateTimeLeaf { Value = leafValue }
 							},
-							RightHandOperand = 12
+							RightHandOperand = (NumericLeaf)12
 						},
 						RightHandOperand = new DateTimeMonthOfYear
 						{
@@ -1645,7 +1646,7 @@ namespace SysaVo.WinForms.Data
 			private MonthGroupDefinition CreateGroupFromKeyPrivate(int? key, SortDirection sortDirection, FormatStringExpander formatStringExpander, DataFieldCollection dataFields, DataField.GroupMembershipBase groupMembership)
 			{
 				formatStringExpander.ParseXmlIfNeeded();
-				formatStringExpander = (FormatStringExpander)formatStringExpander.Clone();
+				formatStringExpander = (FormatStringExpander)((ICloneable)formatStringExpander).Clone();
 				return new MonthGroupDefinition(this, key, formatStringExpander, dataFields, groupMembership);
 			}
 
@@ -1790,7 +1791,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyles Style = writer.Style;
+				PersistableStyle Style = writer.Style;
 				if (Properties.ShouldSerialize(writer, PropertyIndex.MergeMonths)) writer.Write("MergeMonths", m_mergeMonths);
 				if (Properties.ShouldSerialize(writer, PropertyIndex.MergeYears)) writer.Write("MergeYears", m_mergeYears);
 			}
@@ -1806,8 +1807,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyles Style = reader.Style;
-				bool Resetting = (Style & PersistStyles.Reset) == 0, Loaded;
+				PersistableStyle Style = reader.Style;
+				bool Resetting = (Style & PersistableStyle.KeepOldValues) == 0, Loaded;
 				Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.MergeMonths)) { var V = false;    Loaded = reader.Read("MergeMonths", ref V);      if (Loaded) m_mergeMonths        = Properties.Set(V, PropertyIndex.MergeMonths);        } if (Resetting && !Loaded) ResetMergeMonths();
 				Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.MergeYears)) { var V = false;    Loaded = reader.Read("MergeYears", ref V);       if (Loaded) m_mergeYears         = Properties.Set(V, PropertyIndex.MergeYears);         } if (Resetting && !Loaded) ResetMergeYears();
 			}
@@ -1839,7 +1840,7 @@ namespace SysaVo.WinForms.Data
 			private WeekGroupDefinition CreateGroupFromKeyPrivate(int? key, SortDirection sortDirection, FormatStringExpander formatStringExpander, DataFieldCollection dataFields)
 			{
 				formatStringExpander.ParseXmlIfNeeded();
-				formatStringExpander = (FormatStringExpander)formatStringExpander.Clone();
+				formatStringExpander = (FormatStringExpander)((ICloneable)formatStringExpander).Clone();
 				return new WeekGroupDefinition(this, key, formatStringExpander, dataFields, this);
 			}
 			private IOperand<double> GetExpression(LeafOperand<DateTime, DateTimeDataField>.LeafValue leafValue)
@@ -1862,7 +1863,7 @@ namespace SysaVo.WinForms.Data
 							{
 								Operand = new DateTimeLeaf { Value = leafValue }
 							},
-							RightHandOperand = WeeksPerMonth
+							RightHandOperand = (NumericLeaf)WeeksPerMonth
 						},
 						RightHandOperand = retVal
 					};
@@ -1877,7 +1878,7 @@ namespace SysaVo.WinForms.Data
 							{
 								Operand = new DateTimeLeaf { Value = leafValue }
 							},
-							RightHandOperand = MonthsPerYear
+							RightHandOperand = (NumericLeaf)MonthsPerYear
 						},
 						RightHandOperand = retVal
 					};
@@ -2125,7 +2126,7 @@ namespace SysaVo.WinForms.Data
 			protected override GroupDefinition CreateGroupFromKey(int? key, SortDirection sortDirection, FormatStringExpander formatStringExpander, DataFieldCollection dataFields)
 			{
 				formatStringExpander.ParseXmlIfNeeded();
-				formatStringExpander = (FormatStringExpander)formatStringExpander.Clone();
+				formatStringExpander = (FormatStringExpander)((ICloneable)formatStringExpander).Clone();
 				return new DateTimeGroupDefinition(this, key, formatStringExpander, dataFields, this);
 			}
 			protected override string DefaultTitle
@@ -2143,7 +2144,7 @@ namespace SysaVo.WinForms.Data
 			DayOfWeekGroupDefinition CreateGroupFromKeyPrivate(int? key, SortDirection sortDirection, FormatStringExpander formatStringExpander, DataFieldCollection dataFields)
 			{
 				formatStringExpander.ParseXmlIfNeeded();
-				formatStringExpander = (FormatStringExpander)formatStringExpander.Clone();
+				formatStringExpander = (FormatStringExpander)((ICloneable)formatStringExpander).Clone();
 				return new DayOfWeekGroupDefinition(this, key, formatStringExpander, dataFields, this);
 			}
 			protected override ICollection<string> GetMacros()
@@ -2394,7 +2395,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyles Style = writer.Style;
+				PersistableStyle Style = writer.Style;
 				if (Properties.ShouldSerialize(writer, PropertyIndex.TimeSpanDisplayFormat)) writer.Write("TimeSpanDisplayFormat", m_timeSpanDisplayFormat);
 				if (Properties.ShouldSerialize(writer, PropertyIndex.DateTimeDisplayFormat)) writer.Write("DateTimeDisplayFormat", m_dateTimeDisplayFormat);
 			}
@@ -2410,8 +2411,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyles Style = reader.Style;
-				bool Resetting = (Style & PersistStyles.Reset) == 0, Loaded;
+				PersistableStyle Style = reader.Style;
+				bool Resetting = (Style & PersistableStyle.KeepOldValues) == 0, Loaded;
 				Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.TimeSpanDisplayFormat)) { var V = (string)null; Loaded = reader.Read("TimeSpanDisplayFormat", ref V);  if (Loaded) m_timeSpanDisplayFormat  = Properties.Set(V, PropertyIndex.TimeSpanDisplayFormat);  } if (Resetting && !Loaded) ResetTimeSpanDisplayFormat();
 				Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.DateTimeDisplayFormat)) { var V = (string)null; Loaded = reader.Read("DateTimeDisplayFormat", ref V);  if (Loaded) m_dateTimeDisplayFormat  = Properties.Set(V, PropertyIndex.DateTimeDisplayFormat);  } if (Resetting && !Loaded) ResetDateTimeDisplayFormat();
 			}
@@ -2632,7 +2633,7 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Save(writer);
 
-				PersistStyles Style = writer.Style;
+				PersistableStyle Style = writer.Style;
 				if (Properties.ShouldSerialize(writer, PropertyIndex.TimeSpanDisplayFormat)) writer.Write("TimeSpanDisplayFormat", m_timeSpanDisplayFormat);
 				if (Properties.ShouldSerialize(writer, PropertyIndex.DateTimeDisplayFormat)) writer.Write("DateTimeDisplayFormat", m_dateTimeDisplayFormat);
 			}
@@ -2648,8 +2649,8 @@ namespace SysaVo.WinForms.Data
 
 				Properties.Load(reader);
 
-				PersistStyles Style = reader.Style;
-				bool Resetting = (Style & PersistStyles.Reset) == 0, Loaded;
+				PersistableStyle Style = reader.Style;
+				bool Resetting = (Style & PersistableStyle.KeepOldValues) == 0, Loaded;
 				Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.TimeSpanDisplayFormat)) { var V = (string)null; Loaded = reader.Read("TimeSpanDisplayFormat", ref V);  if (Loaded) m_timeSpanDisplayFormat  = Properties.Set(V, PropertyIndex.TimeSpanDisplayFormat);  } if (Resetting && !Loaded) ResetTimeSpanDisplayFormat();
 				Loaded = false; if (Properties.ShouldSerialize(reader, PropertyIndex.DateTimeDisplayFormat)) { var V = (string)null; Loaded = reader.Read("DateTimeDisplayFormat", ref V);  if (Loaded) m_dateTimeDisplayFormat  = Properties.Set(V, PropertyIndex.DateTimeDisplayFormat);  } if (Resetting && !Loaded) ResetDateTimeDisplayFormat();
 			}

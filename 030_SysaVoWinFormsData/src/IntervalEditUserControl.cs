@@ -25,7 +25,7 @@ namespace SysaVo.WinForms.Data
             imageList.ImageSize = new System.Drawing.Size(16, 16);
             // The strip is cut into 16x16 images. Their order in the strip decides which picture
             // box gets which icon.
-            imageList.Images.AddStrip(global::SysaVo.WinForms.Properties.Resources.intervalEditImages);
+            imageList.Images.AddStrip(Resources.intervalEditImages);
             m_pictureBoxAddAfter.Image = imageList.Images[2];
             m_pictureBoxAddBefore.Image = imageList.Images[3];
             m_pictureBoxLowerGroup.Image = imageList.Images[1];

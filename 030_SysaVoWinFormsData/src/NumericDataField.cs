@@ -9,6 +9,7 @@ using System.IO;
 using System.Drawing.Design;
 using SysaVo.WinForms.Internal;
 using System.Reflection;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data
 {
@@ -350,7 +351,7 @@ namespace SysaVo.WinForms.Data
         /// <summary>
         /// Gets or sets the number of digits to show after decimal point. It is only relevant when <see cref="NumericDataField.IsMoney"/> is false.
         /// </summary>
-        [SfxDescriptionAttribute("NumericDataField.Precision")]
+        [XmlDocDescription("NumericDataField.Precision")]
         [NotifyParentProperty(true)]
         [DefaultValue(0)]
         public int Precision
@@ -369,7 +370,7 @@ namespace SysaVo.WinForms.Data
         /// <summary>
         /// Gets or sets whether to show the value as money value.
         /// </summary>
-        [SfxDescriptionAttribute("NumericDataField.IsMoney")]
+        [XmlDocDescription("NumericDataField.IsMoney")]
         [NotifyParentProperty(true)]
         [DefaultValue(false)]
         public bool IsMoney
@@ -466,7 +467,7 @@ namespace SysaVo.WinForms.Data
             // aligned.
             base.Save(writer);
             Properties.Save(writer);
-            PersistStyle style = writer.Style;
+            PersistableStyle style = writer.Style;
             // Only properties the manager reports as set, or as needed for this writer style, are
             // written. Properties left at their defaults are omitted.
             if (Properties.ShouldSerialize(writer, PropertyIndex.AggregationMethod))
@@ -495,10 +496,10 @@ namespace SysaVo.WinForms.Data
         {
             base.Load(reader);
             Properties.Load(reader);
-            PersistStyle style = reader.Style;
+            PersistableStyle style = reader.Style;
             // In a full, non-incremental load, a property that is absent from the stream is reset
             // to its default. In an incremental load, an absent property keeps its current value.
-            bool isFormatDefault = (style & PersistStyle.Incremental) == 0;
+            bool isFormatDefault = (style & PersistableStyle.KeepOldValues) == 0;
             bool anyRead = false;
             if (Properties.ShouldSerialize(reader, PropertyIndex.AggregationMethod))
             {

@@ -1,4 +1,3 @@
-using SysaVo.WinForms.Data.Properties;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;

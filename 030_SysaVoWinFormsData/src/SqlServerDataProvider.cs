@@ -1920,7 +1920,7 @@ namespace SysaVo.WinForms.Data
 
         #region groups
 
-        private sealed class SqlServerDataGroup : IDataGroup
+        private sealed class SqlServerDataGroup : IDataGroup, IIndexableEnumerable, ICustomTypeDescriptor
         {
             ItemProperties m_itemProperties;
             PropertyDescriptorCollection m_propertyCollection;
@@ -2301,7 +2301,7 @@ namespace SysaVo.WinForms.Data
         /// <summary>
         /// Represents a child item of a grouped result, holding its values in an array.
         /// </summary>
-        private sealed class SqlServerDataGroupItem : IDataGroupItem
+        private sealed class SqlServerDataGroupItem : IDataGroupItem, ICustomTypeDescriptor
         {
             private PropertyDescriptorCollection Properties { get; set; }
 

@@ -10,6 +10,7 @@ using SysaVo.WinForms.Data.Expressions;
 using SysaVo.WinForms.Data.Internal;
 using SysaVo.WinForms.Internal;
 using System.Globalization;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data
 {
@@ -242,7 +243,7 @@ namespace SysaVo.WinForms.Data
             base.Save(writer);
             Properties.Save(writer);
 
-            PersistStyle persistStyle = writer.Style;
+            PersistableStyle persistStyle = writer.Style;
 
             if (Properties.ShouldSerialize(writer, PropertyIndex.AggregationMethod))
             {
@@ -261,10 +262,10 @@ namespace SysaVo.WinForms.Data
             base.Load(reader);
             Properties.Load(reader);
 
-            PersistStyle persistStyle = reader.Style;
-            // Diffgram means only changed properties are stored, so a value that is absent keeps
+            PersistableStyle persistStyle = reader.Style;
+            // KeepOldValues means only changed properties are stored, so a value that is absent keeps
             // its current value. In a full load, a missing entry resets to the default.
-            bool diffSerialization = ((persistStyle & PersistStyle.Diffgram) == 0);
+            bool diffSerialization = ((persistStyle & PersistableStyle.KeepOldValues) == 0);
             bool loaded = false;
 
             if (Properties.ShouldSerialize(reader, PropertyIndex.AggregationMethod))
@@ -705,7 +706,7 @@ namespace SysaVo.WinForms.Data
                 base.Save(writer);
                 Properties.Save(writer);
 
-                PersistStyle persistStyle = writer.Style;
+                PersistableStyle persistStyle = writer.Style;
 
                 if (Properties.ShouldSerialize(writer, PropertyIndex.List))
                 {
@@ -723,8 +724,8 @@ namespace SysaVo.WinForms.Data
                 base.Load(reader);
                 Properties.Load(reader);
 
-                PersistStyle persistStyle = reader.Style;
-                bool diffSerialization = ((persistStyle & PersistStyle.Diffgram) == 0);
+                PersistableStyle persistStyle = reader.Style;
+                bool diffSerialization = ((persistStyle & PersistableStyle.KeepOldValues) == 0);
                 bool loaded = false;
 
                 if (Properties.ShouldSerialize(reader, PropertyIndex.List))
@@ -954,7 +955,7 @@ namespace SysaVo.WinForms.Data
                 // fallback group still uses the untrimmed value as its key.
                 string key = string.IsNullOrEmpty(stringValue) ? stringValue : stringValue.Trim();
                 formatStringExpander.ParseXmlIfNeeded();
-                formatStringExpander = (FormatStringExpander)formatStringExpander.Clone();
+                formatStringExpander = (FormatStringExpander)((ICloneable)formatStringExpander).Clone();
 
                 foreach (ListOfValuesItem item in List)
                 {
@@ -1130,7 +1131,7 @@ namespace SysaVo.WinForms.Data
             {
                 Properties.Save(writer);
 
-                PersistStyle persistStyle = writer.Style;
+                PersistableStyle persistStyle = writer.Style;
 
                 if (Properties.ShouldSerialize(writer, PropertyIndex.Title))
                 {
@@ -1152,8 +1153,8 @@ namespace SysaVo.WinForms.Data
             {
                 Properties.Load(reader);
 
-                PersistStyle persistStyle = reader.Style;
-                bool diffSerialization = ((persistStyle & PersistStyle.Diffgram) == 0);
+                PersistableStyle persistStyle = reader.Style;
+                bool diffSerialization = ((persistStyle & PersistableStyle.KeepOldValues) == 0);
                 bool loaded = false;
 
                 if (Properties.ShouldSerialize(reader, PropertyIndex.Title))
@@ -1363,7 +1364,7 @@ namespace SysaVo.WinForms.Data
                 base.Save(writer);
                 Properties.Save(writer);
 
-                PersistStyle persistStyle = writer.Style;
+                PersistableStyle persistStyle = writer.Style;
                 // IgnoreCase is always written, whether or not it is set, unlike Intervals.
                 writer.Write(PropertyNames[PropertyIndex.IgnoreCase], IgnoreCase);
 
@@ -1379,8 +1380,8 @@ namespace SysaVo.WinForms.Data
                 base.Load(reader);
                 Properties.Load(reader);
 
-                PersistStyle persistStyle = reader.Style;
-                bool diffSerialization = ((persistStyle & PersistStyle.Diffgram) == 0);
+                PersistableStyle persistStyle = reader.Style;
+                bool diffSerialization = ((persistStyle & PersistableStyle.KeepOldValues) == 0);
                 bool loaded = false;
                 
                 if (Properties.ShouldSerialize(reader, PropertyIndex.IgnoreCase))
@@ -1630,7 +1631,7 @@ namespace SysaVo.WinForms.Data
                 // The shared expander is parsed before it is cloned, so every clone shares the
                 // parsed result rather than parsing it again.
                 formatStringExpander.ParseXmlIfNeeded();
-                formatStringExpander = (FormatStringExpander)formatStringExpander.Clone();
+                formatStringExpander = (FormatStringExpander)((ICloneable)formatStringExpander).Clone();
 
                 return new StringGroupDefinition(
                     stringValue,
@@ -1847,7 +1848,7 @@ namespace SysaVo.WinForms.Data
             {
                 Properties.Save(writer);
 
-                PersistStyle persistStyle = writer.Style;
+                PersistableStyle persistStyle = writer.Style;
 
                 if (Properties.ShouldSerialize(writer, PropertyIndex.From))
                 {
@@ -1874,8 +1875,8 @@ namespace SysaVo.WinForms.Data
             {
                 Properties.Load(reader);
 
-                PersistStyle persistStyle = reader.Style;
-                bool diffSerialization = ((persistStyle & PersistStyle.Diffgram) == 0);
+                PersistableStyle persistStyle = reader.Style;
+                bool diffSerialization = ((persistStyle & PersistableStyle.KeepOldValues) == 0);
                 bool loaded = false;
                 
                 if (Properties.ShouldSerialize(reader, PropertyIndex.From))

@@ -197,7 +197,7 @@ namespace SysaVo.WinForms.Data
         }
 
         [NotifyParentProperty(true)]
-        [SfxDescription("TimeSpanDataField.Precision")]
+        [XmlDocDescription("TimeSpanDataField.Precision")]
         public TimeSpanPrecision Precision
         {
             get { return m_precision; }
@@ -279,7 +279,7 @@ namespace SysaVo.WinForms.Data
             if (!mustPersist)
             {
                 Properties.Save(writer);
-                PersistStyle localStyle = writer.Style;
+                PersistableStyle localStyle = writer.Style;
                 // Each property is written only when the manager reports it should be serialized,
                 // so properties left at their defaults stay out of the output.
                 if (Properties.ShouldSerialize(writer, PropertyIndex.AggregationMethod))
@@ -309,10 +309,10 @@ namespace SysaVo.WinForms.Data
             if (!mustPersist)
             {
                 Properties.Load(reader);
-                PersistStyle localStyle = reader.Style;
+                PersistableStyle localStyle = reader.Style;
                 // Only full, non-reference reads reset properties that are missing. A
                 // reference-style read leaves current values untouched.
-                bool isSerialized = ((reader.Style & PersistStyle.Reference) == 0);
+                bool isSerialized = ((reader.Style & PersistableStyle.KeepOldValues) == 0);
                 bool readOperationSucceeded = false;
                 if (Properties.ShouldSerialize(reader, PropertyIndex.AggregationMethod))
                 {
@@ -727,7 +727,7 @@ namespace SysaVo.WinForms.Data
             if (!mustPersist)
             {
                 Properties.Save(writer);
-                PersistStyle localStyle = writer.Style;
+                PersistableStyle localStyle = writer.Style;
                 if (Properties.ShouldSerialize(writer, PropertyIndex.DisplayFormat))
                 {
                     writer.Write("DisplayFormat", m_displayFormat);
@@ -744,10 +744,10 @@ namespace SysaVo.WinForms.Data
             if (!mustPersist)
             {
                 Properties.Load(reader);
-                PersistStyle localStyle = reader.Style;
+                PersistableStyle localStyle = reader.Style;
                 // Same rule as the field: a missing display format is reset only on a full,
                 // non-reference read.
-                bool isSerialized = ((reader.Style & PersistStyle.Reference) == 0);
+                bool isSerialized = ((reader.Style & PersistableStyle.KeepOldValues) == 0);
                 bool readOperationSucceeded = false;
                 if (Properties.ShouldSerialize(reader, PropertyIndex.DisplayFormat))
                 {
@@ -932,7 +932,7 @@ namespace SysaVo.WinForms.Data
             if (!mustPersist)
             {
                 Properties.Save(writer);
-                PersistStyle localStyle = writer.Style;
+                PersistableStyle localStyle = writer.Style;
                 if (Properties.ShouldSerialize(writer, PropertyIndex.DisplayFormat))
                 {
                     writer.Write("DisplayFormat", m_displayFormat);
@@ -949,8 +949,8 @@ namespace SysaVo.WinForms.Data
             if (!mustPersist)
             {
                 Properties.Load(reader);
-                PersistStyle localStyle = reader.Style;
-                bool isSerialized = ((reader.Style & PersistStyle.Reference) == 0);
+                PersistableStyle localStyle = reader.Style;
+                bool isSerialized = ((reader.Style & PersistableStyle.KeepOldValues) == 0);
                 bool readOperationSucceeded = false;
                 if (Properties.ShouldSerialize(reader, PropertyIndex.DisplayFormat))
                 {

@@ -95,7 +95,7 @@ namespace SysaVo.WinForms.Data {
                     // Support depends only on whether a root table is found; the context is
                     // created and disposed on every read.
                     if (GetRootTable(dataContext) != null)
-                        return DataEditingCapability.Complete;
+                        return DataEditingCapability.MultiRow;
 
                     return DataEditingCapability.None;
                 }
@@ -106,7 +106,7 @@ namespace SysaVo.WinForms.Data {
             get {
                 using (DataContext dataContext = CreateContext()) {
                     if (GetRootTable(dataContext) != null)
-                        return DataEditingCapability.Complete;
+                        return DataEditingCapability.MultiRow;
 
                     return DataEditingCapability.None;
                 }

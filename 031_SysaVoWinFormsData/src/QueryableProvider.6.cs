@@ -13,11 +13,6 @@ namespace SysaVo.WinForms.Data
     public partial class QueryableProvider : IQueryableDataProvider, IObservableDataProvider, IRandomAccessDataProvider, IUpdateableDataProvider
     {
         /// <summary>
-        /// Count and the indexer read this list only after calling LoadItems.
-        /// </summary>
-        private List<object> cachedItems2;
-
-        /// <summary>
         /// Applies the changes to the single record matched by keys and saves it. Returns false on
         /// a missing context or table, empty keys, a read-only table, no match, or a failed save.
         /// </summary>
@@ -158,12 +153,12 @@ namespace SysaVo.WinForms.Data
                     // rejected later, when Update or UpdateMultiple is called.
                     if (this.GetRootTable(context) == null)
                     {
-                        return DataEditingCapability.NoModification;
+                        return DataEditingCapability.None;
                     }
 
                     else
                     {
-                        return DataEditingCapability.CanModifyData;
+                        return DataEditingCapability.MultiRow;
                     }
                 }
             }

@@ -130,7 +130,7 @@ namespace SysaVo.WinForms.Data {
                     if (field is CountDataField) {
                         // Each record contributes the constant 1 for a count field.
                         value = Expression.Constant(1, typeof(int));
-                    } else if (field.NullUsage == NullUsage.Replace && field.NullValue != null) {
+                    } else if (field.NullUsage == NullUsage.AssumeValue && field.NullValue != null) {
                         // Null replacement is done in the query, which on its own forces a
                         // projection.
                         needsProjection = true;

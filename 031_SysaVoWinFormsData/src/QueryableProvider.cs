@@ -269,7 +269,7 @@ namespace SysaVo.WinForms.Data
                         arguments[0] = Expression.Property(parameterArgument, field.DataPath);
                         arguments[1] = Expression.Constant(field.GetValue(item));
                     }
-                    this.ConvertArguments(ref arguments);
+                    ConvertArguments(ref arguments);
                     Expression left = Expression.Equal(arguments[0], arguments[1]);
                     if (filter == null)
                     {
@@ -482,7 +482,7 @@ namespace SysaVo.WinForms.Data
 
         private LambdaExpression CreateLambdaExpression(IOperand operand, Type itemType)
         {
-            ParameterExpression[] parameters = this.CreateItemParameters(itemType);
+            ParameterExpression[] parameters = CreateItemParameters(itemType);
 
             Expression formulaExpression = this.GetExpressionBody(operand, parameters, itemType);
             return Expression.Lambda(formulaExpression, parameters);

@@ -54,7 +54,7 @@ namespace SysaVo.WinForms.Data.Expressions
 		private PropertyManager Properties = new PropertyManager(Condition<T>.PropertyNames, new int[]{ 0, 1, 2 });
 
 		/// <exclude />
-		PropertyManager.ContainerCollection IPropertyManagerContainer.GetPropertyManagerContainers()
+		PropertyManager.ContainerCollection GetPropertyManagerContainers()
 		{
 			return null;
 		}
@@ -112,7 +112,7 @@ namespace SysaVo.WinForms.Data.Expressions
 
 			this.Properties.Save(writer);
 
-			PersistStyles style = writer.Style;
+			PersistableStyle style = writer.Style;
 			// The children are written in the same order Load reads them back.
 			writer.WriteObject("TestCondition", this.TestCondition, null);
 			writer.WriteObject("TrueExpression", this.TrueExpression, null);
@@ -130,10 +130,10 @@ namespace SysaVo.WinForms.Data.Expressions
 
 			this.Properties.Load(reader);
 
-			PersistStyles style = reader.Style;
-			// When the Basic style flag is clear, a child that is missing or skipped is set to
+			PersistableStyle style = reader.Style;
+			// When the KeepOldValues style flag is clear, a child that is missing or skipped is set to
 			// null; otherwise the current child is kept.
-			bool isValueStyle = (style & PersistStyles.Basic) == 0;
+			bool isValueStyle = (style & PersistableStyle.KeepOldValues) == 0;
 			bool readValue = false;
 
 			if(this.Properties.ShouldSerialize(reader, PropertyIndex.TestCondition))

@@ -115,7 +115,7 @@ namespace SysaVo.WinForms.Data.Expressions
 		private void Save(IPersistWriter writer)
 		{
 			Properties.Save(writer);
-			PersistStyle style = writer.Style;
+			PersistableStyle style = writer.Style;
 			// All six fields are written on every save, including zeros, with no ShouldSerialize
 			// check, so loading a saved span gives back every field.
 			writer.Write("Seconds", Seconds);
@@ -132,10 +132,10 @@ namespace SysaVo.WinForms.Data.Expressions
 		private void Load(IPersistReader reader)
 		{
 			Properties.Load(reader);
-			PersistStyle style = reader.Style;
-			// Without the Reset style, a field that is missing from the reader or not read is set
+			PersistableStyle style = reader.Style;
+			// Without the KeepOldValues style, a field that is missing from the reader or not read is set
 			// to 0.
-			bool resetProperties = (style & PersistStyle.Reset) == 0;
+			bool resetProperties = (style & PersistableStyle.KeepOldValues) == 0;
 			bool read = false;
 			if (Properties.ShouldSerialize(reader, PropertyIndex.Seconds))
 			{

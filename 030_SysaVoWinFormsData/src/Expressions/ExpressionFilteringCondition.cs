@@ -129,7 +129,7 @@ namespace SysaVo.WinForms.Data.Expressions
 			Properties.Save(writer);
 
 			{
-				PersistStyle style = writer.Style;
+				PersistableStyle style = writer.Style;
 
 				writer.WriteObject(PropertyNames[(int)PropertyIndex.Tree], this.Tree, null);
 
@@ -148,11 +148,11 @@ namespace SysaVo.WinForms.Data.Expressions
 			Properties.Load(reader);
 
 			{
-				PersistStyle style = reader.Style;
+				PersistableStyle style = reader.Style;
 
-				// Unless NoSerializeToDefault is set, a Tree that is absent from the stream is
+				// Unless KeepOldValues is set, a Tree that is absent from the stream is
 				// reset to null, so a load replaces the old state and does not merge with it.
-				bool isResetNeeded = (style & PersistStyle.NoSerializeToDefault) == 0;
+				bool isResetNeeded = (style & PersistableStyle.KeepOldValues) == 0;
 				bool isReaded = false;
 
 				// Index 0 is PropertyIndex.Tree. The reader receives the current Tree, but the

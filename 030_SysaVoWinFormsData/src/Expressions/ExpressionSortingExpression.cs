@@ -113,7 +113,7 @@ namespace SysaVo.WinForms.Data.Expressions
 			Properties.Save(writer);
 
 			{
-				PersistStyle style = writer.Style;
+				PersistableStyle style = writer.Style;
 
 				writer.WriteObject(PropertyNames[(int)PropertyIndex.Tree], this.Tree, null);
 
@@ -133,11 +133,11 @@ namespace SysaVo.WinForms.Data.Expressions
 			Properties.Load(reader);
 
 			{
-				PersistStyle style = reader.Style;
+				PersistableStyle style = reader.Style;
 
-				// The load rule matches the filter condition: without NoSerializeToDefault, an
+				// The load rule matches the filter condition: without KeepOldValues, an
 				// unread Tree falls back to null.
-				bool isResetNeeded = (style & PersistStyle.NoSerializeToDefault) == 0;
+				bool isResetNeeded = (style & PersistableStyle.KeepOldValues) == 0;
 				bool isReaded = false;
 
 				// Index 0 is PropertyIndex.Tree; assignment happens only if the reader reports a

@@ -93,7 +93,7 @@ namespace SysaVo.WinForms.Data.Expressions
                 return;
             }
             this.Properties.Save(writer);
-            bool mergePersist = (writer.Style & PersistStyle.Merge) != PersistStyle.Normal;
+            bool mergePersist = (writer.Style & PersistableStyle.KeepOldValues) != PersistableStyle.None;
             // Value is written only when the manager says it should be. Parent is always written.
             if (this.Properties.ShouldSerialize(writer, PropertyIndex.Value))
                 writer.WriteObject(PropertyNames[PropertyIndex.Value], m_value, typeof(LeafValue));
@@ -113,10 +113,10 @@ namespace SysaVo.WinForms.Data.Expressions
                 return;
             }
             this.Properties.Load(reader);
-            PersistStyle persistStyle = reader.Style;
+            PersistableStyle persistStyle = reader.Style;
             // A load that is not a merge replaces everything, so properties missing from the
             // reader are cleared. A merge keeps the current values instead.
-            bool shouldRevert = ((reader.Style & PersistStyle.Merge) == PersistStyle.Normal);
+            bool shouldRevert = ((reader.Style & PersistableStyle.KeepOldValues) == PersistableStyle.None);
             bool readValue = false;
             if (this.Properties.ShouldSerialize(reader, PropertyIndex.Value))
             {
@@ -230,7 +230,7 @@ namespace SysaVo.WinForms.Data.Expressions
                     return;
                 }
                 this.Properties.Save(writer);
-                bool mergePersist = (writer.Style & PersistStyle.Merge) != PersistStyle.Normal;
+                bool mergePersist = (writer.Style & PersistableStyle.KeepOldValues) != PersistableStyle.None;
                 // Each property is written twice: here generically, and again in AfterSave. Load
                 // reads both copies in the same order.
                 writer.WriteGeneric(PropertyNames[PropertyIndex.FixedValue], m_fixedValue, typeof(TOutput));
@@ -251,8 +251,8 @@ namespace SysaVo.WinForms.Data.Expressions
                     return;
                 }
                 this.Properties.Load(reader);
-                PersistStyle persistStyle = reader.Style;
-                bool shouldRevert = ((reader.Style & PersistStyle.Merge) == PersistStyle.Normal);
+                PersistableStyle persistStyle = reader.Style;
+                bool shouldRevert = ((reader.Style & PersistableStyle.KeepOldValues) == PersistableStyle.None);
                 bool readValue = false;
                 if (this.Properties.ShouldSerialize(reader, PropertyIndex.FixedValue))
                 {

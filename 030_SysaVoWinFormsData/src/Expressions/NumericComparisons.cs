@@ -223,9 +223,9 @@ namespace SysaVo.WinForms.Data.Expressions
 			Properties.Load(reader);
 
 			var styleProvider=reader.Style;
-			// When the reader's style lacks the LoadAll bit, an operand absent from the stream
+			// When the reader's style lacks the KeepOldValues bit, an operand absent from the stream
 			// resets to null instead of keeping its current value.
-			bool loadDefaults=((int) styleProvider & (int) RestrictionsConstants.LoadAll)==0;
+			bool loadDefaults=((int) styleProvider & (int) PersistableStyle.KeepOldValues)==0;
 			bool hasValue=false;
 
 			// LeftHandOperand

@@ -171,8 +171,8 @@ namespace SysaVo.WinForms.Data.Expressions
 			Properties.Load(reader);
 
 			var styleProvider=reader.Style;
-			// Without the LoadAll style bit, an Operand missing from the stream is reset to null.
-			bool loadDefaults=((int) styleProvider & (int) RestrictionsConstants.LoadAll)==0;
+			// Without the KeepOldValues style bit, an Operand missing from the stream is reset to null.
+			bool loadDefaults=((int) styleProvider & (int) PersistableStyle.KeepOldValues)==0;
 			bool hasValue=false;
 
 			// Operand

@@ -9,19 +9,6 @@ using SysaVo.WinForms.Internal;
 
 namespace SysaVo.WinForms.Data.Expressions
 {
-public interface IOperand {
-	IOperand Parent { get; set; }
-	bool ContainsDataField( DataField field );
-
-	System.Collections.Generic.IList<DataField> GetDataFields();
-
-	void UpdateDataFields( DataFieldCollection dataFields );
-
-	T Format<T>( IFormatter<T> formatter );
-
-	string ID { get; }
-}
-
 /// <summary>
 /// The base class for expression nodes. Data-field queries recurse into Children and skip null
 /// slots, so a node with an unfilled operand still works.

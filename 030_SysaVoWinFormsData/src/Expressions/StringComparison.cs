@@ -39,7 +39,7 @@ namespace SysaVo.WinForms.Data.Expressions
 		private PropertyManager Properties = new PropertyManager(StringComparison.PropertyNames, new int[0]);
 
 		/// <exclude />
-		PropertyManager.ContainerCollection IPropertyManagerContainer.GetPropertyManagerContainers()
+		PropertyManager.ContainerCollection GetPropertyManagerContainers()
 		{
 			return null;
 		}
@@ -104,7 +104,7 @@ namespace SysaVo.WinForms.Data.Expressions
 
 			this.Properties.Save(writer);
 
-			PersistStyles style = writer.Style;
+			PersistableStyle style = writer.Style;
 			if(this.Properties.ShouldSerialize(writer, PropertyIndex.IgnoreCase))
 				writer.Write("IgnoreCase", this.m_ignoreCase);
 		}
@@ -120,8 +120,8 @@ namespace SysaVo.WinForms.Data.Expressions
 
 			this.Properties.Load(reader);
 
-			PersistStyles style = reader.Style;
-			bool isValueStyle = (style & PersistStyles.Basic) == 0;
+			PersistableStyle style = reader.Style;
+			bool isValueStyle = (style & PersistableStyle.KeepOldValues) == 0;
 			// readValue starts false, so when ShouldSerialize skips the entry a value-style load
 			// still resets IgnoreCase.
 			bool readValue = false;

@@ -112,7 +112,7 @@ namespace SysaVo.WinForms.Data.Expressions
 			Properties.Save(writer);
 
 			{
-				PersistStyle style = writer.Style;
+				PersistableStyle style = writer.Style;
 
 				writer.WriteObject(PropertyNames[(int)PropertyIndex.Tree], this.Tree, null);
 
@@ -132,10 +132,10 @@ namespace SysaVo.WinForms.Data.Expressions
 			Properties.Load(reader);
 
 			{
-				PersistStyle style = reader.Style;
+				PersistableStyle style = reader.Style;
 
-				// Without NoSerializeToDefault, a Tree missing from the stream is reset to null.
-				bool isResetNeeded = (style & PersistStyle.NoSerializeToDefault) == 0;
+				// Without KeepOldValues, a Tree missing from the stream is reset to null.
+				bool isResetNeeded = (style & PersistableStyle.KeepOldValues) == 0;
 				bool isReaded = false;
 
 				// Index 0 is PropertyIndex.Tree; the Tree is replaced only when the reader

@@ -21,7 +21,7 @@ namespace SysaVo.WinForms.Data.Expressions
 		{
 			// Properties are written in the same order Load reads them; enum values are stored as
 			// unsigned 64-bit numbers together with their enum type.
-			PersistStyles style = writer.Style;
+			PersistableStyle style = writer.Style;
 			writer.Write("FixedDate", this.FixedDate);
 			writer.WriteObject("Offset", this.Offset, typeof(DateTimeSpan));
 			writer.WriteEnum("DateType", (ulong) this.DateType, typeof(VariableDateTimeLeaf.VariableDateType));
@@ -32,11 +32,11 @@ namespace SysaVo.WinForms.Data.Expressions
 		/// <exclude />
 		void IPersistable.Load(IPersistReader reader)
 		{
-			PersistStyles style = reader.Style;
-			// When the Basic style flag is clear, every field missing from the stream is reset to
+			PersistableStyle style = reader.Style;
+			// When the KeepOldValues style flag is clear, every field missing from the stream is reset to
 			// its default below; when it is set, a missing field keeps whatever value the
 			// structure already held.
-			bool isValueStyle = (style & PersistStyles.Basic) == 0;
+			bool isValueStyle = (style & PersistableStyle.KeepOldValues) == 0;
 			bool readValue;
 
 			DateTime dateTime_FixedDate = new DateTime();

@@ -161,7 +161,7 @@ namespace SysaVo.WinForms.Data.Expressions
 		private void Save(IPersistWriter writer)
 		{
 			Properties.Save(writer);
-			PersistStyle style = writer.Style;
+			PersistableStyle style = writer.Style;
 
 			if (Properties.ShouldSerialize(writer, PropertyIndex.Direction))
 					writer.WriteEnum("Direction", (ulong)m_direction, typeof(OffsetDirection));
@@ -177,10 +177,10 @@ namespace SysaVo.WinForms.Data.Expressions
 		private void Load(IPersistReader reader)
 		{
 			Properties.Load(reader);
-			PersistStyle style = reader.Style;
-			// Without the Reset style, any property the reader did not supply goes back to its
+			PersistableStyle style = reader.Style;
+			// Without the KeepOldValues style, any property the reader did not supply goes back to its
 			// default (Future, a null offset, Today), so a partial load cannot keep old values.
-			bool resetProperties = (style & PersistStyle.Reset) == 0;
+			bool resetProperties = (style & PersistableStyle.KeepOldValues) == 0;
 			bool read = false;
 			if (Properties.ShouldSerialize(reader, PropertyIndex.Direction))
 			{

@@ -329,7 +329,7 @@ namespace SysaVo.WinForms.Data.Internal
 								// itself indexable.
 								if (enumerable == null || m_currentItem == SourceForBinding.Current)
 								{
-									enumerable = IndexableEnumerable<object>.FromList(new List<object> { selectedItem });
+									enumerable = (IIndexableEnumerable)IndexableEnumerable<object>.FromList(new List<object> { selectedItem });
 								}
 								return enumerable;
 							case SourceForBinding.ToolTipCurrent:
@@ -344,7 +344,7 @@ namespace SysaVo.WinForms.Data.Internal
 								IIndexableEnumerable toolTipEnumerable = toolTipSelectedItem as IIndexableEnumerable;
 								if (toolTipEnumerable == null || m_currentItem ==SourceForBinding.ToolTipCurrent)
 								{
-									toolTipEnumerable = IndexableEnumerable<object>.FromList(new List<object> { toolTipSelectedItem });
+									toolTipEnumerable = (IIndexableEnumerable)IndexableEnumerable<object>.FromList(new List<object> { toolTipSelectedItem });
 								}
 								return toolTipEnumerable;
 						}

@@ -5,6 +5,7 @@ namespace SysaVo.WinForms.Data.Internal {
     using System.Windows.Forms;
     using SysaVo.WinForms.Data.Expressions;
     using SysaVo.WinForms.Internal;
+    using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
     /// <summary>
     /// Hidden from IntelliSense.
@@ -133,7 +134,7 @@ namespace SysaVo.WinForms.Data.Internal {
                             LeftHandOperand = new NumericLeaf { Value = day },
                             RightHandOperand = DayOfWeek
                         };
-                        res = res.Join<Or>(eq);
+                        res = BoolOperandsUtils.Join<Or>(res, eq);
                     }
                     return res;
                 }
@@ -212,14 +213,14 @@ namespace SysaVo.WinForms.Data.Internal {
 
                 // Writes the backing field, which stays null until a day is read or set through
                 // Days or the indexer.
-                writer.WriteArray("Days", m_days, typeof (bool[]));
+                writer.WriteArray("Days", m_days, typeof (bool[]), null);
             }
             protected override void Load(IPersistReader reader) {
                 base.Load(reader);
                 Properties.Load(reader);
                 var style = reader.Style;
-                // True when the RemoveTrailingDefaultEntities flag is absent.
-                var removeFromEnd = (style & PersistStyle.RemoveTrailingDefaultEntities) == 0;
+                // True when the KeepOldValues flag is absent.
+                var removeFromEnd = (style & PersistableStyle.KeepOldValues) == 0;
                 var valueIsSet = false;
                 if (Properties.ShouldSerialize(reader, 0)) {
                     var val = (bool[])reader.ReadArray("Days", null, typeof(bool[]), null, out valueIsSet);

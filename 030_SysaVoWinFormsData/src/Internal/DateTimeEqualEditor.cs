@@ -46,7 +46,7 @@ namespace SysaVo.WinForms.Data.Internal
                         case DateTimeLevel.ExactTime:
                             tree = new DateTimeEqual()
                             {
-                                LeftHandOperand = FieldLeaf,
+                                LeftHandOperand = (DateTimeLeaf)FieldLeaf,
                                 RightHandOperand = Value.GetLeaf()
                             };
                             break;
@@ -54,7 +54,7 @@ namespace SysaVo.WinForms.Data.Internal
                         case DateTimeLevel.Day:
                             tree = new DateTimeSameDay()
                             {
-                                LeftHandOperand = FieldLeaf,
+                                LeftHandOperand = (DateTimeLeaf)FieldLeaf,
                                 RightHandOperand = Value.GetLeaf()
                             };
                             break;
@@ -65,7 +65,7 @@ namespace SysaVo.WinForms.Data.Internal
                             {
                                 LeftHandOperand = new DateTimeDayOfMonth()
                                 {
-                                    Operand = FieldLeaf
+                                    Operand = (DateTimeLeaf)FieldLeaf
                                 },
                                 RightHandOperand = new NumericLeaf()
                                 {
@@ -80,7 +80,7 @@ namespace SysaVo.WinForms.Data.Internal
                             {
                                 LeftHandOperand = new DateTimeMonthOfYear()
                                 {
-                                    Operand = FieldLeaf
+                                    Operand = (DateTimeLeaf)FieldLeaf
                                 },
                                 RightHandOperand = new NumericLeaf()
                                 {
@@ -97,7 +97,7 @@ namespace SysaVo.WinForms.Data.Internal
                                 {
                                     LeftHandOperand = new DateTimeMonthOfYear()
                                     {
-                                        Operand = FieldLeaf
+                                        Operand = (DateTimeLeaf)FieldLeaf
                                     },
                                     RightHandOperand = new NumericLeaf()
                                     {
@@ -108,7 +108,7 @@ namespace SysaVo.WinForms.Data.Internal
                                 {
                                     LeftHandOperand = new DateTimeYear()
                                     {
-                                        Operand = FieldLeaf
+                                        Operand = (DateTimeLeaf)FieldLeaf
                                     },
                                     RightHandOperand = new NumericLeaf()
                                     {
@@ -122,7 +122,7 @@ namespace SysaVo.WinForms.Data.Internal
                             {
                                 LeftHandOperand = new DateTimeYear()
                                 {
-                                    Operand = FieldLeaf
+                                    Operand = (DateTimeLeaf)FieldLeaf
                                 },
                                 RightHandOperand = new NumericLeaf()
                                 {
@@ -161,7 +161,7 @@ namespace SysaVo.WinForms.Data.Internal
                 {
                     base.DataField = value;
                     DateTimeDataField dataField = (DateTimeDataField)value;
-                    if (dataField.ContentType == DateTimeContentType.Date)
+                    if (dataField.ContentType == DateTimeDataField.DateTimeContent.Date)
                     {
                         Level = DateTimeLevel.Day;
                     }
@@ -278,8 +278,8 @@ namespace SysaVo.WinForms.Data.Internal
                 if (dateTime.DateType != VariableDateTimeLeaf.VariableDateType.Fixed)
                 {
                     dateTime.DateType = Level == DateTimeLevel.Day ? 
-                        VariableDateTimeLeaf.VariableDateType.CurrentDate :
-                        VariableDateTimeLeaf.VariableDateType.CurrentTime;
+                        VariableDateTimeLeaf.VariableDateType.Today :
+                        VariableDateTimeLeaf.VariableDateType.Now;
                 }
                 Value = dateTime;
             }

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.IO;
 using SysaVo.WinForms.Internal;
 using Ex = SysaVo.WinForms.Data.Expressions;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data.Internal
 {
@@ -102,7 +103,7 @@ namespace SysaVo.WinForms.Data.Internal
 			}
 
 			private PropertyManager Properties = new PropertyManager(PropertyNames, new int[1]);
-			PropertyManager.ContainerCollection IPropertyManagerContainer.GetPropertyManagerContainers()
+			PropertyManager.ContainerCollection GetPropertyManagerContainers()
 			{ return null; }
 			/// <summary>
 			/// Saves this class's state at the given level and the base class at level + 1;
@@ -140,8 +141,8 @@ namespace SysaVo.WinForms.Data.Internal
 			{
 				base.Load(reader);
 				Properties.Load(reader);
-				// Version1 data may carry no Level; such conditions load as ExactTime.
-				bool shouldConvert = ((reader.Style & PersistStyles.VersionMask) == PersistStyles.Version1);
+				// A load that keeps no old values and finds no Level sets ExactTime.
+				bool shouldConvert = ((reader.Style & PersistableStyle.KeepOldValues) == 0);
 				bool loaded = false;
 				if (Properties.ShouldSerialize(reader, PropertyIndex.Level))
 				{

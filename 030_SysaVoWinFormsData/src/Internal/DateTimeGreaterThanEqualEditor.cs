@@ -44,7 +44,7 @@ namespace SysaVo.WinForms.Data.Internal
                         case DateTimeLevel.ExactTime:
                             tree = new DateTimeGreaterThanEqual()
                             {
-                                LeftHandOperand = FieldLeaf,
+                                LeftHandOperand = (DateTimeLeaf)FieldLeaf,
                                 RightHandOperand = Value.GetLeaf()
                             };
                             break;
@@ -52,7 +52,7 @@ namespace SysaVo.WinForms.Data.Internal
                         case DateTimeLevel.Day:
                             tree = new DateTimeGreaterThanEqual()
                             {
-                                LeftHandOperand = FieldLeaf,
+                                LeftHandOperand = (DateTimeLeaf)FieldLeaf,
                                 RightHandOperand = Value.GetLeaf()
                             };
                             break;
@@ -63,7 +63,7 @@ namespace SysaVo.WinForms.Data.Internal
                             {
                                 LeftHandOperand = new DateTimeDayOfMonth()
                                 {
-                                    Operand = FieldLeaf
+                                    Operand = (DateTimeLeaf)FieldLeaf
                                 },
                                 RightHandOperand = new NumericLeaf()
                                 {
@@ -78,7 +78,7 @@ namespace SysaVo.WinForms.Data.Internal
                             {
                                 LeftHandOperand = new DateTimeMonthOfYear()
                                 {
-                                    Operand = FieldLeaf
+                                    Operand = (DateTimeLeaf)FieldLeaf
                                 },
                                 RightHandOperand = new NumericLeaf()
                                 {
@@ -95,7 +95,7 @@ namespace SysaVo.WinForms.Data.Internal
                                 {
                                     LeftHandOperand = new DateTimeMonthOfYear()
                                     {
-                                        Operand = FieldLeaf
+                                        Operand = (DateTimeLeaf)FieldLeaf
                                     },
                                     RightHandOperand = new NumericLeaf()
                                     {
@@ -106,7 +106,7 @@ namespace SysaVo.WinForms.Data.Internal
                                 {
                                     LeftHandOperand = new DateTimeYear()
                                     {
-                                        Operand = FieldLeaf
+                                        Operand = (DateTimeLeaf)FieldLeaf
                                     },
                                     RightHandOperand = new NumericLeaf()
                                     {
@@ -121,7 +121,7 @@ namespace SysaVo.WinForms.Data.Internal
                             {
                                 LeftHandOperand = new DateTimeYear()
                                 {
-                                    Operand = FieldLeaf
+                                    Operand = (DateTimeLeaf)FieldLeaf
                                 },
                                 RightHandOperand = new NumericLeaf()
                                 {
@@ -157,7 +157,7 @@ namespace SysaVo.WinForms.Data.Internal
                 {
                     base.DataField = value;
                     DateTimeDataField dataField = (DateTimeDataField)value;
-                    if (dataField.ContentType == DateTimeContentType.Date)
+                    if (dataField.ContentType == DateTimeDataField.DateTimeContent.Date)
                     {
                         Level = DateTimeLevel.Day;
                     }

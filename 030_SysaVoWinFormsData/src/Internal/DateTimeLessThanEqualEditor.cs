@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.IO;
 using SysaVo.WinForms.Internal;
 using Ex = SysaVo.WinForms.Data.Expressions;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data.Internal
 {
@@ -228,7 +229,7 @@ namespace SysaVo.WinForms.Data.Internal
 			/// PropertyNames.
 			/// </summary>
 			private PropertyManager Properties = new PropertyManager(PropertyNames, new int[1]);
-			PropertyManager.ContainerCollection IPropertyManagerContainer.GetPropertyManagerContainers()
+			PropertyManager.ContainerCollection GetPropertyManagerContainers()
 			{ return null; }
 			/// <summary>
 			/// This class's state is written at the given level before the base class writes at
@@ -271,8 +272,8 @@ namespace SysaVo.WinForms.Data.Internal
 			{
 				base.Load(reader);
 				Properties.Load(reader);
-				// Version1 data may carry no Level; such conditions load as ExactTime.
-				bool shouldConvert = ((reader.Style & PersistStyles.VersionMask) == PersistStyles.Version1);
+				// A load that keeps no old values and finds no Level sets ExactTime.
+				bool shouldConvert = ((reader.Style & PersistableStyle.KeepOldValues) == 0);
 				bool loaded = false;
 				if (Properties.ShouldSerialize(reader, PropertyIndex.Level))
 				{
@@ -282,7 +283,7 @@ namespace SysaVo.WinForms.Data.Internal
 						Level = (DateTimeLevel)value;
 					}
 				}
-				// Only when reading Version1 and Level was not read; otherwise Level keeps its
+				// Only when old values are not kept and Level was not read; otherwise Level keeps its
 				// value.
 				if (shouldConvert && !loaded)
 				{

@@ -140,23 +140,23 @@ namespace SysaVo.WinForms.Data.Internal {
 			}
 			protected override void Save(SysaVo.WinForms.Internal.IPersistWriter writer) {
 				base.Save(writer);
-				bool persistingToDesignerSerialization = ((writer.Style & SysaVo.WinForms.Internal.PersistStyle.Serialization) != 0);
+				bool persistingToDesignerSerialization = ((writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0);
 				// Designer serialization stores only what the base writes; the inner condition is
 				// skipped.
 				if(persistingToDesignerSerialization)
 					return;
 				Properties.Save(writer);
-				System.Diagnostics.Debug.Assert(((writer.Style & SysaVo.WinForms.Internal.PersistStyle.ValueOnly) == 0));
+				System.Diagnostics.Debug.Assert(((writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) == 0));
 				writer.WriteObject("InnerCondition", m_innerCondition, typeof(DateTimeDayOfWeekEditor.DayOfWeekCondition));
 			}
 			protected override void Load(SysaVo.WinForms.Internal.IPersistReader reader) {
 				base.Load(reader);
-				bool serializingFromDesignerSerialization = ((reader.Style & SysaVo.WinForms.Internal.PersistStyle.Serialization) != 0);
+				bool serializingFromDesignerSerialization = ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0);
 				if(serializingFromDesignerSerialization)
 					return;
 				Properties.Load(reader);
-				System.Diagnostics.Debug.Assert(((reader.Style & SysaVo.WinForms.Internal.PersistStyle.ValueOnly) == 0));
-				bool isDefaultValue = ((reader.Style & SysaVo.WinForms.Internal.PersistStyle.NoDefaultValue) == 0);
+				System.Diagnostics.Debug.Assert(((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) == 0));
+				bool isDefaultValue = ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0);
 				bool hadValue = false;
 				if(Properties.ShouldSerialize(reader, PropertyIndex.InnerCondition)) {
 					DateTimeDayOfWeekEditor.DayOfWeekCondition newValue = (DateTimeDayOfWeekEditor.DayOfWeekCondition)reader.ReadObject("InnerCondition", m_innerCondition, typeof(DateTimeDayOfWeekEditor.DayOfWeekCondition), out hadValue);

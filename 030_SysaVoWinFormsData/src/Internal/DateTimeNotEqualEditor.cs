@@ -66,7 +66,7 @@ namespace SysaVo.WinForms.Data.Internal
                 {
                     base.DataField = value;
                     DateTimeDataField dataField = (DateTimeDataField)value;
-                    if (dataField.ContentType == DateTimeContentType.Date)
+                    if (dataField.ContentType == DateTimeDataField.DateTimeContent.Date)
                     {
                         Level = DateTimeLevel.Day;
                     }

@@ -135,23 +135,23 @@ namespace SysaVo.WinForms.Data.Internal {
 			}
 			protected override void Save(SysaVo.WinForms.Internal.IPersistWriter writer) {
 				base.Save(writer);
-				bool persistingToDesignerSerialization = ((writer.Style & SysaVo.WinForms.Internal.PersistStyle.Serialization) != 0);
+				bool persistingToDesignerSerialization = ((writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0);
 				// In designer serialization only the base part is written; the inner condition is
 				// left out.
 				if(persistingToDesignerSerialization)
 					return;
 				Properties.Save(writer);
-				System.Diagnostics.Debug.Assert(((writer.Style & SysaVo.WinForms.Internal.PersistStyle.ValueOnly) == 0));
+				System.Diagnostics.Debug.Assert(((writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) == 0));
 				writer.WriteObject("InnerCondition", m_innerCondition, typeof(DateTimeWeekOfMonthEditor.WeekOfMonthCondition));
 			}
 			protected override void Load(SysaVo.WinForms.Internal.IPersistReader reader) {
 				base.Load(reader);
-				bool serializingFromDesignerSerialization = ((reader.Style & SysaVo.WinForms.Internal.PersistStyle.Serialization) != 0);
+				bool serializingFromDesignerSerialization = ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0);
 				if(serializingFromDesignerSerialization)
 					return;
 				Properties.Load(reader);
-				System.Diagnostics.Debug.Assert(((reader.Style & SysaVo.WinForms.Internal.PersistStyle.ValueOnly) == 0));
-				bool isDefaultValue = ((reader.Style & SysaVo.WinForms.Internal.PersistStyle.NoDefaultValue) == 0);
+				System.Diagnostics.Debug.Assert(((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) == 0));
+				bool isDefaultValue = ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0);
 				bool hadValue = false;
 				if(Properties.ShouldSerialize(reader, PropertyIndex.InnerCondition)) {
 					DateTimeWeekOfMonthEditor.WeekOfMonthCondition newValue = (DateTimeWeekOfMonthEditor.WeekOfMonthCondition)reader.ReadObject("InnerCondition", m_innerCondition, typeof(DateTimeWeekOfMonthEditor.WeekOfMonthCondition), out hadValue);

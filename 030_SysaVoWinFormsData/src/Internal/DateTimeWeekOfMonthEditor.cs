@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using SysaVo.WinForms.Data.Expressions;
 using SysaVo.WinForms.Internal;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data.Internal
 {
@@ -222,7 +223,7 @@ namespace SysaVo.WinForms.Data.Internal
 
                 // A full (non-partial) load with no stored weeks resets m_weeks, so every week
                 // reads as unticked. A partial load keeps the current weeks.
-                bool _loadAll = (reader.Style & PersistReaderStyle.Partial) == 0;
+                bool _loadAll = (reader.Style & PersistableStyle.KeepOldValues) == 0;
 
                 bool isSerialized = false;
                 if (Properties.ShouldSerialize(reader, PropertyIndex.Weeks))

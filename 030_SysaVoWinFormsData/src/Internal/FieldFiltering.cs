@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 
 using SysaVo.WinForms.Internal;
 using SysaVo.WinForms.Data.Expressions;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data.Internal
 {
@@ -220,7 +221,7 @@ namespace SysaVo.WinForms.Data.Internal
 		private void Load(IPersistReader reader)
 		{
 			Properties.Load(reader);
-			bool shouldReset = ((reader.Style & PersistStyle.Merge) == 0);
+			bool shouldReset = ((reader.Style & PersistableStyle.KeepOldValues) == 0);
 			bool propertyLoaded = false;
 			if (Properties.ShouldSerialize(reader, PropertyIndex.FilterOn))
 			{

@@ -8,6 +8,7 @@ using System.Runtime.CompilerServices;
 
 using SysaVo.WinForms.Internal;
 using SysaVo.WinForms.Data.Expressions;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data.Internal
 {
@@ -258,7 +259,7 @@ namespace SysaVo.WinForms.Data.Internal
 			Properties.Load(reader);
 			// In a non-merge load, a property missing from the reader is reset. A merge keeps the
 			// current value.
-			bool shouldReset = ((reader.Style & PersistStyle.Merge) == 0);
+			bool shouldReset = ((reader.Style & PersistableStyle.KeepOldValues) == 0);
 			bool propertyLoaded = false;
 			if (Properties.ShouldSerialize(reader, PropertyIndex.ConditionsByField))
 			{

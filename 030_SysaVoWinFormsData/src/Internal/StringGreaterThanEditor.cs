@@ -2,7 +2,6 @@ namespace SysaVo.WinForms.Data.Internal {
   using System.Windows.Forms;
   using System.Resources;
   using SysaVo.WinForms;
-  using SysaVo.WinForms.Designers;
   using SysaVo.WinForms.Data;
   using SysaVo.WinForms.Internal;
   

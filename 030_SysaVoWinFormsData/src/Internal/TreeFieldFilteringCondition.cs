@@ -225,10 +225,10 @@ namespace SysaVo.WinForms.Data.Internal
         {
             Properties.Load(reader);
 
-            PersistStyle style = reader.Style;
+            PersistableStyle style = reader.Style;
             // Full (non-minimal) loads reset properties absent from the stream to defaults:
             // DataField to null and Mandatory to true.
-            Boolean resetUnsaved = (style & PersistStyle.Minimal) == PersistStyle.None;
+            Boolean resetUnsaved = (style & PersistableStyle.KeepOldValues) == PersistableStyle.None;
             Boolean valueIsSet = false;
 
             if (Properties.ShouldSerialize(reader, PropertyIndex.DataField))

@@ -2,9 +2,7 @@ namespace SysaVo.WinForms.Data.Internal
 {
   using System.Collections.Generic;
   using SysaVo;
-  using SysaVo.Internal.Graphics;
   using SysaVo.WinForms;
-  using SysaVo.WinForms.Designers;
   using SysaVo.WinForms.Internal;
   using SysaVo.WinForms.Data;
   using SysaVo.WinForms.Data.Expressions;
@@ -174,7 +172,7 @@ namespace SysaVo.WinForms.Data.Internal
       var persistableObjectGraph = reader.Style; // Prevent optimizer to remove
       // A deep load clears Condition when the stream lacks it, while a shallow load keeps the
       // current value.
-      var resetProperties = (persistableObjectGraph & PersistableObjectGraph.Shallow) == 0;
+      var resetProperties = (persistableObjectGraph & PersistableStyle.KeepOldValues) == 0;
       bool conditionPersisted = false;
       if (Properties.ShouldSerialize (reader, PropertyIndex.Condition))
       {

@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using SysaVo.WinForms;
 using SysaVo.WinForms.Internal;
 using SysaVo.WinForms.Data.Expressions;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace SysaVo.WinForms.Data.Internal
 {
@@ -113,7 +114,7 @@ namespace SysaVo.WinForms.Data.Internal
 			// writes them in.
 			base.Load(reader);
 			Properties.Load(reader);
-			bool shouldReset = ((reader.Style & PersistStyle.Merge) == 0);
+			bool shouldReset = ((reader.Style & PersistableStyle.KeepOldValues) == 0);
 			bool propertyLoaded = false;
 			if (Properties.ShouldSerialize(reader, PropertyIndex.InnerCondition))
 			{
