@@ -26,7 +26,7 @@ namespace SysaVo.WinForms.Internal
 		/// <summary>Number of rows the command's menu shows before it scrolls; -1 shows all.</summary>
 		int FixedMenuSize { get; set; }
 		/// <summary>Type of the IMenuControl the menu shows for this command, as a format string.</summary>
-		string ControlTypeName { get; }
+		string ControlTypeName { get; set; }
 		SubCommandCollection SubCommands { get; }
 		ICommandCollection Commands { get; }
 		Action<FillCommandMenuSubItemsArgs> FillMenuSubItemsDelegate { get; set; }

@@ -165,11 +165,16 @@ namespace SysaVo.WinForms.Internal
 		}
 
 		/// <summary>
-		/// Separators and disabled commands keep the menu open.
+		/// Separators, disabled commands and items that show a menu control keep the menu open.
 		/// </summary>
 		bool IContextMenuItem.CloseOnClick
 		{
-			get { return IsEnabled; }
+			get { return IsEnabled && !HasMenuControl; }
+		}
+
+		private bool HasMenuControl
+		{
+			get { return !String.IsNullOrEmpty(((IContextMenuItem)this).ControlTypeName); }
 		}
 
 		bool IContextMenuItem.AfterSeparator
@@ -248,11 +253,12 @@ namespace SysaVo.WinForms.Internal
 		/// <summary>
 		/// A virtual entry reports its parent with the entry index as sub-command; a sub-command
 		/// reports itself. The handler gets the chosen ID (the index for a virtual entry); with
-		/// externalHandler the collection's CommandEvent is not raised.
+		/// externalHandler the collection's CommandEvent is not raised. An item with a menu control
+		/// raises nothing: the menu shows its control.
 		/// </summary>
 		void IContextMenuItem.OnClick(MouseEventArgs e)
 		{
-			if (!IsEnabled)
+			if (!IsEnabled || HasMenuControl)
 				return;
 
 			object source = (menu != null) ? menu.Owner : null;

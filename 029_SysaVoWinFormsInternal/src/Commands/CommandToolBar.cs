@@ -317,7 +317,8 @@ namespace SysaVo.WinForms.Internal
 			if (horizontal)
 				flags |= CommandPaintFlags.Horz;
 
-			if (!showImages || (cmd.Style & CommandStyles.TextOnly) != 0)
+			// Commands without an image show their text instead.
+			if (!showImages || (cmd.Style & CommandStyles.TextOnly) != 0 || cmd.ImageIndex == -1)
 				flags |= CommandPaintFlags.Text;
 
 			if (!showImages)

@@ -24,13 +24,6 @@ namespace SysaVo.WinForms
         private CommandCollection _commands;
         private Action<FillCommandMenuSubItemsArgs> _fillMenuSubItems;
 
-        /// <summary>
-        /// Used by the persistence readers, which set the ID from the stream.
-        /// </summary>
-        public Command() : this(0)
-        {
-        }
-
         public Command(int id)
         {
             _id = id;
@@ -72,10 +65,22 @@ namespace SysaVo.WinForms
             set { if (_style != value) { _style = value; Changed(CommandStates.Dirty); } }
         }
 
+        /// <summary>
+        /// Setting the state keeps the Dirty bits, which only record that the command changed.
+        /// </summary>
         public CommandStates State
         {
             get { return _state; }
-            set { if (_state != value) { _state = value; Changed(CommandStates.Dirty); } }
+            set
+            {
+                const CommandStates dirtyBits = CommandStates.Dirty | CommandStates.DirtyList;
+
+                if ((_state & ~dirtyBits) != (value & ~dirtyBits))
+                {
+                    _state = (value & ~dirtyBits) | (_state & dirtyBits);
+                    Changed(CommandStates.Dirty);
+                }
+            }
         }
 
         public bool Enabled
@@ -240,34 +245,44 @@ namespace SysaVo.WinForms
 
         #region IPersistable members
 
+        /// <summary>
+        /// The ID is written by the collection. The sub-commands are written only when the list
+        /// was changed; otherwise the resources give them.
+        /// </summary>
         void IPersistable.Save(IPersistWriter writer)
         {
-            writer.Write("ID", _id);
+            bool listChanged = (_state & CommandStates.DirtyList) != 0;
+
             writer.Write("Text", _text);
             writer.Write("Style", (int)_style);
             writer.Write("State", (int)_state);
             writer.Write("Visible", _visible);
             writer.Write("ImageIndex", _imageIndex);
-            writer.WriteObject("SubCommands", _subCommands, typeof(SubCommandCollection));
+            writer.Write("ListChanged", listChanged);
+
+            if (listChanged)
+                writer.WriteObject("SubCommands", _subCommands, typeof(SubCommandCollection));
         }
 
         void IPersistable.Load(IPersistReader reader)
         {
             int style = (int)_style;
             int state = (int)_state;
+            bool listChanged = false;
             bool read;
 
-            reader.Read("ID", ref _id);
             reader.Read("Text", ref _text);
             reader.Read("Style", ref style);
             reader.Read("State", ref state);
             reader.Read("Visible", ref _visible);
             reader.Read("ImageIndex", ref _imageIndex);
-            reader.ReadObject("SubCommands", _subCommands, typeof(SubCommandCollection), out read);
+            reader.Read("ListChanged", ref listChanged);
+
+            if (listChanged)
+                reader.ReadObject("SubCommands", _subCommands, typeof(SubCommandCollection), out read);
 
             _style = (CommandStyles)style;
             _state = (CommandStates)state;
-            _subCommands.CommandId = _id;
         }
 
         #endregion

@@ -435,31 +435,52 @@ namespace SysaVo.WinForms
 
         #region IPersistable members
 
+        /// <summary>
+        /// Writes the commands changed since they were loaded (Dirty state), each after its ID;
+        /// loading reads them into the commands with those IDs, adding the missing ones.
+        /// </summary>
         void IPersistable.Save(IPersistWriter writer)
         {
             EnsureLoaded();
 
-            writer.Write("Count", _list.Count);
+            List<Command> changed = _list.FindAll(delegate(Command c) { return (c.State & (CommandStates.Dirty | CommandStates.DirtyList)) != 0; });
 
-            foreach (Command command in _list)
+            writer.Write("Count", changed.Count);
+
+            foreach (Command command in changed)
+            {
+                writer.Write("ID", command.ID);
                 writer.WriteObject("Command", command, typeof(Command));
+            }
         }
 
         void IPersistable.Load(IPersistReader reader)
         {
             int count = 0;
-            bool read;
 
             EnsureLoaded();
             reader.Read("Count", ref count);
 
             for (int n = 0; n < count; n++)
             {
-                Command command = (Command)reader.ReadObject("Command", null, typeof(Command), out read);
+                int id = 0;
+                bool read;
 
-                if (read && command != null)
+                reader.Read("ID", ref id);
+
+                Command command = this[id];
+                bool add = (command == null);
+
+                if (add)
+                    command = new Command(id);
+
+                reader.ReadObject("Command", command, typeof(Command), out read);
+
+                if (add && read)
                     Add(command);
             }
+
+            OnCommandChange(this, -1, -1, -1, -1, true);
         }
 
         #endregion
