@@ -12,6 +12,7 @@ namespace SysaVo.WinForms.Internal {
     public sealed class PersistBinaryRead : PersistBinaryBase, IPersistReader {
         private BinaryReader mReader;
         private Dictionary<long, object> mPersisted;
+        private long mLastId;
         private string mSignature;
         private bool mMatch;
 
@@ -247,7 +248,13 @@ namespace SysaVo.WinForms.Internal {
             OpenElement(propertyName);
             if(mReader.ReadBoolean()) {
                 value = (Array) ReadObject(propertyName, arrayType, array, out z);
-                if(!z) value = ReadArrayList(arrayType, itemType);
+                long id = mLastId;
+                if(!z) {
+                    value = ReadArrayList(arrayType, itemType);
+                    // The id was taken for the array before its items were read; a later
+                    // reference to it must find the array itself.
+                    if(id != 0) mPersisted[id] = value;
+                }
             }
             CloseElement();
             return value;
@@ -292,6 +299,7 @@ namespace SysaVo.WinForms.Internal {
             object o;
 
             o = ReadReference(out refWasRead, out l);
+            mLastId = l;
             if(refWasRead) return o;
             if(refType == null) {
                 refType = ReadType();

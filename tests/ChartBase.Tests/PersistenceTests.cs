@@ -166,6 +166,47 @@ namespace ChartBase.Tests
 			Assert.Same(loaded.Part, loaded.Extra);
 		}
 
+		class ArrayPair : IPersistable
+		{
+			public int[] First, Second;
+
+			void IPersistable.Save(IPersistWriter writer)
+			{
+				writer.WriteArray("First", First, typeof(int[]), typeof(int));
+				writer.WriteArray("Second", Second, typeof(int[]), typeof(int));
+			}
+
+			void IPersistable.Load(IPersistReader reader)
+			{
+				bool read;
+				First = (int[])reader.ReadArray("First", First, typeof(int[]), typeof(int), out read);
+				Second = (int[])reader.ReadArray("Second", Second, typeof(int[]), typeof(int), out read);
+			}
+		}
+
+		[Fact]
+		public void ArrayWrittenTwiceIsReadBackBothTimes()
+		{
+			int[] shared = { 3, 4 };
+			ArrayPair saved = new ArrayPair { First = shared, Second = shared };
+			MemoryStream stream = new MemoryStream();
+			using (PersistBinaryWrite writer = new PersistBinaryWrite(stream))
+			{
+				writer.Start(saved, Signature);
+				writer.WriteObject("Main", saved, typeof(ArrayPair));
+			}
+			stream.Position = 0;
+			ArrayPair loaded = new ArrayPair();
+			using (PersistBinaryRead reader = new PersistBinaryRead(stream))
+			{
+				reader.Start(loaded, Signature);
+				bool read;
+				reader.ReadObject("Main", loaded, typeof(ArrayPair), out read);
+			}
+			Assert.Equal(shared, loaded.First);
+			Assert.Same(loaded.First, loaded.Second);
+		}
+
 		[Fact]
 		public void OnlySetPropertiesAreWrittenAndReadBack()
 		{
