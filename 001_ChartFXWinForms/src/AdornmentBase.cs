@@ -7,8 +7,6 @@ namespace ChartFX.WinForms {
 	using SysaVo.WinForms;
 	using SysaVo.WinForms.Internal;
 	using ChartFX.WinForms.Adornments.Internal;
-	using ChartFX.WinForms.Data;
-	using ChartFX.WinForms.Rendering;
 	using ChartFX.WinForms.Internal;
 
 	/// <summary>

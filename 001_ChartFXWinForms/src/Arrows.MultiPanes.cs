@@ -16,7 +16,7 @@ namespace ChartFX.WinForms
    /// no command menu.
    /// </summary>
    internal sealed class
-   LegendBoxHitElement : IHitTestElement
+   LegendBoxHitElement : IHitTestElement, ICommandContext
    {
       Chart chart; // график
       int   itemIndex;

@@ -204,7 +204,7 @@ namespace ChartFX.WinForms
 				// the plain maximum count.
 				a_textextent2 = keyLabels.GetTextExtent(a_paintUIExt, a_font, true, out a_usespart1);
 			}
-			else if (HasLabels || HasNumericLegend(Ambient.ScaleInfo))
+			else if (HasLabels || HasXData(Ambient.ScaleInfo))
 			{
 				a_textextent2 = Size.Empty;
 			}
@@ -222,7 +222,7 @@ namespace ChartFX.WinForms
 				return labels.GetTextExtent(a_paintUIExt, a_font, true, out a_usespart1);
 			}
 
-			if (HasNumericLegend(Ambient.ScaleInfo))
+			if (HasXData(Ambient.ScaleInfo))
 			{
 				a_usespart1 = false;
 				return MeasureLabels(a_paintUIExt, a_font, true);

@@ -344,11 +344,16 @@ namespace ChartFX.WinForms
 			bool inverted = minValue > maxValue;
 
 			if (inverted)
-				BorderColors.a(ref minValue, ref maxValue);
+				BorderColors.Swap(ref minValue, ref maxValue);
 
 			// The scale may widen the pair in place; the fitted ends go to the first and last
 			// scales, so a multi-scale axis keeps its inner boundaries.
-			GetOrCreateScale(Ambient.ScaleInfo).a(ref minValue, ref maxValue);
+			// A logarithmic scale is widened to whole powers of its base instead.
+			LogarithmicAxisScale logScale = FirstScale as LogarithmicAxisScale;
+			if (logScale != null)
+				logScale.NormalizeRange(ref minValue, ref maxValue);
+			else
+				GetOrCreateScale(Ambient.ScaleInfo).NormalizeRange(ref minValue, ref maxValue);
 			FirstScale.MinValue = minValue;
 			LastScale.MaxValue = maxValue;
 			Repaint(this.AffectedMargins | ChartFX.WinForms.Internal.RepaintFlags.Invalidate);

@@ -65,8 +65,8 @@ namespace ChartFX.WinForms
 
         #region Interface IChartCommandContext
 
-        Rectangle IChartCommandContext.GetBounds
-        { get { return this.bounds; } }
+        Rectangle IChartCommandContext.GetBounds()
+        { return this.bounds; }
         #endregion
 
 
@@ -94,10 +94,9 @@ namespace ChartFX.WinForms
             get { return false; }
         }
 
-        TrackMode IChartCommandContext.GetItemState
+        TrackMode IChartCommandContext.GetItemState()
         {
-            get
-            {
+        	{
                 // A horizontal axis, or a vertical axis at the Near position, tracks in both
                 // directions. Any other vertical position tracks vertically only.
                 if (this.Horizontal)

@@ -87,7 +87,7 @@ namespace ChartFX.WinForms
 					bool visible = false;
 					flag = reader.Read( "Visible", ref visible );
 					// Visible is the inverse of the Hidden bit. True clears Hidden, false sets it.
-					AxisStyles newStyles = visible ? ( styles & ~AxisStyles.Hidden ) : ( styles | AxisStyles.Hidden );
+					AxisStyles newStyles = visible ? ( styles & ~AxisStyles.Hide ) : ( styles | AxisStyles.Hide );
 					if( flag ) styles = propertyManager.Set<AxisStyles>( newStyles, 3 );
 				}
 				if( resetMissing && !flag ) ResetVisible();

@@ -563,7 +563,7 @@ namespace ChartFX.WinForms {
                         // labels, then formatted X values, then key labels, then the localized
                         // "LegMask.Values" mask.
                         LegendTextGetter = Owner.HasLabels ? new LegendTextProvider(LabelSource.GetLabel)
-                            : Axis.UsesXValues(LabelSource.ScaleInfo) ? new LegendTextProvider(LabelSource.GetFormattedValue)
+                            : Axis.HasXData(LabelSource.ScaleInfo) ? new LegendTextProvider(LabelSource.GetFormattedValue)
                             : Owner.HasKeyLabels ? new LegendTextProvider(LabelSource.GetKeyLabel)
                             : new LegendTextProvider(Owner.FormatLegendLabel);
                         // Key text uses the key labels when present, otherwise the one-based point

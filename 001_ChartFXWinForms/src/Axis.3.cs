@@ -78,7 +78,7 @@ namespace ChartFX.WinForms {
 			// directly with the major one.
 			bool major = scale.MinorStep == scale.Step || scale.MinorStep == (DataUnit)0d;
 			bool next = true;
-			IScaleCalculator calculator = scale.a(this, this.GetOrCreateScale(scaleInfo));
+			IScaleCalculator calculator = scale.GetCalculator(this, this.GetOrCreateScale(scaleInfo));
 			AxisStyles oldStyle = Style;
 			this.ApplyGroupLabelStyle();
 
@@ -105,7 +105,7 @@ namespace ChartFX.WinForms {
 				colors.a((ChartFX.WinForms.Internal.PaintMarkBase)gd, gl, av.Highlight, IsMainAxis);
 				colors.g = major;
 				if (gd.m_measureOnly || av.IsSelected == ((Style & AxisStyles.GridFront) != 0))
-					colors.d = false;
+					colors.HasGrid = false;
 
 				av.Offset = 0;
 				int realTimeOffset = 0;
@@ -138,7 +138,7 @@ namespace ChartFX.WinForms {
 					if ((Style & AxisStyles.LongTick) != 0 && major && !scaleInfo.m_rotatedView && !av.HasLabels2)
 					{
 						av.NeedsLayout = true;
-						if (colors.f == TickMark.None) colors.f = TickMark.Outside;
+						if (colors.TickMark == TickMark.None) colors.TickMark = TickMark.Outside;
 						if (av.LabelEnd >= 0) tickSize += av.Angle;
 						else tickSize -= av.Angle;
 					}
@@ -168,10 +168,10 @@ namespace ChartFX.WinForms {
 				if (centered)
 				{
 					int startPixel = this.ValueToAbsolute(scaleInfo, scale, startMark);
-					bool oldDraw = colors.d;
-					colors.d = false;
+					bool oldDraw = colors.HasGrid;
+					colors.HasGrid = false;
 					this.DrawTickMarks(gd, av, colors, areaToUpdate, true, true, tickSize, startPixel);
-					colors.d = oldDraw;
+					colors.HasGrid = oldDraw;
 				}
 
 				// The parity of index picks which bands get the alternating stripe, and it is
@@ -181,7 +181,7 @@ namespace ChartFX.WinForms {
 				if ((index & 1L) == 0L)
 				{
 					if (sections != null) sections.ResetState(false);
-					AxisDrawState alternate = colors.b();
+					AxisDrawState alternate = colors.Clone();
 					this.PaintAxisLabels(av, gd, major, step + av.Baseline2, startMark, false, ref alternate);
 				}
 				startMark += step;
@@ -263,7 +263,7 @@ namespace ChartFX.WinForms {
 					gx.CurrentObject = null;
 					if (sections != null) av.Section = sections.PrepareSectionGrid(gd, this, major, markValue, ref colors);
 
-					bool paintAlternate = major && colors.h && av.IsSelected && !gd.m_measureOnly;
+					bool paintAlternate = major && colors.Interlaced && av.IsSelected && !gd.m_measureOnly;
 					if (paintAlternate && (index & 1L) != (realTimeOffset & 1))
 						this.PaintAxisLabels(av, gd, major, nextStep, markValue, centered, ref colors);
 
@@ -272,9 +272,9 @@ namespace ChartFX.WinForms {
 
 					// Smoothing is turned off only around the tick drawing and restored right
 					// after, so crisp lines do not change how the labels are rendered.
-					if (colors.i) gx.Smooth = SysaVo.WinForms.Internal.SmoothFlags.None;
+					if (colors.NoSmoothing) gx.Smooth = SysaVo.WinForms.Internal.SmoothFlags.None;
 					this.DrawTickMarks(gd, av, colors, areaToUpdate, isMarginRepaintRequired, repaintAll, tickSize, currentPixel);
-					if (colors.i) gx.Smooth = sfOldFlags;
+					if (colors.NoSmoothing) gx.Smooth = sfOldFlags;
 
 					if (centered && first)
 					{
@@ -305,7 +305,7 @@ namespace ChartFX.WinForms {
 				}
 
 				if (sections != null) sections.ReleaseHighlight(colors);
-				if (colors.e != null) colors.e.Dispose();
+				if (colors.GridLine != null) colors.GridLine.Dispose();
 				major = true;
 			}
 			// Restores the style saved before ApplyGroupLabelStyle changed it for the duration of

@@ -141,10 +141,10 @@ namespace ChartFX.WinForms
 			InvalidateLabels();
 			DisposeSections();
 			DisposeHitHelper();
-			BorderColors.a( title );
-			BorderColors.a( scrollBar );
-			BorderColors.a( title );
-			BorderColors.a( ref customFont, true );
+			BorderColors.DisposeObject( title );
+			BorderColors.DisposeObject( scrollBar );
+			BorderColors.DisposeObject( title );
+			BorderColors.DisposeFont( ref customFont, true );
 		}
 
 		void IRequiresIndex.SetIndex( int value )
@@ -302,11 +302,11 @@ namespace ChartFX.WinForms
 			bool flag2 = IsPositionReversed( info );
 			if( flag2 )
 			{
-				repaintFlags = ( flag ? RepaintFlags.MarginTop : RepaintFlags.MarginRight );
+				repaintFlags = ( flag ? RepaintFlags.TopMargin : RepaintFlags.RightMargin );
 			}
 			else
 			{
-				repaintFlags = ( flag ? RepaintFlags.MarginBottom : RepaintFlags.MarginLeft );
+				repaintFlags = ( flag ? RepaintFlags.BottomMargin : RepaintFlags.LeftMargin );
 			}
 			valueFormat.AffectedMargins = repaintFlags;
 			if( ( dataFormat != null ) )

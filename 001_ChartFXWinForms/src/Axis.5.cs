@@ -330,7 +330,7 @@ namespace ChartFX.WinForms
 			#endregion
 
 		}
-		private static Boolean HasXData(ScaleInfoBase scaleInfo)
+		internal static Boolean HasXData(ScaleInfoBase scaleInfo)
 		{
 
 			#region Code
@@ -524,11 +524,11 @@ namespace ChartFX.WinForms
 				// range.
 				int pixel = marginOffset + availableSize;
 				AxisScale scale = FindScaleByOffset(scaleInfo, ref pixel);
-				rangeEnd = scale.a(pixel);
+				rangeEnd = scale.GetValue(pixel);
 
 				pixel = marginOffset;
 				scale = FindScaleByOffset(scaleInfo, ref pixel);
-				baseOffset = scale.a(pixel);
+				baseOffset = scale.GetValue(pixel);
 			}
 
 			if (ShouldDrawLabels(scaleInfo.m_useXData))
@@ -676,8 +676,8 @@ namespace ChartFX.WinForms
 			for (int i = sections.Count - 1; i >= 0; i--)
 			{
 				AxisSection axisSection = sections[i];
-				painter.DrawAxisBand( painter.axp, painter.m_attributesGlobal.color, axisSection.FromNumeric - axisSection.DragMarkerValue, axisSection.ToNumeric + axisSection.DragMarkerValue, this );
-				axisSection.a( painter, true );
+				painter.DrawAxisBand( painter.Dummybrush, painter.m_attributesGlobal.color, axisSection.FromNumeric - axisSection.DragMarkerValue, axisSection.ToNumeric + axisSection.DragMarkerValue, this );
+				axisSection.Paint( painter, true );
 				if (painter.HitTestCheck())
 				{
 					return axisSection;

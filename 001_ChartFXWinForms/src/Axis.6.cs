@@ -78,7 +78,7 @@ namespace ChartFX.WinForms
 				}
 				else 
 				{
-                    this.AdjustBounds(rects, layout);
+                    this.AllocateBounds(rects, layout);
                     if ((flags & (LayoutFlags.Choice2 | LayoutFlags.Choice3)) != 0) 
                     {
                         if (!layout.IsMainAxis2 && !layout.HasTitle) 
@@ -137,7 +137,7 @@ namespace ChartFX.WinForms
                         AxisDrawState state = new AxisDrawState();
                         state.Text = new DrawText(textColor, layout.HorizontalAlign, layout.VerticalAlign, textStyles, rotation);
                         state.Text.Trimming = labelTrimming;
-                        state.Font = this.Font;
+                        state.TextFont = this.Font;
                         state.InterlacedColor = interlacedColor;
                         state.Interlaced = this.Grids.Interlaced;
                         foreach (AxisScale axisScale in scales) 
@@ -215,8 +215,39 @@ namespace ChartFX.WinForms
 			}
 			for (int index = 1; index < scales.Count; index++) 
 			{
-				this.PaintScaleBreak(scales[index], scales[index - 1], layout.IsVisible, painter, layout, rects);
+				this.PaintInterlacedGridlines(scales[index], scales[index - 1], layout.IsVisible, painter, layout, rects);
 			}
         }
+	
+		/// <summary>
+		/// Draws the axis line along the edge of the plot area the axis stands at (left or right
+		/// for a vertical axis, bottom or top for a horizontal one), in the axis line's pen. 3D
+		/// charts draw their axes with the walls, so nothing is drawn there.
+		/// </summary>
+		private void PaintAxisLine(SeriesPainter painter, AxisLayout layout, AxisDrawState state)
+		{
+			if (painter.m_hitTesting || painter.IsFlag(AttributesFlags.Show3D) || this.axisLine == null || this.axisLine.Width <= 0)
+				return;
+			Rectangle plot = painter.m_plotAreaBounds;
+			Color color = this.axisLine.Color;
+			if (color.IsEmpty)
+				color = ((ChartFX.WinForms.Internal.IDisplayAmbient)this.Ambient).GetElementColor(ChartFX.WinForms.Internal.ElementColor.AxesAndGridlines);
+			if (painter.IsStyle(ChartStyles.Monochrome))
+				color = Color.Black;
+			color = painter.ApplyHighlight2(color, layout.Highlight);
+			using (Pen pen = this.axisLine.CreatePen(color))
+			{
+				if (!layout.IsVisible)
+				{
+					int x = bounds.Left < plot.Left ? plot.Left : plot.Right;
+					painter.m_gx.DrawLine(pen, x, plot.Top, x, plot.Bottom);
+				}
+				else
+				{
+					int y = bounds.Top >= plot.Bottom - 1 ? plot.Bottom : plot.Top;
+					painter.m_gx.DrawLine(pen, plot.Left, y, plot.Right, y);
+				}
+			}
+		}
 	}
 }

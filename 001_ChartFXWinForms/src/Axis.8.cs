@@ -70,7 +70,7 @@ namespace ChartFX.WinForms {
 
             Rectangle rectangle = ComputeLabelBounds(painter, area, layout);
             if (!painter.m_hitTesting) {
-                this.title.a(painter, (Rectangle[])null, ref rectangle, false, state);
+                this.title.Paint(painter, (Rectangle[])null, ref rectangle, false, state);
                 return;
             }
 
@@ -167,7 +167,7 @@ namespace ChartFX.WinForms {
             foreach (AxisSection section in this.sections) {
                 HighlightState state;
                 HighlightState labelState;
-                section.a(painter, out state, out labelState);
+                section.GetHighlightStates(painter, out state, out labelState);
                 section.a(painter, this, state);
             }
         }
@@ -178,8 +178,8 @@ namespace ChartFX.WinForms {
             this.GetSign(scaleInfo);
             // This is the space between the data range and the scale range at each end, never
             // negative. For example, with start 25 and a start gap of 10, the margin becomes 15.
-            int startWaste = Math.Max(this.FirstScale.b(this.dataMin) - this.FirstScale.b(this.minValue), 0);
-            int endWaste = Math.Max(this.LastScale.b(this.maxValue) - this.LastScale.b(this.dataMax), 0);
+            int startWaste = Math.Max(this.FirstScale.GetOffset(this.dataMin) - this.FirstScale.GetOffset(this.minValue), 0);
+            int endWaste = Math.Max(this.LastScale.GetOffset(this.maxValue) - this.LastScale.GetOffset(this.dataMax), 0);
             start = Math.Max(start - startWaste, 0);
             end = Math.Max(end - endWaste, 0);
 
@@ -232,7 +232,7 @@ namespace ChartFX.WinForms {
 
             if (this.sections != null) {
                 foreach (AxisSection section in this.sections)
-                    section.a(painter);
+                    section.Paint(painter, false);
             }
 
             if (layout.IsMainAxis2) {
@@ -284,9 +284,8 @@ namespace ChartFX.WinForms {
                     value = snapped;
 
                 this.hitValue = value;
-                if (section != null)
-                    return section;
-                return hitScale;
+                // The axis stands for its scales and sections in hit testing.
+                return this;
             }
 
             if ((flags & LayoutFlags.Choice11) != 0)

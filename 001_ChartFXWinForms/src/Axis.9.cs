@@ -1,6 +1,5 @@
 using ChartFX.WinForms.Adornments;
 using ChartFX.WinForms.Internal;
-using ChartFX.WinForms.Internal.Design;
 using ChartFX.WinForms.Internal.Highlight;
 using SysaVo.WinForms;
 using SysaVo.WinForms.Data.Internal;
@@ -233,11 +232,11 @@ namespace ChartFX.WinForms
     {
       this.ResetPixelsPerUnit();
       if (min > max)
-        BorderColors.a(ref min, ref max);
+        BorderColors.Swap(ref min, ref max);
       this.baseOffset = min;
       this.rangeEnd = max;
       this.freezeView = true;
-      this.Ambient.UpdateScaleInfo((SysaVo.WinForms.Internal.XGraphicsId) null, false, System.Drawing.Rectangle.Empty);
+      this.Ambient.UpdateScaleInfo((SysaVo.WinForms.Internal.IGraphicsEx) null, false, System.Drawing.Rectangle.Empty);
       ChartFX.WinForms.Internal.RepaintFlags flags = ChartFX.WinForms.Internal.RepaintFlags.SizeChanged | ChartFX.WinForms.Internal.RepaintFlags.Invalidate;
       // Only the main X axis shown in the legend also needs the data grid and legend box
       // refreshed.
@@ -276,10 +275,10 @@ namespace ChartFX.WinForms
     {
       if (DataUnit.IsValueHidden(newValue))
         return false;
-      this.ExtendRange(newValue, ref this.dataMin, ref this.dataMax);
+      Axis.ExtendRange(newValue, ref this.dataMin, ref this.dataMax);
       double scaleMin = this.FirstScale.MinValue;
       double scaleMax = this.LastScale.MaxValue;
-      bool result = this.ExtendRange(newValue, ref scaleMin, ref scaleMax);
+      bool result = Axis.ExtendRange(newValue, ref scaleMin, ref scaleMax);
       if (!this.HasFixedMin)
       {
         this.FirstScale.MinValue = scaleMin;

@@ -154,7 +154,7 @@ namespace ChartFX.WinForms
             }
             if (this.sections != null)
             {
-                this.sections.OwnerAxis(this);
+                this.sections.OwnerAxis = this;
             }
             if (this.customGridLines != null)
             {
@@ -272,7 +272,7 @@ namespace ChartFX.WinForms
             size.Height = (int) (size.Height * this.lineSpacing);
             if (this.labelAngle != 0)
             {
-                this.RotateSizeBounds(flag, ref size, this.labelAngle);
+                Axis.RotateSizeBounds(flag, ref size, this.labelAngle);
             }
             if (scaleInfo.m_rotatedView)
             {

@@ -120,7 +120,7 @@ namespace ChartFX.WinForms
 			return Math.Ceiling(converted / BaseOffset) * BaseOffset;
 		}
 
-		public override double ComputeLabelTicks(double value, double start, double interval, AxisScale scaleInfo, ref bool expanded, ref double labelCount)
+		public override double GetLabelOffset(double value, double start, double interval, AxisScale scaleInfo, ref bool expanded, ref double labelCount)
 		{
 			// Scale, BaseOffset and m_start must be set first; GetLabelNumberForDisplay and
 			// ConvertValue read them.
@@ -332,7 +332,7 @@ namespace ChartFX.WinForms
 
 		#region Initialization
 
-		public override double ComputeLabelTicks(double value, double start, double interval, AxisScale scaleInfo, ref bool expanded, ref double labelCount)
+		public override double GetLabelOffset(double value, double start, double interval, AxisScale scaleInfo, ref bool expanded, ref double labelCount)
 		{
 			m_start = start;
 

@@ -169,7 +169,7 @@ namespace ChartFX.WinForms
 			m_pm.Load(reader);
 			// A non-programmatic load resets every property missing from the file, so the file
 			// fully replaces the current state.
-			bool flag = (reader.Style & FileStyle.Programmatic) == 0;
+			bool flag = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 			FileContents fileContents = (FileContents)reader.FileContents;
 			bool flag2 = false;
 			if (m_pm.ShouldSerialize(reader, 0))

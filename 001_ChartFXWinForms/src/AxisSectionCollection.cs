@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using ChartFX.WinForms.Adornments;
 using ChartFX.WinForms.Internal;
 using ChartFX.WinForms.Internal.Highlight;
-using ChartFX.WinForms.Serialization;
-using ChartFX.WinForms.Util;
 
 using SysaVo.WinForms;
 using SysaVo.WinForms.Internal;
@@ -128,9 +126,9 @@ namespace ChartFX.WinForms
 				Color textColor = this.section.TextColor;
 				if (textColor.IsEmpty == false) {
 					textColor = painter.ApplyHighlight2(textColor, overrideFontsState);
-					DrawText textPen = new DrawText(info.TextPen, textColor);
-					info.TextPen = textPen;
-					tempUnitGridInfo.TextPen = textPen;
+					DrawText textPen = new DrawText(info.Text, textColor);
+					info.Text = textPen;
+					tempUnitGridInfo.Text = textPen;
 				}
 			}
 
@@ -229,7 +227,7 @@ namespace ChartFX.WinForms
 
 		IEnumerable<ILegendItem> ILegendItemCollection.GetItems(bool inverted, bool legendButtonStyle, bool reverseLinesOrder)
 		{
-			return BorderColors.EnumerateLikeUnique<ILegendItem, AxisSection>(Items, inverted,
+			return BorderColors.EnumerateItems<ILegendItem, AxisSection>(Items, inverted,
 				delegate(AxisSection obj)
 				{
 					return legendButtonStyle == false || string.IsNullOrEmpty(((ILegendItem)obj).LegendText) == false;

@@ -14,6 +14,7 @@ namespace ChartFX.WinForms
     using SysaVo.WinForms.Data.Internal;
 
     using SysaVo.WinForms.Internal;
+    using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
     /// <include file='Doc/AxisX.xml' path='Class[@name="AxisX"]/Title'/>	
     [TypeConverter(typeof(ExpandableObjectConverter))]
@@ -135,7 +136,7 @@ namespace ChartFX.WinForms
 			base.Save(writer);
 
 			this.__PropertyManager.Save(writer);
-			PersistStyle _style = writer.Style;
+			SysaVo.WinForms.Internal.PersistableStyle _style = writer.Style;
 			FileContents _fileContents = (FileContents)writer.FileContents;
 
 			// Bindings are only written when the file is meant to hold data-binding settings.
@@ -154,11 +155,11 @@ namespace ChartFX.WinForms
 			base.Load(reader);
 
 			this.__PropertyManager.Load(reader);
-			PersistStyle _style = reader.Style;
+			SysaVo.WinForms.Internal.PersistableStyle _style = reader.Style;
 			// _isDefault is true when the stream does not carry default values. A property missing
 			// from such a stream is then reset to its default instead of keeping its current
 			// value.
-			bool _isDefault = (_style & PersistStyle.Defaults) == 0;
+			bool _isDefault = (_style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 
 			FileContents _fileContents = (FileContents)reader.FileContents;
 
@@ -389,7 +390,7 @@ namespace ChartFX.WinForms
             void Save(IPersistWriter writer)
             {
                 __dirtyPropertyManager.Save(writer);
-                PersistStyle _style = writer.Style;
+                SysaVo.WinForms.Internal.PersistableStyle _style = writer.Style;
                 if (__dirtyPropertyManager.ShouldSerialize(writer, BindingPropertyIndexes.LabelIndex))
                     writer.WriteObject("Label", _val_Label, null);
                 if (__dirtyPropertyManager.ShouldSerialize(writer, BindingPropertyIndexes.KeyLabelIndex))
@@ -408,8 +409,8 @@ namespace ChartFX.WinForms
             void Load(IPersistReader reader)
             {
                 __dirtyPropertyManager.Load(reader);
-                PersistStyle _style = reader.Style;
-                bool _isDefault = (_style & PersistStyle.Defaults) == 0;
+                SysaVo.WinForms.Internal.PersistableStyle _style = reader.Style;
+                bool _isDefault = (_style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
                 bool _isValueRead = false;
                 if (__dirtyPropertyManager.ShouldSerialize(reader, BindingPropertyIndexes.LabelIndex))
                 {
@@ -527,9 +528,9 @@ namespace ChartFX.WinForms
             {
                 Ambient.GetCommand(CommandId.Grouping).Visible = chart.GroupingCommandVisible;
                 Ambient.GetCommand(CommandId.GroupFiltering).Visible = chart.GroupFilterCommandVisible;
-                return new int[] { (int)CommandId.SwapRowsCols, (int)CommandId.MoveUpDown, (int)CommandId.GroupFiltering, (int)CommandId.Grouping};
+                return new int[] { (int)CommandId.Pivoting, (int)CommandId.MoveUpDown, (int)CommandId.GroupFiltering, (int)CommandId.Grouping};
             }
-            return new int[] { (int)CommandId.SwapRowsCols };
+            return new int[] { (int)CommandId.Pivoting };
         }
         #region override _PDP
 

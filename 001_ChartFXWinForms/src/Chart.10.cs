@@ -65,7 +65,7 @@ namespace ChartFX.WinForms
             {
 				// The default plot background depends on the 3D flag: the 2D element colour when
 				// Show3D is off, the dark 3D one when it is on.
-				return AmbientUtils.GetColor(propertyManager, this, plotAreaColor, 19, !globalAttributes.Attributes.IsFlag(AttributesFlags.Show3D) ? ElementColor.PlotBackground2D : ElementColor.PlotBackground3DDark);
+				return AmbientUtils.GetColor(propertyManager, this, plotAreaColor, 19, !globalAttributes.Attributes.IsFlag(AttributesFlags.Show3D) ? ElementColor.PlotArea2D : ElementColor.PlotArea3D);
 			}
             set
             {
@@ -285,7 +285,7 @@ namespace ChartFX.WinForms
 			{
 				// SyncSeries runs on every read so the collection matches the current series count
 				// in the data before a caller indexes it.
-				SyncSeries();
+				InitializeSeries();
 				return SeriesAttributes;
 			}
 		}
@@ -437,7 +437,7 @@ namespace ChartFX.WinForms
 			{
 				// Makes sure the command set exists before it is handed out; the three false
 				// arguments are passed as they stand.
-				EnsureCommands(false, false, false);
+				InitializeCommands(false, false, false);
 				return commands;
 			}
 		}
@@ -461,7 +461,7 @@ namespace ChartFX.WinForms
 				allowChanges = propertyManager.Set<AllowChanges>(ct, 5);
 				// The interaction settings keep their own copy of the mask, so it has to be pushed
 				// after every change.
-				interactionSettings.m_chartAllowChanges = allowChanges;
+				scaleInfo.m_chartAllowChanges = allowChanges;
 			}
 		}
 
@@ -571,7 +571,7 @@ namespace ChartFX.WinForms
 					// in order, because the commands need the inner toolbar and Commands makes
 					// sure the command set exists.
 					toolBar = propertyManager.Set<DockableToolBar>(new DockableToolBar(this), 38);
-					InitializeBar(toolBar);
+					AddDockableBar(toolBar);
 					ToolBarHelper.InitToolBarCommands(Commands, toolBar.InnerToolBar, false, IsRichClient);
 				}
 				return toolBar;

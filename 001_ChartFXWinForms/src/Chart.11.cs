@@ -30,7 +30,7 @@ public partial class Chart
                 // bar. The commands are bound to it with images turned off.
                 bottomToolBar = propertyManager.Set(new DockableToolBar(this), 39);
                 bottomToolBar.ShowImages = false;
-                AttachBar(bottomToolBar);
+                AddDockableBar(bottomToolBar);
                 ToolBarHelper.InitToolBarCommands(Commands, bottomToolBar.InnerToolBar, true, IsRichClient);
             }
             return bottomToolBar;
@@ -49,7 +49,7 @@ public partial class Chart
                 // Created lazily on first access and attached as a bar, so a chart that never
                 // reads this property has no legend object.
                 legendBox = propertyManager.Set(new LegendBox(this), 40);
-                AttachBar(legendBox);
+                AddDockableBar(legendBox);
             }
             return legendBox;
         }
@@ -65,7 +65,7 @@ public partial class Chart
             if (dataGrid == null)
             {
                 dataGrid = propertyManager.Set(new DataGrid(this), 41);
-                AttachBar(dataGrid);
+                AddDockableBar(dataGrid);
             }
             return dataGrid;
         }
@@ -303,7 +303,7 @@ public partial class Chart
         // Clears one pending-update flag first, because the scale is recalculated here directly
         // and that pending request would otherwise be processed a second time.
         scaleInfo.m_pendingUpdates &= (RepaintFlags)(-2097153);
-        chartData.RecalculateScale();
+        RecalculateScaleNow(chartData);
         Repaint(RepaintFlags.SizeChanged | RepaintFlags.Invalidate);
     }
 

@@ -23,7 +23,7 @@ namespace ChartFX.WinForms
     {
         #region File Format
 
-        private void WriteInFormat(FileFormat format, Stream stream)
+        public void Export(FileFormat format, Stream stream)
         {
             IPersistWriter pos;
             FileContents fileContents = contents;
@@ -59,7 +59,7 @@ namespace ChartFX.WinForms
                     // XML output never carries the image part, so the Image bit is masked out of
                     // the requested contents.
                     pos = new PersistXmlWrite(stream, Culture);
-                    fileContents &= ~FileContents.Image;
+                    fileContents &= ~FileContents.Pictures;
                     break;
 
                 default:
@@ -103,7 +103,7 @@ namespace ChartFX.WinForms
             if (randomData != null)
                 randomData.Reset();
 
-            InvalidateRepaint(RepaintFlags.RecalcLayoutFull);
+            Repaint(RepaintFlags.RecalcLayoutFull);
         }
 #endregion
 
@@ -165,6 +165,7 @@ namespace ChartFX.WinForms
                 scaleInfo.LoadState();
                 scaleInfo.m_pendingUpdates &= ~RepaintFlags.RecalcLayout;
             }
+            EnsureFrameLayout(gx);
 
             frame.PaintToGraphics(gx, ref r, barFlags);
             scaleInfo.m_logicalUnitsY = scaleInfo.m_logicalUnitsX = 0;
@@ -212,12 +213,12 @@ namespace ChartFX.WinForms
             // All data binding state is cleared: series attributes, the X axes, the series
             // bindings, the data fields and the transformers. A repaint is then requested that
             // rebinds the data and recalculates the layout.
-            SeriesAttributes.ClearBindings();
+            SeriesAttributes.ResetEach();
             AxisXCollection.ClearBindings();
             AllSeries.ResetBindings();
             DataSourceSettings.DataFields.Clear();
             DataSourceSettings.Transformers.Clear();
-            InvalidateRepaint(RepaintFlags.RecalcLayout | RepaintFlags.DataBind);
+            Repaint(RepaintFlags.RecalcLayout | RepaintFlags.DataBind);
         }
 
         #endregion

@@ -410,10 +410,10 @@ namespace ChartFX.WinForms
 			if (Visible)
 				FinishPopupsOutside();
 			// recalculate layout if it is pending while becoming visible
-			if (Visible && (renderHandler.m_pendingUpdates & RepaintFlags.RecalcLayout) != 0) {
+			if (Visible && (scaleInfo.m_pendingUpdates & RepaintFlags.RecalcLayout) != 0) {
 				// The chart is painted immediately to a paint DC, so a layout that was postponed
 				// while hidden is finished as soon as the chart shows.
-				IGraphicsEx dc = GetPaintDC();
+				IGraphicsEx dc = CreateGraphicsEx();
 				PaintChart(dc, false);
 				((IDisposable)dc).Dispose();
 			}

@@ -63,7 +63,7 @@ namespace ChartFX.WinForms
 		{
 			// The AllowChanges.Drag flag shares the allowChanges field with AllowChanges (slot 5).
 			// Resetting it clears only the Drag bit and keeps the other flags as they are.
-			allowChanges=propertyManager.Reset(7,allowChanges & ~ChartFX.WinForms.AllowChanges.Drag);
+			allowChanges=propertyManager.Reset(7,allowChanges & ~ChartFX.WinForms.AllowChanges.AllowDrag);
 		}
 		private bool ShouldSerializeContextMenus()
 		{

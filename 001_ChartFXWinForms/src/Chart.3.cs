@@ -87,7 +87,9 @@ namespace ChartFX.WinForms
 		internal static object ResolveResource(string key, bool option)
 		{
 			EnsureResourcesLoaded();
-			return BorderColors.GetResourceString(cachedResources, key, option);
+			// option = ignore case; images (the trial logo, watermark, grid-line adjuster icons)
+			// are objects in this set, so the lookup is GetObject, not GetString.
+			return cachedResources == null ? null : cachedResources.GetObject(key, option);
 		}
 		static ChartFX.WinForms.Internal.Palette DefaultPalette
 		{
@@ -113,6 +115,7 @@ namespace ChartFX.WinForms
 			frame = CreateFrame(this);
 			attributes3D = new Attributes3D(this);
 			scaleInfo = new ChartScaleInfo(this);
+			InitializeControl();
 			contents = FileContents.Default;
 			templateContents = FileContents.Template;
 
@@ -139,7 +142,7 @@ namespace ChartFX.WinForms
 			plotAreaColor = Color.Empty;
 			foreColor = Color.Empty;
 			pageColor = DefaultPageColor;
-			InitCommands();
+			InitializeCommands(false, false, false);
 			ResetBorder();
 			ResetBackground();
 			LegendBox.ResetVisible();
@@ -197,7 +200,7 @@ namespace ChartFX.WinForms
 				(drillDownView.FromGroup == true || !drillDownView.HasOwnDataSource))
 			{
 				DataAnalysisViews.Current.DrillDownView.CopyPropertyDescriptors(DataSourceSettings.DataFields);
-				ApplyDrillDownFilter(DataSourceSettings.DataAnalysisTransformer.ItemsFilter,
+				BuildItemsFilter(DataSourceSettings.DataAnalysisTransformer.ItemsFilter,
 					DataAnalysisViews.Current.DrillDownView.Transformer,
 					DataSourceSettings.DataAnalysisTransformer.Grouping, dd);
 			}
@@ -205,12 +208,12 @@ namespace ChartFX.WinForms
 			if (DataAnalysisViews.Current.DrillDownView != null)
 			{
 				DataAnalysisViews.Current.CopyPropertyDescriptors(DataSourceSettings.DataFields);
-				UpdateDataSource(DataAnalysisViews.Current.DrillDownView, dd);
+				SetViewParameters(DataAnalysisViews.Current.DrillDownView, dd);
 				// Current is switched only after the data source is updated, because the lines
 				// before it still read the parent view through Current.
 				DataAnalysisViews.Current = DataAnalysisViews.Current.DrillDownView;
 				Commands[(int)CommandId.DrillUp].Visible = true;
-				Invalidate(ChartFX.WinForms.Internal.RepaintFlags.Invalidate);
+				Repaint(ChartFX.WinForms.Internal.RepaintFlags.Invalidate);
 			}
 
 			// Undo history is cleared after every drill-down that gets past the checks above, even
@@ -267,7 +270,7 @@ namespace ChartFX.WinForms
 		#region CAA/UIA
 
 		/// <summary>
-		/// True when at least one visible, groupable field is not already used for pivoting. Fields
+		/// True when at least one visible, groupable dataField is not already used for pivoting. Fields
 		/// are filled from the schema first when none exist.
 		/// </summary>
 		internal bool GroupingCommandVisible
@@ -287,13 +290,13 @@ namespace ChartFX.WinForms
 				SysaVo.WinForms.Data.DataFieldCollection pivotingFields = DataSourceSettings.DataAnalysisTransformer.Pivoting;
 
 				bool canGroup = false;
-				foreach (SysaVo.WinForms.Data.DataField field in DataSourceSettings.DataFields)
+				foreach (SysaVo.WinForms.Data.DataField dataField in DataSourceSettings.DataFields)
 				{
-					if (!pivotingFields.Contains(field))
+					if (!pivotingFields.Contains(dataField))
 					{
-						if (field.Visible)
+						if (dataField.Visible)
 						{
-							if (field.CanGroupBy)
+							if (dataField.CanGroupBy)
 							{
 								canGroup = true;
 							}
@@ -325,15 +328,15 @@ namespace ChartFX.WinForms
 
 				SysaVo.WinForms.Data.DataFieldCollection groupFields = DataSourceSettings.DataAnalysisTransformer.Grouping;
 
-				foreach (SysaVo.WinForms.Data.DataField field in DataSourceSettings.DataFields)
+				foreach (SysaVo.WinForms.Data.DataField dataField in DataSourceSettings.DataFields)
 				{
-					if (field.Visible == true)
+					if (dataField.Visible == true)
 					{
-						if (field.CanGroupBy == true)
+						if (dataField.CanGroupBy == true)
 						{
-							if (this.FindResourceImage(field.ID) == null)
+							if (this.FindResourceImage(dataField.ID) == null)
 							{
-								if (!groupFields.Contains(field))
+								if (!groupFields.Contains(dataField))
 								{
 									return true;
 								}
@@ -347,7 +350,7 @@ namespace ChartFX.WinForms
 		}
 
 		/// <summary>
-		/// True when any visible field is a measure.
+		/// True when any visible dataField is a measure.
 		/// </summary>
 		internal bool YAxisFieldsCommandVisible
 		{
@@ -358,11 +361,11 @@ namespace ChartFX.WinForms
 					DataSourceSettings.FillFromSchema();
 				}
 
-				foreach (SysaVo.WinForms.Data.DataField field in DataSourceSettings.DataFields)
+				foreach (SysaVo.WinForms.Data.DataField dataField in DataSourceSettings.DataFields)
 				{
-					if (field.Visible == true)
+					if (dataField.Visible == true)
 					{
-						if (field.IsMeasure == true)
+						if (dataField.IsMeasure == true)
 						{
 							return true;
 						}
@@ -374,7 +377,7 @@ namespace ChartFX.WinForms
 		}
 
 		/// <summary>
-		/// True when any visible field is not an image field.
+		/// True when any visible dataField is not an image dataField.
 		/// </summary>
 		internal bool XAxisFieldsCommandVisible
 		{
@@ -385,11 +388,11 @@ namespace ChartFX.WinForms
 					DataSourceSettings.FillFromSchema();
 				}
 
-				foreach (SysaVo.WinForms.Data.DataField field in DataSourceSettings.DataFields)
+				foreach (SysaVo.WinForms.Data.DataField dataField in DataSourceSettings.DataFields)
 				{
-					if (!(field is SysaVo.WinForms.Data.ImageDataField))
+					if (!(dataField is SysaVo.WinForms.Data.ImageDataField))
 					{
-						if (field.Visible == true)
+						if (dataField.Visible == true)
 						{
 							return true;
 						}

@@ -121,7 +121,7 @@ namespace ChartFX.WinForms
 				// The command stays visible only while the new current view still has a parent to
 				// step up to.
 				Commands[29546].Visible = !(DataAnalysisViews.Current.Parent == null);
-				Refresh(RepaintFlags.Invalidate);
+				Repaint(RepaintFlags.Invalidate);
 				// Undo history recorded in the child view is dropped once the view has changed.
 				UndoRedo.ClearHistory();
 			}
@@ -138,7 +138,7 @@ namespace ChartFX.WinForms
 			}
 			// Flag9 marks a font passed in through SetChartFont, and its state is passed to the
 			// release.
-			BorderColors.ReleaseFont(ref chartFont, (stateFlags & RenderOptions.Flag9) == 0);
+			BorderColors.DisposeFont(ref chartFont, (stateFlags & RenderOptions.Flag9) == 0);
 			if (globalAttributes != null) ((IDisposable) globalAttributes).Dispose();
 			if (frame != null) frame.Dispose();
 
@@ -150,9 +150,9 @@ namespace ChartFX.WinForms
 
 			ApplyUpdateFlags(ChartFlags.Flag18);
 
-			if (renderState.m_engine3D != null)
+			if (scaleInfo.m_engine3D != null)
 			{
-				((IDisposable) renderState.m_engine3D).Dispose();
+				((IDisposable) scaleInfo.m_engine3D).Dispose();
 			}
 
 			((IDisposable) AxisXCollection).Dispose();
@@ -282,7 +282,7 @@ namespace ChartFX.WinForms
 			// stored with.
 			if (font != chartFont)
 			{
-				BorderColors.ReleaseFont(ref chartFont, (stateFlags & RenderOptions.Flag9) == 0);
+				BorderColors.DisposeFont(ref chartFont, (stateFlags & RenderOptions.Flag9) == 0);
 			}
 
 			if (font != null)
@@ -298,7 +298,7 @@ namespace ChartFX.WinForms
 				stateFlags &= ~RenderOptions.Flag9;
 			}
 
-			Refresh(RepaintFlags.LeftMargin | RepaintFlags.TopMargin | RepaintFlags.RightMargin | RepaintFlags.BottomMargin
+			Repaint(RepaintFlags.LeftMargin | RepaintFlags.TopMargin | RepaintFlags.RightMargin | RepaintFlags.BottomMargin
 				| RepaintFlags.Invalidate | RepaintFlags.RecalcLayout | RepaintFlags.ApplyToAll);
 		}
 
@@ -310,11 +310,18 @@ namespace ChartFX.WinForms
 				interactionHandler = new ChartCommands();
 				reattach = true;
 			}
+			// A command collection made or loaded since the handler was attached gets it too.
+			if (!ReferenceEquals(handledCommands, commands))
+				reattach = true;
 			if (reattach)
 			{
+				handledCommands = commands;
 				interactionHandler.Attach(this);
 			}
 		}
+
+		/// <summary>The command collection the command handler listens to.</summary>
+		private SysaVo.WinForms.CommandCollection handledCommands;
 
 		internal void InitializeCommands(bool reset, bool full, bool extended)
 		{
@@ -328,6 +335,8 @@ namespace ChartFX.WinForms
 			if (reset)
 			{
 				ChartCommands.InitCommands(this, full, extended);
+				// The chart handles the commands its toolbar, menus and context menus raise.
+				EnsureCommandHandler(false);
 			}
 		}
 
@@ -375,7 +384,7 @@ namespace ChartFX.WinForms
 			// it.
 			if ((paintBar & ChartFX.WinForms.Adornments.Internal.PaintBar.OnlyUserContent) != 0 && extensions != null)
 			{
-				extensions.Invoke(LoadStage.Stage1, (System.Enum)IPaintXMethod.PaintBackground, new object[]{graphics, renderState.m_chartAreaBounds, renderState.IsPrinting, renderState.m_logicalUnitsX, renderState.m_logicalUnitsY});
+				extensions.Invoke(LoadStage.Stage1, (System.Enum)IPaintXMethod.PaintBackground, new object[]{graphics, scaleInfo.m_chartAreaBounds, scaleInfo.IsPrinting, scaleInfo.m_logicalUnitsX, scaleInfo.m_logicalUnitsY});
 			}
 
 			SeriesPainter painter = new SeriesPainter(this, graphics, paintBar);

@@ -42,10 +42,10 @@ namespace ChartFX.WinForms
 
 			// Layout is recalculated before size handling so the size pass measures against an
 			// up-to-date layout.
-			if ((renderContext.m_pendingUpdates & RepaintFlags.RecalcLayout) != 0)
+			if ((scaleInfo.m_pendingUpdates & RepaintFlags.RecalcLayout) != 0)
 				RecalcLayout(graphics, false);
 
-			if ((renderContext.m_pendingUpdates & RepaintFlags.SizeChanged) != 0)
+			if ((scaleInfo.m_pendingUpdates & RepaintFlags.SizeChanged) != 0)
 			{
 				// Empty bounds mean the caller left the size to the chart, so the current layout
 				// bounds are used.
@@ -54,7 +54,7 @@ namespace ChartFX.WinForms
 
 				// Continue rendering
 				if (!bounds.IsEmpty)
-					renderContext.MeasureLayout(graphics, printing, ref bounds);
+					scaleInfo.UpdateLayout(graphics, printing, ref bounds);
 			}
 
 			if (measure) 	((IDisposable)graphics).Dispose();
@@ -64,7 +64,7 @@ namespace ChartFX.WinForms
 		{
 			Rectangle rc = Rectangle.Empty;
 			// Passing null makes MeasureLayout create and dispose its own measuring graphics.
-			MeasureLayout((IGraphicsEx)null, renderContext.IsPrinting, ref rc);
+			MeasureLayout((IGraphicsEx)null, scaleInfo.IsPrinting, ref rc);
 		}
 
 		private void ApplyLayout(IGraphicsEx graphics, bool printing)
@@ -78,7 +78,7 @@ namespace ChartFX.WinForms
 			chartStyles = propertyManager.Set<ChartStyles>(styles, 6);
 			// The render context keeps its own copy of the style mask, so both must change
 			// together.
-			renderContext.m_chartStyleMask = chartStyles;
+			scaleInfo.m_chartStyleMask = chartStyles;
 		}
 
 		private void UpdateStyles(ChartStyles styles, bool set)
@@ -132,7 +132,7 @@ namespace ChartFX.WinForms
 
 			sa=null;
 			if (SeriesAttributes!=null)
-				sa=SeriesAttributes.GetSeriesAttributes(series);
+				sa=SeriesAttributes.ItemAt(series);
 
 			// Falls back to the global attributes when the series list is absent or has no entry
 			// for the index.
@@ -148,7 +148,7 @@ namespace ChartFX.WinForms
 			int iStepSize;
 			SeriesAttributes sa;
 
-			if (!globalAttributes.HasMultiFlag(MultiFlag.Gallery) && IsSeriesGrouped())
+			if (!globalAttributes.HasMultiFlag(MultiFlag.Gallery) && HasGallery())
 			{
 				// firstOfSeries and stepSize are based on the series attributes
 				i=0;
@@ -157,7 +157,7 @@ namespace ChartFX.WinForms
 				stepSize=1;
 				firstOfSeries=-1;
 
-				while (i<renderContext.m_seriesCount)
+				while (i<scaleInfo.m_seriesCount)
 				{
 					sa=Series[i];
 					iStepSize=sa.ResolveSeriesCount();
@@ -181,7 +181,7 @@ namespace ChartFX.WinForms
 			// attributes; with a count of 3, series 7 maps to first 6.
 			sa=globalAttributes;				// use attributes from "global" variable
 			if (SeriesAttributes!=null)
-				sa=SeriesAttributes.GetSeriesAttributes(series);
+				sa=SeriesAttributes.ItemAt(series);
 
 			stepSize=sa.ResolveSeriesCount();
 			if (stepSize!=1)
@@ -260,10 +260,10 @@ namespace ChartFX.WinForms
 		internal bool RemoveAttribute(AttributeCode attribute)
 		{
 			if (SeriesAttributes!=null)			
-				SeriesAttributes.RemoveAttribute(attribute);
+				SeriesAttributes.RemoveAttributeFromAll(attribute);
 			
 			if (PointAttributes!=null)			
-				PointAttributes.RemoveAttribute(attribute);
+				PointAttributes.RemoveAttributeFromAll(attribute);
 
 			// The global multi-mask bit for the attribute is cleared whether or not any series or
 			// point list exists.

@@ -18,7 +18,7 @@ namespace ChartFX.WinForms
 		/// when a legend or point text is missing, and "&lt;unknown macro&gt;" for an unrecognized
 		/// name.
 		/// </summary>
-		private string ExpandLabelMacro(int seriesIndex, int pointIndex, string name, int offsetWithinSeries, int offsetByPoint)
+		internal string ExpandLabelMacro(int seriesIndex, int pointIndex, string name, int offsetWithinSeries, int offsetByPoint)
 		{
 			// The offsets map display-relative indexes back to the data indexes used by every
 			// lookup below.
@@ -173,7 +173,7 @@ namespace ChartFX.WinForms
 						{
 							return string.Empty;
 						}
-						PointAttributes pointAttr = PointAttributes.GetPointAttributes(originalSeriesIndex, originalPointIndex);
+						PointAttributes pointAttr = PointAttributes.GetAttributes(originalSeriesIndex, originalPointIndex);
 						string text = null;
 						if (pointAttr != null)
 						{
@@ -181,7 +181,7 @@ namespace ChartFX.WinForms
 						}
 						if (text == null)
 						{
-							pointAttr = PointAttributes.GetPointAttributes(-1, originalPointIndex);
+							pointAttr = PointAttributes.GetAttributes(-1, originalPointIndex);
 							if (pointAttr != null)
 							{
 								text = pointAttr.Text;
@@ -204,7 +204,7 @@ namespace ChartFX.WinForms
 		/// Returns the named data field's value from the bound row for this point, or an empty
 		/// string when the row, field or value is null.
 		/// </summary>
-		private string ResolveDataFieldValue(string macro, int pointIndex)
+		internal string ResolveDataFieldValue(string macro, int pointIndex)
 		{
 			object row = GetDataValue(pointIndex);
 			if (row == null)

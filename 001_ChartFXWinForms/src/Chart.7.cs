@@ -24,68 +24,68 @@ namespace ChartFX.WinForms
 		private const RenderOptions PersistedStyleFlags = (RenderOptions)0xE0;
 
 		/// <summary>
-		/// Double-checked lock. The outer test reads aij and the inner test reads ain, so the table
+		/// Double-checked lock. The outer test reads seriesNames and the inner test reads defaultNames, so the table
 		/// is filled once and later callers skip the lock.
 		/// </summary>
 		private void EnsurePaletteNames()
 		{
-			if (aij == null)
+			if (seriesNames == null)
 			{
 				lock (typeof(Chart))
 				{
-					if (ain == null)
+					if (defaultNames == null)
 					{
 						// There are 11 slots. Across the index arrays below, each slot 0–10 is
 						// named exactly once and every other entry is -1, so a new non-negative
 						// index must stay below 11 and must not reuse a slot.
-						ain = new string[11];
-						aim.GetSubPalettes("Default", ain, new int[1]);
-						aim.GetSubPalettes("ChartFX7", ain, new int[] { 1 });
-						aim.GetSubPalettes("Schemes", ain, new int[] { -1, 2, 7, 9 });
-						aim.GetSubPalettes("Schemes2", ain, new int[] { -1, 3, 6 });
-						aim.GetSubPalettes("ChartFX6", ain, new int[] { -1, -1, 5, 4 });
-						aim.GetSubPalettes("Schemes3", ain, new int[] { 8 });
-						aim.GetSubPalettes("HighContrast", ain, new int[] { 10 });
-						aim.GetSubPalettes("Belltown", ain, new int[] { -1 });
-						aim.GetSubPalettes("Blues", ain, new int[] { -1 });
-						aim.GetSubPalettes("Breeze", ain, new int[] { -1 });
-						aim.GetSubPalettes("Cardinal", ain, new int[] { -1 });
-						aim.GetSubPalettes("Citrus", ain, new int[] { -1 });
-						aim.GetSubPalettes("Granite", ain, new int[] { -1 });
-						aim.GetSubPalettes("Greens", ain, new int[] { -1 });
-						aim.GetSubPalettes("Jet", ain, new int[] { -1 });
-						aim.GetSubPalettes("Lacquer", ain, new int[] { -1 });
-						aim.GetSubPalettes("Lichen", ain, new int[] { -1 });
-						aim.GetSubPalettes("Magentas", ain, new int[] { -1 });
-						aim.GetSubPalettes("Metro", ain, new int[] { -1 });
-						aim.GetSubPalettes("Mobile", ain, new int[] { -1, -1 });
-						aim.GetSubPalettes("Mono", ain, new int[] { -1 });
-						aim.GetSubPalettes("Obsidian", ain, new int[] { -1 });
-						aim.GetSubPalettes("Oranges", ain, new int[] { -1 });
-						aim.GetSubPalettes("Petal", ain, new int[] { -1 });
-						aim.GetSubPalettes("Plastic", ain, new int[] { -1 });
-						aim.GetSubPalettes("Pocket", ain, new int[] { -1 });
-						aim.GetSubPalettes("Purples", ain, new int[] { -1 });
-						aim.GetSubPalettes("Reds", ain, new int[] { -1 });
-						aim.GetSubPalettes("Reflector", ain, new int[] { -1 });
-						aim.GetSubPalettes("Robot", ain, new int[] { -1, -1 });
-						aim.GetSubPalettes("SP_Classic", ain, new int[] { -1 });
-						aim.GetSubPalettes("SP_Default", ain, new int[] { -1 });
-						aim.GetSubPalettes("SP_Simple", ain, new int[] { -1 });
-						aim.GetSubPalettes("Verdant", ain, new int[] { -1 });
-						aim.GetSubPalettes("Vintage", ain, new int[] { -1 });
-						aim.GetSubPalettes("Wheat", ain, new int[] { -1 });
+						defaultNames = new string[11];
+						defaultPalette.GetSubPalettes("Default", defaultNames, new int[1]);
+						defaultPalette.GetSubPalettes("ChartFX7", defaultNames, new int[] { 1 });
+						defaultPalette.GetSubPalettes("Schemes", defaultNames, new int[] { -1, 2, 7, 9 });
+						defaultPalette.GetSubPalettes("Schemes2", defaultNames, new int[] { -1, 3, 6 });
+						defaultPalette.GetSubPalettes("ChartFX6", defaultNames, new int[] { -1, -1, 5, 4 });
+						defaultPalette.GetSubPalettes("Schemes3", defaultNames, new int[] { 8 });
+						defaultPalette.GetSubPalettes("HighContrast", defaultNames, new int[] { 10 });
+						defaultPalette.GetSubPalettes("Belltown", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Blues", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Breeze", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Cardinal", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Citrus", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Granite", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Greens", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Jet", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Lacquer", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Lichen", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Magentas", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Metro", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Mobile", defaultNames, new int[] { -1, -1 });
+						defaultPalette.GetSubPalettes("Mono", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Obsidian", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Oranges", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Petal", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Plastic", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Pocket", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Purples", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Reds", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Reflector", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Robot", defaultNames, new int[] { -1, -1 });
+						defaultPalette.GetSubPalettes("SP_Classic", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("SP_Default", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("SP_Simple", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Verdant", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Vintage", defaultNames, new int[] { -1 });
+						defaultPalette.GetSubPalettes("Wheat", defaultNames, new int[] { -1 });
 					}
-					// Assigned only after ain is filled, so the unlocked outer test passes only
+					// Assigned only after defaultNames is filled, so the unlocked outer test passes only
 					// once the table is built.
-					aij = ain;
+					seriesNames = defaultNames;
 				}
 			}
 		}
 
 		internal bool HasMultiFlags()
 		{
-			return SeriesAttributes != null && ahe.MultiMask != 0;
+			return SeriesAttributes != null && globalAttributes.MultiMask != 0;
 		}
 
 		internal void BindSeriesData()
@@ -102,20 +102,20 @@ namespace ChartFX.WinForms
 			}
 			if (DataSourceSettings.DataProvider == null)
 			{
-				((IDataEx)agi).RandomIfNeeded(false);
+				((IDataEx)dataValues).RandomIfNeeded(false);
 			}
-			SeriesAttributes.SyncWithData(agj);
+			SeriesAttributes.SyncWithData(chartData);
 		}
 
 		private bool HasClickEvent
 		{
 			get
 			{
-				return (agy & RenderOptions.Flag7) != 0;
+				return (stateFlags & RenderOptions.Flag7) != 0;
 			}
 		}
 
-		private void InitializeSeries()
+		internal void InitializeSeries()
 		{
 			if (SeriesAttributes == null)
 			{
@@ -128,7 +128,7 @@ namespace ChartFX.WinForms
 					{
 						DataSourceSettings.ReadData();
 					}
-					SeriesAttributes.SyncWithData(agj);
+					SeriesAttributes.SyncWithData(chartData);
 				}
 			}
 			// Runs even when the collection already existed, so existing settings are synced
@@ -140,24 +140,24 @@ namespace ChartFX.WinForms
 		{
 			get
 			{
-				// Charts whose agj is agi, or with no aik, keep their own collection.
-				if (agj == agi || aik == null)
+				// Charts whose chartData is dataValues, or with no geometryState, keep their own collection.
+				if (chartData == dataValues || geometryState == null)
 				{
 					return SeriesAttributes;
 				}
-				return aik.Series;
+				return geometryState.Series;
 			}
 		}
 
 		void IAdornmentHost.SetBackColor(Color color)
 		{
 			this.ApplyBackColor(color);
-			agr = color;
+			backColor = color;
 		}
 
 		void IAdornmentHost.SetBackColor(AdornmentElementColor color)
 		{
-			ags = ToElementColor(color);
+			elementColor = ToElementColor(color);
 		}
 
 		Color IAdornmentHost.GetElementColor(AdornmentElementColor color)
@@ -175,7 +175,7 @@ namespace ChartFX.WinForms
 					return ChartFX.WinForms.Internal.ElementColor.AlternateBackground;
 				case AdornmentElementColor.Border:
 					return ChartFX.WinForms.Internal.ElementColor.Border;
-				case AdornmentElementColor.BorderLight:
+				case AdornmentElementColor.AlternateBorder:
 					return ChartFX.WinForms.Internal.ElementColor.BorderLight;
 			}
 			// Any value not listed maps to Background.
@@ -188,13 +188,13 @@ namespace ChartFX.WinForms
 			{
 				return;
 			}
-			Title title = this.TitleCollection.FindTitle(DockArea.Top, DisplayFlags.Option3);
+			Title title = this.TitleCollection.FindDockable(DockArea.Top, DisplayFlags.Option3);
 			if (title == null)
 			{
 				return;
 			}
 			// With no graphics the title is only flagged (Option6), not painted. In both cases it
-			// becomes aib.Title.
+			// becomes frame.Title.
 			if (graphics != null)
 			{
 				SeriesPainter painter = new SeriesPainter(graphics);
@@ -205,14 +205,14 @@ namespace ChartFX.WinForms
 			{
 				title.Flags |= DisplayFlags.Option6;
 			}
-			aib.Title = title;
+			frame.Title = title;
 		}
 
 		void IAdornmentHost.PaintBackground(ref PaintInfo paintInfo, ref Rectangle bounds, DockBorder border)
 		{
-			if (aib != null)
+			if (frame != null)
 			{
-				AdornmentUtils.PaintBackground(ref paintInfo, ref bounds, aib.Background, BackColor);
+				AdornmentUtils.PaintBackground(ref paintInfo, ref bounds, frame.Background, BackColor);
 			}
 		}
 
@@ -227,31 +227,31 @@ namespace ChartFX.WinForms
 		private void WriteHeader(IPersistWriter writer, ref bool handled)
 		{
 			bool hasNested, hasChanges;
-			// Nested property state is saved first so that WriteFooter can restore it from aip
-			// when aiq is set.
-			aip = new MemoryStream();
-			ResolveNestedProperties(new BinaryWriter(aip), 0, 0, false, out hasNested, out hasChanges);
+			// Nested property state is saved first so that WriteFooter can restore it from layoutStream
+			// when keepSavedStream is set.
+			layoutStream = new MemoryStream();
+			ResolveNestedProperties(new BinaryWriter(layoutStream), 0, 0, false, out hasNested, out hasChanges);
 			// Style bit 2 skips build, contents, flags and licence. Example: Style 3 has no
 			// header, Style 1 has one.
 			bool noHeader = ((int)((IPersistBase)writer).Style & NoHeaderStyle) != 0;
-			if (!((IPersistBase)writer).Start(persistOwner, "CFX8"))
+			if (!((IPersistBase)writer).Start(this, "CFX8"))
 			{
 				throw new FormatException(this.GetLocalizedString("InvalidFileFormat"));
 			}
 			// Balanced by the decrement and EndUpdate2 in WriteFooter. A failed Start throws
 			// before either is raised.
-			aib.IgnoreLayout += 1;
+			frame.IgnoreLayout += 1;
 			this.BeginUpdate2();
 			FileContents contents = (FileContents)((IPersistBase)writer).FileContents;
-			((IPersistBase)writer).FileVersion = CurrentFileVersion;
+			((SerializerBase)writer).FileVersion = CurrentFileVersion;
 			if (!noHeader)
 			{
 				writer.Write("_Build", CurrentFileVersion);
 				writer.WriteEnum("FileContents", (ulong)contents, typeof(FileContents));
-				// Clears 0x8000 and 0xE0 before writing, so those bits are never saved from agy.
-				agy &= ~(TransientFlags | PersistedStyleFlags);
-				agy |= RenderOptions.Flag2;
-				writer.WriteEnum("InternalFlags", (ulong)agy, typeof(RenderOptions));
+				// Clears 0x8000 and 0xE0 before writing, so those bits are never saved from stateFlags.
+				stateFlags &= ~(TransientFlags | PersistedStyleFlags);
+				stateFlags |= RenderOptions.Flag2;
+				writer.WriteEnum("InternalFlags", (ulong)stateFlags, typeof(RenderOptions));
 			}
 			if ((contents & FileContents.License) != 0 && !noHeader)
 			{
@@ -261,62 +261,63 @@ namespace ChartFX.WinForms
 
 		private void WriteFooter(IPersistWriter writer)
 		{
-			if (aiq)
+			if (keepSavedStream)
 			{
-				aip.Position = 0L;
-				RestorePropertyManagers(new BinaryReader(aip), 0, 0, false);
+				layoutStream.Position = 0L;
+				RestorePropertyManagers(new BinaryReader(layoutStream), 0, 0, false);
 			}
-			aib.IgnoreLayout -= 1;
+			frame.IgnoreLayout -= 1;
 			this.EndUpdate2();
 		}
 
 		private void WriteLicense(IPersistWriter writer)
 		{
-			writer.Write(null, ahk.LicenseKey);
-			writer.WriteEnum(null, (ulong)ahk.GetLicenseState(), typeof(RenderFlags));
+			writer.Write(null, layoutEngine.LicenseKey);
+			writer.WriteEnum(null, (ulong)layoutEngine.GetLicenseState(), typeof(RenderFlags));
 		}
 
 		private void ReadHeader(IPersistReader reader, ref bool handled)
 		{
 			bool found;
-			air = aic;
+			toolCommands = commands;
 			reader.AddAssemblyReference(typeof(DataField).Assembly.GetName());
 			reader.AddAssemblyReference(AssemblyAuthorizer.ResolveControlType("SysaVo.{0}.QueryableProvider"), typeof(DataField).Assembly.GetName().Version);
 			// Stays at CurrentFileVersion when the file has no header.
 			int version = CurrentFileVersion;
 			bool noHeader = ((int)((IPersistBase)reader).Style & NoHeaderStyle) != 0;
-			if (!((IPersistBase)reader).Start(persistOwner, "CFX8"))
+			if (!((IPersistBase)reader).Start(this, "CFX8"))
 			{
 				throw new FormatException(this.GetLocalizedString("InvalidFileFormat"));
 			}
-			aib.IgnoreLayout += 1;
+			frame.IgnoreLayout += 1;
 			this.BeginUpdate2();
 			FileContents contents = (FileContents)((IPersistBase)reader).FileContents;
 			if (noHeader)
 			{
-				((IPersistBase)reader).FileVersion = version;
+				((SerializerBase)reader).FileVersion = version;
 			}
 			else
 			{
 				reader.Read("_Build", ref version);
-				((IPersistBase)reader).FileVersion = version;
+				((SerializerBase)reader).FileVersion = version;
 				// Files built by a newer version are rejected.
 				if (version > CurrentFileVersion)
 				{
 					throw new FormatException(this.GetLocalizedString("InvalidFileVersion"));
 				}
-				contents = (FileContents)reader.ReadEnum(null, typeof(FileContents), out found);
+				// Read under the name WriteHeader writes it with (the text formats find elements by name).
+				contents = (FileContents)reader.ReadEnum("FileContents", typeof(FileContents), out found);
 				if (found)
 				{
 					((IPersistBase)reader).FileContents = (int)contents;
 				}
 				// TransientFlags are dropped here as well, matching WriteHeader.
-				agy &= ~TransientFlags;
+				stateFlags &= ~TransientFlags;
 				RenderOptions flags = (RenderOptions)reader.ReadEnum("InternalFlags", typeof(RenderOptions), out found);
 				((IPersistBase)reader).Style |= (PersistableStyle)(int)(flags & PersistedStyleFlags);
 				// Flag8 comes from the file and Flag25 is kept from the current state. Every other
-				// bit of agy is reset.
-				agy = (flags & RenderOptions.Flag8) | (agy & RenderOptions.Flag25);
+				// bit of stateFlags is reset.
+				stateFlags = (flags & RenderOptions.Flag8) | (stateFlags & RenderOptions.Flag25);
 				if ((contents & FileContents.Commands) != 0)
 				{
 					this.ClearCommands(false);

@@ -57,9 +57,9 @@ namespace ChartFX.WinForms {
 
             // The horizontal flag is read from globalAttributes, which the block above guarantees
             // is not null.
-            innerChart.m_horizontalChart = globalAttributes.IsHorizontalChart();
-            innerChart.Reset();
-            innerChart.m_chartStyleMask = chartStyles;
+            scaleInfo.m_horizontalChart = globalAttributes.IsHorizontalChart();
+            scaleInfo.Reset();
+            scaleInfo.m_chartStyleMask = chartStyles;
             ((IAmbient)this).ReloadLegendBox();
             // Every bar is detached here and docked again below, so a bar that was loaded as null
             // simply stays undocked.
@@ -89,7 +89,7 @@ namespace ChartFX.WinForms {
             AmbientUtils.SetAmbient(bottomToolBar, this);
             AmbientUtils.SetAmbient(analysisViews, this);
 
-            this.SetAdornment(adornment);
+            this.AttachHost(adornment);
 
             if (dataSourceSettings != null)
                 dataSourceSettings.AttachChart(this);
@@ -98,8 +98,8 @@ namespace ChartFX.WinForms {
             // When the loaded command set differs from toolCommands, the second argument tells the
             // refresh to treat it as a new set; toolCommands is cleared at the end of the method.
             if (commands != null)
-                this.RefreshCommands(true, toolCommands != commands, true);
-            this.RefreshCommands(false, false, false);
+                this.InitializeCommands(true, toolCommands != commands, true);
+            this.InitializeCommands(false, false, false);
             if (toolBar != null)
                 ToolBarHelper.SetupToolBar(commands, toolBar.InnerToolBar, false, IsRichClient);
             if (bottomToolBar != null)
@@ -111,7 +111,7 @@ namespace ChartFX.WinForms {
             // rebuilt data matches what was saved.
             if (dataValues.Compacted)
                 dataValues.Compact(dataValues.CompactedBy);
-            this.SyncSeriesAttributes();
+            this.BindSeriesData();
             this.RefreshGalleryLayout();
             // Conditional attributes are resumed and then recalculated only after the data and the
             // series attributes are in their final state.
@@ -119,14 +119,14 @@ namespace ChartFX.WinForms {
                 this.ConditionalAttributesCollection.ResumeUpdate();
                 this.ConditionalAttributesCollection.Recalculate();
             }
-            this.RequestRepaint(RepaintFlags.Margins | RepaintFlags.SizeChanged | RepaintFlags.Update3D | RepaintFlags.ReorderSeries | RepaintFlags.DataBind | RepaintFlags.CommandsAll | RepaintFlags.NoDirty | RepaintFlags.RecalcLayoutFull | RepaintFlags.InvalidateAll);
+            this.Repaint(RepaintFlags.Margins | RepaintFlags.SizeChanged | RepaintFlags.Update3D | RepaintFlags.ReorderSeries | RepaintFlags.DataBind | RepaintFlags.CommandsAll | RepaintFlags.NoDirty | RepaintFlags.RecalcLayoutFull | RepaintFlags.InvalidateAll);
             // Releases one level of frame layout suppression, so the full layout requested just
             // above can run.
             frame.IgnoreLayout -= 1;
             // Templates and files saved without scale information cannot supply axis scales, so
             // the scale is recalculated from the data.
-            if (((persist.Style & PersistStyle.Template) != 0) || ((mask & FileContents.Scale) == 0))
-                this.RequestRepaint(RepaintFlags.RecalcScale);
+            if (((persist.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) != 0) || ((mask & FileContents.Scale) == 0))
+                this.Repaint(RepaintFlags.RecalcScale);
             toolCommands = null;
 		}
 
@@ -135,10 +135,14 @@ namespace ChartFX.WinForms {
         /// discarded.
         /// </summary>
         private void ReadStyle(IPersistReader persist) {
+            // The licence values are written without names, which the text (XML) writer leaves
+            // out; there is nothing to read there.
+            if ((persist.Style & SysaVo.WinForms.Internal.PersistableStyle.HumanReadable) != 0)
+                return;
             string name = null;
             persist.Read(null, ref name);
-            object style;
-            persist.ReadEnum(null, typeof(RenderFlags), out style);
+            bool found;
+            persist.ReadEnum(null, typeof(RenderFlags), out found);
         }
 
         /// <summary>
@@ -197,7 +201,7 @@ namespace ChartFX.WinForms {
 		private void DockBar(IDockableBar bar) {
             if (bar == null)
                 return;
-            this.AttachBar(bar);
+            this.AddDockableBar(bar);
 		}
 
         /// <summary>
@@ -357,24 +361,24 @@ namespace ChartFX.WinForms {
         }
 
         void IDisplayAmbient.Repaint() {
-            this.RequestRepaint(RepaintFlags.Invalidate);
+            this.Repaint(RepaintFlags.Invalidate);
         }
         /// <summary>
         /// Converts a logical size to device units through the inner chart.
         /// </summary>
         int IDisplayAmbient.LogicalToPhysical(int value)    {
-            return innerChart.LogicalToPhysical(value);
+            return scaleInfo.LogicalToPhysical(value);
         }
         /// <summary>
         /// A margin change always also marks the size as changed and invalidates, on top of the
         /// caller's flags.
         /// </summary>
         void IFrameAmbient.UpdateMargin(RepaintFlags updateFlags) {
-            this.RequestRepaint(updateFlags | RepaintFlags.SizeChanged | RepaintFlags.Invalidate);
+            this.Repaint(updateFlags | RepaintFlags.SizeChanged | RepaintFlags.Invalidate);
         }
         void IFrameAmbient.GetMargins(SysaVo.WinForms.Internal.IGraphicsEx graphicsEx, ref Size size2D, ref Size size3D)
         {
-            innerChart.GetMargins(graphicsEx, ref size2D, ref size3D);
+            scaleInfo.GetAreaMargins(graphicsEx, ref size2D, ref size3D);
         }
     
         bool IFrameAmbient.IsSerializing {
@@ -384,10 +388,10 @@ namespace ChartFX.WinForms {
             get { return this; }
         }
         void  IAmbient.Repaint(RepaintFlags updateFlags)  {
-            this.RequestRepaint(updateFlags);
+            this.Repaint(updateFlags);
         }
         void IDisplayAmbient.RecalcLayout() {
-            this.RequestRepaint(RepaintFlags.RecalcLayout | RepaintFlags.InvalidateFrame);
+            this.Repaint(RepaintFlags.RecalcLayout | RepaintFlags.InvalidateFrame);
         }
         string IStringAmbient.GetStringFromTable(string key) {
             return GetLocalizedString(key);

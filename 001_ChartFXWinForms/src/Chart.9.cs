@@ -237,7 +237,7 @@ namespace ChartFX.WinForms
 		{
 			if (SeriesAttributes != null)
 			{
-				SeriesAttributes.RemoveSeries(series);
+				SeriesAttributes.RemoveAndShift(series);
 			}
 		}
 
@@ -249,9 +249,9 @@ namespace ChartFX.WinForms
 			// still trigger a layout recalculation.
 			if (data == chartData && SeriesAttributes != null)
 			{
-				SeriesAttributes.ResizeToData(chartData);
+				SeriesAttributes.SyncWithData(chartData);
 			}
-			RecalculateLayout(RepaintFlags.RecalcLayout | RepaintFlags.GalleryCheck);
+			Repaint(RepaintFlags.RecalcLayout | RepaintFlags.GalleryCheck);
 		}
 
 		void IDataAmbient.DataChanged(IData data)
@@ -263,7 +263,7 @@ namespace ChartFX.WinForms
 			{
 				if (extensions != null)
 				{
-					extensions.Notify(LoadStage.Stage2, IDataXMethod.DataChanged, new object[0]);
+					extensions.Invoke(LoadStage.Stage2, IDataXMethod.DataChanged, new object[0]);
 				}
 				if (globalAttributes.GalleryTypeEx != null)
 				{
@@ -274,8 +274,9 @@ namespace ChartFX.WinForms
 			{
 				this.ConditionalAttributesCollection.Recalculate();
 			}
-			DataSourceSettings.BindingHandler bindingHandler = (DataSourceSettings.BindingHandler)BindingSource;
-			bindingHandler.UpdateBindings();
+			// The list the chart offers to bound controls is built again from the new data.
+			bindingListSource = null;
+			randomAccessProvider = null;
 			// The "All" currency manager is refreshed only when one exists and has a list, so
 			// bound controls see the new values.
 			if (BindingContext != null && BindingContext.Contains(this, "All"))
@@ -291,7 +292,7 @@ namespace ChartFX.WinForms
 			// data change.
 			if (globalAttributes.Attributes.stacked != 0 || globalAttributes.HasMultiFlag(MultiFlag.Stacked))
 			{
-				RecalculateLayout(RepaintFlags.RecalcScale);
+				Repaint(RepaintFlags.RecalcScale);
 			}
 		}
 
@@ -311,9 +312,9 @@ namespace ChartFX.WinForms
 
 		void IDataAmbient.ResetAxesScale()
 		{
-			// Under this state flag, scales reset right away. Otherwise the reset waits as a
-			// pending scale update.
-			if ((stateFlags & RenderOptions.Flag13) != 0)
+			// Under this state flag, or while a pending scale recalculation is worked off, scales
+			// reset right away. Otherwise the reset waits as a pending scale update.
+			if ((stateFlags & RenderOptions.Flag13) != 0 || recalculatingScale)
 			{
 				Axis[] array = GetAllAxes(true);
 				for (int i = 0; i < array.Length; i++)
@@ -364,7 +365,7 @@ namespace ChartFX.WinForms
 		void IDataAmbient.SetData(DataValues values)
 		{
 			chartData = values;
-			scaleInfo.ResetData();
+			scaleInfo.GetData();
 		}
 
 		void IDataAmbient.ClearBindings()

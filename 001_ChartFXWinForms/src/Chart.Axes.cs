@@ -44,12 +44,12 @@ namespace ChartFX.WinForms
 					// overwritten by each call, so the first band must be painted before the
 					// second lookup.
 					layout.Section = sections.PrepareSectionGrid(painter, this, flag, (int) num, ref state);
-					if (state.h)
+					if (state.Interlaced)
 					{
-						SolidBrush solidBrush = new SolidBrush(state.c);
+						SolidBrush solidBrush = new SolidBrush(state.InterlacedColor);
 						try
 						{
-							painter.DrawAxisBand(solidBrush, state.c, position, r, this);
+							painter.DrawAxisBand(solidBrush, state.InterlacedColor, position, r, this);
 						}
 						finally
 						{
@@ -60,12 +60,12 @@ namespace ChartFX.WinForms
 						}
 					}
 					layout.Section = sections.PrepareSectionGrid(painter, this, flag, (int) num2, ref state);
-					if (state.h)
+					if (state.Interlaced)
 					{
-						SolidBrush solidBrush2 = new SolidBrush(state.c);
+						SolidBrush solidBrush2 = new SolidBrush(state.InterlacedColor);
 						try
 						{
-							painter.DrawAxisBand(solidBrush2, state.c, r, v, this);
+							painter.DrawAxisBand(solidBrush2, state.InterlacedColor, r, v, this);
 						}
 						finally
 						{
@@ -82,12 +82,12 @@ namespace ChartFX.WinForms
 				// shared code below.
 				layout.Section = sections.PrepareSectionGrid(painter, this, flag, (int) num, ref state);
 			}
-			if (state.h)
+			if (state.Interlaced)
 			{
-				SolidBrush solidBrush3 = new SolidBrush(state.c);
+				SolidBrush solidBrush3 = new SolidBrush(state.InterlacedColor);
 				try
 				{
-					painter.DrawAxisBand(solidBrush3, state.c, position, v, this);
+					painter.DrawAxisBand(solidBrush3, state.InterlacedColor, position, v, this);
 				}
 				finally
 				{
@@ -145,7 +145,7 @@ namespace ChartFX.WinForms
 				// Each row tracks its own last drawn label, so overlap is measured only against
 				// the previous label in the same row.
 				int num = System.Math.Abs(position - (flag ? lastAlternatePosition : lastPosition));
-				SizeF sizeF = layout.Graphics.MeasureString(text, state.zj, 0, false);
+				SizeF sizeF = layout.Graphics.MeasureString(text, state.TextFont, 0, false);
 				Size size = sizeF.ToSize();
 				if (labelAngle != 0)
 				{
@@ -183,14 +183,14 @@ namespace ChartFX.WinForms
 			{
 				return;
 			}
-			state.zk.DrawString(layout.Graphics, state.zj, text, point);
+			state.Text.DrawString(layout.Graphics, state.TextFont, text, point);
 		}
 
 		void DrawTickMarks(SeriesPainter painter, AxisLayout layout, AxisDrawState state, Rectangle[] rects, bool includeStart, bool includeEnd, int length, int position)
 		{
 			// rects is indexed by ScrollOffset, so it must hold at least that many entries.
 			int index = layout.ScrollOffset;
-			if (state.f == TickMark.None && !state.d)
+			if (state.TickMark == TickMark.None && !state.HasGrid)
 			{
 				return;
 			}
@@ -227,18 +227,18 @@ namespace ChartFX.WinForms
 		{
 			if (painter.IsFlag(AttributesFlags.Show3D))
 			{
-				DrawAxisWallLine(painter, state.e, position, state.d, layout, length);
+				DrawAxisWallLine(painter, state.GridLine, position, state.HasGrid, layout, length);
 				return;
 			}
-			if (state.f != TickMark.None)
+			if (state.TickMark != TickMark.None)
 			{
 				// Inside ticks run inward from the axis line, Outside ticks outward, and Cross
 				// ticks both ways; MaxSizePercent shifts the whole tick.
-				painter.m_gx.DrawLine(state.e, state.f == TickMark.Inside ? layout.PointCount + layout.MaxSizePercent : layout.PointCount - length + layout.MaxSizePercent, position, state.f != TickMark.Outside ? layout.PointCount + length + layout.MaxSizePercent : layout.PointCount, position);
+				painter.m_gx.DrawLine(state.GridLine, state.TickMark == TickMark.Inside ? layout.PointCount + layout.MaxSizePercent : layout.PointCount - length + layout.MaxSizePercent, position, state.TickMark != TickMark.Outside ? layout.PointCount + length + layout.MaxSizePercent : layout.PointCount, position);
 			}
-			if (state.d)
+			if (state.HasGrid)
 			{
-				painter.DrawDepthGridLines(state.e, position, true);
+				painter.DrawDepthGridLines(state.GridLine, position, true);
 			}
 		}
 
@@ -246,26 +246,26 @@ namespace ChartFX.WinForms
 		{
 			if (painter.IsFlag(AttributesFlags.Show3D))
 			{
-				DrawAxisFloorLine(painter, state.e, position, state.d, layout, length);
+				DrawAxisFloorLine(painter, state.GridLine, position, state.HasGrid, layout, length);
 				return;
 			}
-			if (state.f != TickMark.None)
+			if (state.TickMark != TickMark.None)
 			{
 				// Ticks are slanted only when labels are rotated to an angle other than 0 or 90
 				// and layout is needed. The top end is offset by length / tan(angle); for 45
 				// degrees and length 5 that is 5 pixels.
-				if (state.zk.Angle == 0f || state.zk.Angle == 90f || !layout.NeedsLayout)
+				if (state.Text.Angle == 0f || state.Text.Angle == 90f || !layout.NeedsLayout)
 				{
-					painter.m_gx.DrawLine(state.e, position, state.f == TickMark.Inside ? layout.PointCount - layout.MaxSizePercent : layout.PointCount + length - layout.MaxSizePercent, position, state.f != TickMark.Outside ? layout.PointCount - length - layout.MaxSizePercent : layout.PointCount);
+					painter.m_gx.DrawLine(state.GridLine, position, state.TickMark == TickMark.Inside ? layout.PointCount - layout.MaxSizePercent : layout.PointCount + length - layout.MaxSizePercent, position, state.TickMark != TickMark.Outside ? layout.PointCount - length - layout.MaxSizePercent : layout.PointCount);
 				}
 				else
 				{
-					painter.m_gx.DrawLine(state.e, position + (int) (length / System.Math.Tan(GeometryHelper.ToRadians(state.zk.Angle))), state.f == TickMark.Inside ? layout.PointCount - layout.MaxSizePercent : layout.PointCount + length - layout.MaxSizePercent, position, state.f != TickMark.Outside ? layout.PointCount - length - layout.MaxSizePercent : layout.PointCount);
+					painter.m_gx.DrawLine(state.GridLine, position + (int) (length / System.Math.Tan(GeometryHelper.ToRadians(state.Text.Angle))), state.TickMark == TickMark.Inside ? layout.PointCount - layout.MaxSizePercent : layout.PointCount + length - layout.MaxSizePercent, position, state.TickMark != TickMark.Outside ? layout.PointCount - length - layout.MaxSizePercent : layout.PointCount);
 				}
 			}
-			if (state.d)
+			if (state.HasGrid)
 			{
-				painter.DrawWidthGridLines(state.e, position, true);
+				painter.DrawWidthGridLines(state.GridLine, position, true);
 			}
 		}
 

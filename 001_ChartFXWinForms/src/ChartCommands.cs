@@ -907,7 +907,7 @@ namespace ChartFX.WinForms
             }
 
             AxisX axis = (AxisX)chart.ActionBar.CreateAxis();
-            axis.Bindings.BindLabel(field);
+            axis.Bindings.Label = field;
 
             // Grouping needs a field that can group and either existing groups or a stated
             // grouping preference; otherwise all pivoting is dropped.
@@ -1014,7 +1014,7 @@ namespace ChartFX.WinForms
                     }
                     catch (System.Drawing.Printing.InvalidPrinterException exception)
                     {
-                        chart.InfoBox(exception.Message, null);
+                        chart.ShowMessage(exception.Message, null);
                     }
 
                     break;
@@ -1028,7 +1028,7 @@ namespace ChartFX.WinForms
                     }
                     catch (System.Drawing.Printing.InvalidPrinterException exception)
                     {
-                        chart.InfoBox(exception.Message, null);
+                        chart.ShowMessage(exception.Message, null);
                     }
 
                     break;
@@ -1054,7 +1054,7 @@ namespace ChartFX.WinForms
                     }
                     catch (System.Drawing.Printing.InvalidPrinterException exception)
                     {
-                        chart.InfoBox(exception.Message, null);
+                        chart.ShowMessage(exception.Message, null);
                     }
 
                     break;
@@ -1074,7 +1074,7 @@ namespace ChartFX.WinForms
 
         internal void ShowPermissionError(Exception exception)
         {
-            chart.InfoBox(((IStringAmbient)ambient).GetStringFromTable("NoPermission"), null);
+            chart.ShowMessage(((IStringAmbient)ambient).GetStringFromTable("NoPermission"), null);
         }
 
         internal void ImportFile()
@@ -1104,7 +1104,7 @@ namespace ChartFX.WinForms
             }
             catch (Exception exception)
             {
-                chart.InfoBox(((IStringAmbient)ambient).GetStringFromTable("ErrRead"), exception.Message);
+                chart.ShowMessage(((IStringAmbient)ambient).GetStringFromTable("ErrRead"), exception.Message);
             }
 
             // The stream is closed whether or not the import failed.
@@ -1140,7 +1140,7 @@ namespace ChartFX.WinForms
             }
             catch (Exception exception)
             {
-                chart.InfoBox(((IStringAmbient)ambient).GetStringFromTable("ErrWrite"), exception.Message);
+                chart.ShowMessage(((IStringAmbient)ambient).GetStringFromTable("ErrWrite"), exception.Message);
             }
 
             stream.Close();
@@ -1171,7 +1171,7 @@ namespace ChartFX.WinForms
                         transformer.ItemsFilter = conditions;
                     }
 
-                    chart.RequestUpdate(RepaintFlags.Invalidate | RepaintFlags.DataBind | RepaintFlags.ApplyToAll);
+                    chart.Repaint(RepaintFlags.Invalidate | RepaintFlags.DataBind | RepaintFlags.ApplyToAll);
                 };
             }
 
@@ -1275,7 +1275,7 @@ namespace ChartFX.WinForms
             {
                 DataField field = fields[i];
 
-                if (chart.FindSeriesByField(field.ID) != null && field.IsMeasure && field.Visible)
+                if (chart.FindSeriesByBinding(field.ID) != null && field.IsMeasure && field.Visible)
                 {
                     args.MenuItems.Add(new YAxisSeriesMenuItem(field, i, context));
                 }
@@ -1285,7 +1285,7 @@ namespace ChartFX.WinForms
             {
                 DataField field = fields[i];
 
-                if (chart.FindSeriesByField(field.ID) != null || !field.IsMeasure || !field.Visible)
+                if (chart.FindSeriesByBinding(field.ID) != null || !field.IsMeasure || !field.Visible)
                 {
                     continue;
                 }
@@ -1328,7 +1328,7 @@ namespace ChartFX.WinForms
 
                 // First pass lists fields bound to this axis; the second lists unbound label
                 // fields.
-                if (field.Visible && !(field is ImageDataField) && chart.FindAxisByField(field.ID) == axis)
+                if (field.Visible && !(field is ImageDataField) && chart.FindAxisXByBinding(field.ID) == axis)
                 {
                     args.MenuItems.Add(new AxisMenuItem(field, i, context));
                 }
@@ -1346,7 +1346,7 @@ namespace ChartFX.WinForms
                     usage = DataFieldMappingCollection.FieldUsageFromType(field, DataSourceStyles.DatesAsLabels);
                 }
 
-                if (!field.Visible || field is ImageDataField || chart.FindAxisByField(field.ID) != null)
+                if (!field.Visible || field is ImageDataField || chart.FindAxisXByBinding(field.ID) != null)
                 {
                     continue;
                 }
@@ -1432,7 +1432,7 @@ namespace ChartFX.WinForms
                 DataField field = pivoting[i];
 
                 // A pivoted field also grouped or plotted as a series is not listed as pivoted.
-                if (!field.Visible || grouping.Contains(field) || chart.FindSeriesByField(field.ID) != null)
+                if (!field.Visible || grouping.Contains(field) || chart.FindSeriesByBinding(field.ID) != null)
                 {
                     continue;
                 }
@@ -1461,7 +1461,7 @@ namespace ChartFX.WinForms
             {
                 DataField field = fields[i];
 
-                if (!field.CanPivotBy || !field.Visible || pivoting.Contains(field) || grouping.Contains(field) || chart.FindSeriesByField(field.ID) != null)
+                if (!field.CanPivotBy || !field.Visible || pivoting.Contains(field) || grouping.Contains(field) || chart.FindSeriesByBinding(field.ID) != null)
                 {
                     continue;
                 }

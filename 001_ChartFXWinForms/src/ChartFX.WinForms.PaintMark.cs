@@ -13,7 +13,7 @@ namespace ChartFX.WinForms
 		private void PaintHitTestedMarkers(AttributesBase[] seriesAttributesList, LogicalItem[][] itemsList)
 		{
 			int firstSeries = seriesAttributesList[0].seriesIndex;
-			SeriesAttributes seriesAttributes = chartModel.c(firstSeries);
+			SeriesAttributes seriesAttributes = chartModel.GetSeries(firstSeries);
 			int seriesCount = seriesAttributes.ResolveSeriesCount();
 			for (int series = 0; series < itemsList.Length; series++)
 			{
@@ -128,7 +128,7 @@ namespace ChartFX.WinForms
 			{
 				markerShape = ResolveMarkerShape(attributes.seriesIndex, attributes.markerShape, attributes.fillMode);
 			}
-			DrawMarker(m_gx, location.X, location.Y, (int)attributes.markerSize, markerShape, GetMarkerBrush(attributes), MarkerStyleHelper.g(attributes), MarkerStyleHelper.i(attributes), IsStyle(ChartStyles.Monochrome), MarkerStyleHelper.e(attributes), attributes.image, attributes.color);
+			DrawMarker(m_gx, location.X, location.Y, (int)attributes.markerSize, markerShape, GetMarkerBrush(attributes), GetMarkerPen(attributes), attributes.borderEffect == BorderEffect.Raised ? Pens.White : GetMarkerPen(attributes), IsStyle(ChartStyles.Monochrome), attributes.markerFont, attributes.image, attributes.color);
 		}
 
 		private void PaintPointLabelForItem(ref LogicalItem item, AttributesBase attributes)
@@ -206,23 +206,31 @@ namespace ChartFX.WinForms
 			// the label is not tagged as the current object.
 			object currentObject = m_gx.CurrentObject;
 			m_gx.CurrentObject = null;
-			DrawText drawText = MarkerStyleHelper.a(attributes, alignment, lineAlignment);
+			Color textColor = IsStyle(ChartStyles.Monochrome) ? Color.Black : attributes.pointLabels.textColor;
+			DrawText drawText = new DrawText(textColor, alignment, lineAlignment, DrawTextStyles.None, attributes.pointLabels.angle);
 			if (!attributes.pointLabels.backColor.IsEmpty || !attributes.pointLabels.borderColor.IsEmpty)
 			{
 				Rectangle bounds;
 				Point[] polygon = drawText.GetTextBounds(m_gx, attributes.pointLabels.font, text, location, out bounds);
+				Brush back = attributes.pointLabels.backColor.IsEmpty ? null : new SolidBrush(attributes.pointLabels.backColor);
+				Pen border = attributes.pointLabels.borderColor.IsEmpty ? null : new Pen(attributes.pointLabels.borderColor, Math.Max((short)1, attributes.pointLabels.borderWidth));
 				// A null polygon means the text bounds are a plain rectangle; otherwise a polygon
 				// outline is used for the background.
 				if (polygon == null)
 				{
-					m_gx.PaintRectangle(MarkerStyleHelper.j(attributes), MarkerStyleHelper.h(attributes), bounds);
+					m_gx.PaintRectangle(back, border, bounds);
 				}
 				else
 				{
-					m_gx.PaintPolygon(MarkerStyleHelper.j(attributes), MarkerStyleHelper.h(attributes), polygon);
+					m_gx.PaintPolygon(back, border, polygon);
 				}
+				if (back != null)
+					back.Dispose();
+				if (border != null)
+					border.Dispose();
 			}
 			drawText.DrawString(m_gx, attributes.pointLabels.font, text, location);
+			drawText.Dispose();
 			m_gx.CurrentObject = currentObject;
 		}
 
@@ -232,7 +240,7 @@ namespace ChartFX.WinForms
 			if (attributes.pointLabels.format != null)
 			{
 				// An explicit format string takes precedence over the Y axis number format.
-				str = chartModel.a(attributes.pointLabels.format, HitType.Point, attributes.seriesIndex, pointIndex, ExpandMacroStyles.None);
+				str = chartModel.ExpandTooltip(attributes.pointLabels.format, HitType.Point, attributes.seriesIndex, pointIndex, ExpandMacroStyles.None);
 			}
 			else
 			{
@@ -328,7 +336,7 @@ namespace ChartFX.WinForms
 			y -= attributes.pointLabels.offset.Y;
 			if (attributes.IsFlag(AttributesFlags.Horizontal))
 			{
-				BorderColors.a(ref x, ref y);
+				BorderColors.Swap(ref x, ref y);
 			}
 			return new Point(x, y);
 		}

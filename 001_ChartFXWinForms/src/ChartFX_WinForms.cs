@@ -266,7 +266,10 @@ namespace ChartFX.WinForms
         /// </summary>
         FixRightAligned = 0x01000000,
         /// General value to specify that must behave as usual and not considering the kind of axis that is.
-        DoNotReset = 0x20000000
+        DoNotReset = 0x20000000,
+        None = 0,
+        Show45 = 0x0010,
+        Staggered = 0x40000000
     };
 
     /// <summary>
@@ -1044,7 +1047,8 @@ enum CommandId
         /// </summary>
         None,
         GreaterThan,
-        LessThan
+        LessThan,
+        Values
     }
 
     /// <summary>

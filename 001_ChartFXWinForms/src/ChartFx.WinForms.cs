@@ -94,7 +94,7 @@ namespace ChartFX.WinForms
                         // Panes with zero proportion take up no space and are skipped without
                         // yielding.
                         if (pane.Proportion != 0d) {
-                            current = pane.b(scaleInfo);
+                            current = pane.GetPlotRectangle(scaleInfo);
                             state = 3;
                             handled = true;
                             return true;

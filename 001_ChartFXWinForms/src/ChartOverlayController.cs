@@ -13,7 +13,7 @@ namespace ChartFX.WinForms
     {
       public ZoomOverlayItem(ChartOverlayController ca) : base()
       {
-        this.bds = ca.bcy.b(ChartStyles.CenteredZoom);
+        this.bds = ca.bcy.HasStyle(ChartStyles.CenteredZoom);
         this.bdu = ca.bda.m_plotAreaBounds;
         this.d = ((IDisplayAmbient)ca.bcz).GetElementColor(ElementColor.CustomGridLines);
         this.e = ca;
@@ -74,7 +74,7 @@ namespace ChartFX.WinForms
         // Clip to the plot-area bounds taken at construction. A rectangle with no overlap becomes
         // empty.
         this.bdt.Intersect(this.bdu);
-        this.e.bcy.a(RepaintFlags.OverlayItems);
+        this.e.bcy.Repaint(RepaintFlags.OverlayItems);
       }
 
       public override void EndTrack(int dh, int di)
@@ -84,7 +84,7 @@ namespace ChartFX.WinForms
         // zoom.
         if (!base.g().Equals(base.e()))
         {
-          this.e.bcy.a(this.bdt.X, this.bdt.Y, this.bdt.Right, this.bdt.Bottom);
+          this.e.bcy.ZoomAxes(this.bdt.X, this.bdt.Y, this.bdt.Right, this.bdt.Bottom);
         }
       }
 
@@ -145,12 +145,12 @@ namespace ChartFX.WinForms
           {
             // For horizontal charts, x and y are adjusted by reference before they are turned into
             // axis values.
-            BorderColors.a(ref x, ref y);
+            BorderColors.Swap(ref x, ref y);
           }
 
-          string s = string.Format(this.d.bcy.Culture, "{0}, {1}", this.d.bcy.AxisX.w().FormatNumber(this.d.bcy.AxisX.PixelToValue(x)), this.d.bcy.AxisY.w().FormatNumber(this.d.bcy.AxisY.PixelToValue(y)));
+          string s = string.Format(this.d.bcy.Culture, "{0}, {1}", this.d.bcy.AxisX.GetEffectiveFormat().FormatNumber(this.d.bcy.AxisX.PixelToValue(x)), this.d.bcy.AxisY.GetEffectiveFormat().FormatNumber(this.d.bcy.AxisY.PixelToValue(y)));
           // With GetTipDrag set, the host may replace the text through the GetTip event.
-          if (this.d.bcy.b(ChartStyles.GetTipDrag))
+          if (this.d.bcy.HasStyle(ChartStyles.GetTipDrag))
           {
             GetTipEventArgs gtea = new GetTipEventArgs(this, s);
             this.d.bcy.OnGetTip(gtea);
@@ -165,7 +165,7 @@ namespace ChartFX.WinForms
           }
         }
 
-        this.d.bcy.a(RepaintFlags.OverlayItems);
+        this.d.bcy.Repaint(RepaintFlags.OverlayItems);
       }
 
       public override void EndTrack(int x, int y)
@@ -176,7 +176,7 @@ namespace ChartFX.WinForms
           this.d.n();
         }
 
-        this.d.bcy.a(RepaintFlags.OverlayItems);
+        this.d.bcy.Repaint(RepaintFlags.OverlayItems);
       }
 
       public void Paint(IGraphicsEx edr)

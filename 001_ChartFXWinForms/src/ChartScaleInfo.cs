@@ -17,6 +17,16 @@ namespace ChartFX.WinForms
 {
 	internal sealed class ChartScaleInfo : ChartFX.WinForms.Internal.ScaleInfoBase
 	{
+		/// <summary>
+		/// The chart this scale information belongs to.
+		/// </summary>
+		private Chart bbz;
+
+		/// <summary>
+		/// The margins of the plot area inside the chart area, in logical units.
+		/// </summary>
+		private AreaMargins bca;
+
 		internal ChartScaleInfo(Chart A_0)
 		{
 			bbz			= A_0;
@@ -116,7 +126,7 @@ namespace ChartFX.WinForms
 			m_visibleSeriesCount = m_seriesCount;
 
 			if (bbz.SeriesAttributes != null)
-				m_pivotGroupCount = bbz.SeriesAttributes.i();
+				m_pivotGroupCount = bbz.SeriesAttributes.CountActive();
 			else
 				m_pivotGroupCount = 0;
 
@@ -145,7 +155,7 @@ namespace ChartFX.WinForms
 					bbz.AxisX.CalculateScaleLayout(this, 0, 0);
 					bbz.AxisY.LayoutScales(this);
 					bbz.AxisY.CalculateScaleLayout(this, 0, 0);
-					m_engine3D.Resize(ref m_chartAreaBounds, 0, BorderColors.a(m_plotAreaBounds.Width, m_depth3D, 100), m_clusterCount);
+					m_engine3D.Resize(ref m_chartAreaBounds, 0, BorderColors.MulDiv(m_plotAreaBounds.Width, m_depth3D, 100), m_clusterCount);
 					return false;
 				}
 
@@ -158,7 +168,7 @@ namespace ChartFX.WinForms
 				int height = m_plotAreaBounds.Height;
 
 				if (m_horizontalChart)
-					BorderColors.a(ref width, ref height);
+					BorderColors.Swap(ref width, ref height);
 
 				Calculate3DDepth((int)a.Attributes.volume, ref width, ref height);
 				bbz.AxisXCollection.Resize(this, A_0, width, height - 1, 0, 0, !axesAdjusted);
@@ -226,6 +236,17 @@ namespace ChartFX.WinForms
 			m_rotatedView = a3d.Rotated;
 			m_engine3D = new Engine3D(a3d);
 			return a3d;
+		}
+
+		/// <summary>
+		/// Starts over after the chart was loaded: the data is read again and the whole layout is
+		/// redone on the next paint.
+		/// </summary>
+		internal void Reset()
+		{
+			GetData();
+			m_scrollPosition = 0;
+			m_pendingUpdates |= RepaintFlags.Margins | RepaintFlags.SizeChanged | RepaintFlags.RecalcLayout | RepaintFlags.CommandsAll;
 		}
 
 		internal void LoadState()
@@ -623,7 +644,7 @@ namespace ChartFX.WinForms
 		void ProcessCommands()
 		{
 			if ((m_pendingUpdates & RepaintFlags.CommandsAll) != 0) {
-				bbz.c(m_pendingUpdates);
+				bbz.UpdateCommands(m_pendingUpdates);
 				m_pendingUpdates &= ~RepaintFlags.CommandsAll;
 			}
 		}
@@ -653,7 +674,7 @@ namespace ChartFX.WinForms
 			}
 
 			if (bbz.SeriesAttributes != null) {
-				bbz.SeriesAttributes.a(m_data);
+				bbz.SeriesAttributes.SyncWithData(m_data);
 			}
 
 			m_seriesCount = m_data.Series;
@@ -684,9 +705,9 @@ namespace ChartFX.WinForms
 			if (bbz.ShouldSerializeExtensions()) {
 				m_flags |= ScaleFlags.IgnoreInvalDraw;
 
-				if (bbz.Extensions.a(LoadStage.Stage1, IPaintXMethod.PaintRecalc, new object[] { A_0, A_1, A_2 })) {
+				if (bbz.Extensions.Invoke(LoadStage.Stage1, IPaintXMethod.PaintRecalc, new object[] { A_0, A_1, A_2 })) {
 					Rectangle mrc = bbz.Frame.InsideRectangle;
-					BorderColors.a(out A_1, ref mrc);
+					BorderColors.MergeRectangle(out A_1, ref mrc);
 				}
 
 				m_flags &= ~ScaleFlags.IgnoreInvalDraw;
@@ -698,7 +719,7 @@ namespace ChartFX.WinForms
 		{
 			if ((m_pendingUpdates & RepaintFlags.RecalcScale) != 0) {
 				m_pendingUpdates &= ~RepaintFlags.RecalcScale;
-				((IDataEx)m_data).RecalculateScale();
+				bbz.RecalculateScaleNow((IDataEx)m_data);
 				return true;
 			}
 			return false;
@@ -747,15 +768,18 @@ namespace ChartFX.WinForms
 			}
 		}
 
-		public override bool IsDataDriven()
+		public override bool UseXData
 		{
-			if ((bbz.ExtraStyle & ChartStyles.ForceDataDriven) != 0)
-				return false;
+			get
+			{
+				if ((bbz.ExtraStyle & ChartStyles.ForceDataDriven) != 0)
+					return false;
 
-			if (!m_data.X.HasData)
-				return false;
+				if (!m_data.X.HasData)
+					return false;
 
-			return (bbz.AllSeries.TypeProp & GalleryProp.XY) != 0L;
+				return (bbz.AllSeries.TypeProp & GalleryProp.XY) != 0L;
+			}
 		}
 
 		public override Rectangle[] GetMarginsArray()
@@ -831,7 +855,7 @@ namespace ChartFX.WinForms
 			}
 
 			if (bbz.TitleCollection != null)
-				bbz.TitleCollection.a(g, f, ref rc);
+				bbz.TitleCollection.Repaint4(g, f, ref rc);
 
 			AreaMargins cmRequested = bbz.Frame.Margins;
 			AreaMargins cmDefault;
@@ -945,7 +969,7 @@ namespace ChartFX.WinForms
 			// First and last series are swapped when needed so that iterating from first to last
 			// follows m_seriesSign.
 			if ((m_firstSeries < m_lastSeries) != (m_seriesSign > 0))
-				BorderColors.a(ref m_firstSeries, ref m_lastSeries);
+				BorderColors.Swap(ref m_firstSeries, ref m_lastSeries);
 
 			if (bbz.AxisX.Inverted)
 				m_pointSign = (short)-m_pointSign;
@@ -1088,9 +1112,9 @@ namespace ChartFX.WinForms
 			return controlPoints;
 		}
 
-		public override bool IsLegendVisible()
+		public override bool LegendBoxVisible
 		{
-			return bbz.ShouldSerializeLegendBox() ? bbz.LegendBox.Visible : false;
+			get { return bbz.ShouldSerializeLegendBox() ? bbz.LegendBox.Visible : false; }
 		}
 		
 		public override ILabelCollection GetZAxisLabels() {
@@ -1105,7 +1129,7 @@ namespace ChartFX.WinForms
 			if (LegendBoxVisible)
 				return null;
 			ILabelCollection r;
-			if (bbz.al())
+			if (bbz.HasGallery())
 				r = bbz.Series as ILabelCollection;
 			else
 				r = null;
@@ -1131,7 +1155,7 @@ namespace ChartFX.WinForms
 
 			if (bbz.ShouldSerializeLegendBox()) {
 				if (((ILegendItemCollection)bbz.AxisX).ShowInLegend)
-					bbz.a(RepaintFlags.LegendBox);
+					bbz.Repaint(RepaintFlags.LegendBox);
 			}
 		}
 	}

@@ -49,7 +49,7 @@ namespace ChartFX.WinForms
             // rect.
             iegx.DrawImage(_bitCache, new RectangleF(0, 0, 120, 80));
 
-            return AdornmentFlags.Point;
+            return AdornmentFlags.Paint;
         }
 
         protected override void OnAttached(DockableFrame frame)

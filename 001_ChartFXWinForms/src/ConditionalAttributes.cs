@@ -157,7 +157,7 @@ namespace ChartFX.WinForms
 
 			// With a Null persist style, a missing value leaves the current setting untouched
 			// instead of resetting it to its default.
-			bool failed = (reader.Style & PersistStyles.Null) != 0;
+			bool failed = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) != 0;
 			bool read = false;
 
 			if (manager.ShouldSerialize( reader, PropertyIndexes.SeriesKey ))
@@ -308,7 +308,7 @@ namespace ChartFX.WinForms
 				ResumeLayout();
 			}
 
-			base.Changed(RepaintFlags.Invalidate);
+			base.RequestRepaint(RepaintFlags.Invalidate);
 		}
 
 		#endregion ConditionalAttributes implementation

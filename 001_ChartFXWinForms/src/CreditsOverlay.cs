@@ -117,7 +117,7 @@ namespace ChartFX.WinForms
         public void Paint(IGraphicsEx graphics)
         {
             WatermarkRenderer.DrawWatermark(graphics, (Chart)_parent, 0.4f);
-            graphics.Smooth = SmoothFlags.Antialias | SmoothFlags.Textantialias | SmoothFlags.Highquality;
+            graphics.Smooth = SmoothFlags.Antialias | SmoothFlags.TextAntiAlias | SmoothFlags.Highquality;
 
             StringFormat sf = new StringFormat();
             sf.LineAlignment = StringAlignment.Center;

@@ -124,7 +124,7 @@ namespace ChartFX.WinForms
 
 		void IDisposable.Dispose()
 		{
-			BorderColors.SafeDispose(title);
+			BorderColors.DisposeObject(title);
 		}
 
 		#endregion
@@ -294,7 +294,7 @@ namespace ChartFX.WinForms
 				}
 
 				if (gx.m_measureOnly)
-					gx.m_gx.PaintRectangle(gx.m_hitTestPen, gx.m_hitTestBrush, rect);
+					gx.m_gx.PaintRectangle(gx.m_hitTestBrush, gx.m_hitTestPen, rect);
 
 				gx.m_gx.DrawImage(icon, location.X, location.Y);
 			}
@@ -367,7 +367,7 @@ namespace ChartFX.WinForms
 			// ShowText, ShowLine and OutsideText are already carried inside ExtraStyle. They are
 			// written separately only when the known-properties style flag is set. Load checks the
 			// same flag, so both sides must agree.
-			bool writeLine = ((IPersistBase)writer).Style.IsFlagSet(ChartFX.WinForms.Internal.SerializationStyles.WriteKnownProps);
+			bool writeLine = (((IPersistBase)writer).Style & SysaVo.WinForms.Internal.PersistableStyle.HumanReadable) != 0;
 
 			if (propertyManager.ShouldSerialize(writer, PropertyIndex.ValueIndex))
 			{
@@ -424,8 +424,8 @@ namespace ChartFX.WinForms
 
 			propertyManager.Load(reader);
 
-			bool writeLine = (reader.Style.IsFlagSet(ChartFX.WinForms.Internal.SerializationStyles.WriteKnownProps));
-			bool writeOrResolve = (reader.Style.IsFlagClear(ChartFX.WinForms.Internal.SerializationStyles.ResolveOnly));
+			bool writeLine = ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.HumanReadable) != 0);
+			bool writeOrResolve = ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0);
 			bool isSet = false;
 
 			if (propertyManager.ShouldSerialize(reader, PropertyIndex.ValueIndex))
@@ -514,7 +514,7 @@ namespace ChartFX.WinForms
 
 			// Title is only present in files from version 20 on. Older files keep the current
 			// title untouched.
-			if (((IPersistBase)reader).FileVersion >= 20)
+			if (((SerializerBase)reader).FileVersion >= 20)
 			{
 				isSet = false;
 				if (propertyManager.ShouldSerialize(reader, PropertyIndex.TitleIndex))
@@ -658,7 +658,7 @@ namespace ChartFX.WinForms
 			bool orientationMatch = axis.IsOrientationMatch(si);
 			HighlightState highlightState = HighlightState.Normal;
 
-			if (gx.HasHighlight())
+			if (gx.HasHighlight)
 				highlightState = gx.m_highlightManager.GetState(HighlightType.CustomGridLine, this);
 
 			int pos = -1;
@@ -831,7 +831,7 @@ namespace ChartFX.WinForms
 					valueIndex = this.Axis.IsY ? 0 : 5;
 			}
 
-			this.numericValue = calc.GetValue(valueIndex);
+			this.numericValue = calc.GetStatisticByIndex(valueIndex);
 			ReactToValueAndColorChange();
 		}
 		#endregion
@@ -1025,7 +1025,7 @@ namespace ChartFX.WinForms
 			curAttr.line.dashStyle = Style;
 			curAttr.typeProp |= GalleryProp.NeedPen | GalleryProp.Marker;
 
-			if (pm.m_modeHighlight != DrawingMode.Normal)
+			if (pm.m_modeHighlight != HighlightModes.None)
 			{
 				ConditionalHighlightAttributes attr = Highlight;
 				int seriesIndex;
@@ -1084,9 +1084,9 @@ namespace ChartFX.WinForms
 			return series.DataField;
 		}
 
-		Rectangle IChartCommandContext.GetBounds
+		Rectangle IChartCommandContext.GetBounds()
 		{
-			get { return bounds; }
+			return bounds;
 		}
 
 		bool IChartCommandContext.IsEnabled
@@ -1094,9 +1094,8 @@ namespace ChartFX.WinForms
 			get { return false; }
 		}
 
-		TrackMode IChartCommandContext.GetItemState
+		TrackMode IChartCommandContext.GetItemState()
 		{
-			get
 			{
 				if (this.Axis.IsY)
 					return TrackMode.Off;

@@ -57,13 +57,13 @@ namespace ChartFX.WinForms
 			{
 				SetContainer(owner);
 			}
-			protected override System.Windows.Forms.Control OwnerControl()
+			protected override System.Windows.Forms.Control BindingControl
 			{
-				return null;
+				get { return null; }
 			}
-			protected override string GetDataSourceKey()
+			protected override string DataMember
 			{
-				return String.Empty;
+				get { return String.Empty; }
 			}
 			/// <summary>
 			/// Data changes are forwarded to the container so the chart invalidates its data; with
@@ -167,11 +167,11 @@ namespace ChartFX.WinForms
 			{
 				// Turning a loaded view off restores the chart captured in ApplyConfiguration. The
 				// undo data is then cleared so a second unload cannot restore it again.
-				if (isLoaded && !value && undoRedo.Data != null)
+				if (isLoaded && !value && undoRedo != null && undoRedo.Before != null)
 				{
 					UndoRedo.RestoreState((Chart)ambient, undoRedo);
-					undoRedo.Data = null;
-					undoRedo.TemplateData = null;
+					undoRedo.Before = null;
+					undoRedo.After = null;
 				}
 				isLoaded = propertyManager.Set<bool>(value, PropertyIndexes.IsLoaded);
 			}
@@ -512,12 +512,12 @@ namespace ChartFX.WinForms
 
         private SysaVo.WinForms.Internal.PropertyManager.ContainerCollection ContainerManagers {
             get {
-                return new PropertyManager.ContainerCollection(4) {
-                    { transformer as IPropertyManagerContainer, PropertyIndexes.Transformer },
-                    { dataFields, PropertyIndexes.DataFields },
-                    { DrillDownView, PropertyIndexes.DrillDownView },
-                    { new PropertyManager.CollectionContainer<DataAnalysisViewParameter>(parameters), PropertyIndexes.Parameters }
-                };
+                PropertyManager.ContainerCollection containers = new PropertyManager.ContainerCollection(4);
+                containers.Add(transformer as IPropertyManagerContainer, PropertyIndexes.Transformer);
+                containers.Add(dataFields, PropertyIndexes.DataFields);
+                containers.Add(DrillDownView, PropertyIndexes.DrillDownView);
+                containers.Add(new PropertyManager.CollectionContainer<DataAnalysisViewParameter>(parameters), PropertyIndexes.Parameters);
+                return containers;
             }
         }
 		[CLSCompliant(false)]

@@ -88,7 +88,7 @@ namespace ChartFX.WinForms
 			ExtendedDataFieldChartSettings extSettings = datafield.GetChartExtendedSettings();
 			DataFieldUsage fieldUsage = extSettings.Usage;
             // Auto usage is resolved from the field type, with dates treated as labels.
-            if (fieldUsage == DataFieldUsage.Auto)
+            if (fieldUsage == DataFieldUsage.Default)
 				fieldUsage = DataFieldMappingCollection.FieldUsageFromType(datafield, DataSourceStyles.DatesAsLabels);
 
 			switch (fieldUsage)
@@ -97,7 +97,7 @@ namespace ChartFX.WinForms
 				{
 					string relatedFieldId = extSettings.RelatedFieldId;
 					// An X field with no matching related series applies to all series.
-					SeriesAttributes relatedSeries = chart.FindDataField(relatedFieldId);
+					SeriesAttributes relatedSeries = chart.FindSeriesByBinding(relatedFieldId);
 					if (relatedSeries != null)
 						relatedSeries.Bindings.X = datafield;
 					else
@@ -115,7 +115,7 @@ namespace ChartFX.WinForms
 			case DataFieldUsage.YValue:
 				// A field already bound to a series is skipped, so binding twice never adds a
 				// second series.
-				if (chart.FindDataField(datafield.ID) == null)
+				if (chart.FindSeriesByBinding(datafield.ID) == null)
 				{
 					// The new series goes at index equal to the old series count, e.g. 3 series
 					// gives index 3 and a count of 4; the loop adds attribute objects until that
@@ -131,7 +131,7 @@ namespace ChartFX.WinForms
 				break;
 			case DataFieldUsage.FromValue:
 				string relatedFieldId2 = extSettings.RelatedFieldId;
-				SeriesAttributes relatedSeries2 = chart.FindDataField(relatedFieldId2);
+				SeriesAttributes relatedSeries2 = chart.FindSeriesByBinding(relatedFieldId2);
 				// A start value with no matching related series is left unbound.
 				if (relatedSeries2 != null)
 					relatedSeries2.Bindings.YFrom = datafield;
@@ -147,7 +147,7 @@ namespace ChartFX.WinForms
 			// effect on the source's nested properties is kept.
 			try
 			{
-				((IPropertyManagerContainer)source).ResolveNestedProperties(new BinaryWriter(stream), 0, 0, false, out int bytes, out bool firstProp);
+				((IPropertyManagerContainer)source).ResolveNestedProperties(new BinaryWriter(stream), 0, 0, false, out bool bytes, out bool firstProp);
 			}
 			finally
 			{
@@ -198,6 +198,8 @@ namespace ChartFX.WinForms
 				exSettings = new ExtendedDataFieldChartSettings(dataField);
 				exDataFieldEx.SetDynamicProperty(ChartExtendedSettingsKey, exSettings);
 			}
+			else
+				exSettings.AttachOwner(dataField);
 			return exSettings;
 		}
 	}

@@ -278,12 +278,12 @@ namespace ChartFX.WinForms {
                 int firstColumn = 0;
                 found = reader.Read("FirstColumn", ref firstColumn);
                 if (found) {
-                    bodyTarget.auk = firstColumn;
+                    bodyTarget.First = firstColumn;
                 }
             }
             // A missing scroll position means starting again at column 0.
             if (resetMissing && !found) {
-                bodyTarget.auk = 0;
+                bodyTarget.First = 0;
             }
 
             found = false;
@@ -291,12 +291,12 @@ namespace ChartFX.WinForms {
                 int firstRow = 0;
                 found = reader.Read("FirstRow", ref firstRow);
                 if (found) {
-                    columnCursor.auk = firstRow;
+                    columnCursor.First = firstRow;
                 }
             }
             // A missing first row likewise starts again at row 0.
             if (resetMissing && !found) {
-                columnCursor.auk = 0;
+                columnCursor.First = 0;
             }
 
             found = false;

@@ -162,7 +162,7 @@ namespace ChartFX.WinForms {
 			showHeader = true;
 			interlaced = Interlaced.None;
 			// -1 marks no cell targeted yet. The scroll arithmetic treats -1 as unset.
-			bodyTarget.aul = columnCursor.aul = -1;
+			bodyTarget.VisibleCount = columnCursor.VisibleCount = -1;
 			xValuesAsHeaders = true;
 			bodyTarget.i = columnCursor.i = -1;
 			maxSizePercent = 25;
@@ -183,7 +183,7 @@ namespace ChartFX.WinForms {
 		protected override void Dispose(bool disposing) {
 			// Base disposal runs first. The font and data source are released afterwards.
 			base.Dispose(disposing);
-			BorderColors.a(ref dataFont, true);
+			BorderColors.DisposeFont(ref dataFont, true);
 			dataSource = null;
 		}
 
@@ -215,16 +215,16 @@ namespace ChartFX.WinForms {
 			if (highlightAttributes == null)
 				highlightAttributes = new HighlightDataGridAttributes(listener);
 			else
-				((HighlightLegendAttributes)highlightAttributes).Target = listener;
+				highlightAttributes.Target = listener;
 			AmbientUtils.SetAmbient(highlightAttributes, ambient);
 			highlightAttributes.Control = ClientControl;
 		}
 
 		void IScrollBarContainer.UpdateScrollPosition(EmbeddedScrollBar bar) {
 			if (bar.Horizontal)
-				bodyTarget.auk = (int)Math.Floor(bar.Position / bodyTarget.b() + 0.5);
+				bodyTarget.First = (int)Math.Floor(bar.Position / bodyTarget.b() + 0.5);
 			else
-				columnCursor.auk = (int)Math.Floor(bar.Position / columnCursor.b() + 0.5);
+				columnCursor.First = (int)Math.Floor(bar.Position / columnCursor.b() + 0.5);
 			RepaintGrid();
 		}
 
@@ -276,7 +276,7 @@ namespace ChartFX.WinForms {
 			HighlightModes mode = e.Mode;
 			// Global changes only update the attributes and never scroll the grid.
 			if ((mode & HighlightModes.GlobalChange) != 0) {
-				((HighlightLegendAttributes)highlightAttributes).a(mode);
+				highlightAttributes.InvalidateHighlight(mode);
 				return;
 			}
 
@@ -309,19 +309,19 @@ namespace ChartFX.WinForms {
 				if (info.Series != -1 || info.Point != -1) {
 					int columnOffset = 0;
 					if (column != 0)
-						columnOffset = ComputeCellOffset(bodyTarget.auk, bodyTarget.aul, bodyTarget.auj, column);
+						columnOffset = ComputeCellOffset(bodyTarget.First, bodyTarget.VisibleCount, bodyTarget.TotalCount, column);
 
 					int rowOffset = 0;
 					// Row 0 is the header when it is shown, so it needs no vertical scroll.
 					// Without the header, row 0 is data.
 					if (row != 0 || !showHeader)
-						rowOffset = ComputeCellOffset(columnCursor.auk, columnCursor.aul, columnCursor.auj, row);
+						rowOffset = ComputeCellOffset(columnCursor.First, columnCursor.VisibleCount, columnCursor.TotalCount, row);
 
 					// The scroll is applied to both axes together, and the grid is repainted once.
 					if (columnOffset != 0 || rowOffset != 0) {
-						bodyTarget.auk += columnOffset;
+						bodyTarget.First += columnOffset;
 						bodyTarget.c();
-						columnCursor.auk += rowOffset;
+						columnCursor.First += rowOffset;
 						columnCursor.c();
 						RepaintGrid();
 						return;
@@ -365,36 +365,36 @@ namespace ChartFX.WinForms {
 		private Rectangle GetCellRectangle(int row, int column) {
 			Rectangle rectangle = dataBounds;
 			if (column == 0) {
-				rectangle.Width = columnCursor.d - 1;
+				rectangle.Width = columnCursor.Size - 1;
 			}
 			else {
-				rectangle.X += columnCursor.d + (column - 1 - bodyTarget.auk) * cellWidth + 1;
+				rectangle.X += columnCursor.Size + (column - 1 - bodyTarget.First) * cellWidth + 1;
 				rectangle.Width = cellWidth - 1;
 			}
 
 			if (row != 0)
-				rectangle.Y += (row - columnCursor.auk) * rowHeight + 1;
+				rectangle.Y += (row - columnCursor.First) * rowHeight + 1;
 
 			rectangle.Height = rowHeight - 1;
 			// Shifts the cell right in proportion to its scrolled column index, spreading
 			// barSpacing across the visible columns.
-			rectangle.Offset(barSpacing * (column - bodyTarget.auk) / bodyTarget.aul, 0);
+			rectangle.Offset(barSpacing * (column - bodyTarget.First) / bodyTarget.VisibleCount, 0);
 			return rectangle;
 		}
 
 		private bool HitTestCell(Point point, out int row, out int column) {
 			point.X -= dataBounds.X;
 			point.Y -= dataBounds.Y;
-			// Column 0 is the label column of width columnCursor.d. Data columns are 1-based from
+			// Column 0 is the label column of width columnCursor.Size. Data columns are 1-based from
 			// there, so cellWidth must be non-zero.
-			column = point.X < columnCursor.d ? 0 : (point.X - columnCursor.d) / cellWidth + 1;
+			column = point.X < columnCursor.Size ? 0 : (point.X - columnCursor.Size) / cellWidth + 1;
 			row = point.Y / rowHeight;
 
-			if (columnCursor.auj == 0 || bodyTarget.auj == 0)
+			if (columnCursor.TotalCount == 0 || bodyTarget.TotalCount == 0)
 				return false;
 
-			int rowCount = showHeader ? columnCursor.aul + 1 : columnCursor.aul;
-			if (column > bodyTarget.aul || row >= rowCount) {
+			int rowCount = showHeader ? columnCursor.VisibleCount + 1 : columnCursor.VisibleCount;
+			if (column > bodyTarget.VisibleCount || row >= rowCount) {
 				// The top-left corner (0,0) with the header shown is not rejected here, but the
 				// final check still returns false for it.
 				if (column + row > 0 || !showHeader) {
@@ -406,9 +406,9 @@ namespace ChartFX.WinForms {
 			// Header row 0 and label column 0 stay fixed, and only body cells are shifted by the
 			// current scroll.
 			if (!showHeader || row > 0)
-				row += columnCursor.auk;
+				row += columnCursor.First;
 			if (column > 0)
-				column += bodyTarget.auk;
+				column += bodyTarget.First;
 
 			// False only for the header corner cell, which maps to no series or point.
 			return row != 0 || column != 0 || !showHeader;

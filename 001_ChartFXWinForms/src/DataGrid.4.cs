@@ -25,7 +25,7 @@ namespace ChartFX.WinForms
 				int total = seriesCount;
 				for (int index = 0; index < total; index++)
 				{
-					if (!this.a(index))
+					if (!this.IsVisible(index))
 					{
 						seriesCount--;
 					}
@@ -37,7 +37,7 @@ namespace ChartFX.WinForms
 			}
 			if (isHighlighted)
 			{
-				BorderColors.a(ref pointCount, ref seriesCount);
+				BorderColors.Swap(ref pointCount, ref seriesCount);
 			}
 			rowCount = pointCount + 1;
 			columnCount = showHeader ? seriesCount + 1 : seriesCount;
@@ -54,7 +54,7 @@ namespace ChartFX.WinForms
 			pointIndex = GetWrappedIndex(row - 1, false);
 			if (isHighlighted)
 			{
-				BorderColors.a(ref pointIndex, ref seriesIndex);
+				BorderColors.Swap(ref pointIndex, ref seriesIndex);
 			}
 			// In horizontal mode each series spans two columns, so the index is halved: column
 			// index 5 gives series 2.
@@ -92,7 +92,7 @@ namespace ChartFX.WinForms
 				}
 				else
 				{
-					text = axis.GetEffectiveFormat().a(value / axis.FindScaleByValue(value).ScaleUnit);
+					text = axis.GetEffectiveFormat().FormatNumber(value / axis.FindScaleByValue(value).ScaleUnit);
 				}
 			}
 			// A hidden value or a missing label opens the editor with empty text and not null,
@@ -141,7 +141,7 @@ namespace ChartFX.WinForms
 					e.Handled = true;
 					if (columnCursor.i != -1)
 					{
-						((HighlightLegendAttributes)highlightAttributes).a(-1);
+						highlightAttributes.Lock(-1);
 					}
 					// Escape clears both cursors before focus leaves. The lost-focus handler then
 					// finds no cell and commits nothing, so the edit is dropped.
@@ -215,7 +215,7 @@ namespace ChartFX.WinForms
 					// is auj - 1, which takes row 1 to auj.
 					if (row == 1)
 					{
-						rowStep = bodyTarget.auj - 1;
+						rowStep = bodyTarget.TotalCount - 1;
 						columnStep = -1;
 					}
 					break;
@@ -231,9 +231,9 @@ namespace ChartFX.WinForms
 						rowStep = 1;
 						// At the last row, Right wraps to row 1 of the next column, the mirror of
 						// the Left wrap.
-						if (row == bodyTarget.auj)
+						if (row == bodyTarget.TotalCount)
 						{
-							rowStep = -(bodyTarget.auj - 1);
+							rowStep = -(bodyTarget.TotalCount - 1);
 							columnStep = 1;
 						}
 					}
@@ -260,7 +260,7 @@ namespace ChartFX.WinForms
 			{
 				return true;
 			}
-			if (column > columnCursor.auj)
+			if (column > columnCursor.TotalCount)
 			{
 				return true;
 			}
@@ -268,7 +268,7 @@ namespace ChartFX.WinForms
 			{
 				return true;
 			}
-			if (row > bodyTarget.auj)
+			if (row > bodyTarget.TotalCount)
 			{
 				return true;
 			}
@@ -280,19 +280,19 @@ namespace ChartFX.WinForms
 			// The scroll offset changes only when the new cell falls outside the visible window
 			// (auk, auk + aul]. It is then clamped to 0..auj - aul, so it can never scroll past
 			// either end.
-			if (columnStep != 0 && (column <= columnCursor.auk || column > columnCursor.auk + columnCursor.aul))
+			if (columnStep != 0 && (column <= columnCursor.First || column > columnCursor.First + columnCursor.VisibleCount))
 			{
-				columnCursor.auk = columnCursor.auk + columnStep;
-				columnCursor.auk = Math.Max(columnCursor.auk, 0);
-				columnCursor.auk = Math.Min(columnCursor.auk, columnCursor.auj - columnCursor.aul);
+				columnCursor.First = columnCursor.First + columnStep;
+				columnCursor.First = Math.Max(columnCursor.First, 0);
+				columnCursor.First = Math.Min(columnCursor.First, columnCursor.TotalCount - columnCursor.VisibleCount);
 				columnCursor.c();
 				this.RepaintGrid();
 			}
-			if (rowStep != 0 && (row <= bodyTarget.auk || row > bodyTarget.auk + bodyTarget.aul))
+			if (rowStep != 0 && (row <= bodyTarget.First || row > bodyTarget.First + bodyTarget.VisibleCount))
 			{
-				bodyTarget.auk = bodyTarget.auk + rowStep;
-				bodyTarget.auk = Math.Max(bodyTarget.auk, 0);
-				bodyTarget.auk = Math.Min(bodyTarget.auk, bodyTarget.auj - bodyTarget.aul);
+				bodyTarget.First = bodyTarget.First + rowStep;
+				bodyTarget.First = Math.Max(bodyTarget.First, 0);
+				bodyTarget.First = Math.Min(bodyTarget.First, bodyTarget.TotalCount - bodyTarget.VisibleCount);
 				bodyTarget.c();
 				this.RepaintGrid();
 			}
@@ -307,11 +307,11 @@ namespace ChartFX.WinForms
 
 		private void PositionEditor(TextBox editor)
 		{
-			if (columnCursor.i < 0 || columnCursor.i > columnCursor.auj)
+			if (columnCursor.i < 0 || columnCursor.i > columnCursor.TotalCount)
 			{
 				return;
 			}
-			if (bodyTarget.i < 0 || bodyTarget.i > bodyTarget.auj)
+			if (bodyTarget.i < 0 || bodyTarget.i > bodyTarget.TotalCount)
 			{
 				return;
 			}
@@ -332,7 +332,7 @@ namespace ChartFX.WinForms
 			highlightAttributes.HighlightManager.Ignore(this);
 			if (columnCursor.i != -1)
 			{
-				((HighlightLegendAttributes)highlightAttributes).a(-1);
+				highlightAttributes.Lock(-1);
 			}
 			bodyTarget.i = columnCursor.i = -1;
 			// The unhooking and the removal each have their own guard, so a SecurityException in
@@ -384,7 +384,7 @@ namespace ChartFX.WinForms
 			{
 				return false;
 			}
-			((HighlightLegendAttributes)highlightAttributes).a(1);
+			highlightAttributes.Lock(1);
 			// Each edit makes a new borderless text box placed over the cell. Its background is
 			// the light border tone of the cell colour, but only when that tone is fully opaque.
 			TextBox editor = new TextBox();

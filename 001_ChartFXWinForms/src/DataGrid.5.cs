@@ -75,7 +75,7 @@ namespace ChartFX.WinForms
             {
                 // Highlight tracking runs only while columnCursor.i is -1.
                 if (columnCursor.i == -1) {
-                    highlightAttributes.a(mouseArgs, (IHighlightSource)this);
+                    highlightAttributes.OnMouseMove(mouseArgs, (IHighlightSource)this);
                 }
             }
         }
@@ -91,7 +91,7 @@ namespace ChartFX.WinForms
                     ((IDisplayAmbient)ambient).Repaint(dataBounds);
                 }
                 if (columnCursor.i == -1) {
-                    highlightAttributes.b(mouseArgs, (IHighlightSource)this);
+                    highlightAttributes.OnMouseUp(mouseArgs, (IHighlightSource)this);
                 }
             }
         }
@@ -103,7 +103,7 @@ namespace ChartFX.WinForms
             if (scrollBar == null)
             {
                 if (columnCursor.i == -1) {
-                    ((HighlightLegendAttributes)highlightAttributes).a((IHighlightSource)this);
+                    highlightAttributes.UpdateHighlightFigure((IHighlightSource)this);
                 }
             }
         }
@@ -111,7 +111,7 @@ namespace ChartFX.WinForms
         protected override void OnMouseEnter()
         {
             if (columnCursor.i == -1) {
-                highlightAttributes.b((IHighlightSource)this);
+                highlightAttributes.SetHighlightFigure((IHighlightSource)this);
             }
         }
 
@@ -128,19 +128,19 @@ namespace ChartFX.WinForms
         protected override int OnBarEvent(BarEvent barEvent, object param)
         {
             switch (barEvent) {
-                case BarEvent.Init:
+                case ChartFX.WinForms.Internal.BarEvent.Init:
                     ApplyLayout();
                     break;
-                case BarEvent.ChangeClient:
+                case ChartFX.WinForms.Internal.BarEvent.ChangeClient:
                     // Only a true param marks the layout as out of date.
                     if ((bool)param)
                         layoutDirty = true;
                     break;
-                case BarEvent.PrepareGraphics:
+                case ChartFX.WinForms.Internal.BarEvent.PrepareGraphics:
                     if (ambient != null)
                         ambient.PrepareGraphics(param as IGraphicsEx);
                     break;
-                case BarEvent.BestSize: {
+                case ChartFX.WinForms.Internal.BarEvent.BestSize: {
                     BarBestSize bestSize = (BarBestSize)param;
                     bool horizontal = AdornmentUtils.IsHorizontal(bestSize.nDockPos);
                     bool vertical = AdornmentUtils.IsVertical(bestSize.nDockPos);
@@ -178,15 +178,15 @@ namespace ChartFX.WinForms
                     // must lay out again before the next paint.
                     layoutDirty = true;
                 } break;
-                case BarEvent.SizeChanged:
+                case ChartFX.WinForms.Internal.BarEvent.SizeChanged:
                     layoutDirty = true;
                     // A zero param records the new size without repainting.
                     if ((int)param != 0)
                         RepaintGrid();
                     break;
-                case BarEvent.VisibleChanged:
+                case ChartFX.WinForms.Internal.BarEvent.VisibleChanged:
                     if (highlightAttributes != null)
-                        ((HighlightLegendAttributes)highlightAttributes).a((bool)param);
+                        highlightAttributes.SetVisible((bool)param);
                     Repaint2(RepaintFlags.CommandsOther);
                     break;
                 default:
@@ -234,12 +234,12 @@ namespace ChartFX.WinForms
 
         Size CalculateSize()
         {
-            // Width is the fixed part in columnCursor.d plus one cellWidth2 per bodyTarget.aul
+            // Width is the fixed part in columnCursor.Size plus one cellWidth2 per bodyTarget.VisibleCount
             // column and 1 for the closing grid line, e.g. 40 + 30*3 + 1 = 131.
-            int width = columnCursor.d + cellWidth2 * bodyTarget.aul + 1;
+            int width = columnCursor.Size + cellWidth2 * bodyTarget.VisibleCount + 1;
             // A shown header takes one extra row, so 4 rows of height 18 give 90 with the header
             // and 72 without it; 1 is added below for the closing line.
-            int height = (showHeader) ? (rowHeight * (columnCursor.aul + 1)) : (rowHeight * columnCursor.aul);
+            int height = (showHeader) ? (rowHeight * (columnCursor.VisibleCount + 1)) : (rowHeight * columnCursor.VisibleCount);
             return new Size(width, height + 1);
         }
 
@@ -432,9 +432,9 @@ namespace ChartFX.WinForms
                 br.Dispose();
             }
             br = new SolidBrush(BackColorData);
-            // The data fill is widened by columnCursor.d so that it also covers the fixed leading
+            // The data fill is widened by columnCursor.Size so that it also covers the fixed leading
             // part.
-            paintLgd.m_gx.PaintRectangle(br, null, dataBounds.X, bodyBounds.Y, bodyBounds.Width + columnCursor.d, bodyBounds.Height);
+            paintLgd.m_gx.PaintRectangle(br, null, dataBounds.X, bodyBounds.Y, bodyBounds.Width + columnCursor.Size, bodyBounds.Height);
             br.Dispose();
         }
 

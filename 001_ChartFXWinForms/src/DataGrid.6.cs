@@ -278,7 +278,7 @@ namespace ChartFX.WinForms
                         // In horizontal mode two data rows share one series, so rowIndex / 2 is
                         // the series index and hidden series are skipped two rows at a time.
                         int rowStep = this.isHorizontal ? 2 : 1;
-                        while (!this.IsIndexVisible(rowIndex / rowStep))
+                        while (!this.IsVisible(rowIndex / rowStep))
                         {
                             rowIndex += rowStep;
                         }
@@ -300,7 +300,7 @@ namespace ChartFX.WinForms
                             if (this.isHighlighted && this.HasHiddenSeries)
                             {
                                 int columnStep = this.isHorizontal ? 2 : 1;
-                                while (!this.IsIndexVisible(columnIndex / columnStep))
+                                while (!this.IsVisible(columnIndex / columnStep))
                                 {
                                     columnIndex += columnStep;
                                 }

@@ -77,7 +77,7 @@ sealed public partial class DataGrid : DockableBar,
 
 	private bool CanAdvanceHorizontal()
 	{
-		if( bodyTarget.aul >= bodyTarget.auj )
+		if( bodyTarget.VisibleCount >= bodyTarget.TotalCount )
 		{
 			return false;
 		}
@@ -90,7 +90,7 @@ sealed public partial class DataGrid : DockableBar,
 
 	private bool CanAdvanceVertical()
 	{
-		if( columnCursor.aul >= columnCursor.auj )
+		if( columnCursor.VisibleCount >= columnCursor.TotalCount )
 		{
 			return false;
 		}
@@ -105,6 +105,7 @@ sealed public partial class DataGrid : DockableBar,
 	{
 		Rectangle dest = new Rectangle( bodyBounds.X, bodyBounds.Bottom,
 			bodyBounds.Width, 8 );
+			bodyTarget.EnsureScrollBar( this, true );
 			bodyTarget.h.Paint( gx, BackColorData,
 				HorizontalGridColor, ref dest );
 	}
@@ -113,6 +114,7 @@ sealed public partial class DataGrid : DockableBar,
 	{
 		Rectangle dest = new Rectangle( bodyBounds.Right, bodyBounds.Y,
 			8, bodyBounds.Height );
+			columnCursor.EnsureScrollBar( this, false );
 			columnCursor.h.Paint( gx, BackColorData,
 					VerticalGridColor, ref dest );
 	}
@@ -264,7 +266,7 @@ sealed public partial class DataGrid : DockableBar,
 		yIndex2Output = yIndex;
 		if( isHighlighted )
 		{
-			ChartFX.WinForms.BorderColors.a( ref index2Output, ref yIndex2Output );
+			ChartFX.WinForms.BorderColors.Swap( ref index2Output, ref yIndex2Output );
 		}
 
 		if( isHorizontal )
@@ -320,18 +322,18 @@ sealed public partial class DataGrid : DockableBar,
 
 		int seriesCount = this.showHiddenSeries ? dataSource.Series : scale.m_visibleSeriesCount;
 		int count = dataSource.Points;
-		columnCursor.auj = seriesCount;
+		columnCursor.TotalCount = seriesCount;
 		if( isHorizontal )
 		{
-			columnCursor.auj <<= 1;
+			columnCursor.TotalCount <<= 1;
 		}
-		bodyTarget.auj = count;
+		bodyTarget.TotalCount = count;
 
 		MeasureColumns( gx, font, scale, seriesCount );
 		columnCursor.e = GetHeadersGallery( true );
-		columnCursor.f = columnCursor.e.GetItems( false, false, this.showHiddenSeries || isHighlighted );
+		columnCursor.Items = columnCursor.e.GetItems( false, false, this.showHiddenSeries || isHighlighted );
 		bodyTarget.e = GetHeadersGallery( false );
-		bodyTarget.f = bodyTarget.e.GetItems( false, false, this.showHiddenSeries || !isHighlighted );
+		bodyTarget.Items = bodyTarget.e.GetItems( false, false, this.showHiddenSeries || !isHighlighted );
 
 		if( isHighlighted )
 		{
@@ -418,9 +420,9 @@ sealed public partial class DataGrid : DockableBar,
 		int maxWidth = sizeAveInteger.Width;
 		sizeAveInteger = columnCursor.e.GetTextExtent
 			( gx, fontHeaders, out refine, out sizeAveDecimal );
-		columnCursor.d = sizeAveInteger.Width;
+		columnCursor.Size = sizeAveInteger.Width;
 		maxWidth += bodyTarget.g + rowOffset * 4;
-		columnCursor.d += columnCursor.g + rowOffset * 4;
+		columnCursor.Size += columnCursor.g + rowOffset * 4;
 
 		if( showHeader )
 		{
@@ -443,7 +445,7 @@ sealed public partial class DataGrid : DockableBar,
 		else
 		{
 			isSeriesTrimmed = !isHighlighted && !scale.m_horizontalChart
-				&& columnCursor.d <= scale.m_plotAreaBounds.Left - scale.m_chartAreaBounds.Left;
+				&& columnCursor.Size <= scale.m_plotAreaBounds.Left - scale.m_chartAreaBounds.Left;
 		}
 
 		if( !isSeriesTrimmed )
@@ -460,7 +462,7 @@ sealed public partial class DataGrid : DockableBar,
 		}
 
 		barSpacing = remainder;
-		columnCursor.d = scale.m_plotAreaBounds.Left - scale.m_chartAreaBounds.Left + 1;
+		columnCursor.Size = scale.m_plotAreaBounds.Left - scale.m_chartAreaBounds.Left + 1;
 		cellWidth = size;
 	}
 }

@@ -32,7 +32,7 @@ namespace ChartFX.WinForms
             private Font baseFont;
             private Color dimColor;
             private DataGrid owner;
-            private bool monochrome;
+            internal bool monochrome;
             private int logicalOffsetX;
             private int logicalOffsetY;
             private CellStyle highlightObject;
@@ -95,6 +95,20 @@ namespace ChartFX.WinForms
                         secondaryDrawText.Dispose();
                     secondaryDrawText = null;
                 }
+            }
+
+            /// <summary>
+            /// Starts a group of cells (row headers, column headers or data): what their highlight
+            /// state is asked for, and the text colour of normal and alternate (banded) cells.
+            /// </summary>
+            internal void BeginSection(HighlightType type, Color textColor, Color alternateColor, StringAlignment alignment)
+            {
+                DeactivateTextObjects();
+                highlightType = type;
+                if (monochrome)
+                    textColor = alternateColor = Color.Black;
+                primaryDrawText = new DrawText(textColor, alignment, StringAlignment.Center, DrawTextStyles.SingleLine);
+                secondaryDrawText = new DrawText(alternateColor.IsEmpty ? textColor : alternateColor, alignment, StringAlignment.Center, DrawTextStyles.SingleLine);
             }
 
             public void Dispose2()

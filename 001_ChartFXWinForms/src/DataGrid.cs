@@ -7,14 +7,14 @@ using System.Windows.Forms;
 using ChartFX.WinForms.Internal;
 using ChartFX.WinForms.Internal.Highlight;
 using SysaVo.WinForms.Internal;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace ChartFX.WinForms
 {
 	/// <summary>
 	/// A DataGrid object.
 	/// </summary>
-	[ToolboxItem(false), TypeConverter(typeof(ExpandableObjectConverter))]
-	public sealed partial class DataGrid : DockableBar, IPropertyManagerContainer, IRequiresAmbient, IHitTestElement, IScrollBarContainer, DataGrid.IDataGridHost, IHighlightSource, DataGrid.IDataGridLayout, IDockableBarMouse, IHitTest
+	public sealed partial class DataGrid : DockableBar, IPropertyManagerContainer, IRequiresAmbient, IHitTestElement, IScrollBarContainer, IHighlightSource, IDockableBarMouse, IHitTest
 	{
 		//*****************************************************************************
 		//	public interface
@@ -133,8 +133,8 @@ namespace ChartFX.WinForms
 			if (propertyManager.ShouldSerialize(writer, 19))
 				writer.WriteObject("Highlight", highlightAttributes, typeof(HighlightDataGridAttributes));
 			// These two scroll positions are written on every save, with no ShouldSerialize check.
-			writer.Write("FirstColumn", bodyTarget.absolute);
-			writer.Write("FirstRow", columnCursor.absolute);
+			writer.Write("FirstColumn", bodyTarget.First);
+			writer.Write("FirstRow", columnCursor.First);
 			if (propertyManager.ShouldSerialize(writer, 22))
 				writer.Write("HideXValues", hideXValues);
 		}

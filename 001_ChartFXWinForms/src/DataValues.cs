@@ -170,7 +170,7 @@ namespace ChartFX.WinForms
 
 			propertyManager.Save(writer);
 
-			gallery = (writer.Style & PersistStyle.Gallery) != 0;
+			gallery = (writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0;
 
 			if (!gallery)
 				writer.WriteEnum("Flags", (ulong)(int)flags, typeof(PaintFlags));
@@ -209,10 +209,10 @@ namespace ChartFX.WinForms
 
 			propertyManager.Load(reader);
 
-			gallery = (reader.Style & PersistStyle.Gallery) != 0;
+			gallery = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0;
 			// Outside layout style, any property not found in the stream is reset to its default,
 			// so a load replaces the state completely.
-			resetMissing = (reader.Style & PersistStyle.Layout) == 0;
+			resetMissing = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 
 			if (!gallery)
 			{
@@ -466,12 +466,13 @@ namespace ChartFX.WinForms
 				// by an "X" column when X is exported.
 				for (int i = 0; i < seriesCount; i++)
 				{
+					string seriesName = GetExportSeriesName(seriesLegend, i);
 					if (exportX)
 					{
-						writer.Write(seriesLegend[i] + " X");
+						writer.Write(seriesName + " X");
 						writer.Write('\t');
 					}
-					writer.Write(seriesLegend[i]);
+					writer.Write(seriesName);
 					if (i + 1 < seriesCount)
 						writer.Write('\t');
 				}
@@ -513,6 +514,20 @@ namespace ChartFX.WinForms
 
 			// Flushed but not closed, so the caller keeps ownership of the stream.
 			writer.Flush();
+		}
+
+		/// <summary>
+		/// The header name of a series: its text, or the legend's "Series n" when it has none (an
+		/// empty name would make the header row read back as a label column).
+		/// </summary>
+		private string GetExportSeriesName(ILabelCollection seriesLegend, int index)
+		{
+			string name = seriesLegend[index];
+			if (!string.IsNullOrEmpty(name))
+				return name;
+			IStringAmbient strings = ambient as IStringAmbient;
+			string mask = strings != null ? strings.GetStringFromTable("LegMask.Series") : null;
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, mask ?? "Series {0}", index + 1);
 		}
 
 		private void GrowAllocation(int newSeries, int newPoints)
@@ -830,6 +845,9 @@ namespace ChartFX.WinForms
 				return;
 
 			flags |= PaintFlags.Flag7;
+			// The commit that recalculates the scale runs with the next layout, so one is asked
+			// for (the chart lays out again before it next paints or measures).
+			this.Repaint3(RepaintFlags.RecalcLayout);
 		}
 
 		int IData.RealTimeDataOffset
@@ -1153,7 +1171,7 @@ namespace ChartFX.WinForms
 
 			// Without scale data for X, the step is kept as the axis minimum step so labels cannot
 			// be spaced closer than one compacted point; UndoCompact resets it to 0.
-			if (hasX && !calculator.IsDataAvailable())
+			if (hasX && !calculator.IsDataAvailable)
 				axisX.Scale.MinStep = (double)step;
 
 			CompactFormulaHandler xFormula = sourceData.X.CompactFormula;

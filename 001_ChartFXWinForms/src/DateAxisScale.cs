@@ -66,10 +66,10 @@ namespace ChartFX.WinForms
 		}
 		public void ExpandRange(double lowerBound, ref double minDivision, ref double maxDivision)
 		{
-			AxisFormat format = this.OwnerAxis().LabelsFormat.Format;
+			AxisFormat format = this.OwnerAxis.LabelsFormat.Format;
 			// When data is available the incoming division is in minutes for time format and days
 			// otherwise, so it is scaled to milliseconds first.
-			if (this.IsDataAvailable())
+			if (this.IsDataAvailable)
 			{
 				if (format == AxisFormat.Time)
 				{
@@ -104,17 +104,17 @@ namespace ChartFX.WinForms
 			this.m_months = false;
 			// -1 makes the first month label always carry the year marker.
 			this.m_lastYear = -1;
-			if (this.BaseOffset() >= 31536000000.0)
+			if (this.BaseOffset >= 31536000000.0)
 			{
 				this.m_years = true;
-				centered = this.BaseOffset() < 63072000000.0;
+				centered = this.BaseOffset < 63072000000.0;
 			}
 			else
 			{
 				// A step counts as months only when it is an exact multiple of the 30-day month,
 				// e.g. 7776000000 is 3 months and so quarters.
-				int months = (int)(this.BaseOffset() / 2592000000.0);
-				if (months * 2592000000.0 == this.BaseOffset())
+				int months = (int)(this.BaseOffset / 2592000000.0);
+				if (months * 2592000000.0 == this.BaseOffset)
 				{
 					this.m_months = true;
 					if (months == 3)
@@ -129,13 +129,13 @@ namespace ChartFX.WinForms
 				}
 				else
 				{
-					if (this.BaseOffset() == 1296000000.0)
+					if (this.BaseOffset == 1296000000.0)
 					{
 						this.m_halfMonths = true;
 					}
 					else
 					{
-						if (this.BaseOffset() == 604800000.0)
+						if (this.BaseOffset == 604800000.0)
 						{
 							this.m_weeks = true;
 						}
@@ -146,18 +146,18 @@ namespace ChartFX.WinForms
 			this.m_format = null;
 			// Without AutoFirstLabel the start is left at zero, the mode flags stay set and the
 			// formats stay null.
-			if ((this.OwnerAxis().Style & AxisStyles.AutoFirstLabel) == 0)
+			if ((this.OwnerAxis.Style & AxisStyles.AutoFirstLabel) == 0)
 			{
 				return 0.0;
 			}
-			if ((this.OwnerAxis().Style & AxisStyles.AutoCenter) != 0 && centered)
+			if ((this.OwnerAxis.Style & AxisStyles.AutoCenter) != 0 && centered)
 			{
 				isSpecialMinimum = true;
 			}
 			this.m_alignToMonthEnd = true;
 			if (isSpecialMinimum)
 			{
-				this.m_format = this.OwnerAxis().LabelsFormat.CustomFormat;
+				this.m_format = this.OwnerAxis.LabelsFormat.CustomFormat;
 				this.m_yearFormat = null;
 				if (!string.IsNullOrEmpty(this.m_format))
 				{
@@ -203,7 +203,7 @@ namespace ChartFX.WinForms
 						}
 						else
 						{
-							this.m_format = (this.OwnerAxis().LabelsFormat.Format != AxisFormat.LongDate) ? DateAxisScale.ShortMonthFormat : DateAxisScale.LongMonthFormat;
+							this.m_format = (this.OwnerAxis.LabelsFormat.Format != AxisFormat.LongDate) ? DateAxisScale.ShortMonthFormat : DateAxisScale.LongMonthFormat;
 						}
 					}
 					else
@@ -221,7 +221,7 @@ namespace ChartFX.WinForms
 			}
 			// A label index is computed only when the caller asked for one and no data is
 			// attached.
-			bool computeIndex = labelValue != -1.0 && !this.IsDataAvailable();
+			bool computeIndex = labelValue != -1.0 && !this.IsDataAvailable;
 			DateTime dateTime = DataUnit.DoubleToDate(position);
 			DateTime date = computeIndex ? DataUnit.DoubleToDate(scale.MinValue) : DateTime.MinValue;
 			if (this.m_months)
@@ -298,10 +298,10 @@ namespace ChartFX.WinForms
 						{
 							// Finer steps round up to the next multiple of the step measured from
 							// zero.
-							dateTime = DataUnit.DoubleToDate(Math.Ceiling(position / this.BaseOffset()) * this.BaseOffset());
+							dateTime = DataUnit.DoubleToDate(Math.Ceiling(position / this.BaseOffset) * this.BaseOffset);
 							if (computeIndex)
 							{
-								labelValue = (DataUnit.DateToDouble(dateTime) - scale.MinValue) / this.BaseOffset();
+								labelValue = (DataUnit.DateToDouble(dateTime) - scale.MinValue) / this.BaseOffset;
 							}
 						}
 					}
@@ -312,12 +312,12 @@ namespace ChartFX.WinForms
 		public double ComputeTicks(double position, double direction, out bool isDone, out bool applyFilter, ref double labelValue)
 		{
 			applyFilter = true;
-			isDone = this.IsDataAvailable();
+			isDone = this.IsDataAvailable;
 			// When the position has reached the direction limit, a step of 1 is returned and only
 			// the label value is refreshed.
 			if (position >= direction)
 			{
-				if (this.IsDataAvailable())
+				if (this.IsDataAvailable)
 				{
 					labelValue = this.ResolveOffset(position);
 				}
@@ -335,7 +335,7 @@ namespace ChartFX.WinForms
 			{
 				// Calendar months are added instead of fixed 30-day blocks so ticks follow real
 				// month lengths.
-				dateTime = dateTime.AddMonths((int)(this.BaseOffset() / 2592000000.0));
+				dateTime = dateTime.AddMonths((int)(this.BaseOffset / 2592000000.0));
 				if (this.m_alignToMonthEnd)
 				{
 					// AddMonths clamps to a shorter month's end (Jan 31 plus one month gives Feb
@@ -351,13 +351,13 @@ namespace ChartFX.WinForms
 			{
 				if (this.m_years)
 				{
-					dateTime = dateTime.AddYears((int)(this.BaseOffset() / 31536000000.0));
+					dateTime = dateTime.AddYears((int)(this.BaseOffset / 31536000000.0));
 				}
 				else
 				{
 					if (!this.m_halfMonths)
 					{
-						return position + this.BaseOffset();
+						return position + this.BaseOffset;
 					}
 					// Half-month ticks alternate between the 15th and the last day of each month.
 					int daysInMonth = DateTime.DaysInMonth(dateTime.Year, dateTime.Month);

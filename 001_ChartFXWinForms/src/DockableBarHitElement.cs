@@ -186,7 +186,7 @@ namespace ChartFX.WinForms
             // highlight is not told to ignore them.
             if( chart.ShouldSerializePoint() && !chart.Highlight.IgnorePointAttributes )
             {
-                PointAttributes _pointAttr = chart.Points.a( _series, _point );
+                PointAttributes _pointAttr = chart.Points.GetAttributes( _series, _point );
                 if( _pointAttr != null )
                     args.Resolver = new PointAttributesResolver( chart, _pointAttr );
             }

@@ -542,7 +542,7 @@ namespace ChartFX.WinForms
 				screen[i] = Project(ref points[i]);
 			}
 
-			if ((graphics.Smooth & SmoothingSupport.Polygons) != 0 && outline == null)
+			if ((graphics.Smooth & SmoothFlags.Fill) != 0 && outline == null)
 			{
 				graphics.PaintPolygon(brush, pen, screen);
 			}
@@ -626,11 +626,11 @@ namespace ChartFX.WinForms
 			// The corners are ordered so from holds the minimum and to the maximum on every axis;
 			// the face building below relies on that.
 			if (from.x > to.x)
-				BorderColors.a(ref from.x, ref to.x);
+				BorderColors.Swap(ref from.x, ref to.x);
 			if (from.z > to.z)
-				BorderColors.a(ref from.z, ref to.z);
+				BorderColors.Swap(ref from.z, ref to.z);
 			if (from.y > to.y)
-				BorderColors.a(ref from.y, ref to.y);
+				BorderColors.Swap(ref from.y, ref to.y);
 
 			int bottom = to.y;
 			int top = from.y;
@@ -1198,10 +1198,10 @@ namespace ChartFX.WinForms
 				if (topWidth != 0)
 				{
 					int length = horizontal ? to.x - from.x : to.y - from.y;
-					depthInsetEnd = BorderColors.a(offset + length, depthRadius, topWidth);
-					depthInsetStart = BorderColors.a(offset, depthRadius, topWidth);
-					insetEnd = BorderColors.a(offset + length, radius, topWidth);
-					insetStart = BorderColors.a(offset, radius, topWidth);
+					depthInsetEnd = BorderColors.MulDiv(offset + length, depthRadius, topWidth);
+					depthInsetStart = BorderColors.MulDiv(offset, depthRadius, topWidth);
+					insetEnd = BorderColors.MulDiv(offset + length, radius, topWidth);
+					insetStart = BorderColors.MulDiv(offset, radius, topWidth);
 				}
 				else
 				{
@@ -1525,7 +1525,7 @@ namespace ChartFX.WinForms
 				RotateX(ref to, centerX, centerY);
 
 				if (from.x > to.x)
-					BorderColors.a(ref from.x, ref to.x);
+					BorderColors.Swap(ref from.x, ref to.x);
 
 				if (odd)
 					to.y = to.y - 1;
@@ -1553,11 +1553,11 @@ namespace ChartFX.WinForms
 			}
 			else
 			{
-				int insetX = BorderColors.a(offset, radiusX, topWidth);
-				int insetZ = BorderColors.a(offset, radiusZ, topWidth);
+				int insetX = BorderColors.MulDiv(offset, radiusX, topWidth);
+				int insetZ = BorderColors.MulDiv(offset, radiusZ, topWidth);
 				count = BuildRing(slices, centerX, to.y, centerZ, radiusX - insetX, radiusZ - insetZ, lowerRing, out step, -1);
-				insetX = BorderColors.a(offset + height, radiusX, topWidth);
-				insetZ = BorderColors.a(offset + height, radiusZ, topWidth);
+				insetX = BorderColors.MulDiv(offset + height, radiusX, topWidth);
+				insetZ = BorderColors.MulDiv(offset + height, radiusZ, topWidth);
 
 				if (horizontal)
 					pointed = topWidth - offset == to.x - from.x;
@@ -1642,7 +1642,7 @@ namespace ChartFX.WinForms
 					// For reversed solids the indices are swapped to keep the facet winding
 					// outward, and the loop does not advance.
 					if (reversed)
-						BorderColors.a(ref index, ref next);
+						BorderColors.Swap(ref index, ref next);
 
 					BuildFace(pointed, face, ref from, ref to, lowerRing, upperRing, index, next);
 
@@ -2126,7 +2126,7 @@ namespace ChartFX.WinForms
 					path.AddArc(bounds.Left, bounds.Top, bounds.Width, bounds.Height, sliceStart, sliceEnd - sliceStart);
 					path.AddArc(bottom.Left, bottom.Top, bottom.Width, bottom.Height, sliceEnd, sliceStart - sliceEnd);
 					path.CloseFigure();
-					path.FillMode = FillMode.Winding;
+					path.FillMode = System.Drawing.Drawing2D.FillMode.Winding;
 
 					graphics.PaintPath(sideBrush, ((flags & Flag3D.InternalBorder) != 0) ? pen : null, path);
 

@@ -49,6 +49,16 @@ namespace ChartFX.WinForms
 			get { return m_dataField; }
 		}
 
+		/// <summary>
+		/// Links settings read from a text (XML) stream, which does not hold the owner, to the
+		/// field they belong to.
+		/// </summary>
+		internal void AttachOwner(DataField dataField)
+		{
+			if (m_dataField == null && dataField != null)
+				m_dataField = m_manager.Set(dataField, PropertyIndex.DataFieldSlot);
+		}
+
 
 		[DefaultValue(XAxisPreference.Grouping)]
 		public XAxisPreference XAxisPreference
@@ -83,7 +93,7 @@ namespace ChartFX.WinForms
 		{
 			// A field not yet added to a container has a null Container, and then nothing is
 			// invalidated.
-			var container = ((IDataFieldEx)m_dataField).Container;
+			var container = m_dataField == null ? null : ((IDataFieldEx)m_dataField).Container;
 			if (container != null)
 				container.InvalidateData(s_listChangeReset);
 		}
@@ -197,7 +207,11 @@ namespace ChartFX.WinForms
 		{
 			m_manager.Save(writer);
 
-			if (m_manager.ShouldSerialize(writer, PropertyIndex.DataFieldSlot)) writer.WriteObject("DataField", m_dataField, null);
+			// The owning field is written only where the writer keeps object references (binary);
+			// the text (XML) writer would write the field again inside itself, without end. There
+			// the owner is linked again when the settings are next asked for (GetChartExtendedSettings).
+			bool humanReadable = (writer.Style & SysaVo.WinForms.Internal.PersistableStyle.HumanReadable) != 0;
+			if (!humanReadable && m_manager.ShouldSerialize(writer, PropertyIndex.DataFieldSlot)) writer.WriteObject("DataField", m_dataField, null);
 			if (m_manager.ShouldSerialize(writer, PropertyIndex.XAxisSlot)) writer.WriteEnum("XAxisPreference", (ulong)m_xAxisPreference, typeof(XAxisPreference));
 			if (m_manager.ShouldSerialize(writer, PropertyIndex.UsageSlot)) writer.WriteEnum("Usage", (ulong)m_usage, typeof(DataFieldUsage));
 			if (m_manager.ShouldSerialize(writer, PropertyIndex.RelatedFieldSlot)) writer.Write("RelatedFieldId", m_relatedFieldId);
@@ -222,10 +236,13 @@ namespace ChartFX.WinForms
 			m_manager.Load(reader);
 			// With associated data, a value missing from the stream is reset to its default;
 			// otherwise the current value stays.
-			bool associatedData = (reader.Style & SerializationStyle.NoAssociatedData) == 0;
+			bool associatedData = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 
 			changed = false;
-			if (m_manager.ShouldSerialize(reader, PropertyIndex.DataFieldSlot))
+			bool humanReadable = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.HumanReadable) != 0;
+			if (humanReadable)
+				changed = true;
+			else if (m_manager.ShouldSerialize(reader, PropertyIndex.DataFieldSlot))
 			{
 				df_objectValue = (DataField)reader.ReadObject("DataField", m_dataField, null, out changed);
 				if (changed) m_dataField = m_manager.Set<DataField>(df_objectValue, PropertyIndex.DataFieldSlot);

@@ -16,7 +16,7 @@ namespace ChartFX.WinForms
 	/// </summary>
 	/// <remarks>
 	/// The <b>GlobalAttributes</b> class controls how all data points are rendered.</remarks>
-	public sealed class GlobalAttributes : SeriesAttributes, IPropertyManagerContainer, IDisposable, IPersistable, IVisualHitTestElement
+	public sealed class GlobalAttributes : SeriesAttributes, IPropertyManagerContainer, IDisposable, IPersistable, IVisualHitTestElement, ICommandContext
 	{
 		internal GlobalAttributes( Chart chart ) : base ( (IAmbient)chart, -1 )
 		{
@@ -71,7 +71,7 @@ namespace ChartFX.WinForms
 			
 			base.ResolveNestedProperties( savedPropertyManagers, level + 1, 0, reverseOperations, out isAnyPropertySet, out isAnyPropertyDirty );
 
-			CreateNestedPropertiesCollection().ResolveNestedProperties( ref propertyManager, savedPropertyManagers, level + 1, (uint)1, reverseOperations, ref isAnyPropertySet, ref isAnyPropertyDirty );
+			CreateNestedPropertiesCollection().ResolveNestedProperties( ref propertyManager, savedPropertyManagers, level + 1, 1, reverseOperations, ref isAnyPropertySet, ref isAnyPropertyDirty );
 		}
 
 		[CLSCompliant(false)]
@@ -81,7 +81,7 @@ namespace ChartFX.WinForms
 
 			base.RestorePropertyManagers( savedPropertyManagers, level+1, 0, reverseOperations );
 
-			CreateNestedPropertiesCollection().RestorePropertyManagers( ref propertyManager, savedPropertyManagers, level + 1, (uint)1, reverseOperations );
+			CreateNestedPropertiesCollection().RestorePropertyManagers( ref propertyManager, savedPropertyManagers, level + 1, 1, reverseOperations );
 		}
 
 		protected override void ResetDirty()
@@ -109,7 +109,7 @@ namespace ChartFX.WinForms
 
 			// The Family style writes Horizontal and MultipleColors as separate booleans;
 			// otherwise both travel inside the packed Flags value.
-			if ((writer.Style & PersistStyle.Family) != 0)
+			if ((writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0)
 			{
 				if (propertyManager.ShouldSerialize(writer, (int)PropertyIndex.Horizontal2))
 					writer.Write( "Horizontal", Horizontal );
@@ -134,13 +134,13 @@ namespace ChartFX.WinForms
 			writer.WriteArray( "GalleryArray", galleryArray, typeof(IGalleryType[]), null );
 			// Only galleries from extensions (above 20) write their own attribute object, and only
 			// when the Family style is not used; Load reads it back under the same condition.
-			if ((int)attr_.gallery > 20 && (writer.Style & PersistStyle.Family) == 0)
+			if ((int)attr_.gallery > 20 && (writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) == 0)
 				writer.WriteObject("GalleryAttributes", attr_.galleryType, null);
 		}
 
 		void ResetBeforeLoad( IPersistReader reader )
 		{
-			if ((reader.Style & PersistStyle.Addition) == 0)
+			if ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0)
 				attr_.Reset();
 		}
 
@@ -157,8 +157,8 @@ namespace ChartFX.WinForms
 			// let the manager restore raw text property first
 			//
 			propertyManager.Load( reader );
-			bool localize_ = (reader.Style & PersistStyle.Family) != 0;
-			bool legacy_ = (reader.Style & PersistStyle.Addition) == 0;
+			bool localize_ = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0;
+			bool legacy_ = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 			bool found;
 
 			if (localize_)
@@ -375,7 +375,7 @@ namespace ChartFX.WinForms
 			bool found;
 			galleryArray = (IGalleryType[])reader.ReadArray( "GalleryArray", galleryArray, typeof(IGalleryType[]), null, out found );
 			IGalleryType galleryType = null;
-			if ((int)attr_.gallery > 20 && (reader.Style & PersistStyle.Family) == 0)
+			if ((int)attr_.gallery > 20 && (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) == 0)
 			{
 				galleryType = (IGalleryType)reader.ReadObject("GalleryAttributes", null, null, out found);
 				attr_.galleryType = galleryType;
@@ -393,12 +393,12 @@ namespace ChartFX.WinForms
 			SetGallery( gallery_, galleryType, galleryType as IGalleryTypeEx, true );
 			--galleryChanging;
 
-			IGalleryType[] galleryArray = this.galleryArray;
+			IGalleryType[] cachedGalleries = this.galleryArray;
 			// Every cached gallery object except the active one is handed the ambient again; the
 			// active one already received it through SetGallery.
-			for (int i = 0; i < galleryArray.Length; ++i)
+			for (int i = 0; cachedGalleries != null && i < cachedGalleries.Length; ++i)
 			{
-				IGalleryType temp = galleryArray[i];
+				IGalleryType temp = cachedGalleries[i];
 				if ((object)temp != (object)attr_.galleryType)
 					AmbientUtils.SetAmbient( temp, Ambient );
 			}
@@ -940,7 +940,7 @@ namespace ChartFX.WinForms
 					propertyManager.Set<bool>(value , (int)PropertyIndex.Flags2);
 					attr_.SetFlag( AttributesFlags.Horizontal, value);
 					Ambient.ScaleInfo.m_horizontalChart = IsHorizontalChart();
-					Repaint( RepaintFlags.LeftMargin | RepaintFlags.TopMargin | RepaintFlags.RightMargin | RepaintFlags.BottomMargin | 
+					RequestRepaint( RepaintFlags.LeftMargin | RepaintFlags.TopMargin | RepaintFlags.RightMargin | RepaintFlags.BottomMargin | 
 						RepaintFlags.SizeChanged | RepaintFlags.Invalidate | RepaintFlags.CommandsOther | RepaintFlags.CommandsGallery | RepaintFlags.Commands3D | RepaintFlags.CommandsAxis | RepaintFlags.ApplyToAll);
 				}
 			}
@@ -965,7 +965,7 @@ namespace ChartFX.WinForms
 				if (attr_.stacked!=value)
 				{
 					attr_.stacked = propertyManager.Set<Stacked>(value, (int)PropertyIndex.Stacked3);
-					this.Repaint(RepaintFlags.Invalidate | RepaintFlags.RecalcScale);
+					this.RequestRepaint(RepaintFlags.Invalidate | RepaintFlags.RecalcScale);
 				}
 			}
 		}
@@ -1025,7 +1025,7 @@ namespace ChartFX.WinForms
 				// writes the change.
 				propertyManager.Set<AttributesFlags>( attr_.flags, (int)PropertyIndex.Flags2 );
 				Ambient.ReloadLegendBox();
-				Repaint( RepaintFlags.SizeChanged | RepaintFlags.Invalidate | RepaintFlags.DataGrid | RepaintFlags.LegendBox | RepaintFlags.RecalcLayout );
+				RequestRepaint( RepaintFlags.SizeChanged | RepaintFlags.Invalidate | RepaintFlags.DataGrid | RepaintFlags.LegendBox | RepaintFlags.RecalcLayout );
 			}
 		}
 
@@ -1064,7 +1064,7 @@ namespace ChartFX.WinForms
 			set
 			{
 				opacity = propertyManager.Set<int>(value, (int)PropertyIndex.Opacity2);
-				Repaint( RepaintFlags.Invalidate | RepaintFlags.DataGrid | RepaintFlags.LegendBox );
+				RequestRepaint( RepaintFlags.Invalidate | RepaintFlags.DataGrid | RepaintFlags.LegendBox );
 			}
 		}
 

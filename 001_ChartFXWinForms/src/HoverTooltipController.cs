@@ -129,7 +129,7 @@ namespace ChartFX.WinForms
 
             m_cursorPrevPos = pt;
             m_timer.Stop();
-            if (!m_strCache.IsExpandable())
+            if (!m_strCache.IsExpandable)
             {
                 // Nothing can be expanded, so any pending tooltip is cancelled instead of waiting.
                 m_hw.Cancel();

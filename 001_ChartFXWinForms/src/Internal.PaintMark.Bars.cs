@@ -206,7 +206,7 @@ namespace ChartFX.WinForms {
       a.color = ApplyOpacity(a.color);
       a.alternateColor = ApplyOpacity(a.alternateColor);
       if (a.pointLabels.font == null) {
-        a.pointLabels.font = ((IDisplayAmbient) axl).AmbientFont;
+        a.pointLabels.font = ((IDisplayAmbient) m_lo).AmbientFont;
       }
       if ((m_flags & PaintMarkFlags.HighlightSeries) != 0) {
         DimOrHighlight(a, a.seriesIndex, -2, false);
@@ -243,13 +243,13 @@ namespace ChartFX.WinForms {
         if (sa[iSeries].HasBindings) {
           DataField field = sa[iSeries].Bindings.Y;
           if (field != null) {
-            DataFieldChartExtensions.GetChartExtendedSettings(field).a(ref iSeries);
+            DataFieldChartExtensions.GetChartExtendedSettings(field).GetNextColorIndex(ref iSeries);
             defIndex1 = (defIndex0 = iSeries);
           }
         } else if (sa.Count > 0) {
           // Unbound series take default colors from their original position, so reordering does
           // not change their colors.
-          defIndex0 = (defIndex1 = chartModel.c(a.seriesIndex).OriginalPosition);
+          defIndex0 = (defIndex1 = chartModel.GetSeries(a.seriesIndex).OriginalPosition);
         }
       }
       ApplySeriesColors(a, defIndex0, defIndex1, alpha);
@@ -265,7 +265,7 @@ namespace ChartFX.WinForms {
         // A negative pattern means unset; the default hatch is offset by 6 from the series index.
         a.pattern = (HatchStyle) (defIndex0 + 6);
       }
-      a.color = axl.GetDefaultSeriesColor(defIndex1);
+      a.color = m_lo.GetDefaultSeriesColor(defIndex1);
       if (alpha != 255) {
         a.color = BorderColors.a(a.color, alpha);
       }
@@ -286,7 +286,7 @@ namespace ChartFX.WinForms {
     public override Pen CreatePenWithDimming(Line line, HighlightState state) {
       if (m_measureOnly) {
         // In measure mode a clone of a shared pen is returned, so callers may dispose it.
-        return (Pen) axq.Clone();
+        return (Pen) dummyPen.Clone();
       }
       Color lineColor = line.Color;
       if (IsStyle(ChartStyles.Monochrome)) {

@@ -369,6 +369,7 @@ namespace ChartFX.WinForms
             // taken out of the count and size cache before removal.
             UpdateText(index, string.Empty);
             base.RemoveItem(index);
+            m_itemsChanged = true;
         }
 
         protected override void ClearItems()
@@ -376,7 +377,56 @@ namespace ChartFX.WinForms
             base.ClearItems();
             // Runs after the base clear so the caches describe the now-empty collection.
             ClearCount();
+            m_itemsChanged = true;
         }
+
+        protected override void InsertItem(int index, T item)
+        {
+            base.InsertItem(index, item);
+            m_itemsChanged = true;
+        }
+
+        protected override void SetItem(int index, T item)
+        {
+            base.SetItem(index, item);
+            m_itemsChanged = true;
+        }
+
+        #region Property state of the items
+
+        /// <summary>
+        /// The list changed since its owner's state was last marked clean.
+        /// </summary>
+        private bool m_itemsChanged;
+
+        /// <summary>
+        /// Beside what its items report, a list that holds items counts as set (labels are plain
+        /// strings, which report nothing), and as changed after an item was added, replaced or
+        /// removed; so its owner writes it (Axis "Labels", "KeyLabels" ...).
+        /// </summary>
+        protected override void ResolveNestedProperties(System.IO.BinaryWriter savedPropertyManagers, int level, int index, bool reverseOperations, out bool isAnyPropertySet, out bool isAnyPropertyDirty)
+        {
+            base.ResolveNestedProperties(savedPropertyManagers, level, index, reverseOperations, out isAnyPropertySet, out isAnyPropertyDirty);
+            if (Count > 0)
+                isAnyPropertySet = true;
+            if (m_itemsChanged)
+                isAnyPropertyDirty = true;
+        }
+
+        protected override void ResetDirty()
+        {
+            base.ResetDirty();
+            m_itemsChanged = false;
+        }
+
+        protected override void MakeSetDirty()
+        {
+            base.MakeSetDirty();
+            if (Count > 0)
+                m_itemsChanged = true;
+        }
+
+        #endregion
 
     }
 

@@ -8,17 +8,13 @@ namespace ChartFX.WinForms
 	using System.Security;
 	using System.Linq;
 	using System.Diagnostics.CodeAnalysis;
-	using ComponentModel.Design;
+	using System.ComponentModel.Design;
 	using SysaVo.WinForms;
 	using SysaVo.WinForms.Internal;
 	using Adornments.Internal;
 
-	using ChartFX.WinForms.Data;
 	using ChartFX.WinForms.Adornments;
-	using ChartFX.WinForms.Rendering;
-	using ChartFX.WinForms.Schemas;
 	using ChartFX.WinForms.Internal;
-	using ModelInternal = ChartFX.WinForms.SchemaDesign.ModelInternal;
 
 	/// <summary>
 	/// Label list for a chart axis or its points; any change repaints all four margins, redoes

@@ -13,6 +13,7 @@ using SysaVo.WinForms.Internal;
 using ChartFX.WinForms.Adornments.Internal;
 using ChartFX.WinForms.Internal;
 using ChartFX.WinForms.Internal.Highlight;
+using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 namespace ChartFX.WinForms
 {
@@ -75,11 +76,10 @@ namespace ChartFX.WinForms
 
 		PropertyManager.ContainerCollection nestedProps()
 		{
-			return new PropertyManager.ContainerCollection(2)
-			{
-				{ highlight, LegendIndexes.HighlightIndex },
-				{ customItems, LegendIndexes.CustomItemsIndex }
-			};
+			PropertyManager.ContainerCollection containers = new PropertyManager.ContainerCollection(2);
+			containers.Add(highlight, LegendIndexes.HighlightIndex);
+			containers.Add(new PropertyManager.CollectionContainer<CustomLegendItem>(customItems), LegendIndexes.CustomItemsIndex);
+			return containers;
 		}
 
 		/// <summary>
@@ -168,7 +168,7 @@ namespace ChartFX.WinForms
 
 			// Reading a complete document resets any setting the stream lacks to its default;
 			// other persist styles leave it unchanged.
-			bool resetMissing = (reader.Style & PersistStyle.Document) == 0;
+			bool resetMissing = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 			bool exists;
 
 			exists = false;
@@ -456,8 +456,8 @@ namespace ChartFX.WinForms
 		protected override void Dispose(bool disposing)
 		{
 			base.Dispose(disposing);
-			BorderColors.SafeDispose(ref font, true);
-			BorderColors.SafeDispose(customItems);
+			BorderColors.DisposeFont(ref font, true);
+			BorderColors.DisposeObject(customItems);
 		}
 
 		private void Repaint(RepaintFlags flags)
@@ -479,10 +479,10 @@ namespace ChartFX.WinForms
 		{
 			switch (barEvent)
 			{
-			case BarEvent.ChangeDock:
+			case ChartFX.WinForms.Internal.BarEvent.ChangeDock:
 				dirty |= PrimaryMode.First | PrimaryMode.Second;
 				break;
-			case BarEvent.ChangeClient:
+			case ChartFX.WinForms.Internal.BarEvent.ChangeClient:
 				// The layout is rebuilt on a client change only when the event requests it or a
 				// dock change is pending.
 				if ((bool)param || (dirty & PrimaryMode.Second) != 0)
@@ -491,14 +491,14 @@ namespace ChartFX.WinForms
 					dirty &= ~PrimaryMode.Second;
 				}
 				break;
-			case BarEvent.SizeChanged:
+			case ChartFX.WinForms.Internal.BarEvent.SizeChanged:
 				if ((int)param != 0)
 					Repaint();
 				dirty |= PrimaryMode.First;
 				break;
 			// Measures the legend in the offered size and returns the size it needs; the margins
 			// are removed before the rows and columns are counted.
-			case BarEvent.BestSize:
+			case ChartFX.WinForms.Internal.BarEvent.BestSize:
 				{
 					BarBestSize bestSize = (BarBestSize)param;
 					Size size = bestSize.sizeAvail;
@@ -519,11 +519,11 @@ namespace ChartFX.WinForms
 					dirty &= ~PrimaryMode.Second;
 					break;
 				}
-			case BarEvent.PrepareGraphics:
+			case ChartFX.WinForms.Internal.BarEvent.PrepareGraphics:
 				if (ambient != null)
 					ambient.PrepareGraphics(param as IGraphicsEx);
 				break;
-			case BarEvent.VisibleChanged:
+			case ChartFX.WinForms.Internal.BarEvent.VisibleChanged:
 				if (highlight != null)
 					highlight.SetVisible((bool)param);
 				Repaint(RepaintFlags.CommandsOther);
@@ -1000,7 +1000,7 @@ namespace ChartFX.WinForms
 				keyWidth = scaleInfo.LogicalToPhysical(keyWidth);
 			}
 
-			if (IsHorizontal)
+			if (AdornmentUtils.IsHorizontal(Dock))
 				width += markSize;
 
 			int offset;
@@ -1448,7 +1448,9 @@ namespace ChartFX.WinForms
 		{
 			get
 			{
-				return base.Titles;
+				if (titles == null)
+					titles = new Collection<TitleDockable>();
+				return titles;
 			}
 		}
 
@@ -1499,9 +1501,8 @@ namespace ChartFX.WinForms
 			return null;
 		}
 
-		Rectangle IChartCommandContext.GetBounds
+		Rectangle IChartCommandContext.GetBounds()
 		{
-			get
 			{
 				if (hit != null)
 					return hit.bounds;
@@ -1520,9 +1521,8 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Each dock side reports a fixed mode, and any other dock area reports Custom.
 		/// </summary>
-		TrackMode IChartCommandContext.GetItemState
+		TrackMode IChartCommandContext.GetItemState()
 		{
-			get
 			{
 				switch (Dock)
 				{

@@ -72,7 +72,7 @@ namespace ChartFX.WinForms
 		{
 			// When requireLegendText is true, items whose LegendText is null or empty are left
 			// out. The option argument is not used here.
-			return BorderColors.SelectItems<ILegendItem, T0>(Items, diagonal, x => requireLegendText ? !String.IsNullOrEmpty(x.LegendText) : true);
+			return BorderColors.EnumerateItems<ILegendItem, T0>(Items, diagonal, x => requireLegendText ? !String.IsNullOrEmpty(x.LegendText) : true);
 		}
 		#endregion ILegendItemCollection Membres
 

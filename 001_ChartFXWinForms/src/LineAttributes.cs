@@ -48,7 +48,7 @@ namespace ChartFX.WinForms {
         {
             for(;;)
             {
-                pointAttributes.Repaint(repaintFlags);
+                pointAttributes.RequestRepaint(repaintFlags);
                 break;
             }
         }

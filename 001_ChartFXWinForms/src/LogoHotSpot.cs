@@ -10,7 +10,7 @@ using AdornmentLib = ChartFX.WinForms.Adornments;
 
 namespace ChartFX.WinForms
 {
-	internal sealed class LogoHotSpot: AdornmentBase, IHotSpot
+	internal sealed class LogoHotSpot: AdornmentBase, IHotSpot, ICommandContext
 	{
 		Image chartImage;
 		SysaVo.WinForms.Link	link;
@@ -31,7 +31,7 @@ namespace ChartFX.WinForms
 
 		internal static void HandleLogoClick(Chart chart)
 		{
-			UI.LicenseDialog ds = new UI.LicenseDialog(chart);
+			Internal.UI.LicenseDialog ds = new Internal.UI.LicenseDialog(chart);
 
 			// Cancel leaves the license state untouched; any other result clears the flags,
 			// schedules a subscription check and repaints the chart.
@@ -102,11 +102,11 @@ namespace ChartFX.WinForms
 
 			// Plot-area painting limits the layout to the chart area; the background and float
 			// cases only move the drawing origin.
-			if ( ( ap.paintBar & PaintFlag.PlotArea ) != 0 )
+			if ( ( ap.paintBar & PaintBar.OnlyUserContent ) != 0 )
 				A_2 = textBounds = ambient.ScaleInfo.m_chartAreaBounds;
-			else if ( ( ap.paintBar & PaintFlag.Background ) == 0 )
+			else if ( ( ap.paintBar & PaintBar.Background ) == 0 )
 				c = chart.BackColor;
-			else if ( ( ap.paintBar & PaintFlag.Float ) == 0 )
+			else if ( ( ap.paintBar & PaintBar.PaintingFrame ) == 0 )
 			{
 				offset.X = ambient.ScaleInfo.m_chartAreaBounds.Left;
 				offset.Y = ambient.ScaleInfo.m_chartAreaBounds.Top;
@@ -375,7 +375,7 @@ namespace ChartFX.WinForms
 			j.Clip = null;
 			region.Dispose();
 
-			return AdornmentFlags.Handled;
+			return AdornmentFlags.Paint;
 		}
 
 		int		ICommandContext.GetCommandMenu( out string A_0 )

@@ -18,7 +18,7 @@ namespace ChartFX.WinForms {
 	/// Represents a Pane. Panes are almost invisible containers that subdivide the Chart area.
 	/// </summary>
 	[TypeConverter(typeof(InstanceDescriptorConverter))]
-	public class Pane : MarshalByRefObject, IPropertyManagerContainer, IRequiresAmbient, IRequiresIndex, IPersistable, IVisualHitTestElement, IDisposable {
+	public class Pane : MarshalByRefObject, IPropertyManagerContainer, IRequiresAmbient, IRequiresIndex, IPersistable, IVisualHitTestElement, IDisposable, ICommandContext {
 		/// <summary>
 		/// The names are in PropertyIds order, and the property store uses each name's position as
 		/// its id.
@@ -109,7 +109,7 @@ namespace ChartFX.WinForms {
 		[CLSCompliant(false)]
 		protected virtual void Save(IPersistWriter writer) {
 			m_propertyStore.Save(writer);
-			bool isCompact=(writer.Style & PersistStyles.Compact) != 0;
+			bool isCompact=(writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0;
 			FileContents fileContents=(FileContents)(writer.FileContents);
 
 			if (!isCompact)
@@ -146,8 +146,8 @@ namespace ChartFX.WinForms {
 		[CLSCompliant(false)]
 		protected virtual void Load(IPersistReader reader) {
 			m_propertyStore.Load(reader);
-			bool isCompact=(reader.Style & PersistStyles.Compact) != 0;
-			bool saveDefaultValues=(reader.Style & PersistStyles.SaveDefaultValues) == 0;
+			bool isCompact=(reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0;
+			bool saveDefaultValues=(reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 			FileContents fileContents=(FileContents)(reader.FileContents);
 
 			bool isAssigned;
@@ -340,7 +340,7 @@ namespace ChartFX.WinForms {
 		void IRequiresIndex.SetIndex(int index) { m_index = index; }
 
 		void IDisposable.Dispose() {
-			this.AxisCollection.Dispose();
+			((IDisposable)this.AxisCollection).Dispose();
 			if (m_title != null)
 				m_title.Dispose();
 		}
@@ -634,8 +634,8 @@ namespace ChartFX.WinForms {
 			Rectangle rectTitle=GetTitleRectangle(scaleInfo);
 			HighlightState state=HighlightState.Never;
 			if ((int)painter.m_modeHighlight != 0)
-				state=painter.m_highlightManager.Resolver.GetState(Highlight.HighlightType.Pane,this);
-			m_title.a(painter,null, ref rectTitle, true, state);
+				state=painter.m_highlightManager.Resolver.GetState(ChartFX.WinForms.Internal.Highlight.HighlightType.Pane,this);
+			m_title.Paint(painter,null, ref rectTitle, true, state);
 		  }
 		}
 
@@ -768,7 +768,7 @@ namespace ChartFX.WinForms {
 			if (nID == CommandId.EditTitle)
 			{
 				handled = false;
-				this.Title.i();
+				this.Title.BeginEdit();
 				return;
 			}
 			// Palette picks go to the first level that owns a color. A transparent pane color sets
@@ -964,7 +964,7 @@ namespace ChartFX.WinForms {
 		/// </summary>
 		private Color GetDefaultBackColor() {
 			if (m_ambient != null) {
-				return ((IDisplayAmbient)m_ambient).GetElementColor(m_ambient.GlobalAttributes.IsFlag(AttributesFlags.Show3D) ? ElementColor.Surface : ElementColor.WallBack);
+				return ((IDisplayAmbient)m_ambient).GetElementColor(m_ambient.GlobalAttributes.IsFlag(AttributesFlags.Show3D) ? ElementColor.PlotArea3D : ElementColor.PlotArea2D);
 			}
 			return Color.Empty;
 		}

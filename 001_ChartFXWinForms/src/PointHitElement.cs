@@ -15,7 +15,7 @@ namespace ChartFX.WinForms
 	/// attributes from the most specific source to the least, drives the point's context menu and
 	/// commands, and supports dragging the point to change its data values.
 	/// </summary>
-	internal sealed class PointHitElement : IHighlightObject, IVisualHitTestElement, ITrackableHitTestElement
+	internal sealed class PointHitElement : IHighlightObject, IVisualHitTestElement, ITrackableHitTestElement, ICommandContext
 	{
 		private Chart chart;
 
@@ -64,9 +64,9 @@ namespace ChartFX.WinForms
 					// all-series point entry applies.
 					if (series >= 0)
 					{
-						attributes[count++] = pointAttributes.a(series, point);
+						attributes[count++] = pointAttributes.GetAttributes(series, point);
 					}
-					attributes[count++] = pointAttributes.a(-1, point);
+					attributes[count++] = pointAttributes.GetAttributes(-1, point);
 				}
 				if (seriesAttributes != null && series >= 0)
 				{
@@ -79,7 +79,7 @@ namespace ChartFX.WinForms
 		{
 			if (chart != null)
 			{
-				chart.a(flags);
+				chart.Repaint(flags);
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace ChartFX.WinForms
 			}
 			if (code == AttributeCode.Color)
 			{
-				if (!chart.AllSeries.at())
+				if (!chart.AllSeries.MultipleColors)
 				{
 					// These casts require value to be a Color. The index used must be valid (not
 					// -1) for the collection it indexes.
@@ -162,7 +162,7 @@ namespace ChartFX.WinForms
 			{
 				// The call above runs when SeriesAttributes is null, before the title lookup below
 				// indexes into it.
-				chart.ch();
+				chart.InitializeSeries();
 			}
 			title = (GetSeriesIndex() == -1) ? Chart.GetResourceString("MenuTitleAllSeries") : ((Collection<SeriesAttributes>)chart.SeriesAttributes)[seriesIndex].Text;
 			ambient.GetCommand(CommandId.SeriesGallery).Visible = chart.IsChangeAllowed(AllowChanges.SeriesGallery);
@@ -385,7 +385,7 @@ namespace ChartFX.WinForms
 			// Horizontal charts swap the roles of x and y before pixels are converted to values.
 			if (scaleInfo.m_horizontalChart)
 			{
-				BorderColors.a(ref x, ref y);
+				BorderColors.Swap(ref x, ref y);
 			}
 			ambient.GetSeriesAxes(seriesIndex, out AxisX axisX, out AxisY axisY);
 			double num = axisX.PixelToValue2(scaleInfo, x);
@@ -414,7 +414,7 @@ namespace ChartFX.WinForms
 			ScaleInfoBase scaleInfo = ambient.ScaleInfo;
 			if (scaleInfo.m_horizontalChart)
 			{
-				BorderColors.a(ref x, ref y);
+				BorderColors.Swap(ref x, ref y);
 			}
 			ambient.GetSeriesAxes(seriesIndex, out AxisX axisX, out AxisY axisY);
 			double num = axisX.PixelToValue2(scaleInfo, x) - xOffset;
@@ -498,7 +498,7 @@ namespace ChartFX.WinForms
 			// An explicit per-point attribute takes priority and gets a resolver of its own.
 			if (chart.ShouldSerializePoint() && !chart.Highlight.IgnorePointAttributes)
 			{
-				PointAttributes pointAttributes = chart.Points.a(series, point);
+				PointAttributes pointAttributes = chart.Points.GetAttributes(series, point);
 				if (pointAttributes != null)
 				{
 					args.Resolver = new PointAttributesResolver(chart, pointAttributes);

@@ -38,6 +38,7 @@ namespace ChartFX.WinForms {
 		/// <summary>
 		/// Every bit except the sign bit is set.
 		/// </summary>
-		Flag25 = 0x7FFFFFFF
+		Flag25 = 0x7FFFFFFF,
+		Standard = 0
 	}
 }

@@ -160,7 +160,7 @@ namespace ChartFX.WinForms
 			// A full load happens when the reader style lacks the Default flag. Only then are
 			// properties absent from the stream reset to their defaults; a partial load leaves
 			// them untouched.
-			bool fullLoad = ((reader.Style & SysaVo.WinForms.Internal.PersistStyle.Default) == 0);
+			bool fullLoad = ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0);
 			bool read = false;
 
 			if (propertyManager.ShouldSerialize(reader, PropertyIds.AttributesId))
@@ -394,7 +394,7 @@ namespace ChartFX.WinForms
 				{
 					// HitElement is recorded for every handled left click, even one that changes
 					// nothing.
-					HitElement = A_0.Context;
+					HitElement = A_0.Context as IHitTestElement;
 					switch (A_0.HitType)
 					{
 					case HitType.Background:
@@ -491,6 +491,9 @@ namespace ChartFX.WinForms
 		{
 			#region Set binding manager position
 			Control ctrl = (Control)ambient;
+			// A chart on no form has no binding context, and nothing is bound to follow it.
+			if (ctrl.BindingContext == null)
+				return;
 			// set binding manager.
 			if (ctrl.BindingContext.Contains(ctrl, "All"))
 			{

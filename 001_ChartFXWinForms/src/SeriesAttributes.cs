@@ -675,7 +675,7 @@ namespace ChartFX.WinForms
             {
                 if (HasBindings && Bindings.Y != null)
                 {
-                    Bindings.Y.GetChartExtendedSettings().ResolveSeriesIndex(ref seriesIndex);
+                    Bindings.Y.GetChartExtendedSettings().GetNextColorIndex(ref seriesIndex);
                 }
                 else
                 {
@@ -748,7 +748,7 @@ namespace ChartFX.WinForms
         {
             if (GetAttribute(AttributeCode.MarkerStyle, false) == null)
             {
-                attributes.markerStyle = (TypeProp & GalleryProp.MarkerAlternate) != 0 ? MarkerStyle.Alternate : MarkerStyle.Normal;
+                attributes.markerStyle = (TypeProp & GalleryProp.MarkerAlternate) != 0 ? MarkerStyle.Solid : MarkerStyle.Hollow;
             }
             if (previousDefaults != null)
             {

@@ -81,7 +81,7 @@ namespace ChartFX.WinForms
 				return items;
 			}
 
-			return BorderColors.Where<ILegendItem, SeriesAttributes>(base.Items, left, filter.Matches);
+			return BorderColors.EnumerateItems<ILegendItem, SeriesAttributes>(base.Items, left, filter.Matches);
 		}
 
 		bool ILegendItemCollection.HasKeyLegends
@@ -92,19 +92,21 @@ namespace ChartFX.WinForms
 		Size ILegendItemCollection.GetTextExtent(IGraphicsEx gx, Font font, out bool isRef, out Size keyRect)
 		{
 			keyRect = Size.Empty;
+			Size size = Size.Empty;
+			isRef = true;
 			if (HasLegends)
 			{
-				return ((ILabelCollection)this).GetTextExtent(gx, font, true, out isRef);
+				size = ((ILabelCollection)this).GetTextExtent(gx, font, true, out isRef);
+				// Every series has its own text: nothing shows the default text.
+				if (((ILabelCollection)this).CountNotEmpty >= base.Count)
+					return size;
 			}
-			else
-			{
-				// With no series text set, the legend is measured from one formatted mask string
-				// holding the series count.
-				isRef = true;
-				string mask = ((IStringAmbient)Ambient).GetStringFromTable("LegMask.Series");
-				string s = string.Format(((IStringAmbient)Ambient).Culture, mask, base.Count);
-				return gx.MeasureString(s, font, 0, false).ToSize();
-			}
+			// Series without text show the default "Series n" text, measured from one formatted
+			// mask string holding the series count.
+			string mask = ((IStringAmbient)Ambient).GetStringFromTable("LegMask.Series");
+			string s = string.Format(((IStringAmbient)Ambient).Culture, mask, base.Count);
+			Size maskSize = gx.MeasureString(s, font, 0, false).ToSize();
+			return new Size(Math.Max(size.Width, maskSize.Width), Math.Max(size.Height, maskSize.Height));
 		}
 
 		bool ILegendItemCollection.GetHighlightArgs(Chart chart, int index, HighlightEventArgs args)

@@ -241,6 +241,17 @@ namespace ChartFX.WinForms
 			ClearCount();
 		}
 
+		/// <summary>
+		/// Exchanges two series (BringToFront / SendToBack step by adjacent swaps).
+		/// </summary>
+		internal void Swap(int index, int target)
+		{
+			SeriesAttributes first = this[index];
+			SeriesAttributes second = this[target];
+			SetItem(index, second);
+			SetItem(target, first);
+		}
+
 		internal void ResetEach()
 		{
 			foreach (SeriesAttributes attr in this)

@@ -10,11 +10,7 @@ using ChartFX.WinForms.Adornments;
 using ChartFX.WinForms.Adornments.Internal;
 using ChartFX.WinForms.Internal;
 using SysaVo.WinForms;
-using ChartFX.WinForms.Data;
-using SysaVo.WinForms.Forms;
 using ChartFX.WinForms.Internal.Highlight;
-using SysaVo.WinForms.Collections;
-using ConditionalAttributesCollection = SysaVo.WinForms.Collections.Generic.InheritedCollection<ChartFX.WinForms.ConditionalAttributes>;
 
 
 namespace ChartFX.WinForms

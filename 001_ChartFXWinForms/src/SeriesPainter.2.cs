@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace ChartFX.WinForms
 {
-	internal sealed class SeriesPainter : PaintMarkBase
+	internal sealed partial class SeriesPainter : PaintMarkBase
     {
         /// <summary>
         /// This sums the values at point loopIdx across the series bound to loopAy, with positive

@@ -8,11 +8,7 @@ using SysaVo.WinForms.Internal;
 using ChartFX.WinForms.Adornments;
 using ChartFX.WinForms.Internal;
 using SysaVo.WinForms;
-using ChartFX.WinForms.Data;
-using SysaVo.WinForms.Forms;
 using ChartFX.WinForms.Internal.Highlight;
-using SysaVo.WinForms.Collections;
-using ConditionalAttributesCollection = SysaVo.WinForms.Collections.Generic.InheritedCollection<ChartFX.WinForms.ConditionalAttributes>;
 
 
 namespace ChartFX.WinForms
@@ -42,13 +38,13 @@ namespace ChartFX.WinForms
 			bool dimOrHighlight = false;
 			if (this.chartModel.ShouldSerializePoint())
 			{
-				if (this.chartModel.Points.Contains(at.seriesIndex, pointIndex))
+				if (this.chartModel.Points.HasAttributesAt(at.seriesIndex, pointIndex))
 				{
 					// Cloning is done only once: each layer checks whether result is still the
 					// shared instance before copying it.
 					if (result == at)
 						result = at.Clone();
-					this.chartModel.Points.ApplyTo(at.seriesIndex, pointIndex, result);
+					this.chartModel.Points.ApplyAttributes(at.seriesIndex, pointIndex, result);
 				}
 				// When explicit point settings exist, any active highlight mode dims or highlights
 				// every point. Without them, only point or marker highlighting, or per-bar
@@ -77,7 +73,7 @@ namespace ChartFX.WinForms
 				this.DimOrHighlight(result, at.seriesIndex, originalIndex, normal);
 			}
 
-			if (this.chartModel.Selection.IsSelected(at.seriesIndex, pointIndex))
+			if (this.chartModel.Selection.MatchesSelection(at.seriesIndex, pointIndex))
 			{
 				if (result == at)
 					result = at.Clone();

@@ -15,7 +15,7 @@ namespace ChartFX.WinForms
 			if (!customColor.IsEmpty)
 				return customColor;
 			else
-				return ((IDisplayAmbient)axl).GetElementColor(elementColor);
+				return ((IDisplayAmbient)m_lo).GetElementColor(elementColor);
 		}
 
 		/// <summary>
@@ -49,7 +49,7 @@ namespace ChartFX.WinForms
 				result = LayoutFlags.Choice0;
 
 			if (chartModel.TitleCollection != null)
-				chartModel.TitleCollection.b(this, margins);
+				chartModel.TitleCollection.PaintTitles(this, margins);
 
 			if (chartModel.ShouldSerializeExtensions())
 			{
@@ -59,7 +59,7 @@ namespace ChartFX.WinForms
 				args[2] = m_scaleInfo.IsPrinting;
 				args[3] = m_scaleInfo.m_logicalUnitsX;
 				args[4] = m_scaleInfo.m_logicalUnitsY;
-				chartModel.Extensions.a(LoadStage.Stage1, IPaintXMethod.PaintBefore, args);
+				chartModel.Extensions.Invoke(LoadStage.Stage1, IPaintXMethod.PaintBefore, args);
 			}
 
 			return result;
@@ -96,7 +96,7 @@ namespace ChartFX.WinForms
 				args[2] = m_scaleInfo.IsPrinting;
 				args[3] = m_scaleInfo.m_logicalUnitsX;
 				args[4] = m_scaleInfo.m_logicalUnitsY;
-				chartModel.Extensions.a(LoadStage.Stage1, IPaintXMethod.PaintAfter, args);
+				chartModel.Extensions.Invoke(LoadStage.Stage1, IPaintXMethod.PaintAfter, args);
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace ChartFX.WinForms
 		{
 			// A new disposer per paint pass collects the elements released in
 			// ReleasePaintResources, which must follow every successful call.
-			axk = new ElementDisposer();
+			m_markBarBase = new ElementDisposer();
 
 			if (m_engine3D!=null)
 				m_engine3D.BeginPaint();
@@ -157,13 +157,13 @@ namespace ChartFX.WinForms
 			// With a negative point direction the first and last points are exchanged so iteration
 			// runs from first to last along m_pointSign.
 			if (m_pointSign < 0)
-				BorderColors.a(ref m_firstPoint, ref m_lastPoint);
+				BorderColors.Swap(ref m_firstPoint, ref m_lastPoint);
 
 			// Hit testing walks the range in reverse paint order so the topmost element is found
 			// first; series are reversed too unless stacking ties their order.
 			if (m_hitTesting)
 			{
-				BorderColors.a(ref m_firstPoint, ref m_lastPoint);
+				BorderColors.Swap(ref m_firstPoint, ref m_lastPoint);
 				m_pointSign = -m_pointSign;
 
 				// Stacked series must keep their order, so only unstacked charts flip the series
@@ -171,10 +171,10 @@ namespace ChartFX.WinForms
 				if (m_attributesGlobal.stacked == 0 && !m_scaleInfo.m_multiStacked)
 				{
 					m_seriesSign = -m_seriesSign;
-					BorderColors.a(ref m_firstSeries, ref m_lastSeries);
+					BorderColors.Swap(ref m_firstSeries, ref m_lastSeries);
 				}
 
-				m_brushClipped = axp;
+				m_brushClipped = Dummybrush;
 			}
 			else
 				m_brushClipped = Brushes.Gray;
@@ -203,7 +203,7 @@ namespace ChartFX.WinForms
 				axo=null;
 			}
 
-			axk.Dispose();
+			m_markBarBase.Dispose();
 		}
 
 		/// <summary>
@@ -213,13 +213,13 @@ namespace ChartFX.WinForms
 		{
 			get
 			{
-                return !(m_modeHighlight == Highlight.HighlightModes.None);
+                return !(m_modeHighlight == ChartFX.WinForms.Internal.Highlight.HighlightModes.None);
 			}
 		}
 
 		public Color ApplyHighlight2(Color color, HighlightState state)
 		{
-			if ((m_modeHighlight & Highlight.HighlightModes.Dimmed) != 0)
+			if ((m_modeHighlight & ChartFX.WinForms.Internal.Highlight.HighlightModes.Dimmed) != 0)
 			{
 				if (state == HighlightState.Dimmed || state == HighlightState.Never)
 				{
@@ -282,7 +282,7 @@ namespace ChartFX.WinForms
 				return;
 
 			ILabelCollection labels = null;
-			if (chartModel.al())
+			if (chartModel.HasGallery())
 				labels = chartModel.Series as ILabelCollection;
 
 			Color textColor;
@@ -302,7 +302,7 @@ namespace ChartFX.WinForms
 				int n2 = m_scaleInfo.m_firstSeries;
 				while (n2 <= m_scaleInfo.m_lastSeries)
 				{
-					SeriesAttributes s = chartModel.c(n2);
+					SeriesAttributes s = chartModel.GetSeries(n2);
 					// Narrows the paint range to this single series for the gallery paint call.
 					m_firstSeries = m_lastSeries = n2;
 
@@ -344,7 +344,7 @@ namespace ChartFX.WinForms
 				ComputeSeriesRect(1, -1, 100);
 				Reset3DEngine();
 
-				SeriesAttributes asa = chartModel.c(firstSeries);
+				SeriesAttributes asa = chartModel.GetSeries(firstSeries);
 				// Sized by the full series count and indexed by series number, so entries outside
 				// the visible range stay null.
 				AttributesBase[] seriesAttributes = new AttributesBase[ m_scaleInfo.m_seriesCount ];
@@ -414,16 +414,16 @@ namespace ChartFX.WinForms
 
 				// The margin on each side grows as percent shrinks; at percent 100 the cell is
 				// used whole and no caption space is left.
-				int width = BorderColors.a(maxWidthGraph, 100-percent, 200*columns);
-				height = BorderColors.a(maxHeightGraph, 100-percent, 200*rows);
+				int width = BorderColors.MulDiv(maxWidthGraph, 100-percent, 200*columns);
+				height = BorderColors.MulDiv(maxHeightGraph, 100-percent, 200*rows);
 
 				// Edges are computed from the whole plot width for cell index h and h+1, so
 				// adjacent cells share boundaries and rounding never leaves gaps.
-				int left = BorderColors.a(maxWidthGraph, h, columns);
-				int top = BorderColors.a(maxHeightGraph, v, rows);
+				int left = BorderColors.MulDiv(maxWidthGraph, h, columns);
+				int top = BorderColors.MulDiv(maxHeightGraph, v, rows);
 
 				cBounds = new Rectangle(m_scaleInfo.m_plotAreaBounds.Left + left, m_scaleInfo.m_plotAreaBounds.Top + top,
-					BorderColors.a(maxWidthGraph, h+1, columns) - left, BorderColors.a(maxHeightGraph, v+1, rows) - top);
+					BorderColors.MulDiv(maxWidthGraph, h+1, columns) - left, BorderColors.MulDiv(maxHeightGraph, v+1, rows) - top);
 
 				m_plotAreaBounds = cBounds;
 				m_plotAreaBounds.Inflate( - width , - height );
@@ -435,7 +435,7 @@ namespace ChartFX.WinForms
 
 			if (IsFlag(AttributesFlags.Show3D))
 			{
-				m_scaleInfo.m_zMax = BorderColors.a(m_plotAreaBounds.Width, m_scaleInfo.m_depth3D, 100);
+				m_scaleInfo.m_zMax = BorderColors.MulDiv(m_plotAreaBounds.Width, m_scaleInfo.m_depth3D, 100);
 
 				if (!m_engine3D.Rotated)
 				{

@@ -14,7 +14,7 @@ namespace ChartFX.WinForms
 
 			// A custom format string overrides all the built-in text below.
 			if(at.pointLabels.format!=null)
-				return chartModel.Expand(at.pointLabels.format,HitType.Point,at.seriesIndex,at.pointIndex,ExpandMacroStyles.None);
+				return chartModel.ExpandTooltip(at.pointLabels.format,HitType.Point,at.seriesIndex,at.pointIndex,ExpandMacroStyles.None);
 
 			sb=info.m_sb;
 			// The builder is reused between calls, so it is cleared first.
@@ -34,7 +34,7 @@ namespace ChartFX.WinForms
 					sb.Append(": ");
 				// num is a fraction, so 0.25 is shown as 25 followed by the percent sign.
 				num*=100;
-				sb.Append(num.ToString(info.m_sFormat,((IStringAmbient)m_stringAmbient).Culture));
+				sb.Append(num.ToString(info.m_sFormat,((IStringAmbient)m_lo).Culture));
 				sb.Append("%");
 			}
 

@@ -185,8 +185,8 @@ namespace ChartFX.WinForms
 		private static IEnumerable<Rectangle> EnumeratePaneRectangles(IEnumerable<Pane> panes, ScaleInfoBase scaleInfo)
 		{
 			PaneRectangleEnumerator enumerator = new PaneRectangleEnumerator(-2);
-			enumerator.aya = panes;
-			enumerator.ayc = scaleInfo;
+			enumerator.panesArgument = panes;
+			enumerator.scaleInfoArgument = scaleInfo;
 			return enumerator;
 		}
 
@@ -201,25 +201,25 @@ namespace ChartFX.WinForms
 			drawText.Dispose();
 		}
 
-		public override Color BackgroundColor
+		public override Color BackColor
 		{
 			get
 			{
 				if (IsStyle(ChartStyles.Monochrome))
 					return Color.White;
 
-				return ((IDisplayAmbient) chart).GetElementColor(ElementColor.Background);
+				return ((IDisplayAmbient) chartModel).GetElementColor(ElementColor.Background);
 			}
 		}
 
-		public override Color GridColor
+		public override Color InsideColor
 		{
 			get
 			{
 				if (IsStyle(ChartStyles.Monochrome))
 					return Color.White;
 
-				return ((IDisplayAmbient) chart).GetElementColor(chart.GlobalAttributes.IsFlag(AttributesFlags.Show3D) ? ElementColor.Wall3D : ElementColor.InsideBackground);
+				return ((IDisplayAmbient) chartModel).GetElementColor(IsFlag(AttributesFlags.Show3D) ? ElementColor.PlotArea3D : ElementColor.PlotArea2D);
 			}
 		}
 
@@ -256,13 +256,13 @@ namespace ChartFX.WinForms
 			{
 				// Hidden series get no label but keep their slot, because depth is computed from
 				// the index i.
-				if (!chartModel.c(i).Visible)
+				if (!chartModel.GetSeries(i).Visible)
 					continue;
 
 				string text = labels[i];
 
 				if (connected)
-					position.z = clusterDepth * i + BorderColors.a(clusterDepth, i, seriesCount);
+					position.z = clusterDepth * i + BorderColors.MulDiv(clusterDepth, i, seriesCount);
 				else
 					position.z = clusterDepth * i + clusterDepth / 2;
 

@@ -39,7 +39,7 @@ namespace ChartFX.WinForms {
 						if ((m_scaleInfo.m_dwTypeProp & GalleryProp.Centered) == 0) {
 							xValue = xValue + 0.5;
 						}
-						screenValue = m_attributesGlobal.axisX.ScreenToValue(m_scaleInfo, m_attributesGlobal.axisX.Scale, xValue);
+						screenValue = m_attributesGlobal.axisX.ValueToAbsolute(m_scaleInfo, m_attributesGlobal.axisX.Scale, xValue);
 						penLoop = chartModel.RealTime.LoopMarker.CreatePen(chartModel.RealTime.LoopMarker.Color);
 						if (m_scaleInfo.m_horizontalChart) {
 							DrawDepthGridLines(penLoop, screenValue, false);
@@ -156,7 +156,7 @@ namespace ChartFX.WinForms {
 				} else {
 					int visibleIndex = 0;
 					while (hitSeries < seriesCount) {
-						SeriesAttributes seriesAttributes = chartModel[hitSeries];
+						SeriesAttributes seriesAttributes = chartModel.GetSeries(hitSeries);
 						if (seriesAttributes.Visible) {
 							if (visibleIndex >= hitPoint) {
 								break;
@@ -264,7 +264,7 @@ namespace ChartFX.WinForms {
 
 			// Stacking is on when the series are stacked or the scale uses multiple stacks;
 			// PrepareHitTest reads this.
-			bool stacked = m_attributesGlobal.stacked != StackStyles.Off ? true : m_scaleInfo.m_multiStacked;
+			bool stacked = m_attributesGlobal.stacked != Stacked.No ? true : m_scaleInfo.m_multiStacked;
 			hasStackedLayout = stacked;
 			GlobalAttributes attrGlobal;
 			attrGlobal = chartModel.AllSeries;
@@ -345,7 +345,8 @@ namespace ChartFX.WinForms {
 				return false;
 			}
 			// The last argument is true unless the gallery is both connected and marked.
-			hitElement = new PointHitElement(chartModel, attrBase.seriesIndex, pointIndex, true, !((attrBase.typeProp & (GalleryProp.Connected | GalleryProp.Marker)) == (GalleryProp.Connected | GalleryProp.Marker)));
+			PointHitElement pointElement = new PointHitElement(chartModel, attrBase.seriesIndex, pointIndex, true, !((attrBase.typeProp & (GalleryProp.Connected | GalleryProp.Marker)) == (GalleryProp.Connected | GalleryProp.Marker)));
+			hitElement = pointElement;
 			Rectangle rc;
 			int radiusX, radiusY;
 			short sMarkSize = attrBase.markerSize;
@@ -353,7 +354,7 @@ namespace ChartFX.WinForms {
 			radiusX = sMarkSize;
 			// The track area is a square twice the marker size, centred on the point.
 			rc = new Rectangle(point.X - radiusX, point.Y - radiusY, radiusX * 2, radiusY * 2);
-			hitElement.SetTrackArea(rc, attrBase.typeProp, (int)attrBase.markerSize);
+			pointElement.SetTrackArea(rc, attrBase.typeProp, (int)attrBase.markerSize);
 			return true;
 		}
 		public override void SelectSeriesPointUIObject(int series, int Row, bool isVertical) {

@@ -27,24 +27,24 @@ namespace ChartFX.WinForms
 				// brush was never built.
 				if (IsBrushCurrent(attr, index))
 				{
-					if (slots[index].brush == null)
-						slots[index].brush = CreateFillBrush(scaleInfo, attr);
-					return slots[index].brush;
+					if (slots[index].fillBrush == null)
+						slots[index].fillBrush = CreateFillBrush(scaleInfo, attr);
+					return slots[index].fillBrush;
 				}
 				--index;
 			}
 			// create new
 			index = HasPointIndex(attr);
-			if (slots[index].brush != null)
-				slots[index].brush.Dispose();
-			slots[index].brush = CreateFillBrush(scaleInfo, attr);
+			if (slots[index].fillBrush != null)
+				slots[index].fillBrush.Dispose();
+			slots[index].fillBrush = CreateFillBrush(scaleInfo, attr);
 			slots[index].fillMode = attr.fillMode;
 			slots[index].brushColor = attr.color;
 			slots[index].alternateColor = attr.alternateColor;
 			slots[index].pattern = attr.pattern;
 			slots[index].image = attr.image;
 			slots[index].yPaneIndex = attr.axisY.Pane.Index;
-			return slots[index].brush;
+			return slots[index].fillBrush;
 		}
 
 		public Brush GetMarkerBrush2(ScaleInfoBase scaleInfo, AttributesBase attr)
@@ -135,21 +135,21 @@ namespace ChartFX.WinForms
 			{
 				if (IsMarkerFontCurrent(attr, index))
 				{
-					if (slots[index].font == null)
-						slots[index].font = CreateMarkerFont(attr);
-					return slots[index].font;
+					if (slots[index].markerFont == null)
+						slots[index].markerFont = CreateMarkerFont(attr);
+					return slots[index].markerFont;
 				}
 				--index;
 			}
 			// create new
 			index = HasPointIndex(attr);
-			if (slots[index].font != null)
-				slots[index].font.Dispose();
-			slots[index].font = CreateMarkerFont(attr);
+			if (slots[index].markerFont != null)
+				slots[index].markerFont.Dispose();
+			slots[index].markerFont = CreateMarkerFont(attr);
 			slots[index].markerSize = attr.markerSize;
 			slots[index].fontName = attr.markerFont.Name;
 			slots[index].fontStyle = attr.markerFont.Style;
-			return slots[index].font;
+			return slots[index].markerFont;
 		}
 
 		public DrawText CreateDrawText(AttributesBase attr, StringAlignment stringAlignment, StringAlignment verticalAlignment)

@@ -32,9 +32,9 @@ namespace ChartFX.WinForms {
 			}
 			IData data = m_scaleInfo.m_data;
 			Dictionary<AxisY, StackValues[]> reals = null;
-			if ((m_attributesGlobal.stacked != Stacked.None) || m_scaleInfo.m_multiStacked) {
+			if ((m_attributesGlobal.stacked != Stacked.No) || m_scaleInfo.m_multiStacked) {
 				reals = new Dictionary<AxisY, StackValues[]>();
-				Axis[] axes = chartModel.c(false);
+				Axis[] axes = chartModel.GetAllAxes(false);
 				for (int axisIndex = 0; (axisIndex < axes.Length); axisIndex++) {
 					AxisY axisY = ((AxisY)(axes[axisIndex]));
 					StackValues[] reals_axis = new StackValues[pointCount];
@@ -62,12 +62,12 @@ namespace ChartFX.WinForms {
 			bool finished = false;
 			int series = m_firstSeries;
 			while (!finished && (series * m_seriesSign <= m_lastSeries * m_seriesSign)) {
-				SeriesAttributes serAttrs = chartModel.c(series);
+				SeriesAttributes serAttrs = chartModel.GetSeries(series);
 				int groupCount = serAttrs.ResolveSeriesCount();
 				// Going backwards lands on the last member of a grouped series, so its attributes
 				// are taken from the group's first member.
 				if ((m_seriesSign < 0) && (groupCount > 1))
-					serAttrs = chartModel.c(series - (groupCount - 1));
+					serAttrs = chartModel.GetSeries(series - (groupCount - 1));
 				int serCount = 0;
 				AxisY mainAxisY_current = serAttrs.AxisY;
 				if (!chartModel.Panes.Contains(mainAxisY_current.Pane)) {
@@ -81,7 +81,7 @@ namespace ChartFX.WinForms {
 				// and Y axis are painted together as one batch.
 				if (((serAttrs.TypeProp & GalleryProp.SideBySide) != 0) && chartModel.View3D.Enabled && (localDepth == 1)) {
 					for (int seriesTemp = series; seriesTemp * m_seriesSign <= m_lastSeries * m_seriesSign; seriesTemp += m_seriesSign) {
-						SeriesAttributes nextAttrs = chartModel.c(seriesTemp);
+						SeriesAttributes nextAttrs = chartModel.GetSeries(seriesTemp);
 						if (((nextAttrs.TypeProp & GalleryProp.SideBySide) == 0) || !ReferenceEquals(nextAttrs.Pane, serAttrs.Pane) || !ReferenceEquals(nextAttrs.AxisY, serAttrs.AxisY))
 							break;
 						serCount++;
@@ -250,7 +250,7 @@ namespace ChartFX.WinForms {
 									// Reversed axes can map the slot's start to the larger pixel,
 									// so the two edges are put in order before the width is taken.
 									if ((xValuePixel > slotWidth))
-										BorderColors.a(ref xValuePixel, ref slotWidth);
+										BorderColors.Swap(ref xValuePixel, ref slotWidth);
 									items[localIndex].xValuePixel = xValuePixel;
 									items[localIndex].slotWidth = Math.Abs(slotWidth - xValuePixel);
 								}

@@ -3,7 +3,6 @@ using System.ComponentModel.Design.Serialization;
 using System.Windows.Forms;
 
 using ChartFX.WinForms.Internal;
-using ChartFX.WinForms.Util;
 
 using SysaVo.WinForms.Internal;
 

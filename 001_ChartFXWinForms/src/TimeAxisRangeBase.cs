@@ -9,7 +9,7 @@ namespace ChartFX.WinForms {
     #endregion
 
     #region Properties
-    protected abstract TimeStep[] GetTimeSteps { get; }
+    protected abstract TimeStep[] GetTimeSteps();
     #endregion
 
     #region Methods
@@ -24,7 +24,7 @@ namespace ChartFX.WinForms {
         minorStep = System.Math.Ceiling(years / minorDivisions) * 3.1536e+10;
         return;
       }
-      TimeStep[] values = this.GetTimeSteps;
+      TimeStep[] values = this.GetTimeSteps();
       int count = values.Length;
       int i;
       // The first entry whose threshold is exceeded wins, so the table must be sorted by

@@ -51,7 +51,7 @@ namespace ChartFX.WinForms
 		{
 			// Rounds up to the next whole multiple of the step, e.g. 7 minutes with a 5-minute
 			// step gives 10 minutes; the label flags and value are left untouched.
-			TimeSpan span = DataUnit.DoubleToTimeSpan(Math.Ceiling(position / this.BaseOffset()) * this.BaseOffset());
+			TimeSpan span = DataUnit.DoubleToTimeSpan(Math.Ceiling(position / this.BaseOffset) * this.BaseOffset);
 			return DataUnit.TimeSpanToDouble(span);
 		}
 		public double ComputeTicks(double position, double direction, out bool isDone, out bool applyFilter, ref double labelValue)
@@ -59,7 +59,7 @@ namespace ChartFX.WinForms
 			applyFilter = true;
 			// Unlike the date scale, there is no direction check, so every call advances by one
 			// step.
-			isDone = this.IsDataAvailable();
+			isDone = this.IsDataAvailable;
 			position = this.ResolveOffset(position);
 			double num = this.ConvertValue(position);
 			double limit = -1.0;
@@ -67,7 +67,7 @@ namespace ChartFX.WinForms
 		}
 		protected override double ConvertValue(double position)
 		{
-			return position + this.BaseOffset();
+			return position + this.BaseOffset;
 		}
 		public string FormatValue(double value, ValueFormat format)
 		{

@@ -52,7 +52,7 @@ namespace ChartFX.WinForms
 			drawText.Dispose();
 
 			string str3 = ambient.GetStringFromTable( "Serial" );
-            object[] objArray1 = new object[] { chart.License.g() };
+            object[] objArray1 = new object[] { chart.License.GetSerial() };
 
             str3 = string.Format(ambient.Culture, str3, objArray1);
 

@@ -131,18 +131,18 @@ namespace ChartFX.WinForms
 				if (personalizeAttributes != null && disposing)
 					personalizeAttributes.Dispose();
 				interactionHandler = null;
-				ResetUserInterface(disposing);
+				RemoveAllBars(disposing);
 			}
 
 			if ((flags & ChartFlags.Flag16) != 0)
 			{
 				if (disposing)
 				{
-					BorderColors.Dispose(Background);
+					BorderColors.DisposeObject(Background);
 					Background = null;
-					BorderColors.Dispose(Border);
+					BorderColors.DisposeObject(Border);
 					Border = null;
-					BorderColors.Dispose(adornment);
+					BorderColors.DisposeObject(adornment);
 					adornment = null;
 				}
 				else
@@ -160,7 +160,7 @@ namespace ChartFX.WinForms
 				{
 					// Items are copied out first so that disposing an extension cannot change the
 					// list being walked.
-					object[] items = new object[extensions.Count];
+					IExtension[] items = new IExtension[extensions.Count];
 					extensions.CopyTo(items, 0);
 					extensions.SetActive(false);
 					foreach (object item in items)
@@ -189,7 +189,7 @@ namespace ChartFX.WinForms
 				// pointed at the new collection so none keeps the disposed one.
 				if (!disposing)
 				{
-					CreateCommands(false, false, false);
+					InitializeCommands(false, false, false);
 
 					if (toolBar != null)
 						toolBar.InnerToolBar.Commands = (SysaVo.WinForms.Internal.ICommandCollection)commands;
@@ -207,7 +207,7 @@ namespace ChartFX.WinForms
 				foreach (AxisX axis in (Collection<AxisX>)AxisXCollection)
 					axis.Bindings.Clear();
 
-				BorderColors.Dispose(dataSourceSettings);
+				BorderColors.DisposeObject(dataSourceSettings);
 				dataSourceSettings = null;
 			}
 
@@ -229,7 +229,7 @@ namespace ChartFX.WinForms
 			BorderColors.Normalize(ref x1, ref x2);
 			// In a horizontal chart the roles of x and y are swapped, so the pairs are normalized
 			// across.
-			if (QuickScale.m_horizontalChart)
+			if (scaleInfo.m_horizontalChart)
 			{
 				BorderColors.Normalize(ref x1, ref y1);
 				BorderColors.Normalize(ref x2, ref y2);
@@ -244,16 +244,16 @@ namespace ChartFX.WinForms
 				{
 					// y2 gives the low end of the value range because screen y grows downward; for
 					// example pixels 50 to 200 map to the values at 200 and at 50.
-					double n1 = axis.PixelToValue2((ScaleInfoBase)QuickScale, y2);
-					double n2 = axis.PixelToValue2((ScaleInfoBase)QuickScale, y1);
+					double n1 = axis.PixelToValue2(scaleInfo, y2);
+					double n2 = axis.PixelToValue2(scaleInfo, y1);
 					axis.Zoom((DataUnit)n1, (DataUnit)n2);
 				}
 			}
 
 			foreach (AxisX a in (Collection<AxisX>)AxisXCollection)
 			{
-				double n1 = a.PixelToValue2((ScaleInfoBase)QuickScale, x1);
-				double n2 = a.PixelToValue2((ScaleInfoBase)QuickScale, x2);
+				double n1 = a.PixelToValue2(scaleInfo, x1);
+				double n2 = a.PixelToValue2(scaleInfo, x2);
 				a.Zoom((DataUnit)n1, (DataUnit)n2);
 			}
 
@@ -312,7 +312,7 @@ namespace ChartFX.WinForms
 			}
 
 			// Flags are only gathered here; the work runs later from m_pendingUpdates.
-			QuickScale.m_pendingUpdates |= flags;
+			scaleInfo.m_pendingUpdates |= flags;
 		}
 	}
 }

@@ -18,6 +18,7 @@ namespace ChartFX.WinForms
     {
         None,
         External,
-        Internal
+        Internal,
+        Frame
     }
 }

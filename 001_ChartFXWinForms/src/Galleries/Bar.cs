@@ -727,11 +727,11 @@ namespace ChartFX.WinForms.Galleries
         int lastOffset = width - 1;
         width = valuePixel - fromValuePixel;
         valuePixel = left + lastOffset;
-        BorderColors.a(ref left, ref fromValuePixel);
+        BorderColors.Swap(ref left, ref fromValuePixel);
         valuePixel--;
         fromValuePixel--;
         if (valuePixel > fromValuePixel)
-          BorderColors.a(ref valuePixel, ref fromValuePixel);
+          BorderColors.Swap(ref valuePixel, ref fromValuePixel);
       }
 
       origin.x = left;
@@ -779,9 +779,9 @@ namespace ChartFX.WinForms.Galleries
             else
               pointTotal = 100;
 
-            int zeroPixel = attr.axisY.a(scaleInfo, attr.scaleY, 0d);
-            val0 = Math.Abs(attr.axisY.a(scaleInfo, attr.scaleY, pointTotal) - zeroPixel);
-            val1 = Math.Abs(attr.axisY.a(scaleInfo, attr.scaleY, point.yFromValue) - zeroPixel);
+            int zeroPixel = attr.axisY.ValueToAbsolute(scaleInfo, attr.scaleY, 0d);
+            val0 = Math.Abs(attr.axisY.ValueToAbsolute(scaleInfo, attr.scaleY, pointTotal) - zeroPixel);
+            val1 = Math.Abs(attr.axisY.ValueToAbsolute(scaleInfo, attr.scaleY, point.yFromValue) - zeroPixel);
           }
 
           if (attr.barShape == BarShape.Cone)

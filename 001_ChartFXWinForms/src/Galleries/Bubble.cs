@@ -357,6 +357,16 @@ namespace ChartFX.WinForms.Galleries
             }
         }
 
+        bool ILegendItemCollection.ShowInLegend
+        {
+            get
+            {
+                // The gallery lists the bubbles itself only while the series legend is left out
+                // (one colour for all series).
+                return ambient != null && (((IGalleryType)this).GetProperties(0) & GalleryProp.CustomLegend) != 0;
+            }
+        }
+
         bool ILegendItemCollection.HasKeyLegends
         {
             get
@@ -372,7 +382,7 @@ namespace ChartFX.WinForms.Galleries
             int width = 0;
             int height = 0;
             int numSeries = ((IGalleryType)this).GetNumSeries(0);
-            Collection<SeriesAttributes> seriesList = ((Chart)ambient).SeriesAttributes;
+            Collection<SeriesAttributes> seriesList = ((Chart)ambient).Series;
             // Only the first series of each position and size pair has a legend entry, and hidden
             // series are skipped. With no visible series, the extent is zero by zero.
             for (int i = 0; i < seriesList.Count; i += numSeries)
@@ -403,7 +413,7 @@ namespace ChartFX.WinForms.Galleries
         IEnumerable<ILegendItem> ILegendItemCollection.GetItems(bool option1, bool option2, bool option3)
         {
             int numSeries = ((IGalleryType)this).GetNumSeries(0);
-            Collection<SeriesAttributes> seriesList = ((Chart)ambient).SeriesAttributes;
+            Collection<SeriesAttributes> seriesList = ((Chart)ambient).Series;
             // This steps by the number of series per bubble so that one entry is yielded per pair,
             // matching the extents measured in GetTextExtent.
             for (int seriesIndex = 0; seriesIndex < seriesList.Count; seriesIndex += numSeries)

@@ -9,7 +9,7 @@ using System.IO;
 using ChartFX.WinForms.Internal;
 using SysaVo.WinForms.Internal;
 using SysaVo.WinForms.Internal.Vector;
-using SysaVo.WinForms.Internal.Vector.ResourceDictionary;
+using static SysaVo.WinForms.Internal.Vector.ResourceDictionary;
 
 namespace ChartFX.WinForms.Galleries
 {
@@ -142,14 +142,14 @@ namespace ChartFX.WinForms.Galleries
 			#region params
 
 			bool nested;
-			PersistStyle style;
+			SysaVo.WinForms.Internal.PersistableStyle style;
 
 			#endregion
 
 			this.propertyManager.Load(reader);
 
 			style = reader.Style;
-			nested = (style & PersistStyle.PreDefaults) == 0;
+			nested = (style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 
 			#region vars
 
@@ -436,12 +436,12 @@ namespace ChartFX.WinForms.Galleries
 				}
 
 				double xValue = paintMark.GetXValue(attributes.seriesIndex, end, attributes.axisX, attributes.typeProp);
-				this.points[startIndex].X = attributes.axisX.ValueToPixel(paintMark.m_scaleInfo, attributes.scaleY, xValue);
-				this.points[startIndex].Y = attributes.axisY.ValueToPixel(paintMark.m_scaleInfo, attributes.scaleY, num2);
+				this.points[startIndex].X = attributes.axisX.ValueToAbsolute(paintMark.m_scaleInfo, attributes.axisX.Scale, xValue);
+				this.points[startIndex].Y = attributes.axisY.ValueToAbsolute(paintMark.m_scaleInfo, attributes.scaleY, num2);
 
 				if (this.fromPoints != null)
 				{
-					this.fromPoints[this.fromPoints.Length - 1 - startIndex].Y = attributes.axisY.ValueToPixel(paintMark.m_scaleInfo, attributes.scaleY,
+					this.fromPoints[this.fromPoints.Length - 1 - startIndex].Y = attributes.axisY.ValueToAbsolute(paintMark.m_scaleInfo, attributes.scaleY,
 						paintMark.m_scaleInfo.m_data.YFrom[attributes.seriesIndex, end]);
 					this.fromPoints[this.fromPoints.Length - 1 - startIndex].X = this.points[startIndex].X;
 				}
@@ -466,7 +466,7 @@ namespace ChartFX.WinForms.Galleries
 			{
 				if (!this.ShouldSerializeTemplate() && allAttributes[0].gallery == Gallery.CurveArea)
 				{
-					this.Template.PresetValue = 3;
+					this.Template.Preset = VectorCurveTemplate.CurveAreaDefault;
 					this.dataTemplate = null;
 				}
 
@@ -487,12 +487,12 @@ namespace ChartFX.WinForms.Galleries
 				else
 				{
 					SegmentPainter = this.PaintCurveAreaSegment;
-					SegmentBreakTest = SeriesPainter.NeverBreak2;
+					SegmentBreakTest = SeriesPainter.NeverBreak;
 				}
 			}
 			else
 			{
-				SegmentBreakTest = SeriesPainter.NeverBreak2;
+				SegmentBreakTest = SeriesPainter.NeverBreak;
 				if (allAttributes[0].gallery == Gallery.Curve)
 				{
 					SegmentPainter = this.SegmentPaintDelegateGenerator;

@@ -81,7 +81,7 @@ namespace ChartFX.WinForms.Galleries
 			// A full load (one that is not incremental) resets the template to its default when
 			// the stream holds no template. An incremental load leaves the current value
 			// untouched.
-			bool resetMissing = (reader.Style & PersistStyle.Incremental) == 0;
+			bool resetMissing = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 			bool read = false;
 			if(m_pm.ShouldSerialize(reader, PROP_TEMPLATE)) {
 				VectorLineValue value = (VectorLineValue)reader.ReadObject("Template", m_template, typeof(VectorLineValue), out read);

@@ -251,8 +251,8 @@ namespace ChartFX.WinForms.Galleries
 					angle = 180 - angle;
 				if (angle >= 90)
 					angle = 85;
-				int height = BorderColors.a(bounds.Height, angle, 90);
-				depth = BorderColors.a(bounds.Height / 3, angle, 90);
+				int height = BorderColors.MulDiv(bounds.Height, angle, 90);
+				depth = BorderColors.MulDiv(bounds.Height / 3, angle, 90);
 				bounds.Height -= height;
 				// The height taken for the 3D tilt is partly given back so the pie and its depth
 				// stay vertically centered.
@@ -598,7 +598,7 @@ namespace ChartFX.WinForms.Galleries
 						// A counter-clockwise slice has start and end swapped so the quadrant
 						// cases below always see them in increasing order.
 						if (sweep < 0d)
-							BorderColors.a(ref labelStart, ref labelEnd);
+							BorderColors.Swap(ref labelStart, ref labelEnd);
 						double startTangent = Math.Tan(GeometryHelper.ToRadians(labelStart));
 						double endTangent = Math.Tan(GeometryHelper.ToRadians(labelEnd));
 						double labelX, labelY;
@@ -1517,7 +1517,7 @@ namespace ChartFX.WinForms.Galleries
 		private void SaveProperties(IPersistWriter writer)
 		{
 			propertyManager.Save(writer);
-			bool commonProperties = (writer.Style & PersistStyle.HasCommonProperties) != 0;
+			bool commonProperties = (writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0;
 			if (commonProperties)
 			{
 				if (propertyManager.ShouldSerialize(writer, 1))
@@ -1559,10 +1559,10 @@ namespace ChartFX.WinForms.Galleries
 		private void LoadProperties(IPersistReader reader)
 		{
 			propertyManager.Load(reader);
-			bool commonProperties = (reader.Style & PersistStyle.HasCommonProperties) != 0;
+			bool commonProperties = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0;
 			// Without Merge, every property missing from the stream goes back to its default; with
 			// Merge, the current value is kept.
-			bool resetMissing = (reader.Style & PersistStyle.Merge) == 0;
+			bool resetMissing = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 			bool read;
 			if (commonProperties)
 			{

@@ -11,7 +11,7 @@ namespace ChartFX.WinForms.Galleries
 	using ChartFX.WinForms.Internal;
 	using SysaVo.WinForms.Internal;
 	using SysaVo.WinForms.Internal.Vector;
-	using SysaVo.WinForms.Internal.Vector.ResourceDictionary;
+	using static SysaVo.WinForms.Internal.Vector.ResourceDictionary;
 
 	/// <summary>
 	/// Class wrapping all properties for simple pyramid gallery.
@@ -101,7 +101,7 @@ namespace ChartFX.WinForms.Galleries
 			PropertyManager.Load(reader);
 			// Before V5, missing properties are reset to their defaults. From V5 on, a missing
 			// entry leaves the current value alone.
-			bool resetMissing = (reader.Style & PersistStyles.V5) == 0;
+			bool resetMissing = (reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0;
 			bool used = false;
 
 			if (PropertyManager.ShouldSerialize(reader, PropertyIndex.Faces2))

@@ -393,7 +393,7 @@ namespace ChartFX.WinForms.Galleries
 
 			// Writing style saves each option as a separate boolean. Other styles save one
 			// combined Flags enum. Load reads back the same layout.
-			if ((writer.Style & SysaVo.WinForms.Internal.Persistence.Flags.Writing) != 0)
+			if ((writer.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0)
 			{
 				if (pm.ShouldSerialize(writer, PropertyIndices.ShowLinesIndex))
 					writer.Write("ShowLines", ShowLines);
@@ -432,10 +432,10 @@ namespace ChartFX.WinForms.Galleries
 		{
 			pm.Load(reader);
 
-			bool separate = ((reader.Style & SysaVo.WinForms.Internal.Persistence.Flags.Writing) != 0);
+			bool separate = ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.None) != 0);
 			// Without the Reading style, options missing from the input are reset to their
 			// defaults instead of keeping their current values.
-			bool removeDefaults = ((reader.Style & SysaVo.WinForms.Internal.Persistence.Flags.Reading) == 0);
+			bool removeDefaults = ((reader.Style & SysaVo.WinForms.Internal.PersistableStyle.KeepOldValues) == 0);
 			bool found;
 
 			if (separate)
@@ -806,10 +806,10 @@ namespace ChartFX.WinForms.Galleries
 				sector[2].X = nextX;
 				sector[2].Y = nextY;
 
-				// When drawing clockwise, the two outer corners are passed to BorderColors.a
+				// When drawing clockwise, the two outer corners are passed to BorderColors.Swap
 				// before the sector triangle is built.
 				if (Clockwise)
-					BorderColors.a(ref sector[1], ref sector[2]);
+					BorderColors.Swap(ref sector[1], ref sector[2]);
 
 				if (!paint.m_measureOnly)
 				{

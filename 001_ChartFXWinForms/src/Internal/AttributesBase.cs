@@ -6,6 +6,7 @@ namespace ChartFX.WinForms.Internal {
   using SysaVo.WinForms.Internal.Vector;
   using System.Drawing;
   using System.Drawing.Drawing2D;
+  using FillMode = ChartFX.WinForms.FillMode;
 
   /// <summary>
   /// Per-series (or per-point) look of a chart: shape, colour, line, border, label, axis and

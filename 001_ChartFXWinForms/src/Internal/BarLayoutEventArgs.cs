@@ -52,7 +52,7 @@ namespace ChartFX.WinForms.Internal
 					Rectangle rBack = m_rect;
 					// The adornment may shrink m_rect further; m_rectDraw keeps the size before
 					// this call.
-					m_adornment.RecalcLayout( AdornmentItem.None, ref m_rect, ref rBack,
+					m_adornment.RecalcLayout( AdornmentItem.Border, ref m_rect, ref rBack,
 						1 );
 				}
 			}

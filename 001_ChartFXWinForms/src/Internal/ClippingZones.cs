@@ -6,9 +6,9 @@ namespace ChartFX.WinForms.Internal {
 	[Flags]
 	public enum ClippingZones : byte	{
 		None = 0, 
-		Over = 1, 
-		Under = 2, 
-		Before = 4, 
-		After = 8
+		Top = 1, 
+		Bottom = 2, 
+		Left = 4, 
+		Right = 8
 	} 
 }

@@ -96,6 +96,17 @@ namespace ChartFX.WinForms.Internal
             int j;
 
             count = ( this.seriesData != null ) ? this.seriesData.Length : 0;
+
+            // The text (XML) writer leaves out values without a name, so there the count and every
+            // series' values go under names; the cached min/max indexes are found again on load.
+            if( ( writer.Style & PersistableStyle.HumanReadable ) != 0 )
+            {
+                writer.Write( "Count", count );
+                for( j = 0; j < count; j++ )
+                    this.seriesData[ j ].SaveNamed( writer, SeriesElementName( j ) );
+                return;
+            }
+
             writer.Write( null, count );
 
             for( j = 0; j < count; j++ )
@@ -104,12 +115,18 @@ namespace ChartFX.WinForms.Internal
             }
         }
 
+        private static string SeriesElementName( int index )
+        {
+            return "Series" + index.ToString( System.Globalization.CultureInfo.InvariantCulture );
+        }
+
         private void LoadSeries( IPersistReader reader )
         {
             int count = 0;
             int j;
 
-            reader.Read( null, ref count );
+            bool named = ( reader.Style & PersistableStyle.HumanReadable ) != 0;
+            reader.Read( named ? "Count" : null, ref count );
 
             // A zero count leaves seriesData null, so HasData is false after loading an empty
             // array.
@@ -119,7 +136,10 @@ namespace ChartFX.WinForms.Internal
             {
                 // Each element is loaded in place in the array; the struct's change handlers are
                 // not restored here.
-                this.seriesData[ j ].Load2( reader );
+                if( named )
+                    this.seriesData[ j ].LoadNamed( reader, SeriesElementName( j ) );
+                else
+                    this.seriesData[ j ].Load2( reader );
             }
 
             if( ( this.seriesData != null ) && ( this.seriesData.Length > 0 ) )
@@ -729,6 +749,19 @@ namespace ChartFX.WinForms.Internal
 
                 writer.Write( null, this.minIndex );
                 writer.Write( null, this.maxIndex );
+            }
+
+            internal void SaveNamed( IPersistWriter writer, string name )
+            {
+                writer.WriteArray( name, this.values ?? new double[ 0 ], typeof( double[] ), typeof( double ) );
+            }
+
+            internal void LoadNamed( IPersistReader reader, string name )
+            {
+                bool found;
+                this.values = (double[])reader.ReadArray( name, null, typeof( double[] ), typeof( double ), out found );
+                // -1: found again from the values when first asked for.
+                this.minIndex = this.maxIndex = -1;
             }
 
             internal void Load2( IPersistReader reader )

@@ -126,7 +126,7 @@ namespace ChartFX.WinForms.Internal
 			object oValue = PropertyDescriptor.GetValue( currentRow );
 			// A null read is replaced by the field's NullValue only when the field asks for it;
 			// otherwise null is returned as is.
-			return oValue == null && DataField.NullUsage == NullUsage.UseNullValue ? DataField.NullValue : oValue;
+			return oValue == null && DataField.NullUsage == NullUsage.AssumeValue ? DataField.NullValue : oValue;
 		}
 	}
 }

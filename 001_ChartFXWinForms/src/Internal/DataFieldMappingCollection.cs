@@ -158,7 +158,7 @@ namespace ChartFX.WinForms.Internal
       // Each x axis gets its own binding index, 0, 1, 2..., whether or not it has label bindings.
       foreach (AxisX axis in chart.AxesX)
       {
-        SeriesAttributes.SeriesBindings bindings = axis.Bindings;
+        AxisX.AxisBindings bindings = axis.Bindings;
         bindings.ResolveReferences(fields);
         if (bindings.Label != null && bindings.Label.Visible)
         {

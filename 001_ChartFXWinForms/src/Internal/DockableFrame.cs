@@ -365,7 +365,7 @@ namespace ChartFX.WinForms.Internal
 			{
 				foreach (IDockableBar current in this.bars)
 				{
-					if (current == null || !current.Visible || !current.PaintTest(what))
+					if (current == null || !current.Visible || !current.PaintTest((ChartFX.WinForms.Adornments.Internal.PaintBar)what))
 					{
 						continue;
 					}
@@ -538,7 +538,14 @@ namespace ChartFX.WinForms.Internal
 				{
 					continue;
 				}
+				// Each bar paints in the place the last layout gave it (for an image or a page
+				// that is the layout BeginPaint made for it); PaintBarArea hands out strips instead.
+				Rectangle frameRect = paintInfo.r;
+				DockableBar dockableBar = current as DockableBar;
+				paintInfo.r = dockableBar != null ? dockableBar.PaintRectangle : current.ClientRectangle;
+				paintInfo.rClient = paintInfo.r;
 				current.Paint(paintInfo.paintBar, ref paintInfo);
+				paintInfo.r = frameRect;
 			}
 		}
 
@@ -688,8 +695,9 @@ namespace ChartFX.WinForms.Internal
 
 		public void DoPaint(IGraphicsEx gx, ref Rectangle client_image, ChartFX.WinForms.Adornments.Internal.PaintBar flags, LayoutFlag client_lockdir)
 		{
-			ChartFX.WinForms.Adornments.Internal.PaintBar result = this.Paint(gx, ref client_image, flags | (ChartFX.WinForms.Adornments.Internal.PaintBar)1 | (ChartFX.WinForms.Adornments.Internal.PaintBar)4, Rectangle.Empty);
-			this.client.PaintClient(result, gx, ref this.insideRect);
+			// Paint already hands the inside rectangle to the client (the Dispatch bit 4 is set),
+			// so the client is painted once.
+			this.Paint(gx, ref client_image, flags | (ChartFX.WinForms.Adornments.Internal.PaintBar)1 | (ChartFX.WinForms.Adornments.Internal.PaintBar)4, Rectangle.Empty);
 		}
 
 		public void EndPaint(IGraphicsEx gx, LayoutFlag what)

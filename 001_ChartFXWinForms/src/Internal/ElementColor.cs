@@ -39,6 +39,7 @@ namespace ChartFX.WinForms.Internal {
 		TooltipBackground,
 		ToolbarBackground,
 		PlotArea3D,
+		ScrollBar,
 		/// <summary>
 		/// Any table sized by NumElements holds exactly one slot per element above; add new
 		/// elements before this entry.

@@ -12,6 +12,7 @@ namespace ChartFX.WinForms.Internal {
 		Left = 0x00080000,
 		Top = 0x00100000,
 		Bottom = 0x00200000,
+		CurveInterpolationInvisible = 0x04000000,
 		NoShadows = 0x08000000,//IEngine3D.BeginPaint/EndPaint
 		/// <summary>
 		/// All covers only the six faces; NoShadows is left out and must be added separately.

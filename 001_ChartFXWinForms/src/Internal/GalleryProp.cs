@@ -56,6 +56,9 @@ namespace ChartFX.WinForms.Internal {
 		ForceClippingRegion = 0x100000000, 	// if this type has a clipping region it should be set, 
 		//   currently the RenderTarget with creation flag Clip3D does not solve this cases 
 		
-		HideMarkersOnChart = 0x200000000 //sign that this Gallery Object must hide the markers of the series in the plot area
+		HideMarkersOnChart = 0x200000000, //sign that this Gallery Object must hide the markers of the series in the plot area
+		Multi = 0x400000000,
+		MultiPane = 0x800000000,
+		Radar = 0x1000000000,
 	}
 }

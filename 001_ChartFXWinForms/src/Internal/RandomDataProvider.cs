@@ -1,6 +1,5 @@
 using SysaVo.WinForms.Data.Internal;
 using SysaVo.WinForms.Data;
-using SysaVo.WinForms.Legacy;
 using SysaVo.WinForms.Internal;
 using System;
 using System.Globalization;

@@ -12,6 +12,7 @@ namespace ChartFX.WinForms.Internal
         AutoLoaded=0x00000400,
       	PersLoading=0x00000800,
         IgnoreInvalDraw=0x00001000,
-        InvalidGallery=0x00002000
+        InvalidGallery=0x00002000,
+        Measured=0x00004000
     }
 }

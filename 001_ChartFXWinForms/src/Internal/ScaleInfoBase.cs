@@ -4,7 +4,6 @@ using ChartFX.WinForms;
 namespace ChartFX.WinForms.Internal
 {
   using StringAlignment=System.Drawing.StringAlignment;
-  using ILabelCollection=ChartFX.WinForms.Presenters.ILabelCollection;
   public abstract class ScaleInfoBase
   {
     #region Utility Methods
@@ -85,14 +84,14 @@ namespace ChartFX.WinForms.Internal
     {
       if (m_stackedInfo == null)
         return false;
-      return (m_stackedInfo[seriesIndex] & SeriesStackedFlags.AboveStacked)!= SeriesStackedFlags.None;
+      return (m_stackedInfo[seriesIndex] & SeriesStackedFlags.SomethingAbove)!= SeriesStackedFlags.None;
     }
 
     public bool HasSeriesBelow(int seriesIndex)
     {
       if (m_stackedInfo == null)
         return false;
-      return (m_stackedInfo[seriesIndex] & SeriesStackedFlags.BelowStacked)!= SeriesStackedFlags.None;
+      return (m_stackedInfo[seriesIndex] & SeriesStackedFlags.SomethingBelow)!= SeriesStackedFlags.None;
     }
     #endregion
 
@@ -104,7 +103,7 @@ namespace ChartFX.WinForms.Internal
     {
       if (m_stackedInfo == null || seriesIndex >= m_stackedInfo.Length)
         return false;
-      return (m_stackedInfo[seriesIndex] & SeriesStackedFlags.SeriesStacked) != SeriesStackedFlags.None;
+      return (m_stackedInfo[seriesIndex] & SeriesStackedFlags.Stacked) != SeriesStackedFlags.None;
     }
 
     #region Scrolling and Layout

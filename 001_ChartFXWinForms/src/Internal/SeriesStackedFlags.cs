@@ -8,6 +8,7 @@ namespace ChartFX.WinForms.Internal
         None=0,
         Stacked=0x01,
         SomethingAbove=0x02,
-        SomethingBelow=0x04
+        SomethingBelow=0x04,
+        UnclusteredFirst=0x08
     }
 }

@@ -13,8 +13,8 @@ namespace ChartFX.WinForms.Adornments
 
         public BorderImageSet(IBorderStyleSource source, string name)
         {
-            BorderBitmap = (Bitmap) source.GetIcon(string.Format("ImgBorder{0}.bmp", name));
-            MaskBitmap = (Bitmap) source.GetIcon(string.Format("ImgMask{0}.bmp", name));
+            BorderBitmap = (Bitmap) source.GetImage(string.Format("ImgBorder{0}.bmp", name));
+            MaskBitmap = (Bitmap) source.GetImage(string.Format("ImgMask{0}.bmp", name));
             MaskBitmap.MakeTransparent(Color.Black);
             Regions = ImageStrip.ReadRegions(source);
         }

@@ -237,7 +237,7 @@ namespace ChartFX.WinForms.Adornments
         {
             // When the border strip is empty, sizes come from the mask strip instead.
             ImageStrip cells = PrimaryCells.IsEmpty() ? SecondaryCells : PrimaryCells;
-            if ((int)eElement != 0)
+            if (((int)eElement & 31) != 0)
             {
                 ImagePart part = cells.GetPart(eElement);
                 // A part with no border image falls back to the mask strip's region size.

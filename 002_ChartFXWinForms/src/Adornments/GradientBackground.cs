@@ -449,7 +449,7 @@ namespace ChartFX.WinForms.Adornments
             this.propertyManager.Load(reader);
             // Unless the reader ignores defaults, each setting missing from the stream is reset to
             // its default rather than keeping its current value.
-            bool resetMissing = (((IPersistBase)reader).Style & IPersistBaseFlags.IgnoreDefaults) == 0;
+            bool resetMissing = (((IPersistBase)reader).Style & PersistableStyle.KeepOldValues) == 0;
 
             // read is cleared before every property so a value read for one cannot hide a missing
             // value for the next.

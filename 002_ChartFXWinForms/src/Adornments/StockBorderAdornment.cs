@@ -91,8 +91,8 @@ namespace ChartFX.WinForms.Adornments
 
         protected override void ReadExtras(IBorderStyleSource source)
         {
-            Bitmap border = (Bitmap) source.GetIcon("ImgBorder.bmp");
-            Bitmap bitmap = (Bitmap) source.GetIcon("ImgMask.bmp");
+            Bitmap border = (Bitmap) source.GetImage("ImgBorder.bmp");
+            Bitmap bitmap = (Bitmap) source.GetImage("ImgMask.bmp");
             // Black in the mask becomes transparent.
             bitmap.MakeTransparent(Color.Black);
             BorderImages = ImageStrip.Load(source, border);

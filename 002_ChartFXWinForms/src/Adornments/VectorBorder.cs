@@ -116,9 +116,9 @@ namespace ChartFX.WinForms.Adornments
 		protected virtual void Load(IPersistReader reader)
 		{
 			propertyManager.Load(reader);
-			// resetMissing is true when the reader lacks the Resets flag. Properties absent from
+			// resetMissing is true when the reader lacks the KeepOldValues flag. Properties absent from
 			// the stream then go back to their defaults.
-			bool resetMissing = (reader.Style & PersistFlags.Resets) == 0;
+			bool resetMissing = (reader.Style & PersistableStyle.KeepOldValues) == 0;
 			bool found = false;
 
 			if (propertyManager.ShouldSerialize(reader, VectorBorderIds.PrimaryId))

@@ -12,8 +12,8 @@ namespace ChartFX.WinForms.Adornments {
 
 		public VectorBorderTemplate() : 
 			base() {
-			// The parameterless form defaults to the Simple preset.
-			base.PresetValue = VectorBorderType.Simple;
+			// The parameterless form defaults to the Default preset.
+			base.Preset = VectorBorderType.Default;
 		}
 
 		public VectorBorderTemplate(string template) {

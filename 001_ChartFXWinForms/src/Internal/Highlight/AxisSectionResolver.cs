@@ -27,7 +27,7 @@ namespace ChartFX.WinForms.Internal.Highlight
 		}
 
 		public AxisSectionResolver(Chart chart, Axis axis, AxisSection section)
-			: base(chart, axis, 0.0, HighlightCondition.GreaterThan, isAdvanced: false)
+			: base(chart, axis, 0.0, HighlightCondition.GreaterThan, showAxisValue: false)
 		{
 			ScaleInfoBase scaleInfo = axis.Ambient.ScaleInfo;
 

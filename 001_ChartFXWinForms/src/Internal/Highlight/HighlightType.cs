@@ -19,6 +19,8 @@ namespace ChartFX.WinForms.Internal.Highlight
 
         Pane,
 
-        Unknown
+        Unknown,
+        None,
+        AxisLabel
     }
 }

@@ -56,9 +56,9 @@ namespace ChartFX.WinForms.Internal.Highlight
                     // Settings not bound to a series (Series == -1) are looked up as shared
                     // per-point settings, so every series matches by point index.
                     if (attributes.Series != -1)
-                        pa = chart.Points.a(spInfo.Series, spInfo.Point);
+                        pa = chart.Points.GetAttributes(spInfo.Series, spInfo.Point);
                     else
-                        pa = chart.Points.a(-1, spInfo.Point);
+                        pa = chart.Points.GetAttributes(-1, spInfo.Point);
                     return pa == attributes ? HighlightState.Highlighted : HighlightState.Dimmed;
                 }
             }

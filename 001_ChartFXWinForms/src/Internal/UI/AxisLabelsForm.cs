@@ -9,7 +9,7 @@ namespace ChartFX.WinForms.Internal.UI
     using System.Windows.Forms;
 
     /// <summary>
-    /// Drop-down panel that edits the labels of the axis behind the AxisScale in bku and applies
+    /// Drop-down panel that edits the labels of the axis behind the AxisScale in ObjectState and applies
     /// each change at once.
     /// </summary>
     internal class AxisLabelsForm : DropDownMenuForm
@@ -20,13 +20,13 @@ namespace ChartFX.WinForms.Internal.UI
         private FontPicker fontPicker;
 
         private Axis CurrentAxis => 
-            ((AxisScale) this.bku).Axis;
+            ((AxisScale) this.ObjectState).Axis;
 
         private void LoadSettings()
         {
             // The picker is disabled when the chart does not allow font changes, but it still
             // shows the axis's current font and color.
-            this.fontPicker.Enabled = this.Chart.a(AllowChanges.Fonts);
+            this.fontPicker.Enabled = this.Chart.IsChangeAllowed(AllowChanges.Fonts);
             this.fontPicker.SelectedFont = this.CurrentAxis.Font;
             this.fontPicker.SelectedColor = this.CurrentAxis.TextColor;
             this.rotationButton.SelectedValue = this.CurrentAxis.LabelAngle;

@@ -19,7 +19,7 @@ namespace ChartFX.WinForms.Internal.UI
             // always take the binding path.
             if (!this.AfterSeparator && this.MenuItemPainter.InsideRightIcon(this, e.Location))
             {
-                AxisX axis = this.ParentChart.GetAxisX(this.BoundField.ID);
+                AxisX axis = this.ParentChart.FindAxisXByBinding(this.BoundField.ID);
                 if (axis != null)
                 {
                     // The last X axis is never removed; only its bindings are cleared, so the
@@ -65,13 +65,13 @@ namespace ChartFX.WinForms.Internal.UI
             this.MoveToIndex(this.OwnerMenu.MenuItems.Count - 1);
         }
 
-        public override string GetTypeKey()
+        public override string ControlTypeName
         {
-            return typeof(XAxisContainer).AssemblyQualifiedName;
+            get { return typeof(XAxisContainer).AssemblyQualifiedName; }
         }
-        public override bool IsMissingAxis()
+        public override bool IsAbsent
         {
-            return this.ParentChart.GetAxisX(this.BoundField.ID) == null;
+            get { return this.ParentChart.FindAxisXByBinding(this.BoundField.ID) == null; }
         }
 
         /// <summary>

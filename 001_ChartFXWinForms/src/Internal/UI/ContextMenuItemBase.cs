@@ -35,7 +35,6 @@ namespace ChartFX.WinForms.Internal.UI
             // the shared context gives its painter.
             this.SetImageIndex(DataFieldChartExtensions.GetDataFieldKind(this.BoundField));
             this.Closeable = true;
-            this.AfterSeparator = true;
             this.Initialize();
         }
         internal MenuItemContext Context { get; private set; }
@@ -183,7 +182,7 @@ namespace ChartFX.WinForms.Internal.UI
         }
         public virtual void OnPaint(PaintEventArgs e)
         {
-            DrawItemCmdEventArgs args = new DrawItemCmdEventArgs(e.Graphics, null, e.ClipRectangle, this.ItemIndex, this.ItemText, this.ItemIndex, 0);
+            DrawItemCmdEventArgs args = new DrawItemCmdEventArgs(e.Graphics, null, e.ClipRectangle, this.ItemIndex, default(DrawItemCmdState), this.ItemIndex, 0);
             args.State = args.State | (this.IsActive ? (DrawItemCmdState)1 : default(DrawItemCmdState));
             Rectangle bounds = new Rectangle(this.ItemLocation.X, this.ItemLocation.Y, ((IContextMenuItem)this).Width, this.ItemHeight);
             // Adds the hover state when the current mouse position, converted to the menu's client

@@ -22,10 +22,10 @@ namespace ChartFX.WinForms.Internal.UI
             RespectImageSize = true;
             ImageList = new ImageList();
             ImageList.ImageSize = new Size(16, 16);
-            ImageList.Images.AddStrip(ImageResources.DataFieldTypeBitmap());
+            ImageList.Images.AddStrip(ImageResources.DataFieldTypeBitmap);
         }
 
-        protected override void UpdateFromSelection(object sender)
+        protected override void OnSelectedValueChanged(object sender)
         {
             // With no selection the button keeps its last image and text, but listeners are still
             // notified and the button repaints.

@@ -68,14 +68,14 @@ namespace ChartFX.WinForms.Internal.UI
                 SeriesPointIndex	seriesPointIndex;
                 PointHitElement		pointHitElement;
 
-                if (m_hitElement is IHitTestElement)
+                if (ObjectState is IHitTestElement)
                 {
-                    seriesPointIndex = (SeriesPointIndex)((IHitTestElement) m_hitElement).Context;
+                    seriesPointIndex = (SeriesPointIndex)((IHitTestElement) ObjectState).Context;
                     if (seriesPointIndex != null && seriesPointIndex.series < Chart.Series.Count && seriesPointIndex.series >= 0)
                         return Chart.Series[seriesPointIndex.series];
                     return Chart.AllSeries;
                 }
-                else if (null != (pointHitElement = m_hitElement as PointHitElement))
+                else if (null != (pointHitElement = ObjectState as PointHitElement))
                     return this.Chart.Series[pointHitElement.GetSeriesIndex()];
                 return Chart.AllSeries;
             }
@@ -736,7 +736,7 @@ namespace ChartFX.WinForms.Internal.UI
             // The Picture shape is offered only when the series has a picture; the strip renderer
             // relies on that list having 12 entries in that case.
             shapes		= BuildMarkerShapes(Series.Picture != null);
-            this.m_shapeDropdown.ImageList.Images.AddStrip(RenderMarkerStrip(colorFill, Series.Border.Effect, section, shapes, ChartFX.WinForms.Properties.ImageResources.DataFieldTypeBitmap()));
+            this.m_shapeDropdown.ImageList.Images.AddStrip(RenderMarkerStrip(colorFill, Series.Border.Effect, section, shapes, ChartFX.WinForms.Properties.ImageResources.DataFieldTypeBitmap));
 
             for (i = 0; i < shapes.Length; i ++)
             {

@@ -21,12 +21,12 @@ namespace ChartFX.WinForms.Internal.UI
 			{
 				// Sections and grid lines are edited directly; any other hit-test element is
 				// edited through its context, and anything else gives null.
-				if (this.bku is AxisSection)
-					return this.bku;
-				else if (this.bku is CustomGridLine)
-					return this.bku;
-				else if (this.bku is IHitTestElement)
-					return ((IHitTestElement)this.bku).Context;
+				if (this.ObjectState is AxisSection)
+					return this.ObjectState;
+				else if (this.ObjectState is CustomGridLine)
+					return this.ObjectState;
+				else if (this.ObjectState is IHitTestElement)
+					return ((IHitTestElement)this.ObjectState).Context;
 				return null;
 			}
 		}
@@ -383,10 +383,10 @@ namespace ChartFX.WinForms.Internal.UI
 			this._ResumeValueChangedHandling();
 		}
 
-		public override Size Size()
+		public override Size DefaultSize
 		{
 			// Fixed page size in pixels used by the drop-down menu host.
-			return new Size(210, 208);
+			get { return new Size(210, 208); }
 		}
 
 		#region Static Elements

@@ -23,6 +23,7 @@ namespace ChartFX.WinForms.Internal.UI
       private Control m_newCondition;
       private DataField m_field;
       private FieldFiltering m_filter;
+      private FilteringMenuItem m_menu;
       /// <summary>
       /// A new condition that is still pending, not yet added to the filter's Conditions; at most
       /// one exists at a time.

@@ -40,12 +40,12 @@ namespace ChartFX.WinForms.Internal.UI
 			get	{ return ( FilteringContext ) this.Context; }
 		}
 
-		public override string ContainerTypeName
+		public override string ControlTypeName
 		{
 			get { return typeof ( FilteringContainer ).AssemblyQualifiedName; }
 		}
 		
-		public override bool IsFilterInactive
+		public override bool IsAbsent
 		{
 			get { return !this.Filtering; }
 		}

@@ -38,6 +38,10 @@ namespace ChartFX.WinForms.Internal.UI
 		{
 			if (m_itemsLoaded)
 				return;
+			// The menu measures its pages before it tells them their chart (ContextMenu
+			// InitInternalContext); the items are loaded with the state (LoadState) then.
+			if (Chart == null)
+				return;
 			// A count-only pass leaves m_itemsLoaded false, so a later full load still fills the
 			// strips.
 			m_itemsLoaded = !updateOnlyCount;
@@ -52,7 +56,7 @@ namespace ChartFX.WinForms.Internal.UI
 			for (int pos = 0; pos < items.Length; pos++)
 			{
 				GalleryItem gi = items[pos];
-				if (!GalleryItemHelper.ItemAppliesForChartType(gi, Chart, ChartAnalysisTransformer))
+				if (!GalleryItemHelper.ItemAppliesForChartType(gi, Chart, Chart.DataSourceSettings.HasDataAnalysisTransformer ? Chart.DataSourceSettings.DataAnalysisTransformer : null))
 					continue;
 				if (!updateOnlyCount)
 				{
@@ -115,7 +119,7 @@ namespace ChartFX.WinForms.Internal.UI
 				item.Apply(Chart);
 				// Writing a cell with update forces the chart to redraw after the new type is
 				// applied.
-				Chart.Data.SetWithUpdate(0, 0, false);
+				Chart.Data.SetCounts(0, 0, false);
 			}
 		}
 		public GalleryForm(string category)

@@ -194,7 +194,7 @@ namespace ChartFX.WinForms.Internal.UI
 				((Form)ItemContainer.ContextMenu).Close();
 			}
 
-			m_mainAxis.Bindings.SetLabel(selectedField);
+			m_mainAxis.Bindings.Label = selectedField;
 			SetupControls(selectedField, canGroup);
         }
 
@@ -210,7 +210,7 @@ namespace ChartFX.WinForms.Internal.UI
 			SysaVo.WinForms.Internal.UI.ControlStyleUtils.ApplyStandardControlStyles(this, true);
 
 			// A data bind is forced so the new membership regroups the data at once.
-			Chart.RepaintForced(RepaintFlags.Invalidate | RepaintFlags.DataBind);
+			Chart.Repaint(RepaintFlags.Invalidate | RepaintFlags.DataBind);
 		}
 
 		private void Update()
@@ -219,7 +219,7 @@ namespace ChartFX.WinForms.Internal.UI
 			il.ColorDepth = ColorDepth.Depth32Bit;
 			il.ImageSize = new Size(16,16);
 
-			il.Images.AddStrip(ChartFX.WinForms.Properties.ImageResources.UpDownArrowsBitmap());
+			il.Images.AddStrip(ChartFX.WinForms.Properties.ImageResources.UpDownArrowsBitmap);
 			int lastIndex = Chart.AxesX.Count - 1;
 			int currentIndex = Chart.AxesX.IndexOf(m_mainAxis);
 
@@ -331,8 +331,8 @@ namespace ChartFX.WinForms.Internal.UI
 			if (i >= 0)
 				chart.DataSourceSettings.DataAnalysisTransformer.Grouping.Insert(i, neighbourDataField);
 
-			axisX.Bindings.SetLabel(neighbourDataField);
-			neighbour.Bindings.SetLabel(dataField);
+			axisX.Bindings.Label = neighbourDataField;
+			neighbour.Bindings.Label = dataField;
 			// Returns the axis that now holds the field, so the form keeps following the same
 			// field after the move.
 			return neighbour;
@@ -355,8 +355,8 @@ namespace ChartFX.WinForms.Internal.UI
 			if (i >= 0)
 				chart.DataSourceSettings.DataAnalysisTransformer.Grouping.Insert(i, dataField);
 
-			axisX.Bindings.SetLabel(neighbourDataField);
-			neighbour.Bindings.SetLabel(dataField);
+			axisX.Bindings.Label = neighbourDataField;
+			neighbour.Bindings.Label = dataField;
 			return neighbour;
 		}
 

@@ -34,7 +34,7 @@ namespace ChartFX.WinForms.Internal.UI
             // Each scroll-button state is an 8x54 slice of one strip: 0-2 left normal, pressed and
             // hover, 3-5 the same for right.
             _m_imageListScrollBtns.ImageSize = new Size(8, 54);
-            _m_imageListScrollBtns.Images.AddStrip(Properties.ImageResources.ImageListButtonBitmap());
+            _m_imageListScrollBtns.Images.AddStrip(Properties.ImageResources.ImageListButtonBitmap);
             button1.BackgroundImage = _m_imageListScrollBtns.Images[0];
             button2.BackgroundImage = _m_imageListScrollBtns.Images[3];
             ControlStyleUtils.ApplyButtonStyles(button1, ButtonStyles.None);

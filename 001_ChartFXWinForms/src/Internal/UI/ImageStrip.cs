@@ -29,75 +29,95 @@ namespace ChartFX.WinForms.Internal.UI
 
 		bool autoSizeEnabled;
 
-		public int SelectedIndex()
+		public int SelectedIndex
 		{
+			get
+			{
 			return selectedIndex;
 		}
-	
-		public void SelectedIndex(int value)
-		{
+			set
+			{
 			selectedIndex = value;
 			UpdateSelection();
 		}
+		}
+	
+
 	
 		/// <summary>
 		/// Gives null while nothing is selected, that is, for an index of -1.
 		/// </summary>
-		public object SelectedItem()
+		public object SelectedItem
 		{
-			if(SelectedIndex() < 0)
+			get
+			{
+			if(SelectedIndex < 0)
 				return null;
 
-			return Items()[SelectedIndex()];
+			return Items[SelectedIndex];
+		}
 		}
 	
-		public Size CellSize()
+		public Size CellSize
 		{
+			get
+			{
 			return cellSize;
 		}
-	
-		public void CellSize(Size value)
-		{
+			set
+			{
 			cellSize = value;
 			LayoutCells();
 		}
-	
-		public int Spacing()
-		{
-			return spacing;
 		}
 	
-		public void Spacing(int value)
+
+	
+		public int Spacing
 		{
+			get
+			{
+			return spacing;
+		}
+			set
+			{
 			spacing = value;
 			LayoutCells();
 		}
+		}
 	
-		public Size ImageSize()
+
+	
+		public Size ImageSize
 		{
+			get
+			{
 			return imageSize;
+		}
+			set
+			{
+			imageSize = value;
+
+			if(CellSize.IsEmpty)
+				CellSize = value;
+
+			LayoutCells();
+		}
 		}
 	
 		/// <summary>
 		/// An empty cell size takes on the image size, so setting only the image size is enough.
 		/// </summary>
-		public void ImageSize(Size value)
-		{
-			imageSize = value;
 
-			if(CellSize().IsEmpty)
-				CellSize(value);
-
-			LayoutCells();
-		}
 	
-		public int ColumnCount()
+		public int ColumnCount
 		{
+			get
+			{
 			return columnCount;
 		}
-	
-		public void ColumnCount(int value)
-		{
+			set
+			{
 			// Zero columns would divide by zero in the row count and in the add and delete
 			// arithmetic.
 			if(value < 1)
@@ -106,16 +126,23 @@ namespace ChartFX.WinForms.Internal.UI
 			columnCount = value;
 			BuildGrid();
 		}
+		}
 	
-		public IList<ImageListItem> Items()
+
+	
+		public IList<ImageListItem> Items
 		{
+			get
+			{
 			return items;
 		}
-	
-		void Items(IList<ImageListItem> value)
-		{
+			set
+			{
 			items = value;
 		}
+		}
+	
+
 	
 		/// <summary>
 		/// Items are created before Spacing and ColumnCount are set, because those setters lay out
@@ -134,7 +161,7 @@ namespace ChartFX.WinForms.Internal.UI
 			MonitoredCollection<ImageListItem> items = new MonitoredCollection<ImageListItem>();
 			items.CollectionChanged += new ListChangedEventHandler(Items_Collection_Changed);
 	
-			Items(items);
+			Items = items;
 
 			cells = new List<ImageCell>();
 			table.ColumnCount = table.RowCount = 0;
@@ -143,10 +170,10 @@ namespace ChartFX.WinForms.Internal.UI
 
 			labels = new List<Label>();
 
-			this.Spacing(10);
+			this.Spacing = 10;
 			table.Padding = new Padding(0);
-			SelectedIndex(-1);
-			ColumnCount(3);
+			SelectedIndex = -1;
+			ColumnCount = 3;
 		}
 
 		/// <summary>
@@ -155,15 +182,15 @@ namespace ChartFX.WinForms.Internal.UI
 		/// </summary>
 		Size PaddedCellSize()
 		{
-			Size size = CellSize();
+			Size size = CellSize;
 			// Row heights, column widths, panel sizes and the table size all come from this value,
 			// so a change here moves every tile.
-			return new Size(size.Width + 4, CellSize().Height + 4);
+			return new Size(size.Width + 4, CellSize.Height + 4);
 		}
 
 		void CellMouseDown(object sender, MouseEventArgs args)
 		{
-			SelectedIndex(table.Controls.IndexOf((Control)sender));
+			SelectedIndex = table.Controls.IndexOf((Control)sender);
 		}
 	
 		void CellMouseLeave(HighlightBorderPanel sender, EventArgs args)
@@ -202,9 +229,9 @@ namespace ChartFX.WinForms.Internal.UI
 				selectedPanel = null;
 			}
 	
-			if(SelectedIndex() >= 0 && SelectedIndex() < Items().Count)
+			if(SelectedIndex >= 0 && SelectedIndex < Items.Count)
 			{
-				selectedPanel = cells[SelectedIndex()].Panel();
+				selectedPanel = cells[SelectedIndex].Panel;
 				selectedPanel.SetShowBorder(true);
 				selectedPanel.SetBorderColor(SystemColors.ControlText);
 				selectedPanel.Refresh();
@@ -248,7 +275,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 			table.Size = new Size(table.ColumnCount * width, table.RowCount * height);
 
-			if(AutoSizeEnabled())
+			if(AutoSizeEnabled)
 			{
 				Size = table.Size;
 			}
@@ -267,7 +294,7 @@ namespace ChartFX.WinForms.Internal.UI
 	
 			table.RowStyles.Clear();
 			table.ColumnStyles.Clear();
-			table.ColumnCount = Math.Min(ColumnCount(), Items().Count);
+			table.ColumnCount = Math.Min(ColumnCount, Items.Count);
 	
 			for(int x = 0; x < table.ColumnCount; x++)
 			{
@@ -276,7 +303,7 @@ namespace ChartFX.WinForms.Internal.UI
 	
 			int y = 0;
 	
-			table.RowCount = (int) Math.Ceiling((double) Items().Count / (double) (ColumnCount()));
+			table.RowCount = (int) Math.Ceiling((double) Items.Count / (double) (ColumnCount));
 			for(y = 0; y < table.RowCount; y++)
 			{
 				table.RowStyles.Add(new RowStyle(SizeType.Absolute, height));
@@ -303,29 +330,29 @@ namespace ChartFX.WinForms.Internal.UI
 					table.RowCount = table.ColumnCount = 0;
 					break;
 				case ListChangedType.ItemAdded:
-					ImageListItem item = Items()[args.NewIndex];
+					ImageListItem item = Items[args.NewIndex];
 					ImageCell cell = CreateCell(item);
 					cells.Add(cell);
 	
-					table.Controls.Add(cell.Panel());
+					table.Controls.Add(cell.Panel);
 					// Puts the panel at the item's index, so the IndexOf lookup in CellMouseDown
 					// maps a click to the right item.
-					table.Controls.SetChildIndex(cell.Panel(), args.NewIndex);
+					table.Controls.SetChildIndex(cell.Panel, args.NewIndex);
 
 					// The first item starts a 1x1 grid; until a row is full each new item adds a
 					// column, and past that a new row is added.
-					if(Items().Count == 1)
+					if(Items.Count == 1)
 					{
 						table.ColumnCount = table.RowCount = 1;
 						table.RowStyles.Add(new RowStyle(SizeType.Absolute, height));
 						table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, width));
 					}
-					else if(Items().Count <= ColumnCount())
+					else if(Items.Count <= ColumnCount)
 					{
-						table.ColumnCount = Items().Count;
+						table.ColumnCount = Items.Count;
 						table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, width));
 					}
-					else if(Items().Count / ColumnCount() >= table.RowCount)
+					else if(Items.Count / ColumnCount >= table.RowCount)
 					{
 						table.RowCount += 1;
 						table.RowStyles.Add(new RowStyle(SizeType.Absolute, height));
@@ -337,15 +364,15 @@ namespace ChartFX.WinForms.Internal.UI
 
 					// Drops a column while the items no longer fill one row, otherwise a row once
 					// the last row empties.
-					if(Items().Count < ColumnCount())
+					if(Items.Count < ColumnCount)
 					{
 						table.ColumnCount -= 1;
 						table.ColumnStyles.RemoveAt(table.ColumnCount);
 					}
-					else if(Items().Count % ColumnCount() == 0)
+					else if(Items.Count % ColumnCount == 0)
 					{
 						table.RowCount -= 1;
-						table.RowStyles.RemoveAt(Items().Count / ColumnCount());
+						table.RowStyles.RemoveAt(Items.Count / ColumnCount);
 					}
 					break;
 			}
@@ -366,16 +393,16 @@ namespace ChartFX.WinForms.Internal.UI
 	
 			Label textLabel = null;
 			ImageBox imageBox = new ImageBox(this);
-			imageBox.ImageIndex(li.ImageIndex);
-			imageBox.Image(li.Image);
+			imageBox.ImageIndex = li.ImageIndex;
+			imageBox.Image = li.Image;
 			imgLabel = imageBox;
 
 			panel.Controls.Add(imgLabel);
 
 			cell = new ImageCell();
-			cell.Panel(panel);
-			cell.Item(li);
-			cell.ImageLabel(imgLabel);
+			cell.Panel = panel;
+			cell.Item = li;
+			cell.ImageLabel = imgLabel;
 	
 			if(li.ShowText)
 			{
@@ -385,7 +412,7 @@ namespace ChartFX.WinForms.Internal.UI
 				textLabel.Margin = new Padding(0);
 
 				panel.Controls.Add(textLabel);
-				cell.TextLabel(textLabel);
+				cell.TextLabel = textLabel;
 
 				// Caption events are routed to the panel, so hover and click act the same anywhere
 				// on the tile.
@@ -418,14 +445,14 @@ namespace ChartFX.WinForms.Internal.UI
 			Label lb;
 			Label tb;
 
-			Size imageRectSize = ImageSize();
+			Size imageRectSize = ImageSize;
 			szRect = new Size(imageRectSize.Width, imageRectSize.Height);
 			szImage = PaddedCellSize();
-			HighlightBorderPanel panel = item.Panel();
+			HighlightBorderPanel panel = item.Panel;
 			panel.Size = new Size(szImage.Width, szImage.Height);
 
-			lb = item.ImageLabel();
-			tb = item.TextLabel();
+			lb = item.ImageLabel;
+			tb = item.TextLabel;
 
 			lb.Size = szRect;
 			int x = (int) ((panel.Width - szRect.Width) / 2.0);
@@ -438,7 +465,7 @@ namespace ChartFX.WinForms.Internal.UI
 				tb.Width = szImage.Width - 2 * panel.GetBorderWidth();
 				
 				int x1 = panel.GetBorderWidth();
-				int y1 = Spacing() + y + szRect.Height;
+				int y1 = Spacing + y + szRect.Height;
 				
 				tb.Location = new Point(x1, y1);
 				tb.Height = panel.Height - y1 - panel.GetBorderWidth();
@@ -464,45 +491,61 @@ namespace ChartFX.WinForms.Internal.UI
 
 		sealed class ImageCell
 		{
-			public HighlightBorderPanel Panel()
+			public HighlightBorderPanel Panel
 			{
+				get
+				{
 				return panel;
 			}
-	
-			public void Panel(HighlightBorderPanel value)
-			{
+				set
+				{
 				panel = value;
 			}
+			}
 	
-			public ImageListItem Item()
+
+	
+			public ImageListItem Item
 			{
+				get
+				{
 				return item;
 			}
-	
-			public void Item(ImageListItem value)
-			{
+				set
+				{
 				item = value;
 			}
+			}
 	
-			public Label ImageLabel()
+
+	
+			public Label ImageLabel
 			{
+				get
+				{
 				return imageLabel;
 			}
-	
-			public void ImageLabel(Label value)
-			{
+				set
+				{
 				imageLabel = value;
 			}
+			}
 	
-			public Label TextLabel()
+
+	
+			public Label TextLabel
 			{
+				get
+				{
 				return textLabel;
 			}
-	
-			public void TextLabel(Label value)
-			{
+				set
+				{
 				textLabel = value;
 			}
+			}
+	
+
 
 			HighlightBorderPanel panel;
 			ImageListItem item;
@@ -518,25 +561,33 @@ namespace ChartFX.WinForms.Internal.UI
 				this.owner = owner;
 			}
 
-			public new int ImageIndex()
+			public new int ImageIndex
 			{
+				get
+				{
 				return imageIndex;
 			}
-
-			public new void ImageIndex(int value)
-			{
+				set
+				{
 				imageIndex = value;
 			}
+			}
+
+
 	
-			public new Image Image()
+			public new Image Image
 			{
+				get
+				{
 				return this.image;
 			}
-	
-			public new void Image(Image value)
-			{
+				set
+				{
 				this.image = value;
 			}
+			}
+	
+
 	
 			/// <summary>
 			/// Draws the tile's own image when it has one; otherwise it draws one ImageSize-wide
@@ -545,15 +596,15 @@ namespace ChartFX.WinForms.Internal.UI
 			/// </summary>
 			protected override void OnPaint(PaintEventArgs e)
 			{
-				Size sz1 = owner.ImageSize();
+				Size sz1 = owner.ImageSize;
 
-				if(this.Image() != null)
+				if(this.Image != null)
 				{
-					e.Graphics.DrawImage(this.Image(), e.ClipRectangle, new Rectangle(0, 0, sz1.Width, sz1.Height), GraphicsUnit.Pixel);
+					e.Graphics.DrawImage(this.Image, e.ClipRectangle, new Rectangle(0, 0, sz1.Width, sz1.Height), GraphicsUnit.Pixel);
 				}
 				else
 				{
-					e.Graphics.DrawImage(owner.DisplayImage(), e.ClipRectangle, new Rectangle(sz1.Width * this.ImageIndex(), 0, sz1.Width, sz1.Height), GraphicsUnit.Pixel);
+					e.Graphics.DrawImage(owner.DisplayImage, e.ClipRectangle, new Rectangle(sz1.Width * this.ImageIndex, 0, sz1.Width, sz1.Height), GraphicsUnit.Pixel);
 				}
 			}
 
@@ -562,25 +613,33 @@ namespace ChartFX.WinForms.Internal.UI
 			Image image;
 		}
 
-		public bool AutoSizeEnabled()
+		public bool AutoSizeEnabled
 		{
+			get
+			{
 			return autoSizeEnabled;
 		}
-
-		public void AutoSizeEnabled(bool value)
-		{
+			set
+			{
 			autoSizeEnabled = value;
 		}
+		}
 
-		public Image DisplayImage()
+
+
+		public Image DisplayImage
 		{
+			get
+			{
 			return displayImage;
 		}
-
-		public void DisplayImage(Image value)
-		{
+			set
+			{
 			displayImage = value;
 		}
+		}
+
+
 
 		protected override void OnVisibleChanged(EventArgs e)
 		{

@@ -42,11 +42,11 @@ namespace ChartFX.WinForms.Internal.UI
         {
             get
             {
-                if (m_context is DockableBar)
+                if (ObjectState is DockableBar)
                 {
-                    return (DockableBar)m_context;
+                    return (DockableBar)ObjectState;
                 }
-                return ((DockableBarHitElement)m_context).GetBar();
+                return ((DockableBarHitElement)ObjectState).GetBar();
             }
         }
 
@@ -54,7 +54,7 @@ namespace ChartFX.WinForms.Internal.UI
         /// Swaps resources so that this form will be displayed
         /// in the current language.
         /// </summary>
-        protected override void LoadStrings(SysaVo.WinForms.Internal.IAmbient parentAmbient)
+        protected override void LoadStrings(ChartFX.WinForms.Internal.IAmbient parentAmbient)
         {
             // Border and Position get a trailing colon; the alignment and radio labels do not.
             m_labelBorder.Text = parentAmbient.GetStringFromTable("Border") + ":";

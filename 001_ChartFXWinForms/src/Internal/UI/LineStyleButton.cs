@@ -11,7 +11,7 @@ namespace ChartFX.WinForms.Internal.UI
             this.ImageList.ImageSize = new System.Drawing.Size(33, 15);
             // The strip is cut into 33x15 frames, so frame order in the bitmap decides which index
             // holds which dash.
-            this.ImageList.Images.AddStrip(ChartFX.WinForms.Properties.ImageResources.GridLineStylesBitmap());
+            this.ImageList.Images.AddStrip(ChartFX.WinForms.Properties.ImageResources.GridLineStylesBitmap);
 
             // Solid is listed first although its image is the fifth frame; the remaining frames
             // follow in their strip order.

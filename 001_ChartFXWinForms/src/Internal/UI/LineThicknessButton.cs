@@ -11,7 +11,7 @@ namespace ChartFX.WinForms.Internal.UI
             this.ImageList.ImageSize = new System.Drawing.Size(52, 15);
             // Each 52x15 frame shows one thickness; the frame index plus one is the width value it
             // selects.
-            this.ImageList.Images.AddStrip(ChartFX.WinForms.Properties.ImageResources.GridLineThicknessBitmap());
+            this.ImageList.Images.AddStrip(ChartFX.WinForms.Properties.ImageResources.GridLineThicknessBitmap);
 
             // Values are plain ints from 1 to 5, unlike the short angles used by the rotation
             // picker.

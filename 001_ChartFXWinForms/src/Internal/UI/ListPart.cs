@@ -6,6 +6,7 @@ namespace ChartFX.WinForms.Internal.UI {
 		Header = 0,
 		Body = 1,
 		Down = 2,
-		Scroll = 3
+		Scroll = 3,
+		Help = 4
 	}
 }

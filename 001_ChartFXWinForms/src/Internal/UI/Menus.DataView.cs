@@ -206,7 +206,7 @@ namespace ChartFX.WinForms.Internal.UI {
 			// Passes -1 as the command ID because the placeholder maps to no command.
 			DrawItemCmdEventArgs drawItemCmdEventArgs = new DrawItemCmdEventArgs(
 				e.Graphics, null, e.ClipRectangle, -1, (DrawItemCmdState)32, -1, 0);
-			this.owner.Renderer.OnDrawItem(drawItemCmdEventArgs, this.PaintFlags, (HiliteFlags)0, this);
+			this.owner.Painter.OnDrawItem(drawItemCmdEventArgs, this.PaintFlags, (HiliteFlags)0, this);
 		}
 
 		#endregion
@@ -415,7 +415,7 @@ namespace ChartFX.WinForms.Internal.UI {
 		/// rebuilt afterwards.
 		/// </summary>
 		void IContextMenuItem.OnClick(MouseEventArgs e) {
-			if (this.owner.Renderer.InsideRightIcon(this, e.Location)) {
+			if (this.owner.Painter.InsideRightIcon(this, e.Location)) {
 				ChartViewHelper.EditView(this.owner.Chart, view);
 				// CloseOnClick is set per click, so its value reflects the most recent click.
 				this.SetCloseOnClick(false);
@@ -468,7 +468,7 @@ namespace ChartFX.WinForms.Internal.UI {
 			else {
 				this.SetImageIndex(-1);
 			}
-			this.owner.Renderer.OnDrawItem(drawItemCmdEventArgs, this.PaintFlags, (HiliteFlags)0, this);
+			this.owner.Painter.OnDrawItem(drawItemCmdEventArgs, this.PaintFlags, (HiliteFlags)0, this);
 		}
 		#endregion
 

@@ -168,13 +168,13 @@ internal class PivotingForm : DropDownMenuForm
     SysaVo.WinForms.Internal.UI.ControlStyleUtils.ApplyStandardControlStyles(this, true);
 
     //Se indica que hubo un cambio en el gráfico
-    Chart.ApplyRepaintFlags(RepaintFlags.Invalidate | RepaintFlags.DataBind);
+    Chart.Repaint(RepaintFlags.Invalidate | RepaintFlags.DataBind);
   }
 
   /// <summary>
   /// Controla el tamaño del menu
   /// </summary>
-  protected override Size DefaultSize
+  public override Size DefaultSize
   {
     get
     {

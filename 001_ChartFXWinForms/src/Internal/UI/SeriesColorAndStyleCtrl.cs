@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using ChartFX.WinForms;
-using ChartFX.WinForms.Gallery;
 
 namespace ChartFX.WinForms.Internal.UI
 {

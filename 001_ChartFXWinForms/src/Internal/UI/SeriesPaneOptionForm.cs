@@ -20,18 +20,18 @@ namespace ChartFX.WinForms.Internal.UI
 		{
 			get
 			{
-				PointHitElement hitElement = base.BaseHitTestObject as PointHitElement;
+				PointHitElement hitElement = base.ObjectState as PointHitElement;
 				if (hitElement != null)
 				{
 					return Chart.Series[hitElement.GetSeriesIndex()];
 				}
-				if (!(base.BaseHitTestObject is IHitTestElement))
+				if (!(base.ObjectState is IHitTestElement))
 				{
 					return null;
 				}
 				// The direct cast throws if Context is not a SeriesPointIndex; a null Context
 				// falls through to the null check below.
-				SeriesPointIndex hitTestObject = (SeriesPointIndex)((IHitTestElement)base.BaseHitTestObject).Context;
+				SeriesPointIndex hitTestObject = (SeriesPointIndex)((IHitTestElement)base.ObjectState).Context;
 				if (hitTestObject == null)
 				{
 					return null;

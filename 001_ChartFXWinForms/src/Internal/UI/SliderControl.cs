@@ -57,7 +57,7 @@ namespace ChartFX.WinForms.Internal.UI
 			imageList.ImageSize = new Size(18, 18);
 			// The strip is cut into 18x18 cells; the thumb images are the normal, hot and pressed
 			// cells picked by index.
-			imageList.Images.AddStrip(ImageResources.SliderIconStripBitmap());
+			imageList.Images.AddStrip(ImageResources.SliderIconStripBitmap);
 			thumbImage = imageList.Images[12];
 			pressedThumbImage = imageList.Images[14];
 			hotThumbImage = imageList.Images[13];

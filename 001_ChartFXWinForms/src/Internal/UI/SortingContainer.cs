@@ -24,6 +24,35 @@ namespace ChartFX.WinForms.Internal.UI
 
         private DataFieldCollection m_dataFieldCollection;
         private DataField m_dataField;
+        private SortingMenuItem m_menuItem;
+        private bool drawTopDottedLine;
+
+        /// <summary>
+        /// Gets or sets whether a dotted line is drawn along the top of the page, setting it off
+        /// from the menu items above.
+        /// </summary>
+        private bool DrawTopDottedLine
+        {
+            get { return drawTopDottedLine; }
+            set
+            {
+                drawTopDottedLine = value;
+                Invalidate();
+            }
+        }
+
+        protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (drawTopDottedLine)
+            {
+                using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.SystemColors.ControlDark))
+                {
+                    pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
+                    e.Graphics.DrawLine(pen, 0, 0, Width, 0);
+                }
+            }
+        }
         private Color m_submenuBorderColor;
         private Color m_highlighBorderColor;
         private Color m_highlightBackColor;
@@ -108,7 +137,7 @@ namespace ChartFX.WinForms.Internal.UI
                 m_dataField.SortDirection = SortDirection.Ascending;
                 m_ascendingButton.Checked = true;
                 m_descendingButton.Checked = false;
-                Chart.PerformAction(RepaintFlags.DataBind);
+                Chart.Repaint(RepaintFlags.DataBind);
             }
         }
 
@@ -119,7 +148,7 @@ namespace ChartFX.WinForms.Internal.UI
                 m_dataField.SortDirection = SortDirection.Descending;
                 m_descendingButton.Checked = true;
                 m_ascendingButton.Checked = false;
-                Chart.PerformAction(RepaintFlags.DataBind);
+                Chart.Repaint(RepaintFlags.DataBind);
             }
         }
 
@@ -142,7 +171,7 @@ namespace ChartFX.WinForms.Internal.UI
                 ContextMenuItemBase.MoveItem(m_menuItem, itemIndex + 1);
                 UpdateButtonImage();
                 ItemContainer.ContextMenu.RecalcItemLocation();
-                Chart.PerformAction(RepaintFlags.DataBind);
+                Chart.Repaint(RepaintFlags.DataBind);
             }
         }
 
@@ -161,7 +190,7 @@ namespace ChartFX.WinForms.Internal.UI
                 UpdateButtonImage();
                 ItemContainer.ContextMenu.RecalcItemLocation();
                 ItemContainer.ContextMenu.Invalidate();
-                Chart.PerformAction(RepaintFlags.DataBind);
+                Chart.Repaint(RepaintFlags.DataBind);
             }
             else
             {

@@ -24,7 +24,7 @@ namespace ChartFX.WinForms.Internal.UI
 			get { return this.SortingData.IndexOf(this.BoundField); }
 		}
 		
-		public override string ContainerTypeName
+		public override string ControlTypeName
 		{
 			get { return typeof ( SortingContainer ).AssemblyQualifiedName; }
 		}
@@ -57,7 +57,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 						int sortingCollectionIndex = orderedFields.IndexOf( item );
 
-						this.ParentMenu.GetItem( sortingCollectionIndex );
+						this.OwnerMenu.GetItem( sortingCollectionIndex );
 
 						SortingData.Remove( item );
 
@@ -80,7 +80,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 					int sortingCollectionIndex = orderedFields.IndexOf( item );
 
-					IContextMenuItem contextMenuItemForDataField = this.ParentMenu.GetItem ( sortingCollectionIndex );
+					IContextMenuItem contextMenuItemForDataField = this.OwnerMenu.GetItem ( sortingCollectionIndex );
 
 					if ( contextMenuItemForDataField != null )
 						SortingData.Add( item );

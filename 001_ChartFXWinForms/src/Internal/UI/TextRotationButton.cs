@@ -11,7 +11,7 @@ namespace ChartFX.WinForms.Internal.UI
             this.ImageList.ImageSize = new System.Drawing.Size(16, 16);
             // AddStrip slices the bitmap into 16x16 frames, so its width must be a multiple of 16
             // with at least five frames.
-            this.ImageList.Images.AddStrip(ChartFX.WinForms.Properties.ImageResources.TextOrientationBitmap());
+            this.ImageList.Images.AddStrip(ChartFX.WinForms.Properties.ImageResources.TextOrientationBitmap);
 
             // Values are short angles in degrees; with two items per row the five options fill
             // three rows, the last half full.

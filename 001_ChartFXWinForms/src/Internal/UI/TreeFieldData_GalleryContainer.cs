@@ -5,7 +5,7 @@ namespace ChartFX.WinForms.Internal.UI
 	/// </summary>
 	internal class GalleryExtensionContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return string.Empty; }
 		}
@@ -16,7 +16,7 @@ namespace ChartFX.WinForms.Internal.UI
 	/// </summary>
 	internal class GalleryLineContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "LINES"; }
 		}
@@ -24,7 +24,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryBarContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "BARS"; }
 		}
@@ -32,7 +32,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryHorizontalBarContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "HBARS"; }
 		}
@@ -40,7 +40,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryConeContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "CONES"; }
 		}
@@ -48,7 +48,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryAreaContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "AREA"; }
 		}
@@ -56,7 +56,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryBubbleContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "BUBBLE"; }
 		}
@@ -64,7 +64,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryPieDoughnutContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "PIEDOUGHNUT"; }
 		}
@@ -72,7 +72,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryPyramidContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "PYRAMID"; }
 		}
@@ -81,7 +81,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryScatterContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "SCATTER"; }
 		}
@@ -89,7 +89,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GallerySurfaceContourContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "SURFACECONTOUR"; }
 		}
@@ -97,7 +97,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryRadarPolarContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "RADARPOLAR"; }
 		}
@@ -105,7 +105,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryCombinationContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "COMBINATION"; }
 		}
@@ -113,7 +113,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 	internal class GalleryFinancialContainer : GalleryMenu
 	{
-		protected override string Key
+		protected override string CategoryName
 		{
 			get { return "FINANCIAL"; }
 		}

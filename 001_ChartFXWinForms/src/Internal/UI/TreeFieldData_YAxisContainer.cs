@@ -28,7 +28,7 @@ namespace ChartFX.WinForms.Internal.UI
 			{
 				this.MoveBesideSeparator ( false );
 
-				SeriesAttributes seriesAttributes = this.ParentChart.GetSeriesByFieldId ( this.BoundField.ID );
+				SeriesAttributes seriesAttributes = this.ParentChart.FindSeriesByBinding( this.BoundField.ID );
 
 				if ( seriesAttributes != null )
 				{
@@ -36,7 +36,7 @@ namespace ChartFX.WinForms.Internal.UI
 					// With selected series, removal steps by selectedCount - 1 after each call.
 					// For example, with 2 selected, index stays put, so each pass removes the next
 					// series at the same position.
-					int selectedCount = this.ParentChart.SeriesAttributes.GetSelectedSeriesCount ();
+					int selectedCount = this.ParentChart.SeriesAttributes.CountActive();
 
 					if ( selectedCount <= 0 )
 						this.ParentChart.Data.RemoveSeries ( index );
@@ -62,7 +62,7 @@ namespace ChartFX.WinForms.Internal.UI
 
 				// Series with no X, Y or YFrom binding are dropped before the new field binds, but
 				// only when some series are selected.
-				int selectedSeries = this.ParentChart.SeriesAttributes.GetSelectedSeriesCount ();
+				int selectedSeries = this.ParentChart.SeriesAttributes.CountActive();
 
 				if ( selectedSeries > 0 )
 				{
@@ -96,9 +96,9 @@ namespace ChartFX.WinForms.Internal.UI
 		/// </summary>
 		private void MoveBesideSeparator ( bool select )
 		{
-			for ( int index = 0; index < this.ParentMenu.MenuItems.Count; index++ )
+			for ( int index = 0; index < this.OwnerMenu.MenuItems.Count; index++ )
 			{
-				ContextMenuItemBase item = ( ContextMenuItemBase ) this.ParentMenu.MenuItems[index];
+				ContextMenuItemBase item = ( ContextMenuItemBase ) this.OwnerMenu.MenuItems[index];
 
 				if ( item.AfterSeparator )
 				{
@@ -107,17 +107,17 @@ namespace ChartFX.WinForms.Internal.UI
 				}
 			}
 
-			this.MoveToIndex ( this.ParentMenu.MenuItems.Count - 1 );
+			this.MoveToIndex ( this.OwnerMenu.MenuItems.Count - 1 );
 		}
 
-		public override string ContainerTypeName
+		public override string ControlTypeName
 		{
 			get { return typeof ( YAxisContainer ).AssemblyQualifiedName; }
 		}
 
-		public override bool IsSeriesMissing
+		public override bool IsAbsent
 		{
-			get { return this.ParentChart.GetSeriesByFieldId ( this.BoundField.ID ) == null; }
+			get { return this.ParentChart.FindSeriesByBinding( this.BoundField.ID ) == null; }
 		}
 	} 
 
@@ -148,7 +148,7 @@ namespace ChartFX.WinForms.Internal.UI
 			get { return this.ActiveFields.IndexOf(this.BoundField); }
 		}
 		
-		public override string ContainerTypeName
+		public override string ControlTypeName
 		{
 			get { return typeof ( PivotingContainer ).AssemblyQualifiedName; }
 		}

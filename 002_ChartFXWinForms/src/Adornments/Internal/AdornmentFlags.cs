@@ -10,6 +10,7 @@ namespace ChartFX.WinForms.Adornments.Internal
     [Flags]
     public enum AdornmentFlags
     {
+        None = 0,
         Paint = 1,
         AdvancedDIB = 2,
         FullBorder = 4,

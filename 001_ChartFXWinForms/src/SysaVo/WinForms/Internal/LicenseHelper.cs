@@ -227,7 +227,7 @@ namespace SysaVo.WinForms.Internal
             {
                 string resourceName = useJavaLicense ? "LicenseJava.xml" : "License.xml";
                 cd = LicenseVerifier.VerifySignature(BuildResourceName(type, resourceName), setting, define, ref data);
-                if (!cd && (data == RenderFlags.Tenth))
+                if (!cd && (data == RenderFlags.Option10))
                 {
                     data = jj;
                     isalternate = true;

@@ -183,7 +183,7 @@ namespace SysaVo.WinForms.Internal
 					{
 						// Tenth means the signature did not match, as opposed to Ninth, where the
 						// verification itself threw.
-						error = RenderFlags.Tenth;
+						error = RenderFlags.Option10;
 					}
 				}
 				catch(Exception ex)

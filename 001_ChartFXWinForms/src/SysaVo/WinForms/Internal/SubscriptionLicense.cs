@@ -262,7 +262,7 @@ namespace SysaVo.WinForms.Internal
 			else
 				_subscriptionDays = 0;
 
-			if ((_flags & GraphicsOptions.Fourth) != 0)
+			if ((_flags & GraphicsOptions.Bit4) != 0)
 				br.ReadInt32();
 
 			if ((_flags & GraphicsOptions.Fifth) != 0)
@@ -997,6 +997,60 @@ namespace SysaVo.WinForms.Internal
 			key.Close();
 			Thread.SetData(slot, true);
 		}
+
+		#region Notice and restrictions
+
+		/// <summary>
+		///		Gets the notice painted on the chart: the message the key carries or, while the
+		///		license holds errors, the text for its status code (null when there is none).
+		/// </summary>
+		internal string GetNotice()
+		{
+			if (_message != null)
+				return _message;
+			if (_errorFlags == 0)
+				return null;
+			string key = "RenderingErrorCode." + GetStatusCode().ToString(System.Globalization.CultureInfo.InvariantCulture);
+			return LicenseHelper.BuildResourceName(null, key) ?? key;
+		}
+
+		/// <summary>
+		///		Gets whether the notice is left out: a valid license without a message shows none.
+		/// </summary>
+		internal bool IsNoticeHidden(bool painting)
+		{
+			return _errorFlags == 0 && _message == null;
+		}
+
+		/// <summary>
+		///		Gets whether chart error texts are left out: while the license holds errors its
+		///		notice is kept instead.
+		/// </summary>
+		internal bool IsErrorHidden()
+		{
+			return _errorFlags != 0;
+		}
+
+		/// <summary>
+		///		Gets the restrictions the license key carries.
+		/// </summary>
+		internal GraphicsOptions GetRestrictions()
+		{
+			return _flags;
+		}
+
+		/// <summary>
+		///		Gets the license information when the license has something to tell (errors or a
+		///		message); otherwise null.
+		/// </summary>
+		internal ILicense GetLicenseInfo()
+		{
+			if (_errorFlags == 0 && _message == null)
+				return null;
+			return this;
+		}
+
+		#endregion
 
 		/// <summary>
 		///		Shows the reminder dialog of the installed license manager.

@@ -254,8 +254,8 @@ namespace ChartFX.WinForms.Annotation {
 
 		/// <summary>
 		/// Rescales each member proportionally from the old group position and size to r. For old X
-		/// 0, width 100 and new width 200, a member at 25 moves to 50. Width and Height here first
-		/// hold the right and bottom edges. A zero old width or height would divide by zero.
+		/// 0, width 100 and new width 200, a member at 25 moves to 50. The new right and bottom
+		/// edges are scaled from the member's own. A zero old width or height would divide by zero.
 		/// </summary>
 		internal override void ResizeToBounds(Rectangle r, bool draw) {
 			Size rOld = new System.Drawing.Size(0, 0), rNew = new System.Drawing.Size(0, 0);
@@ -275,10 +275,10 @@ namespace ChartFX.WinForms.Annotation {
 			foreach (AnnotationObject o in Selection) {
 				boundsNew = o.Rectangle;
 				boundsNew.X = rNew.Width * (boundsNew.Left - lss.X) / lsz.Width + rOldPos.X;
-				boundsNew.Width = rNew.Width * (boundsNew.Right - lss.X) / lsz.Width + rOldPos.X;
+				boundsNew.Width = rNew.Width * (o.Rectangle.Right - lss.X) / lsz.Width + rOldPos.X - boundsNew.X;
 
 				boundsNew.Y = rNew.Height * (boundsNew.Top - lss.Y) / lsz.Height + rOldPos.Y;
-				boundsNew.Height = rNew.Height * (boundsNew.Bottom - lss.Y) / lsz.Height + rOldPos.Y;
+				boundsNew.Height = rNew.Height * (o.Rectangle.Bottom - lss.Y) / lsz.Height + rOldPos.Y - boundsNew.Y;
 
 				o.ResizeToBounds(boundsNew, draw);
 			}
@@ -348,7 +348,7 @@ namespace ChartFX.WinForms.Annotation {
 			manager.Load(reader);
 			// Unless dirty tracking is turned off, a missing list resets to the default so stale
 			// members are not kept.
-			bool resetList = (reader.Style & PersistStyle.IONoPropertyDirty) == 0;
+			bool resetList = (reader.Style & PersistableStyle.KeepOldValues) == 0;
 			bool found = false;
 
 			if (manager.ShouldSerialize(reader, DefaultValues.Zero)) {

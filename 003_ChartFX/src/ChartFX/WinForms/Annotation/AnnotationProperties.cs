@@ -198,7 +198,7 @@ internal sealed class AnnotationProperties
             // the same position.
             _propertyManager.Save(writer);
             // Dummy read of unused property for default values restoration code.
-            bool defaultValue = ((IPersistBase) writer).Style == PersistStyle.Initialize;
+            bool defaultValue = ((IPersistBase) writer).Style == PersistableStyle.KeepOldValues;
 
             // Values is written on every save, with no ShouldSerialize check, unlike the other
             // five properties.
@@ -228,10 +228,10 @@ internal sealed class AnnotationProperties
         private void DoLoad(IPersistReader reader) {
             _propertyManager.Load(reader);
             // Dummy read of unused property for default values restoration code.
-            bool defaultValue = ((IPersistBase) reader).Style == PersistStyle.Initialize;
-            // Initialize is tested as a flag bit here, whereas defaultValue above needs an exact
+            bool defaultValue = ((IPersistBase) reader).Style == PersistableStyle.KeepOldValues;
+            // KeepOldValues is tested as a flag bit here, whereas defaultValue above needs an exact
             // match. Only default_values decides whether missing sections reset their properties.
-            bool default_values = (((IPersistBase) reader).Style & PersistStyle.Initialize) != 0;
+            bool default_values = (((IPersistBase) reader).Style & PersistableStyle.KeepOldValues) != 0;
             // load_section is reused for every property and cleared before each one. A value left
             // over from one section would otherwise stop the next property from being reset.
             bool load_section = false;

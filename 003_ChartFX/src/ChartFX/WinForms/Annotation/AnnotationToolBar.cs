@@ -10,7 +10,8 @@ namespace ChartFX.WinForms.Annotation
 
 	using SysaVo.WinForms;
 	using SysaVo.WinForms.Internal;
-	using SysaVo.WinForms.Internal.PropertyManager;
+	using static SysaVo.WinForms.Internal.PropertyManager;
+	using PropertyManager = SysaVo.WinForms.Internal.PropertyManager;
 
 	using ChartFX.WinForms.Internal;
 
@@ -128,7 +129,7 @@ namespace ChartFX.WinForms.Annotation
 		{
 			theProps.Load(reader);
 
-			PersistenceStyle style = reader.Style;
+			PersistableStyle style = reader.Style;
 			// Bit 1 of the style clears bLoadInternals; only without it is a toolbar that was not
 			// read dropped to null.
 			bool    bLoadInternals = ((int) style & 1) == 0;
@@ -474,7 +475,7 @@ namespace ChartFX.WinForms.Annotation
 					break;
 
 				case AnnCommandID.Detach:
-					theParent.List.Selection.SetAttach ((AttachMode) e.nID2);
+					theParent.List.Selection.AttachAll ((AttachMode) e.nID2);
 					break;
 
 				case AnnCommandID.Lock:
@@ -482,8 +483,15 @@ namespace ChartFX.WinForms.Annotation
 					// clears the Movable bit, which is what UpdateCommandStates reads back as
 					// locked.
 					AnnotationFlags flags = theCommands[(int)AnnCommandID.Lock].Checked ?
-						(AnnotationFlags) 2 : (AnnotationFlags) 3;
-					theParent.List.Selection.SetAttribute (StdAttr.Enable, 0, flags);
+						(AnnotationFlags) 3 : (AnnotationFlags) 2;
+					theParent.List.Selection.SetAttributeOnAll (StdAttr.Enable, 0, flags);
+					UpdateCommandStates ();
+					break;
+
+				case AnnCommandID.FillColor:
+				case AnnCommandID.BorderColor:
+					// e.nID2 is the picked entry of the chart palette.
+					theParent.List.ApplyColor (commandId == AnnCommandID.FillColor, theChart.GetPaletteColors () [e.nID2]);
 					UpdateCommandStates ();
 					break;
 
@@ -497,25 +505,25 @@ namespace ChartFX.WinForms.Annotation
 
 				case AnnCommandID.FlipVertical:
 					theParent.List.SetUpdating (true);
-					theParent.List.Selection.Flip (false, -1);
+					theParent.List.Selection.UpdateAllWithValue (false, -1);
 					theParent.List.SetUpdating (false);
 					break;
 
 				case AnnCommandID.FlipHorizontal:
 					theParent.List.SetUpdating (true);
-					theParent.List.Selection.Flip (true, -1);
+					theParent.List.Selection.UpdateAllWithValue (true, -1);
 					theParent.List.SetUpdating (false);
 					break;
 
 				case AnnCommandID.RotateRight:
 					theParent.List.SetUpdating (true);
-					theParent.List.Selection.Rotate (true, Point.Empty);
+					theParent.List.Selection.SetLocationAll (true, Point.Empty);
 					theParent.List.SetUpdating (false);
 					break;
 
 				case AnnCommandID.RotateLeft:
 					theParent.List.SetUpdating (true);
-					theParent.List.Selection.Rotate (false, Point.Empty);
+					theParent.List.Selection.SetLocationAll (false, Point.Empty);
 					theParent.List.SetUpdating (false);
 					break;
 

@@ -1,9 +1,7 @@
 namespace ChartFX.WinForms.Annotation
 {
     using ChartFX.WinForms;
-    using ChartFX.WinForms.Designers.Wizards;
     using ChartFX.WinForms.Internal;
-    using SysaVo.WinForms.Base;
     using SysaVo.WinForms.Internal;
     using System.Drawing;
     using System.Runtime.CompilerServices;
@@ -21,7 +19,7 @@ namespace ChartFX.WinForms.Annotation
         {
             foreach (AnnotationObject annotation in (AnnotationListBase) this)
             {
-                annotation.r();
+                annotation.ResetSelected(true);
             }
         }
 
@@ -32,7 +30,7 @@ namespace ChartFX.WinForms.Annotation
         /// </summary>
         internal object GetFirstAttribute(StdAttr attribute, int index)
         {
-            return this[0].a(attribute, index);
+            return this[0].GetAttribute(attribute, index);
         }
 
         /// <summary>
@@ -42,7 +40,7 @@ namespace ChartFX.WinForms.Annotation
         {
             foreach (AnnotationObject annotation in (AnnotationListBase) this)
             {
-                annotation.a(attribute, index, value);
+                annotation.SetAttribute(attribute, index, value);
             }
         }
 
@@ -79,7 +77,7 @@ namespace ChartFX.WinForms.Annotation
         {
             foreach (AnnotationObject annotation in (AnnotationListBase) this)
             {
-                annotation.a(x, y, firstFlag, secondFlag);
+                annotation.MoveBy(x, y, firstFlag, secondFlag);
             }
         }
 
@@ -87,7 +85,7 @@ namespace ChartFX.WinForms.Annotation
         {
             foreach (AnnotationObject annotation in (AnnotationListBase) this)
             {
-                annotation.c(graphics);
+                annotation.Draw(graphics);
             }
         }
 
@@ -99,7 +97,7 @@ namespace ChartFX.WinForms.Annotation
             {
                 foreach (AnnotationObject annotation in (AnnotationListBase) this)
                 {
-                    annotation.a(graphics);
+                    annotation.PaintChildren(graphics);
                 }
             }
             catch (SecurityException)
@@ -111,7 +109,7 @@ namespace ChartFX.WinForms.Annotation
         {
             foreach (AnnotationObject annotation in (AnnotationListBase) this)
             {
-                annotation.a(flag, value);
+                annotation.AlignEdge(flag, value);
             }
         }
 
@@ -119,7 +117,7 @@ namespace ChartFX.WinForms.Annotation
         {
             foreach (AnnotationObject annotation in (AnnotationListBase) this)
             {
-                annotation.a(flag, location);
+                annotation.SetCenter(flag, location);
             }
         }
 
@@ -127,7 +125,7 @@ namespace ChartFX.WinForms.Annotation
         {
             foreach (AnnotationObject annotation in (AnnotationListBase) this)
             {
-                annotation.a(x, y, flag, hitFlags);
+                annotation.ResizeBy(x, y, flag, hitFlags, false);
             }
         }
 
@@ -135,7 +133,7 @@ namespace ChartFX.WinForms.Annotation
         {
             foreach (AnnotationObject annotation in (AnnotationListBase) this)
             {
-                annotation.a(mode);
+                annotation.Attach(mode);
             }
         }
     }
