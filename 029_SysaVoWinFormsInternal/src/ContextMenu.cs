@@ -1273,14 +1273,14 @@ namespace SysaVo.WinForms.Internal
             }
 
             menuControl.ContextMenu = this;
-            (menuControl as Control).Size = menuControl.RequiredSize;
-
             menuControl.Owner = _Owner;
 
             if (relatedItem != null)
             {
                 menuControl.CommandId = relatedItem.ID;
             }
+
+            (menuControl as Control).Size = menuControl.RequiredSize;
 
             // The form grows to fit each new control so later height calculations include it.
             this.Height = Math.Max(((Control)menuControl).Height, this.Height);

@@ -38,10 +38,6 @@ namespace ChartFX.WinForms.Internal.UI
 		{
 			if (m_itemsLoaded)
 				return;
-			// The menu measures its pages before it tells them their chart (ContextMenu
-			// InitInternalContext); the items are loaded with the state (LoadState) then.
-			if (Chart == null)
-				return;
 			// A count-only pass leaves m_itemsLoaded false, so a later full load still fills the
 			// strips.
 			m_itemsLoaded = !updateOnlyCount;
