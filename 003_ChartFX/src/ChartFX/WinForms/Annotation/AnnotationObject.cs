@@ -50,8 +50,10 @@ namespace ChartFX.WinForms.Annotation {
 		private IHitTestElement externalUIObject;
 		private Annotations annotations;
 		private EventSet events;
-		// Bounds is untraced: an annotation's place is always written.
-		private PropertyManager propertyManager = new PropertyManager(propertyNames, PropertyIndex.Bounds);
+		// Bounds, Border and Attach are untraced: an annotation's place, border and attachment are
+		// always written (they change through their own objects, which the chart's save does not
+		// trace back to here).
+		private PropertyManager propertyManager = new PropertyManager(propertyNames, PropertyIndex.Bounds, PropertyIndex.Border, PropertyIndex.Attach);
 
 		protected AnnotationObject() {
 			border = new Line();

@@ -168,8 +168,6 @@ namespace ChartFX.WinForms.Annotation
 			if (container != null && container != newContainer)
 				toolBar.DetachFromContainer();
 			container = newContainer;
-			if (newContainer is Chart)
-				chart = (Chart)newContainer;
 			if (container != null)
 				toolBar.AttachToContainer(container);
 			return true;
