@@ -55,6 +55,9 @@ namespace ChartFX.WinForms
 			IExtensionX extension = item as IExtensionX;
 			if (extension == null || owner == null)
 				return;
+			// The extension adds its commands (the annotations' toolbar toggle in the View menu)
+			// before it attaches, which sets their state.
+			extension.InitializeCommands(owner.Commands);
 			if (!extension.Attach(owner))
 				return;
 			IEnumerable<GalleryCategory> categories = extension.GetGalleryCategories();

@@ -327,6 +327,21 @@ namespace ChartAdornments.Tests
 		}
 
 		[Fact]
+		public void AddedExtensionPutsItsToolbarToggleInTheChartsMenu()
+		{
+			Annotations annotations;
+			Chart chart = CreateChart(out annotations);
+			using (chart)
+			{
+				// The toggle goes right after the Tool Bars entry, where the chart's own table has a separator.
+				SysaVo.WinForms.Command view = chart.Commands[29474];
+				int toggle = view.SubCommands[view.SubCommands.IndexOf(29478) + 1];
+				Assert.NotEqual(-1, toggle);
+				Assert.Equal(annotations.ToolBar.Visible, chart.Commands[toggle].Checked);
+			}
+		}
+
+		[Fact]
 		public void AttachCommandsTieTheSelectionToTheData()
 		{
 			Annotations annotations;
