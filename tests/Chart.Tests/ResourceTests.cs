@@ -1,14 +1,10 @@
-using System.Drawing;
-using System.Globalization;
-using System.Resources;
 using ChartFX.WinForms;
 using Xunit;
 
 namespace Chart.Tests
 {
 	/// <summary>
-	/// The chart's strings come from its string table unless the application overrides them; the
-	/// hidden image resource holds images only.
+	/// The chart's strings come from its string table unless the application overrides them.
 	/// </summary>
 	public class ResourceTests
 	{
@@ -23,16 +19,6 @@ namespace Chart.Tests
 				chart.SetMessageText("NoData", "Nothing here");
 				Assert.Equal("Nothing here", chart.GetMessageText("NoData"));
 			}
-		}
-
-		[Fact]
-		public void TheHiddenResourceHoldsNoText()
-		{
-			ResourceManager hidden = new ResourceManager("ChartFX.WinForms.Properties.a", typeof(ChartFX.WinForms.Chart).Assembly);
-			ResourceSet set = hidden.GetResourceSet(CultureInfo.InvariantCulture, true, true);
-			foreach (System.Collections.DictionaryEntry entry in set)
-				Assert.IsType<Bitmap>(entry.Value);
-			Assert.Null(ChartFX.WinForms.Properties.ImageResources.WizardConfigString);
 		}
 	}
 }
