@@ -17,7 +17,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Database
         private static readonly object sync = new object();
         private static string schemaReadyFor;
 
-        public static string ConnectionString
+        private static string ConnectionString
         {
             get
             {
