@@ -270,7 +270,7 @@ namespace ChartFX.WinForms
 		#region CAA/UIA
 
 		/// <summary>
-		/// True when at least one visible, groupable dataField is not already used for pivoting. Fields
+		/// True when at least one visible, groupable field is not already used for pivoting. Fields
 		/// are filled from the schema first when none exist.
 		/// </summary>
 		internal bool GroupingCommandVisible
@@ -290,13 +290,13 @@ namespace ChartFX.WinForms
 				SysaVo.WinForms.Data.DataFieldCollection pivotingFields = DataSourceSettings.DataAnalysisTransformer.Pivoting;
 
 				bool canGroup = false;
-				foreach (SysaVo.WinForms.Data.DataField dataField in DataSourceSettings.DataFields)
+				foreach (SysaVo.WinForms.Data.DataField field in DataSourceSettings.DataFields)
 				{
-					if (!pivotingFields.Contains(dataField))
+					if (!pivotingFields.Contains(field))
 					{
-						if (dataField.Visible)
+						if (field.Visible)
 						{
-							if (dataField.CanGroupBy)
+							if (field.CanGroupBy)
 							{
 								canGroup = true;
 							}
@@ -328,15 +328,15 @@ namespace ChartFX.WinForms
 
 				SysaVo.WinForms.Data.DataFieldCollection groupFields = DataSourceSettings.DataAnalysisTransformer.Grouping;
 
-				foreach (SysaVo.WinForms.Data.DataField dataField in DataSourceSettings.DataFields)
+				foreach (SysaVo.WinForms.Data.DataField field in DataSourceSettings.DataFields)
 				{
-					if (dataField.Visible == true)
+					if (field.Visible == true)
 					{
-						if (dataField.CanGroupBy == true)
+						if (field.CanGroupBy == true)
 						{
-							if (this.FindResourceImage(dataField.ID) == null)
+							if (this.FindResourceImage(field.ID) == null)
 							{
-								if (!groupFields.Contains(dataField))
+								if (!groupFields.Contains(field))
 								{
 									return true;
 								}
@@ -350,7 +350,7 @@ namespace ChartFX.WinForms
 		}
 
 		/// <summary>
-		/// True when any visible dataField is a measure.
+		/// True when any visible field is a measure.
 		/// </summary>
 		internal bool YAxisFieldsCommandVisible
 		{
@@ -361,11 +361,11 @@ namespace ChartFX.WinForms
 					DataSourceSettings.FillFromSchema();
 				}
 
-				foreach (SysaVo.WinForms.Data.DataField dataField in DataSourceSettings.DataFields)
+				foreach (SysaVo.WinForms.Data.DataField field in DataSourceSettings.DataFields)
 				{
-					if (dataField.Visible == true)
+					if (field.Visible == true)
 					{
-						if (dataField.IsMeasure == true)
+						if (field.IsMeasure == true)
 						{
 							return true;
 						}
@@ -377,7 +377,7 @@ namespace ChartFX.WinForms
 		}
 
 		/// <summary>
-		/// True when any visible dataField is not an image dataField.
+		/// True when any visible field is not an image field.
 		/// </summary>
 		internal bool XAxisFieldsCommandVisible
 		{
@@ -388,11 +388,11 @@ namespace ChartFX.WinForms
 					DataSourceSettings.FillFromSchema();
 				}
 
-				foreach (SysaVo.WinForms.Data.DataField dataField in DataSourceSettings.DataFields)
+				foreach (SysaVo.WinForms.Data.DataField field in DataSourceSettings.DataFields)
 				{
-					if (!(dataField is SysaVo.WinForms.Data.ImageDataField))
+					if (!(field is SysaVo.WinForms.Data.ImageDataField))
 					{
-						if (dataField.Visible == true)
+						if (field.Visible == true)
 						{
 							return true;
 						}
