@@ -58,7 +58,7 @@ namespace Brabefen.Cloud.Monitor.DataAccess.ExpressionParser
                 }
                 if (take.HasValue)
                 {
-                    sql.Append(syntax.LimitClause(take.Value));
+                    sql.Append(syntax.LimitClause(Value(take.Value)));
                 }
                 return sql.ToString();
             }

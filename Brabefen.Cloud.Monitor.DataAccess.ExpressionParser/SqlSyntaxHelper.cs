@@ -20,9 +20,9 @@ namespace Brabefen.Cloud.Monitor.DataAccess.ExpressionParser
             return "@p" + index.ToString(CultureInfo.InvariantCulture);
         }
 
-        public virtual string LimitClause(int count)
+        public virtual string LimitClause(string count)
         {
-            return " LIMIT " + count.ToString(CultureInfo.InvariantCulture);
+            return " LIMIT " + count;
         }
 
         /// <summary>

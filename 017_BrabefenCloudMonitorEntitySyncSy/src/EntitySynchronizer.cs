@@ -22,6 +22,7 @@ namespace Brabefen.Cloud.Monitor.EntitySync.Synchronizer
     {
         private const string EntitiesCollection = "Entities";
         private const string MembershipCollection = "EntityMembership";
+        private static readonly string[] SetOnEachRun = { "EntityId", "RegisteredDate" };
 
         private static readonly EntitySynchronizer instance = new EntitySynchronizer();
 
@@ -61,8 +62,9 @@ namespace Brabefen.Cloud.Monitor.EntitySync.Synchronizer
 
         /// <summary>
         /// The content of the node's entity as it goes to the service: its primitive properties in
-        /// name order. The entity id is left out, as the collected and the service copy of an
-        /// entity carry different ids until they are matched.
+        /// name order. Left out is what each run sets anew: the entity id, as the collected and the
+        /// service copy of an entity carry different ids until they are matched, and a server's
+        /// RegisteredDate, which its constructor sets to the time of collection.
         /// </summary>
         public string Update(IEntityTreeNode entityTreeNode)
         {
@@ -73,7 +75,7 @@ namespace Brabefen.Cloud.Monitor.EntitySync.Synchronizer
             }
 
             return string.Join("|", entity.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(property => property.CanRead && property.GetIndexParameters().Length == 0 && property.Name != "EntityId" && IsPrimitive(property.PropertyType))
+                .Where(property => property.CanRead && property.GetIndexParameters().Length == 0 && !SetOnEachRun.Contains(property.Name) && IsPrimitive(property.PropertyType))
                 .OrderBy(property => property.Name, StringComparer.Ordinal)
                 .Select(property => property.Name + "=" + Format(property.GetValue(entity))));
         }
@@ -82,7 +84,8 @@ namespace Brabefen.Cloud.Monitor.EntitySync.Synchronizer
         /// Pushes what differs between the collected tree and the service's tree (null when the
         /// service holds none yet): entities the service lacks are created with their membership
         /// under their parent, entities whose checksum differs are updated, and service entities no
-        /// longer collected are deleted. Returns the nodes pushed, each with its status.
+        /// longer collected are deleted with their memberships. Returns the nodes pushed, each with
+        /// its status.
         /// </summary>
         public IList<IEntityTreeNode> Synchronize(IConnection connection, string connectionString, IEntityTree collected, IEntityTree service = null)
         {
@@ -127,6 +130,10 @@ namespace Brabefen.Cloud.Monitor.EntitySync.Synchronizer
                 {
                     held.Status = EntityTreeNodeStatus.Deleted;
                     var entityId = ((MonitorEntity)held.Entity).EntityId;
+                    foreach (var membership in ((MonitorEntity)held.Entity).EntityMemberships)
+                    {
+                        operations.Enqueue(batch => batch.AddOperation(client => client.For(MembershipCollection).Key(membership.EntityMembershipId).DeleteOnHold()));
+                    }
                     operations.Enqueue(batch => batch.AddOperation(client => client.For(EntitiesCollection).Key(entityId).DeleteOnHold()));
                     pushed.Add(held);
                 }

@@ -199,6 +199,7 @@ namespace Brabefen.Cloud.Monitor.EntitySync.Synchronizer
                         {
                             continue;
                         }
+                        (child.Entity as MonitorEntity).EntityMemberships.Add(entityMembership);
 
                         // If entity doesn't have a natural key, then it won't be used.
                         string naturalKey = (child.Entity as MonitorEntity).NaturalKey;

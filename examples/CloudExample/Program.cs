@@ -70,7 +70,7 @@ namespace CloudExample
                 }
                 Console.WriteLine("Uploaded a batch: " + batch.SendFileBatch(cloud.BaseUri.AbsoluteUri, token.Token).Result);
 
-                // 3. Push a collected farm to the OData service, change one server and push again.
+                // 3. Push a collected farm to the OData service, push it again unchanged, then change one server and push.
                 var connection = new ODataConnection(cloud.ODataUri.AbsoluteUri, cloud.BaseUri.AbsoluteUri, ClientId, UserName, Password,
                     client => { client.For("Entities").Get().Wait(); return true; }, 10);
                 var appId = Guid.NewGuid();
@@ -82,12 +82,12 @@ namespace CloudExample
                 EntitySynchronizer.Instance.EntityTypes = entityTypes;
                 var builder = new ServiceEntityTreesBuilder(connection, appId, entityTypes, new ConsoleLog(), connectionString);
 
-                foreach (var wfeModel in new[] { "G9", "G10" })
+                foreach (var wfeModel in new[] { "G9", "G9", "G10" })
                 {
                     var collected = CollectFarm(appId, wfeModel);
                     var service = builder.GetEntityTrees().FirstOrDefault(tree => tree.Root.Path.ToString() == collected.Root.Path.ToString());
                     var pushed = EntitySynchronizer.Instance.Synchronize(connection, connectionString, collected, service);
-                    Console.WriteLine("Entity sync: " + string.Join(", ", pushed.Select(node => ((MonitorEntity)node.Entity).Name + " " + node.Status)));
+                    Console.WriteLine("Entity sync: " + (pushed.Count == 0 ? "nothing to push" : string.Join(", ", pushed.Select(node => ((MonitorEntity)node.Entity).Name + " " + node.Status))));
                 }
                 var serviceTree = builder.GetEntityTrees().Single();
                 Console.WriteLine("The service holds " + serviceTree.Nodes.Count + " entities: " + string.Join(", ", serviceTree.Nodes.Keys));
@@ -127,11 +127,10 @@ namespace CloudExample
             var root = new EntityTreeNode(farm, true);
             root.Path.AddDescendant(farm.EntityType, farm.NaturalKey);
             var tree = new EntityTree(root, new EntityTypeTree("Farm", new EntityTypeTree("Server")));
-            var registered = new DateTime(2024, 1, 15, 8, 0, 0, DateTimeKind.Utc);
             foreach (var server in new[]
             {
-                new Server { AppId = appId, Name = "SP-WFE1", NaturalKey = "sp-wfe1", Model = wfeModel, RegisteredDate = registered },
-                new Server { AppId = appId, Name = "SP-SQL1", NaturalKey = "sp-sql1", Model = "G9", RegisteredDate = registered }
+                new Server { AppId = appId, Name = "SP-WFE1", NaturalKey = "sp-wfe1", Model = wfeModel },
+                new Server { AppId = appId, Name = "SP-SQL1", NaturalKey = "sp-sql1", Model = "G9" }
             })
             {
                 var path = new EntityPath();

@@ -23,8 +23,8 @@ namespace Cloud.Tests
             var provider = new SqlQueryProvider(new SqlSyntaxHelper());
             var query = provider.GetQuery(Set<JobDTO>().Where(j => j.Name == name && j.Enabled).OrderBy(j => j.LastRun).Take(5).Expression);
 
-            Assert.Equal("SELECT * FROM \"JobDTO\" WHERE ((\"Name\" = @p0) AND (\"Enabled\" = @p1)) ORDER BY \"LastRun\" ASC LIMIT 5", query.Key);
-            Assert.Equal(new Dictionary<string, object> { { "@p0", name }, { "@p1", true } }, query.Value);
+            Assert.Equal("SELECT * FROM \"JobDTO\" WHERE ((\"Name\" = @p0) AND (\"Enabled\" = @p1)) ORDER BY \"LastRun\" ASC LIMIT @p2", query.Key);
+            Assert.Equal(new Dictionary<string, object> { { "@p0", name }, { "@p1", true }, { "@p2", 5 } }, query.Value);
 
             using (var repository = new RepositoryContextFactory().GetRepositoryContext(DataProvider.SqlServer, new Dictionary<string, object> { { "ConnectionString", Cloud.ConnectionString } }))
             {

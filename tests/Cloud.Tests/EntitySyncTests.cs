@@ -47,7 +47,6 @@ namespace Cloud.Tests
             foreach (var server in servers)
             {
                 server.AppId = appId;
-                server.RegisteredDate = new DateTime(2024, 1, 15);
                 var path = new EntityPath();
                 path.FromString(root.Path.ToString());
                 tree.SubmitEntity(path.AddDescendant(server.EntityType, server.NaturalKey), server);
@@ -81,6 +80,7 @@ namespace Cloud.Tests
                 Assert.Equal(new[] { "WFE1 Updated", "APP1 UpdateCreation", "SQL1 Deleted" },
                     second.Select(node => ((MonitorEntity)node.Entity).Name + " " + node.Status));
                 Assert.Equal(EntityTreeStatus.Synchronized, collected.Status);
+                Assert.Equal(3, cloud.Entries("EntityMembership").Count);
                 var wfe1 = cloud.Entries("Entities").Single(e => (string)e["Name"] == "WFE1");
                 Assert.Equal("G10", (string)wfe1["Model"]);
                 Assert.Equal(((MonitorEntity)storedWfe1.Entity).EntityId, (Guid)wfe1["EntityId"]);

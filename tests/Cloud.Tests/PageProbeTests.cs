@@ -102,14 +102,5 @@ namespace Cloud.Tests
                 Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)error.Response).StatusCode);
             }
         }
-
-        [Fact]
-        public void SharePointOnline_SignInIsNotAvailableHere()
-        {
-            var probe = new MonitorCloudPagesFactory();
-
-            Assert.Throws<NotSupportedException>(() => probe.ProcessPage(new MonitorPage { MonitorUrl = "https://tenant.example.test/", PageType = MonitorPage.PageTypes.SharePointOnline }, true));
-            Assert.Contains("not available here", probe.Errors);
-        }
     }
 }

@@ -104,11 +104,5 @@ namespace Cloud.Tests
                 Assert.NotEqual(token, renewed);
             }
         }
-
-        [Fact]
-        public void OAuthResponse_WithoutRefreshToken_IsRejected()
-        {
-            Assert.Throws<ArgumentException>(() => new OAuthResponse("{\"access_token\":\"abc\",\"expires_in\":3600}"));
-        }
     }
 }

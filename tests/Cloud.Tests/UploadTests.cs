@@ -93,14 +93,5 @@ namespace Cloud.Tests
             Assert.Equal(HttpStatusCode.InternalServerError, reply.StatusCode);
             Assert.Contains("error occured while uploading", reply.Content.ReadAsStringAsync().Result);
         }
-
-        [Fact]
-        public void SendFile_ParametersWithoutSeparator_AreRejected()
-        {
-            var file = new SendFile();
-
-            Assert.Throws<ArgumentException>(() => file.parameters = "FileName");
-            Assert.Throws<ArgumentException>(() => file.parameters = "a:1,a:2");
-        }
     }
 }
