@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # Serves the web parts example: builds ObviRo.WebParts and the ASP.NET host, lays the site out the
 # way SharePoint deploys the solution (bin, _CONTROLTEMPLATES/15, _Layouts/15), names the stand-in's
-# farm (farm.xml) and serves it on http://localhost:$PORT/. The host is stubs/AspNetHost (this
-# system's xsp4 can't start on Mono 6.8).
+# farm (farm.xml, or the file DM_SHAREPOINT_FARM names: its site must be http://localhost:$PORT) and
+# serves it on http://localhost:$PORT/. The host is stubs/AspNetHost (this system's xsp4 can't start
+# on Mono 6.8).
 # Settings: PORT (8090), SITE (site folder, $DM_OUT/site/WebPartsPage), BIN (the bin folder holding
 # ObviRo.WebParts/ and AspNetHost/, $DM_OUT/bin), NOBUILD=1 skips the builds.
 set -euo pipefail
@@ -31,5 +32,5 @@ cp "$here/CSConfiguration.aspx" "$site/_Layouts/15/BrabefenSPDM_Dashboard/"
 cp "$here/Default.aspx" "$here/Feature.aspx" "$here/Global.asax" "$here/web.config" "$site/"
 sed "s/@PORT@/$port/g" "$here/farm.xml" > "$site/farm.xml"
 
-export DM_SHAREPOINT_FARM=$site/farm.xml MONO_IOMAP=all
+export DM_SHAREPOINT_FARM=${DM_SHAREPOINT_FARM:-$site/farm.xml} MONO_IOMAP=all
 exec mono "$site/bin/AspNetHost.exe" --port "$port" --root "$site"

@@ -9,8 +9,10 @@
 //     </DatabaseService>
 //   </Server>
 //   <WebApplication id="guid" name="SharePoint - 80">
+//     <Policy userName="i:0#.w|CONTOSO\spadmin" />       (the web application's user policies: Policies)
 //     <Site url="http://host">
 //       <Web title="Home" id="guid">                       (the site's root web; url defaults to the site's)
+//         <User loginName="CONTOSO\alice" />               (the web's users: SiteUsers)
 //         <List title="Documents" defaultViewUrl="/Shared Documents/Forms/AllItems.aspx" />
 //         <Web url="http://host/team" title="Team"> ... </Web>
 //       </Web>
@@ -47,6 +49,8 @@ namespace Microsoft.SharePoint
             {
                 var webApplication = new SPWebApplication();
                 Init(webApplication, farm, appElement, null);
+                foreach (XmlElement policyElement in appElement.SelectNodes("Policy"))
+                    webApplication.Policies.Add(new SPPolicy { UserName = Required(policyElement, "userName") });
                 foreach (XmlElement siteElement in appElement.SelectNodes("Site"))
                 {
                     var site = new SPSite { Url = Required(siteElement, "url"), WebApplication = webApplication };
@@ -102,6 +106,8 @@ namespace Microsoft.SharePoint
             string url = element.Name == "Web" && element.HasAttribute("url") ? element.GetAttribute("url") : defaultUrl;
             var web = new SPWeb { Url = url, Title = element.GetAttribute("title"), Site = site };
             web.ID = element.HasAttribute("id") ? new Guid(element.GetAttribute("id")) : IdFor(url);
+            foreach (XmlElement userElement in element.SelectNodes("User"))
+                web.SiteUsers.Add(new SPUser { LoginName = Required(userElement, "loginName") });
             foreach (XmlElement listElement in element.SelectNodes("List"))
                 web.Lists.Add(new SPList { Title = listElement.GetAttribute("title"), DefaultViewUrl = Required(listElement, "defaultViewUrl") });
             if (element.Name == "Web")

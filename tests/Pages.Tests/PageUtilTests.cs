@@ -38,7 +38,6 @@ namespace Pages.Tests
                 doc.Load(run.PathOf("scan.xml"));
                 Assert.Equal("PageUtil", doc.DocumentElement.Name);
                 var pages = doc.DocumentElement.ChildNodes.Cast<XmlElement>().Select(p => p.GetAttribute("title") + "|" + p.GetAttribute("url")).ToList();
-                // The intranet web application has two content databases: its sites are listed once.
                 Assert.Equal(new[]
                 {
                     "http://localhost:8093|http://localhost:8093",

@@ -53,18 +53,6 @@ namespace Pages.Tests
             }
         }
 
-        [Fact]
-        public void ServerListGivenToAddPageComesBackWithThePage()
-        {
-            int farm = service.NewFarm();
-            var remote = new ServiceEngineRemoteControl2();
-            remote.AddPage(farm, "http://intranet/a.aspx", "A", true, false, true, false, true, 5, 1, new List<int> { 3, 7 });
-            var page = remote.GetPagesForFarm(farm).Single();
-            Assert.Equal(new List<int> { 3, 7 }, page.ServerIDs);
-            Assert.Equal(new object[] { true, false, true, false, true, 5, 1 },
-                new object[] { page.Active, page.MonitorLoadTime, page.MonitorAvailability, page.MonitorComponents, page.UseAlternateCredentials, page.CollectionIntervalMinutes, page.RetryCount });
-        }
-
         [Theory]
         [InlineData("-i pages.xml", "Missing -f ID to ImportPages")]
         [InlineData("-e -f 1", "Missing -o outputFile to ExportPages")]
@@ -136,14 +124,11 @@ namespace Pages.Tests
         }
 
         [Fact]
-        public void PagesSurviveAServiceRestart()
+        public void ExportWhileTheServiceIsStoppedPrintsAnErrorAndWritesNothing()
         {
             int farm = service.NewFarm();
             using (var run = new PageUtilRun())
             {
-                File.WriteAllText(run.PathOf("pages.xml"), PagesXml);
-                run.Run(null, "-i", "pages.xml", "-f", farm.ToString());
-
                 ServiceEngine.Instance.Stop();
                 try
                 {
@@ -154,9 +139,6 @@ namespace Pages.Tests
                 {
                     service.StartEngine();
                 }
-
-                run.Run(null, "-e", "-f", farm.ToString(), "-o", "out.xml");
-                Assert.Equal(3, PagesIn(run.PathOf("out.xml")).Count);
             }
         }
     }

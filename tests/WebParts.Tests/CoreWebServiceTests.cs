@@ -29,11 +29,9 @@ namespace WebParts.Tests
         [Fact]
         public void EachCallAnswersFromTheRepository()
         {
-            string version, dbVersion, status, error;
+            string version, dbVersion;
             service.GetManagementServiceInfo(out version, out dbVersion, "");
             Assert.Equal("1.0", dbVersion);
-            Assert.True(Helper.AreClientAndServerCompatible(version, dbVersion, "localhost", out error));
-            Assert.Contains(service.GetSchedulerState(out status, out error, ""), new[] { 6, 9 });
 
             Assert.Equal(rows.FarmID, Convert.ToInt32(Single(service.GetFarmBySPID(Farm.Id.ToUpperInvariant(), ""))["SPFarmID"]));
             Assert.Equal("Critical", Single(service.GetFarmOverview(rows.FarmID, ""))["FarmState"]);

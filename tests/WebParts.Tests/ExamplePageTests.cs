@@ -27,6 +27,7 @@ namespace WebParts.Tests
                 UseShellExecute = false,
                 RedirectStandardInput = true
             };
+            start.EnvironmentVariables.Remove("DM_SHAREPOINT_FARM");
             start.EnvironmentVariables["NOBUILD"] = "1";
             start.EnvironmentVariables["PORT"] = port.ToString();
             start.EnvironmentVariables["SITE"] = dir;
@@ -116,34 +117,31 @@ namespace WebParts.Tests
         [Fact]
         public void OnlyTheFirstFailingWebPartOfAPageShowsTheError()
         {
-            Save("", "5292");
+            Save("localhost", Farm.FreePort().ToString());
             string html = site.Get("/Default.aspx");
-            Assert.Equal("Welcome to Diagnostic Manager!", Text(html, "FarmOverview_ctl00_lblErrorHeading"));
-            Assert.Contains("value=\"Configure dashboard settings\"", html);
+            Assert.Equal("Unable to connect to the Collection Service on localhost", Text(html, "FarmOverview_ctl00_lblErrorHeading"));
             Assert.DoesNotContain("FarmCurrentAlerts_ctl00_pnlError", html);
             Assert.DoesNotContain("ServerList_ctl00_pnlError", html);
         }
 
+        /// <summary>The validators whose messages the page shows.</summary>
+        private static IEnumerable<string> Shown(string html)
+        {
+            foreach (Match m in Regex.Matches(html, "id=\"CSConfiguration1_(\\w+Validator\\d)\" style=\"color:Red;\">"))
+                yield return m.Groups[1].Value;
+        }
+
         [Fact]
-        public void CSConfigurationSavesTheServerAndPortAndShowsThemAgain()
+        public void CSConfigurationSavesAGoodServerAndPortAndItsValidatorsRefuseEmptyOrNonNumericOnes()
         {
             Save("cs.contoso.local", "6000");
+            Assert.Equal(new[] { "RequiredFieldValidator1", "RequiredFieldValidator2" }, Shown(Save("", "")));
+            Assert.Equal(new[] { "RegularExpressionValidator1" }, Shown(Save("cs2.contoso.local", "abc")));
             string html = site.Get(Configuration);
             Assert.Contains("value=\"cs.contoso.local\" name=\"CSConfiguration1$tbCollectionServicesServer\"", html);
             Assert.Contains("value=\"6000\" name=\"CSConfiguration1$tbCollectionServicesPort\"", html);
             Assert.Equal("No", Text(html, "CSConfiguration1_lblConnectToCollectionService"));
             Assert.Equal("Unable to connect to the Collection Service on cs.contoso.local", Text(html, "CSConfiguration1_lblErrorHeading"));
-        }
-
-        [Fact]
-        public void CSConfigurationShowsTheChecksErrorForPortZeroOrNoServer()
-        {
-            string html = Save("localhost", "0");
-            Assert.EndsWith("Error: The port number for connecting to the Melretro SharePoint Diagnostic Manager service is invalid.", Text(html, "CSConfiguration1_lblErrorDescription"));
-
-            html = Save("", "5292");
-            Assert.Equal("Welcome to Diagnostic Manager!", Text(html, "CSConfiguration1_lblErrorHeading"));
-            Assert.StartsWith("To get started, specify the server", Text(html, "CSConfiguration1_lblErrorDescription"));
         }
 
         [Fact]

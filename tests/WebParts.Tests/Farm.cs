@@ -10,7 +10,8 @@ using Xunit;
 
 namespace WebParts.Tests
 {
-    /// <summary>A new stand-in farm (one site on http://localhost:8099), a request to it as a given user, and where things are.</summary>
+    /// <summary>A new stand-in farm (one site on http://localhost:8099; a site user and a web application policy for
+    /// the system account), a request to it as a given user, and where things are.</summary>
     public static class Farm
     {
         public const string Id = "5f0c7d1e-2a3b-4c5d-8e9f-0a1b2c3d4e5f";
@@ -20,17 +21,18 @@ namespace WebParts.Tests
         {
             string path = Path.Combine(Path.GetTempPath(), "webparts-farm-" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(path, "<Farm id=\"" + Id + "\" name=\"SharePoint_Config\"><Server name=\"WFE1\"><WebService /></Server>" +
-                "<WebApplication name=\"SharePoint - 8099\"><Site url=\"" + SiteUrl + "\"><Web title=\"Dashboard\" /></Site></WebApplication></Farm>");
+                "<WebApplication name=\"SharePoint - 8099\"><Policy userName=\"sharepoint\\system\" /><Site url=\"" + SiteUrl + "\">" +
+                "<Web title=\"Dashboard\"><User loginName=\"i:0#.f|forms|sharepoint\\system\" /></Web></Site></WebApplication></Farm>");
             Environment.SetEnvironmentVariable("DM_SHAREPOINT_FARM", path);
             Assert.NotNull(SPFarm.Local);   // loaded: the stand-in keeps it while the variable names this file
             File.Delete(path);
         }
 
-        public static void Request(string user)
+        public static void Request(string user, string authenticationType = "NTLM")
         {
             HttpContext.Current = new HttpContext(new HttpRequest("Default.aspx", SiteUrl + "/Default.aspx", ""), new HttpResponse(TextWriter.Null))
             {
-                User = new GenericPrincipal(new GenericIdentity(user, "NTLM"), new string[0])
+                User = new GenericPrincipal(new GenericIdentity(user, authenticationType), new string[0])
             };
         }
 

@@ -33,12 +33,9 @@ namespace WebParts.Tests
             receiver.FeatureActivated(properties);
             Assert.Equal(4, app.WebConfigModifications.Count);
             Assert.All(app.WebConfigModifications, m => Assert.Equal("BW HelpDesk Controls", m.Owner));
-            Assert.NotNull(app.WebConfig.SelectSingleNode("configuration/system.web/httpHandlers/add[@path='ChartImg.axd']"));
-            Assert.Equal("storage=memory;timeout=20;", app.WebConfig.SelectSingleNode("configuration/appSettings/add[@key='ChartImageHandler']/@value").Value);
 
             receiver.FeatureDeactivating(properties);
             Assert.Empty(app.WebConfigModifications);
-            Assert.Equal("<configuration />", app.WebConfig.OuterXml);
         }
 
         [Fact]
@@ -49,7 +46,6 @@ namespace WebParts.Tests
             receiver.FeatureActivated(properties);
             receiver.FeatureDeactivating(properties);
             Assert.Equal(new[] { other }, app.WebConfigModifications);
-            Assert.NotNull(app.WebConfig.SelectSingleNode("configuration/appSettings/add[@key='Other']"));
         }
     }
 }

@@ -104,9 +104,13 @@ namespace WebParts.Tests
         }
 
         [Fact]
-        public void AnUnknownSystemAccountIsRefused()
+        public void TheSystemAccountIsTheUserTheSiteUsersOrPoliciesGiveAndRefusedWhereNeitherDoes()
         {
+            Farm.Request(@"SHAREPOINT\system", "Forms");
+            Assert.Equal(@"i:0#.f|forms|sharepoint\system", Helper.GetCurrentUserName());
             Farm.Request(@"SHAREPOINT\system");
+            Assert.Equal(@"sharepoint\system", Helper.GetCurrentUserName());
+            Farm.Request(@"SHAREPOINT\system", "Basic");
             var e = Assert.Throws<SPException>(() => Helper.GetCurrentUserName());
             Assert.Equal("The user is not part of the Site Collection users or the Web Application policies.", e.Message);
         }

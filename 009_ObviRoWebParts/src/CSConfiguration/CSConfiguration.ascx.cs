@@ -24,6 +24,8 @@ namespace ObviRo.WebParts.CSConfiguration
 
         protected void bttnUpdateCS_Click(object sender, EventArgs e)
         {
+            if (!Page.IsValid)
+                return;
             SPSecurity.RunWithElevatedPrivileges(delegate()
             {
                 bool isPropertyUpdated = false;
