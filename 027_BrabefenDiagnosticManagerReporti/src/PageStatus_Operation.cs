@@ -92,6 +92,14 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
         }
 
         /// <summary>
+        /// The report's rows: GetPageStatus for its PageIDs.
+        /// </summary>
+        protected override object ReportData()
+        {
+            return GetPageStatus(((PageStatus_Report)this.Report).PageIDs);
+        }
+
+        /// <summary>
         /// Returns one row per server of each page whose overview could be read; pages that fail or
         /// return null are left out.
         /// </summary>

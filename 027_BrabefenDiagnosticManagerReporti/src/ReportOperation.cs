@@ -89,16 +89,27 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
                 return (Report)new XmlSerializer(ReportType).Deserialize(reader);
         }
 
-        /// <summary>The report for the Telerik renderer: its data source table (when fetched) and its Telerik parameters.</summary>
+        /// <summary>
+        /// The report for the Telerik renderer: its Telerik parameters and the rows it binds to, the
+        /// data source of the report's ReportDataSourceName when fetched, else ReportData.
+        /// </summary>
         public InstanceReportSource GetTelerikReportInstance()
         {
             var telerikReport = new Telerik.Reporting.Report { Name = Report.ReportTitle };
             DataTable data;
             if (Report.ReportDataSources != null && Report.ReportDataSources.TryGetValue(Report.ReportDataSourceName, out data))
                 telerikReport.DataSource = data;
+            else
+                telerikReport.DataSource = ReportData();
             if (Report.ReportParameters != null)
                 telerikReport.ReportParameters.AddRange(Report.ReportParameters);
             return new InstanceReportSource { ReportDocument = telerikReport };
+        }
+
+        /// <summary>The rows of a report with no data source of its name: its first data source (null before the fetch).</summary>
+        protected virtual object ReportData()
+        {
+            return Report.ReportDataSources == null ? null : Report.ReportDataSources.Values.FirstOrDefault();
         }
 
         /// <summary>

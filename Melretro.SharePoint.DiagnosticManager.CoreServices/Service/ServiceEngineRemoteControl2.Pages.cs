@@ -61,7 +61,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
         /// <summary>The performance counters the service reads from SharePoint servers, as plain text or as an HTML page.</summary>
         public string GenerateMetricReference(bool html)
         {
-            DataTable metrics = Repository.Query("SELECT * FROM SPMetric ORDER BY MetricID").Tables[0];
+            DataTable metrics = Repository.Query("SELECT * FROM SPMetric WHERE WmiClass <> '' ORDER BY MetricID").Tables[0];
             var sb = new StringBuilder();
             string heading = string.Format("Diagnostic Manager Metric Reference: {0} performance counters collected from SharePoint servers", metrics.Rows.Count);
 

@@ -91,17 +91,17 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
 
         /// <summary>
         /// One data set per metric of the report (in metric order: its samples averaged per interval
-        /// minutes, times shifted by offset minutes), then one data set summarising every metric.
+        /// minutes, times shifted by offset minutes), then one data set summarising every metric. The
+        /// metrics are the report's by its id, builtin or not, as GetBuiltinReportMetrics gives them.
         /// </summary>
         public List<DataSet> Report_CustomStats(bool builtinReport, int customReportID, int serverID, DateTime start, DateTime end, int offset, int interval)
         {
-            const string reportMetrics = " FROM SPCustomReportMetric crm JOIN SPCustomReport cr ON cr.CustomReportID = crm.CustomReportID" +
-                " JOIN SPMetric m ON m.MetricID = crm.MetricID";
+            const string reportMetrics = " FROM SPCustomReportMetric crm JOIN SPMetric m ON m.MetricID = crm.MetricID";
             const string samples = " md.MetricID = m.MetricID AND (@server < 1 OR md.SPServerID = @server) AND md.UTCCollectionDateTime BETWEEN @start AND @end";
-            object[] parameters = { "report", customReportID, "builtin", builtinReport, "server", serverID, "start", start, "end", end, "offset", offset, "bucket", BucketSeconds(interval) };
+            object[] parameters = { "report", customReportID, "server", serverID, "start", start, "end", end, "offset", offset, "bucket", BucketSeconds(interval) };
 
             var result = new List<DataSet>();
-            DataTable metrics = Repository.Query("SELECT m.MetricID" + reportMetrics + " WHERE cr.CustomReportID = @report AND cr.Builtin = @builtin ORDER BY m.MetricID", parameters).Tables[0];
+            DataTable metrics = Repository.Query("SELECT m.MetricID" + reportMetrics + " WHERE crm.CustomReportID = @report ORDER BY m.MetricID", parameters).Tables[0];
             foreach (DataRow metric in metrics.Rows)
             {
                 result.Add(Repository.Query(
@@ -112,7 +112,7 @@ namespace Melretro.SharePoint.DiagnosticManager.CoreServices.Service
             result.Add(Repository.Query(
                 "SELECT m.MetricID AS \"Metric\", m.Name AS \"Name\", m.Unit AS \"Unit\", min(md.CookedValue) AS \"Minimum\", avg(md.CookedValue) AS \"Average\"," +
                 " max(md.CookedValue) AS \"Maximum\", count(md.CookedValue) AS \"Samples\"" + reportMetrics + " LEFT JOIN SPMetricData md ON" + samples +
-                " WHERE cr.CustomReportID = @report AND cr.Builtin = @builtin GROUP BY m.MetricID ORDER BY m.MetricID", parameters));
+                " WHERE crm.CustomReportID = @report GROUP BY m.MetricID ORDER BY m.MetricID", parameters));
             return result;
         }
 

@@ -1,7 +1,7 @@
 // Runs each report operation the way the management console does (the console itself is not in
 // the tree): creates the report entity with its parameters and its operation, fetches the data
 // from the running collection service, builds both parameter lists and prints them. Then the page
-// status rows, a report's XML round trip and the CSV export. --load FILE first loads farm data
+// status rows, a report's XML round trip and the CSV exports. --load FILE first loads farm data
 // into the service's repository (the collection the service would do from a live farm).
 using System;
 using System.Collections;
@@ -59,6 +59,7 @@ namespace ReportsExample
                     new AlertHistoryPages_Report { FarmID = farm, FarmName = "Contoso Production", PageID = page, PageName = "Search Results" },
                     new AlertHistoryContentSummary_Report { FarmID = farm, FarmName = "Contoso Production" },
                     new CannedCustomReport_Report { BuiltinReport = true, CustomReportID = withData ? 1 : 999, BuiltinReportName = "Processor Summary", ServerID = withData ? 9001 : 999, ServerName = "SP-WFE1", Interval = 240, SampleSize = "240", ShowTables = true },
+                    new CannedCustomReport_Report { BuiltinReport = false, CustomReportID = withData ? 901 : 999, BuiltinReportName = "Front End Load", ServerID = withData ? 9001 : 999, ServerName = "SP-WFE1", Interval = 240, SampleSize = "240", ShowTables = true },
                     new ContentDatabaseSummary_Report { FarmID = farm, FarmName = "Contoso Production" },
                     new FarmCapacitySummary_Report { FarmID = farm, FarmName = "Contoso Production" },
                     new FarmContentSummary_Report { FarmID = farm, FarmName = "Contoso Production", ShowTables = true },
@@ -193,6 +194,20 @@ namespace ReportsExample
             catch (NotSupportedException e)
             {
                 Console.WriteLine("ExportReport PDF: {0}", e.Message);
+            }
+
+            // Reports whose rows are not in a data source of their ReportDataSourceName.
+            Console.WriteLine();
+            Console.WriteLine("--- ExportReport CSV (Page Summary, SQL Server Inventory, Page Status) ---");
+            foreach (Report other in new Report[] { new PageSummary_Report { PageID = 9002, SampleSize = 720 }, new SQLServerInventory_Report { FarmID = 901 }, new PageStatus_Report { PageIDs = new List<int> { 9001, 9002, 9003, 9011 } } })
+            {
+                other.Start = start;
+                other.End = end;
+                ReportOperation otherOperation = OperationFor(other);
+                otherOperation.getReportDataRemote();
+                otherOperation.buildReportParameterList();
+                string path = otherOperation.ExportReport(otherOperation.GetTelerikReportInstance(), Path.Combine(outDir, other.GetType().Name.Replace("_Report", "")), "CSV", false);
+                Console.WriteLine("{0} ({1} bytes):{2}{3}", path, new FileInfo(path).Length, Environment.NewLine, File.ReadAllText(path));
             }
         }
     }

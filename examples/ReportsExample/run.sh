@@ -3,7 +3,7 @@
 #   examples/ReportsExample/run.sh
 # Builds the example, loads farm-data.sql into the service's repository (database DM_DB, default
 # DiagnosticManager, on DM_DBHOST, default localhost) and prints each report's data sources and both
-# parameter lists, the page status rows, a report's XML round trip and its CSV export (files in
+# parameter lists, the page status rows, a report's XML round trip and the CSV exports (files in
 # ${TMPDIR:-/tmp}). DM_PORT names the service's port when its DefaultTcpPort setting is not 5292.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)

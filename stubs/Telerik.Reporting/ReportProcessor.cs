@@ -1,8 +1,10 @@
 // Stand-in for Telerik Reporting's renderer (not served here). The layout engine is not rebuilt:
 // this renders the report's data source as CSV (a header of column names, then one line per row,
-// in the order of the table's default view) and answers any other format with an error result.
+// in the order of the table's default view; a list of objects gives its item type's properties as
+// columns) and answers any other format with an error result.
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Text;
@@ -28,6 +30,17 @@ namespace Telerik.Reporting.Processing
                 return new RenderingResult { DocumentName = report.Name, Errors = new Exception[] { new NotSupportedException("The rendering format '" + format + "' is not available; this renderer writes CSV only.") } };
 
             DataView view = report.DataSource as DataView ?? (report.DataSource as DataTable)?.DefaultView;
+            Type itemType = report.DataSource?.GetType().GetInterface("IEnumerable`1")?.GetGenericArguments()[0];
+            if (view == null && itemType != null)
+            {
+                var table = new DataTable();
+                var properties = TypeDescriptor.GetProperties(itemType).Cast<PropertyDescriptor>().ToList();
+                foreach (PropertyDescriptor property in properties)
+                    table.Columns.Add(property.Name, typeof(object));
+                foreach (object item in (IEnumerable)report.DataSource)
+                    table.Rows.Add(properties.Select(p => p.GetValue(item)).ToArray());
+                view = table.DefaultView;
+            }
             var csv = new StringBuilder();
             if (view != null)
             {

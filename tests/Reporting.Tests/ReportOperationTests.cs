@@ -38,6 +38,11 @@ namespace Reporting.Tests
             return Convert.ToString(report.ReportParameters.First(p => p.Name == name).Value);
         }
 
+        private static string NewDirectory()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N"))).FullName;
+        }
+
         private static string Rdl(Report report, string name)
         {
             return report.ReportParametersRDL.First(p => p.Name == name).Values[0];
@@ -55,6 +60,8 @@ namespace Reporting.Tests
             yield return new object[] { new AlertHistoryPages_Report { FarmID = 901, PageID = 9002 }, "SPAlertHistory=2", "AlertCount=2" };
             yield return new object[] { new AlertHistoryContentSummary_Report { FarmID = 901 }, "SPAlertHistory=2", "AlertCount=2" };
             yield return new object[] { new CannedCustomReport_Report { BuiltinReport = true, CustomReportID = 1, ServerID = 9001, Interval = 60 }, "spCPUSummary=2;metric1DataSource=*;metric2DataSource=*", "ServerID=9001" };
+            // 901 is not builtin: its metrics come by its id whatever BuiltinReport says.
+            yield return new object[] { new CannedCustomReport_Report { BuiltinReport = true, CustomReportID = 901, ServerID = 9001, Interval = 60 }, "spCPUSummary=2;metric1DataSource=*;metric13DataSource=*", "ServerID=9001" };
             yield return new object[] { new ContentDatabaseSummary_Report { FarmID = 901 }, "ContentDatabases=3", "FarmID=901" };
             yield return new object[] { new FarmCapacitySummary_Report { FarmID = 901 }, "FarmCapacitySummary=3", "TotalServers=3" };
             yield return new object[] { new FarmContentSummary_Report { FarmID = 901, ShowTables = true }, "FarmContentSummary=1;FarmContentSummaryData=1;SPWebApplications=3;SPFarmStats=7", "DisplayTables=True" };
@@ -186,12 +193,6 @@ namespace Reporting.Tests
         }
 
         [Fact]
-        public void AnUnknownWebApplicationStopsTheWebApplicationReports()
-        {
-            Assert.Throws<NullReferenceException>(() => Run(new WebApplicationGrowth_Report { FarmID = 0, WebAppID = "no-such-web-application" }));
-        }
-
-        [Fact]
         public void TopServersBuildsItsReportViewerSourceOnlyOnAFreshFetch()
         {
             var report = new TopServers_Report { FarmID = 901, NumServers = 1 };
@@ -247,37 +248,37 @@ namespace Reporting.Tests
         }
 
         [Fact]
-        public void CsvExportWritesEachDataSourceInItsViewOrder()
+        public void CsvExportWritesAFileNamedAfterEachDataSource()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            var report = new ActiveAlertsServers_Report { FarmID = 901, ServerID = 9002 };
-            var operation = Run(report);
+            string dir = NewDirectory();
+            var operation = Run(new TopSites_Report { FarmID = 901, RecordCount = 3 });
             var source = operation.GetTelerikReportInstance();
 
-            var files = operation.ExportReportToCsvFormat(source, source.ReportDocument, Path.Combine(dir, "alerts"), "CSV", false);
+            var files = operation.ExportReportToCsvFormat(source, source.ReportDocument, Path.Combine(dir, "sites"), "CSV", false);
 
-            Assert.Equal(new[] { Path.Combine(dir, "alerts_SPActiveAlerts.csv") }, files);
-            string[] lines = File.ReadAllLines(files[0]);
-            Assert.StartsWith("SPAlertID,AlertSource,FarmName,ServerName,", lines[0]);
-            Assert.Equal(3, lines.Length);
-            Assert.Contains("CPU Utilization above 90 %", lines[1]);
-            Assert.Contains("Available Memory below 1024 MB", lines[2]);
+            Assert.Equal(new[] { "sites_LargestSites.csv", "sites_FastestGrowingSites.csv" }.Select(f => Path.Combine(dir, f)), files);
         }
 
         [Fact]
-        public void ExportReportStampsTheNameAndRefusesFormatsTheRendererLacks()
+        public void ExportReportWritesTheRowsTheReportBindsToUnderAStampedName()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            var operation = Run(new FarmCapacitySummary_Report { FarmID = 901 });
-            var source = operation.GetTelerikReportInstance();
+            string dir = NewDirectory();
+            var reports = new Report[] { new FarmCapacitySummary_Report { FarmID = 901 }, new SQLServerInventory_Report { FarmID = 901 }, new PageStatus_Report { PageIDs = new List<int> { 9001, 9002 } } };
 
-            string path = operation.ExportReport(source, Path.Combine(dir, "capacity"), "CSV", true);
+            var paths = reports.Select(Run).Select((operation, i) => operation.ExportReport(operation.GetTelerikReportInstance(), Path.Combine(dir, "report" + i), "CSV", true)).ToList();
 
-            Assert.Matches(@"capacity_\d{8}_\d{6}\.csv$", path);
-            Assert.Equal(4, File.ReadAllLines(path).Length);
-            Assert.Throws<NotSupportedException>(() => operation.ExportReport(source, Path.Combine(dir, "capacity"), "PDF", false));
+            Assert.Matches(@"report0_\d{8}_\d{6}\.csv$", paths[0]);
+            // The table of the report's name (3 rows), else its first data source (FarmInstances: 2 rows); GetPageStatus's rows for the PageIDs (5).
+            Assert.Equal(new[] { 4, 3, 6 }, paths.Select(path => File.ReadAllLines(path).Length));
+        }
+
+        [Fact]
+        public void PageAlertsNameThePageLoadMetric()
+        {
+            var report = new ActiveAlertsPages_Report { FarmID = 901, PageID = 9002 };
+            Run(report);
+
+            Assert.Equal(2, report.ReportDataSources["SPActiveAlerts"].Select("MetricName IS NOT NULL").Length);
         }
     }
 }

@@ -55,6 +55,11 @@ CREATE TABLE IF NOT EXISTS SPMetricThreshold (
     CriticalThreshold   double precision NOT NULL
 );
 
+-- The page load time (SPPageCapture.LoadTime), the metric of page alerts and thresholds; no WMI counter.
+INSERT INTO SPMetric (MetricID, Name, Category, CounterName, InstanceName, WmiClass, WmiProperty, Unit, Description) VALUES
+ (31013, 'Page Load Time', 'Monitored Page', 'Load Time', NULL, '', '', 'ms', 'Time a monitored page takes to load from each web front end.')
+ON CONFLICT (MetricID) DO NOTHING;
+
 CREATE TABLE IF NOT EXISTS SPPageCapture (
     SPPageCaptureID       serial PRIMARY KEY,
     SPMonitoredPageID     int NOT NULL REFERENCES SPMonitoredPage (SPMonitoredPageID),
