@@ -208,7 +208,9 @@ namespace ChartFX.WinForms
 						case DataFieldUsage.Label:
 							if (!keepLabels)
 							{
-								string text = value == null ? string.Empty : Convert.ToString(value, culture);
+								// A group of a data analysis view is labelled with its key (its title).
+								IDataGroup group = rows[row] as IDataGroup;
+								string text = group != null ? group.Title : value == null ? string.Empty : Convert.ToString(value, culture);
 								if (transpose)
 									continue;
 								while (labels.Count <= row)

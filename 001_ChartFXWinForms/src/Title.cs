@@ -46,7 +46,7 @@ namespace ChartFX.WinForms
 		private float additionalFontSize;
 		private DockArea dock = DockArea.Top;
 		private bool richText;
-		private DisplayFlags flags;
+		private DisplayFlags flags = DisplayFlags.Option4;
 		private object owner;
 		private Rectangle paintedBounds;
 		private System.Windows.Forms.TextBox editor;
@@ -152,7 +152,8 @@ namespace ChartFX.WinForms
 			set
 			{
 				dock = propertyManager.Set(value, PropertyIndex.Dock);
-				if ((flags & DisplayFlags.Option4) == 0)
+				// An axis clears Option4 while it docks its title at layout (Axis.DockTitle): no repaint then.
+				if ((flags & DisplayFlags.Option4) != 0)
 					Repaint(RepaintFlags.RecalcLayoutFull);
 			}
 		}

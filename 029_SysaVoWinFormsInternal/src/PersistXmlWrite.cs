@@ -112,7 +112,9 @@ namespace SysaVo.WinForms.Internal
 			if (!dropPending)
 			{
 				_Flush();
-				_iw.WriteEndElement();
+				// A full end tag: the reader takes an empty element's next sibling of the same name
+				// (the next array item) as already read.
+				_iw.WriteFullEndElement();
 				return true;
 			}
 
@@ -131,7 +133,7 @@ namespace SysaVo.WinForms.Internal
 				return;
 
 			_Flush();
-			_iw.WriteElementString(name.ToLower(Culture), (value==null) ? string.Empty : value.ToString());
+			_iw.WriteElementString(name.ToLower(Culture), Convert.ToString(value, Culture));
 		}
 
 		/// <summary>

@@ -64,16 +64,17 @@ namespace Chart.Tests
 		{
 			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 5))
 			{
+				chart.AllSeries.Gallery = Gallery.Pie;
 				chart.Points[1, 2].Color = Color.Lime;
 				chart.Points[3].Color = Color.Blue;
-				Assert.Equal(Color.Lime, chart.Points[1, 2].Color);
-				Assert.Equal(Color.Blue, chart.Points[3].Color);
 				PointAttributes one = chart.PointAttributes.GetAttributes(1, 2);
 				PointAttributes all = chart.PointAttributes.GetAttributes(-1, 3);
 				Assert.NotNull(one);
 				Assert.NotNull(all);
 				Assert.Null(chart.PointAttributes.GetAttributes(0, 0));
-				ChartFixture.Render(chart).Dispose();
+				// A pie lists the points in its legend; the mark of point 3 takes its colour.
+				using (Bitmap b = ChartFixture.Render(chart))
+					Assert.True(ChartFixture.CountNear(b, chart.LegendBox.ClientRectangle, Color.Blue, 30) > 3);
 			}
 		}
 

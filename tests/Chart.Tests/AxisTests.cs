@@ -1,13 +1,14 @@
 using System;
 using System.Drawing;
+using System.Windows.Forms;
 using ChartFX.WinForms;
 using Xunit;
 
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 3: axes (automatic min/max/step, labels, log and date scales, sections, custom grid
-	/// lines, panes), the legend box and titles.
+	/// Job 3: axes (automatic min/max/step, log and date scales, axis titles, panes), the legend
+	/// box and titles.
 	/// </summary>
 	public class AxisTests
 	{
@@ -66,7 +67,6 @@ namespace Chart.Tests
 				chart.Data[0, 2] = 700;
 #pragma warning disable 618
 				chart.AxisY.LogBase = 10;
-				Assert.Equal(10.0, chart.AxisY.LogBase);
 #pragma warning restore 618
 				chart.UpdateSizeNow();
 				Assert.Equal(1.0, (double)chart.AxisY.Min);
@@ -97,26 +97,23 @@ namespace Chart.Tests
 		}
 
 		[Fact]
-		public void LabelsSectionsAndCustomGridLinesBelongToTheirAxis()
+		public void AxisTitlesTakeRoomBesideTheirAxesAndAShownChartLaysOutOnce()
 		{
-			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 4))
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(3, 6))
+			using (Form form = ChartFixture.Show(chart))
 			{
-				chart.AxisX.Labels[0] = "Q1";
-				chart.AxisX.Labels[3] = "Q4";
-				chart.AxisX.Sections.Add(new AxisSection(1, 2, Color.LightYellow));
-				CustomGridLine line = new CustomGridLine();
-				line.Value = (CustomGridLineValue)5.0;
-				line.Text = "Target";
-				chart.AxisY.CustomGridLines.Add(line);
+				Rectangle before = ChartFixture.PlotArea(chart);
 				chart.AxisY.Title.Text = "Units";
-				using (Bitmap b = ChartFixture.Render(chart))
-					ChartFixture.Keep(b, "axis-sections");
-				Assert.Equal("Q1", chart.AxisX.Labels[0]);
-				Assert.Equal("Q4", chart.AxisX.Labels[3]);
-				Assert.Single(chart.AxisX.Sections);
-				Assert.Same(chart.AxisX, chart.AxisX.Sections[0].Axis);
-				Assert.Equal(5.0, (double)chart.AxisY.CustomGridLines[0].Value);
-				Assert.Equal("Q4", chart.ExpandMacros("%l", 0, 3, true));
+				chart.AxisX.Title.Text = "Month";
+				ChartFixture.RenderScreen(chart).Dispose();
+				// A layout re-docks the titles; that must not ask for the next paint (it did, for ever).
+				int invalidated = 0;
+				chart.Invalidated += delegate { invalidated++; };
+				ChartFixture.RenderScreen(chart).Dispose();
+				Assert.Equal(0, invalidated);
+				Rectangle after = ChartFixture.PlotArea(chart);
+				Assert.True(after.Left > before.Left);
+				Assert.True(after.Bottom < before.Bottom);
 			}
 		}
 

@@ -27,13 +27,13 @@ namespace Chart.Tests
 			return t;
 		}
 
-		private static DataAnalysisView ByRegion(ChartFX.WinForms.Chart chart)
+		private static DataAnalysisView GroupedOn(ChartFX.WinForms.Chart chart, string field)
 		{
 			DataAnalysisView view = new DataAnalysisView();
-			view.Name = "By region";
+			view.Name = "By " + field.ToLowerInvariant();
 			chart.DataAnalysisViews.Add(view);
 			((NumericDataField)view.DataFields.Find("Sales")).AggregationMethod = NumericDataField.AggregationMethods.Sum;
-			view.Transformer.Grouping.Add(view.DataFields.Find("Region"));
+			view.Transformer.Grouping.Add(view.DataFields.Find(field));
 			return view;
 		}
 
@@ -46,8 +46,7 @@ namespace Chart.Tests
 				chart.UpdateSizeNow();
 				Assert.Equal(5, chart.Data.Points);
 
-				DataAnalysisView view = ByRegion(chart);
-				chart.DataAnalysisViews.Current = view;
+				chart.DataAnalysisViews.Current = GroupedOn(chart, "Region");
 				chart.UpdateSizeNow();
 				Assert.Equal(1, chart.Data.Series);
 				Assert.Equal(3, chart.Data.Points);
@@ -55,6 +54,12 @@ namespace Chart.Tests
 				Assert.Equal(new[] { 1.0, 30.0, 12.0 }, Enumerable.Range(0, 3).Select(p => (double)chart.Data[0, p]).ToArray());
 				using (var b = ChartFixture.Render(chart))
 					ChartFixture.Keep(b, "analysis-by-region");
+
+				// Grouped on a text field that is not the first: the points are labelled by it.
+				chart.DataAnalysisViews.Current = GroupedOn(chart, "Product");
+				chart.UpdateSizeNow();
+				Assert.Equal(new[] { "A", "B" }, chart.AxisX.Labels.Take(2).ToArray());
+				Assert.Equal(new[] { 16.0, 27.0 }, Enumerable.Range(0, 2).Select(p => (double)chart.Data[0, p]).ToArray());
 			}
 		}
 
@@ -66,7 +71,7 @@ namespace Chart.Tests
 			using (ChartFX.WinForms.Chart chart = ChartFixture.Create())
 			{
 				chart.DataSource = Sales();
-				ByRegion(chart);
+				GroupedOn(chart, "Region");
 				MemoryStream stream = new MemoryStream();
 				chart.DataAnalysisViews.Export(format, stream);
 				stream.Position = 0;

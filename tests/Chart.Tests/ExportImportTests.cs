@@ -1,8 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using ChartFX.WinForms;
 using Xunit;
 
@@ -76,6 +78,41 @@ namespace Chart.Tests
 				AssertSameData(chart, copy);
 				using (Bitmap b = ChartFixture.Render(copy))
 					ChartFixture.Keep(b, "import-" + format);
+			}
+		}
+
+		[Fact]
+		public void AGanttChartComesBackFromXml()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(3, 6))
+			{
+				chart.AllSeries.Gallery = Gallery.Gantt;
+				using (ChartFX.WinForms.Chart copy = RoundTrip(chart, FileFormat.Xml))
+				{
+					Assert.Equal(Gallery.Gantt, copy.AllSeries.Gallery);
+					AssertSameData(chart, copy);
+				}
+			}
+		}
+
+		[Fact]
+		public void XmlNumbersAreReadInTheCultureTheyWereWrittenIn()
+		{
+			CultureInfo thread = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+			try
+			{
+				using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 5))
+				{
+					chart.Culture = new CultureInfo("de-DE");
+					chart.AxisY.Max = 12.5;
+					using (ChartFX.WinForms.Chart copy = RoundTrip(chart, FileFormat.Xml))
+						Assert.Equal(12.5, (double)copy.AxisY.Max);
+				}
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = thread;
 			}
 		}
 

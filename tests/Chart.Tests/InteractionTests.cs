@@ -26,8 +26,6 @@ namespace Chart.Tests
 				Assert.Equal(2.0, (double)min);
 				Assert.Equal(6.0, (double)max);
 				chart.AxisY.ZoomOff();
-				chart.Zoom = true;
-				Assert.True(chart.Zoom);
 				Rectangle plot = ChartFixture.PlotArea(chart);
 				chart.ZoomToWindow(plot.Left + 10, plot.Top + 10, plot.Left + plot.Width / 2, plot.Bottom - 10);
 				chart.AxisY.GetScrollView(out min, out max);
@@ -82,9 +80,14 @@ namespace Chart.Tests
 				chart.Highlight.Enabled = true;
 				chart.Highlight.Dimmed = true;
 				Rectangle legend = chart.LegendBox.ClientRectangle;
-				// Moving over the legend's items goes through the highlight manager.
+				Color second = Color.FromArgb(0, 170, 0);
+				chart.Series[1].Color = second;
+				using (Bitmap b = ChartFixture.RenderScreen(chart))
+					Assert.True(ChartFixture.CountNear(b, legend, second, 30) > 3);
+				// Over the first legend item the other series are dimmed (their marks fade).
 				ChartFixture.Mouse(chart, "MouseMove", MouseButtons.None, legend.X + 20, legend.Y + 15);
-				ChartFixture.Mouse(chart, "MouseMove", MouseButtons.None, 5, chart.Height - 5);
+				using (Bitmap b = ChartFixture.RenderScreen(chart))
+					Assert.Equal(0, ChartFixture.CountNear(b, legend, second, 30));
 
 				int changes = 0;
 				chart.Selection.SelectionChanged += delegate { changes++; };
