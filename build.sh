@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # ./build.sh        builds every project into out/bin/<project>/
 # ./build.sh db     starts the local PostgreSQL that stands in for the repository's SQL Server
-# ./build.sh test   builds, starts the repository and runs every test project under Mono (Xvfb)
+# ./build.sh test   builds, starts the repository and the PDF printer, runs every test project under Mono (Xvfb)
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
@@ -22,11 +22,19 @@ start_db() {
         su postgres -c "psql -qc 'CREATE ROLE \"$(id -un)\" SUPERUSER LOGIN'"
 }
 
+# Printing and print preview need a printer: cupsd with a cups-pdf default printer (PDFs go to ~/PDF).
+start_printer() {
+    service cups start >/dev/null
+    for _ in $(seq 30); do lpstat -r | grep -qx "scheduler is running" && break; sleep 1; done
+    lpstat -d | grep -q : || { lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd && lpadmin -d PDF; }
+}
+
 dotnet build DiagnosticManager.slnx -nologo -v q
 case "${1:-}" in
     db) start_db ;;
     test)
         start_db
+        start_printer
         runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
         dlls=()
         for proj in tests/*/*.csproj; do

@@ -1,4 +1,4 @@
-// Writes the chart's binary resources in their plainest working form (issue 8): every image is a
+// Writes the chart's binary resources in their plainest working form: every image is a
 // blank (transparent) placeholder of the size its users cut it into; no vector art.
 //   Res.ChartFX.WinForms.resources  -> ChartFX.WinForms.Res.ChartFX.WinForms.resources
 //       (Chart.ResolveResource / LicenseHelper: the trial logo images, the watermark, the custom

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
@@ -10,24 +9,21 @@ using SysaVo.WinForms.Internal;
 namespace ChartFX.WinForms
 {
 	/// <summary>
-	/// Prints the chart: one page with the chart in the page's margins (stretched, or kept in the
-	/// chart's proportions with Compress), through a PrintDocument the application can also use
-	/// itself (Document).
+	/// Prints the chart: one page with the chart in the page's margins, through a PrintDocument the
+	/// application can also use itself (Document).
 	/// </summary>
 	public sealed class Printer : PersistableSettings
 	{
 		private const int OrientationIndex = 0;
-		private const int CompressIndex = 1;
-		private const int ForceColorsIndex = 2;
-		private const int MarginsIndex = 3;
+		private const int MarginsIndex = 1;
 
 		private Chart chart;
 		private PrintDocument document;
 
 		internal Printer(Chart chart)
-			: base(new string[] { "Orientation", "Compress", "ForceColors", "Margins" },
-				new Type[] { typeof(PageOrientation), typeof(bool), typeof(bool), typeof(int) },
-				new object[] { PageOrientation.Default, false, false, 50 })
+			: base(new string[] { "Orientation", "Margins" },
+				new Type[] { typeof(PageOrientation), typeof(int) },
+				new object[] { PageOrientation.Default, 50 })
 		{
 			this.chart = chart;
 		}
@@ -38,22 +34,6 @@ namespace ChartFX.WinForms
 		{
 			get { return GetValue<PageOrientation>(OrientationIndex); }
 			set { SetValue(OrientationIndex, value, RepaintFlags.None); }
-		}
-
-		/// <summary>Gets or sets whether the chart keeps its on-screen proportions on the page.</summary>
-		[DefaultValue(false)]
-		public bool Compress
-		{
-			get { return GetValue<bool>(CompressIndex); }
-			set { SetValue(CompressIndex, value, RepaintFlags.None); }
-		}
-
-		/// <summary>Gets or sets whether colours are printed on monochrome printers too.</summary>
-		[DefaultValue(false)]
-		public bool ForceColors
-		{
-			get { return GetValue<bool>(ForceColorsIndex); }
-			set { SetValue(ForceColorsIndex, value, RepaintFlags.None); }
 		}
 
 		/// <summary>Gets or sets the page margins, in hundredths of an inch.</summary>
@@ -79,72 +59,44 @@ namespace ChartFX.WinForms
 				{
 					document = new PrintDocument();
 					document.DocumentName = chart == null ? "Chart" : chart.ClientID;
-					document.QueryPageSettings += OnQueryPageSettings;
+					document.BeginPrint += OnBeginPrint;
 					document.PrintPage += OnPrintPage;
 				}
 				return document;
 			}
 		}
 
-		private void OnQueryPageSettings(object sender, QueryPageSettingsEventArgs e)
+		// Set on the document's own page settings: Mono sizes the printer's page from these, not from
+		// the ones QueryPageSettings hands out.
+		private void OnBeginPrint(object sender, PrintEventArgs e)
 		{
 			switch (Orientation)
 			{
 				case PageOrientation.Portrait:
-					e.PageSettings.Landscape = false;
+					document.DefaultPageSettings.Landscape = false;
 					break;
 				case PageOrientation.Landscape:
-					e.PageSettings.Landscape = true;
+					document.DefaultPageSettings.Landscape = true;
 					break;
 			}
 			int m = Margins;
-			e.PageSettings.Margins = new System.Drawing.Printing.Margins(m, m, m, m);
+			document.DefaultPageSettings.Margins = new System.Drawing.Printing.Margins(m, m, m, m);
 		}
 
 		private void OnPrintPage(object sender, PrintPageEventArgs e)
 		{
-			PaintPage(e.Graphics, e.MarginBounds);
+			Rectangle r = e.MarginBounds;
+			// Chart.Paint turns the bounds into printer pixels with Graphics.TransformPoints, which
+			// libgdiplus lacks: on a printer (hundredths of an inch) they go in as pixels already.
+			if (!document.PrintController.IsPreview)
+			{
+				e.Graphics.PageUnit = GraphicsUnit.Pixel;
+				float x = e.Graphics.DpiX / 100, y = e.Graphics.DpiY / 100;
+				r = Rectangle.Round(new RectangleF(r.X * x, r.Y * y, r.Width * x, r.Height * y));
+			}
+			if (chart != null)
+				chart.Paint(e.Graphics, r, PaintStyles.Print | PaintStyles.Background | PaintStyles.Border);
 			e.HasMorePages = false;
-		}
-
-		/// <summary>
-		/// Paints the chart on a page: into bounds (page units), kept in proportion with Compress.
-		/// </summary>
-		internal void PaintPage(Graphics graphics, Rectangle bounds)
-		{
-			if (chart == null)
-				return;
-			Rectangle r = bounds;
-			if (Compress && chart.Width > 0 && chart.Height > 0)
-			{
-				double scale = Math.Min((double)bounds.Width / chart.Width, (double)bounds.Height / chart.Height);
-				r.Width = (int)(chart.Width * scale);
-				r.Height = (int)(chart.Height * scale);
-			}
-			chart.Paint(graphics, r, PaintStyles.Print | PaintStyles.Background | PaintStyles.Border);
-		}
-
-		/// <summary>
-		/// Renders the pages as the print preview shows them, without a printer: each page is
-		/// drawn into an image of the given page size (hundredths of an inch).
-		/// </summary>
-		internal Image[] RenderPages(Size pageSize)
-		{
-			List<Image> pages = new List<Image>();
-			int m = Margins;
-			Rectangle bounds = new Rectangle(m, m, pageSize.Width - 2 * m, pageSize.Height - 2 * m);
-			if (Orientation == PageOrientation.Landscape && pageSize.Height > pageSize.Width)
-				bounds = new Rectangle(m, m, pageSize.Height - 2 * m, pageSize.Width - 2 * m);
-			Bitmap page = new Bitmap(bounds.Width + 2 * m, bounds.Height + 2 * m);
-			page.SetResolution(100, 100);
-			using (Graphics g = Graphics.FromImage(page))
-			{
-				g.Clear(Color.White);
-				g.PageUnit = GraphicsUnit.Display;
-				PaintPage(g, bounds);
-			}
-			pages.Add(page);
-			return pages.ToArray();
 		}
 
 		/// <summary>Prints the chart on the default printer.</summary>

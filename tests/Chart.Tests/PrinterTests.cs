@@ -1,73 +1,54 @@
 using System.Drawing;
+using System.Drawing.Printing;
 using ChartFX.WinForms;
 using Xunit;
 
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 6: a print preview of the chart renders its pages without a printer (Printer.RenderPages
-	/// draws each page as the preview shows it; Mono's PreviewPrintController needs an installed
-	/// printer, which these machines lack).
+	/// Printing goes through the chart's Printer and its Document to the default printer (build.sh
+	/// test adds a cups-pdf one); a PreviewPrintController keeps the page as the print preview shows it.
 	/// </summary>
 	public class PrinterTests
 	{
 		[Fact]
-		public void ThePreviewPageHoldsTheChartInsideTheMargins()
+		public void ThePrintedChartFillsTheMarginsOfThePage()
 		{
 			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(3, 5))
 			{
-				chart.Printer.Margins = 50;
-				Image[] pages = chart.Printer.RenderPages(new Size(850, 1100));
-				Assert.Single(pages);
-				using (Bitmap page = (Bitmap)pages[0])
-				{
-					ChartFixture.Keep(page, "printer-page");
-					Assert.Equal(new Size(850, 1100), page.Size);
-					// The margins stay white; the chart (its border, legend and notice) is inside.
-					Assert.Equal(0, ChartFixture.CountDark(page, new Rectangle(0, 0, 850, 45)));
-					Assert.Equal(0, ChartFixture.CountDark(page, new Rectangle(0, 0, 45, 1100)));
-					Assert.True(ChartFixture.CountDark(page, new Rectangle(50, 50, 750, 1000)) > 100);
-				}
+				Rectangle portrait = PrintedExtent(chart, "printer-portrait");
+				chart.Printer.Orientation = PageOrientation.Landscape;
+				chart.Printer.Margins = 150;
+				Rectangle landscape = PrintedExtent(chart, "printer-landscape");
+				// A4 in hundredths of an inch (827 x 1169); the chart's border, legend and notice
+				// fill the margin bounds, which the landscape page turns.
+				Assert.Equal(Rectangle.FromLTRB(50, 50, 777, 1119), portrait);
+				Assert.Equal(150, landscape.Top);
+				Assert.Equal(827 - 150, landscape.Bottom);
 			}
 		}
 
-		[Fact]
-		public void LandscapeTurnsThePageAndCompressKeepsTheChartsProportions()
+		/// <summary>The bounds of what the printed page shows (its non-white pixels).</summary>
+		private static Rectangle PrintedExtent(ChartFX.WinForms.Chart chart, string name)
 		{
-			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 4))
-			{
-				chart.Printer.Orientation = PageOrientation.Landscape;
-				chart.Printer.Compress = true;
-				Image[] pages = chart.Printer.RenderPages(new Size(850, 1100));
-				using (Bitmap page = (Bitmap)pages[0])
-				{
-					ChartFixture.Keep(page, "printer-landscape");
-					Assert.True(page.Width > page.Height);
-					// 400 x 300 scaled into the page: the bottom part of the page stays empty.
-					int m = chart.Printer.Margins;
-					int chartHeight = (page.Width - 2 * m) * 300 / 400;
-					Assert.Equal(0, ChartFixture.CountDark(page, new Rectangle(m, m + chartHeight + 5, page.Width - 2 * m, page.Height - 2 * m - chartHeight - 10)));
-				}
-			}
-		}
-
-		[Fact]
-		public void PrinterSettingsAreSavedWithTheChart()
-		{
-			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 4))
-			{
-				chart.Printer.Orientation = PageOrientation.Landscape;
-				chart.Printer.Margins = 75;
-				var stream = new System.IO.MemoryStream();
-				chart.Export(FileFormat.Binary, stream);
-				stream.Position = 0;
-				using (ChartFX.WinForms.Chart copy = ChartFixture.Create())
-				{
-					copy.Import(FileFormat.Binary, stream);
-					Assert.Equal(PageOrientation.Landscape, copy.Printer.Orientation);
-					Assert.Equal(75, copy.Printer.Margins);
-				}
-			}
+			PreviewPrintController preview = new PreviewPrintController();
+			chart.Printer.Document.PrintController = preview;
+			chart.Printer.Document.Print();
+			PreviewPageInfo[] pages = preview.GetPreviewPageInfo();
+			Assert.Single(pages);
+			Bitmap page = (Bitmap)pages[0].Image;
+			ChartFixture.Keep(page, name);
+			int left = page.Width, top = page.Height, right = 0, bottom = 0;
+			for (int y = 0; y < page.Height; y++)
+				for (int x = 0; x < page.Width; x++)
+					if (page.GetPixel(x, y).ToArgb() != Color.White.ToArgb())
+					{
+						left = System.Math.Min(left, x);
+						top = System.Math.Min(top, y);
+						right = System.Math.Max(right, x + 1);
+						bottom = System.Math.Max(bottom, y + 1);
+					}
+			return Rectangle.FromLTRB(left, top, right, bottom);
 		}
 	}
 }

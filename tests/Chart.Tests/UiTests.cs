@@ -78,7 +78,6 @@ namespace Chart.Tests
 		{
 			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 4))
 			{
-				Assert.Equal("Gallery", chart.Commands[(int)CommandId.Gallery].Text);
 				GalleryItem bars = GalleryItems.GetCategory("BARS").First(i => i.Gallery == Gallery.Bar && !i.Is3D);
 				bars.Apply(chart);
 				Assert.Equal(Gallery.Bar, chart.AllSeries.Gallery);

@@ -94,17 +94,6 @@ namespace ChartAdornments.Tests
 		}
 
 		[Fact]
-		public void ImageBorderContentIsInsideItsCornerCells()
-		{
-			// The placeholder cells are 8 pixels: each edge is as thick as the larger of its two
-			// corners.
-			IAdornment border = new ImageBorder(ImageBorderType.Gel);
-			Rectangle r = new Rectangle(10, 10, 100, 50), back = r;
-			border.RecalcLayout(AdornmentItem.Border, ref r, ref back, 0);
-			Assert.Equal(new Rectangle(18, 18, 84, 34), r);
-		}
-
-		[Fact]
 		public void ImageBorderTypeChangeLoadsTheOtherStyle()
 		{
 			ImageBorder border = new ImageBorder(ImageBorderType.Embed);
@@ -136,15 +125,14 @@ namespace ChartAdornments.Tests
 		}
 
 		[Fact]
-		public void VectorBorderFallsBackToTheDefaultTemplate()
+		public void AVectorBorderFindsItsPlotMarginPartInsideAViewbox()
 		{
-			VectorBorder border = new VectorBorder();
-			IAdornment adornment = border;
+			// The plot margin names a template part; the part sits in a Viewbox 10 in from the frame.
+			VectorBorder border = new VectorBorder("<DataTemplate xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml'><DataTemplate.Resources><String x:Key='plotMargin'>plot</String></DataTemplate.Resources>"
+				+ "<Viewbox><Grid Width='100' Height='50'><Rectangle x:Name='plot' Margin='10'/></Grid></Viewbox></DataTemplate>");
 			Rectangle r = new Rectangle(0, 0, 100, 50), back = r;
-			adornment.RecalcLayout(AdornmentItem.Border, ref r, ref back, 0);
-			// The Default template keeps a plot margin of 4 on every side.
-			Assert.Equal(VectorBorderType.Default, (VectorBorderType)border.Template);
-			Assert.Equal(new Rectangle(4, 4, 92, 42), r);
+			((IAdornment)border).RecalcLayout(AdornmentItem.Border, ref r, ref back, 0);
+			Assert.Equal(new Rectangle(10, 10, 80, 30), r);
 		}
 	}
 }

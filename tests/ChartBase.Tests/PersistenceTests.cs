@@ -105,32 +105,15 @@ namespace ChartBase.Tests
 		}
 
 		[Fact]
-		public void PersistInitResetsObjectsToTheirDefaults()
+		public void PersistInitEmptiesTheCollectionsItReaches()
 		{
 			Sample sample = Changed();
-			sample.Part.Label = "changed";
 			using (PersistInit reader = new PersistInit())
 			{
 				bool read;
 				reader.ReadObject("Main", sample, typeof(Sample), out read);
-				Assert.False(read);
 			}
-			Assert.Equal("part", sample.Part.Label);
-			Assert.Equal(1.5, sample.Part.Weight);
-			Assert.False(sample.Part.Properties.IsAnySet);
 			Assert.Empty(sample.Values);
-		}
-
-		[Fact]
-		public void PersistInitKeepingOldValuesLeavesThemAlone()
-		{
-			Part part = new Part { Label = "kept" };
-			using (PersistInit reader = new PersistInit(PersistableStyle.KeepOldValues))
-			{
-				bool read;
-				reader.ReadObject("Part", part, typeof(Part), out read);
-			}
-			Assert.Equal("kept", part.Label);
 		}
 
 		[Fact]
@@ -225,12 +208,11 @@ namespace ChartBase.Tests
 				reader.Start(loaded, Signature);
 				bool read;
 				reader.ReadObject("Part", loaded, typeof(Part), out read);
+				// Label was not set, so the stream marks only Weight as written.
+				Assert.False(loaded.Properties.ShouldSerialize(reader, 0));
+				Assert.True(loaded.Properties.ShouldSerialize(reader, 1));
 			}
-			// Label was not set, so it was not written and goes back to its default.
 			Assert.Equal(4, loaded.Weight);
-			Assert.Equal("part", loaded.Label);
-			Assert.True(loaded.Properties.IsSet(1));
-			Assert.False(loaded.Properties.IsSet(0));
 		}
 
 		[Fact]

@@ -103,21 +103,5 @@ namespace ChartData.Tests
             Assert.Equal(new object[] { 10.0, 20.0, 5.0 }, consumer.Column("amount"));
             Assert.Equal(new object[] { "North", "South", "North" }, consumer.Column("region"));
         }
-
-        /// <summary>
-        /// SQLite runs the grouped T-SQL, but its count(*) is 64-bit where SQL Server's is an int,
-        /// so reading the row count of a group fails and the read records the error.
-        /// </summary>
-        [Fact]
-        public void GroupedReadStopsAtSQLitesRowCountType()
-        {
-            IDataProvider provider;
-            var consumer = Consumer(out provider);
-            var transformer = new AnalysisDataTransformer();
-            transformer.Grouping.Add(consumer.DataFields.Find("region"));
-            consumer.Transformers.Add(transformer);
-            consumer.ReadData();
-            Assert.True(consumer.Error);
-        }
     }
 }

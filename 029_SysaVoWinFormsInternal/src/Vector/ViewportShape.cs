@@ -35,6 +35,14 @@ namespace SysaVo.WinForms.Internal.Vector
 
             return base.ParseValue(name, value);
         }
+
+        public override object FindChild(string name)
+        {
+            if (m_name == name || m_data == null)
+                return base.FindChild(name);
+            return m_data.FindChild(name);
+        }
+
         public override void Draw(IGraphicsEx graphics, ref RectangleF bounds, ref RectangleF target, float factor, ShapePaintInfo info)
         {
             if (m_data == null)
@@ -57,6 +65,13 @@ namespace SysaVo.WinForms.Internal.Vector
             // content.
             v_size.Width += v_margin.Left + v_margin.Width;
             v_size.Height += v_margin.Top + v_margin.Height;
+
+            // Without graphics only the layout runs: the content is arranged in the view as when painted.
+            if (graphics == null)
+            {
+                m_data.Draw(null, ref v_size, ref v_size, factor, info);
+                return;
+            }
 
             var v_previousTransformation = graphics.Transform;
 

@@ -33,16 +33,14 @@ namespace ChartFX.WinForms.Internal.UI
 		{
 			get
 			{
-			return selectedIndex;
-		}
+				return selectedIndex;
+			}
 			set
 			{
-			selectedIndex = value;
-			UpdateSelection();
+				selectedIndex = value;
+				UpdateSelection();
+			}
 		}
-		}
-	
-
 	
 		/// <summary>
 		/// Gives null while nothing is selected, that is, for an index of -1.
@@ -51,98 +49,88 @@ namespace ChartFX.WinForms.Internal.UI
 		{
 			get
 			{
-			if(SelectedIndex < 0)
-				return null;
+				if(SelectedIndex < 0)
+					return null;
 
-			return Items[SelectedIndex];
-		}
+				return Items[SelectedIndex];
+			}
 		}
 	
 		public Size CellSize
 		{
 			get
 			{
-			return cellSize;
-		}
+				return cellSize;
+			}
 			set
 			{
-			cellSize = value;
-			LayoutCells();
+				cellSize = value;
+				LayoutCells();
+			}
 		}
-		}
-	
-
 	
 		public int Spacing
 		{
 			get
 			{
-			return spacing;
-		}
+				return spacing;
+			}
 			set
 			{
-			spacing = value;
-			LayoutCells();
-		}
-		}
-	
-
-	
-		public Size ImageSize
-		{
-			get
-			{
-			return imageSize;
-		}
-			set
-			{
-			imageSize = value;
-
-			if(CellSize.IsEmpty)
-				CellSize = value;
-
-			LayoutCells();
-		}
+				spacing = value;
+				LayoutCells();
+			}
 		}
 	
 		/// <summary>
 		/// An empty cell size takes on the image size, so setting only the image size is enough.
 		/// </summary>
+		public Size ImageSize
+		{
+			get
+			{
+				return imageSize;
+			}
+			set
+			{
+				imageSize = value;
 
+				if(CellSize.IsEmpty)
+					CellSize = value;
+
+				LayoutCells();
+			}
+		}
 	
 		public int ColumnCount
 		{
 			get
 			{
-			return columnCount;
-		}
+				return columnCount;
+			}
 			set
 			{
-			// Zero columns would divide by zero in the row count and in the add and delete
-			// arithmetic.
-			if(value < 1)
-				throw new ArgumentException("There must be at least one column");
+				// Zero columns would divide by zero in the row count and in the add and delete
+				// arithmetic.
+				if(value < 1)
+					throw new ArgumentException("There must be at least one column");
 
-			columnCount = value;
-			BuildGrid();
+				columnCount = value;
+				BuildGrid();
+			}
 		}
-		}
-	
-
 	
 		public IList<ImageListItem> Items
 		{
 			get
 			{
-			return items;
-		}
+				return items;
+			}
 			set
 			{
-			items = value;
+				items = value;
+			}
 		}
-		}
-	
-
 	
 		/// <summary>
 		/// Items are created before Spacing and ColumnCount are set, because those setters lay out
@@ -495,58 +483,50 @@ namespace ChartFX.WinForms.Internal.UI
 			{
 				get
 				{
-				return panel;
-			}
+					return panel;
+				}
 				set
 				{
-				panel = value;
+					panel = value;
+				}
 			}
-			}
-	
-
 	
 			public ImageListItem Item
 			{
 				get
 				{
-				return item;
-			}
+					return item;
+				}
 				set
 				{
-				item = value;
+					item = value;
+				}
 			}
-			}
-	
-
 	
 			public Label ImageLabel
 			{
 				get
 				{
-				return imageLabel;
-			}
+					return imageLabel;
+				}
 				set
 				{
-				imageLabel = value;
+					imageLabel = value;
+				}
 			}
-			}
-	
-
 	
 			public Label TextLabel
 			{
 				get
 				{
-				return textLabel;
-			}
+					return textLabel;
+				}
 				set
 				{
-				textLabel = value;
-			}
+					textLabel = value;
+				}
 			}
 	
-
-
 			HighlightBorderPanel panel;
 			ImageListItem item;
 			Label imageLabel;
@@ -565,29 +545,25 @@ namespace ChartFX.WinForms.Internal.UI
 			{
 				get
 				{
-				return imageIndex;
-			}
+					return imageIndex;
+				}
 				set
 				{
-				imageIndex = value;
-			}
+					imageIndex = value;
+				}
 			}
 
-
-	
 			public new Image Image
 			{
 				get
 				{
-				return this.image;
-			}
+					return this.image;
+				}
 				set
 				{
-				this.image = value;
+					this.image = value;
+				}
 			}
-			}
-	
-
 	
 			/// <summary>
 			/// Draws the tile's own image when it has one; otherwise it draws one ImageSize-wide
@@ -617,29 +593,25 @@ namespace ChartFX.WinForms.Internal.UI
 		{
 			get
 			{
-			return autoSizeEnabled;
-		}
+				return autoSizeEnabled;
+			}
 			set
 			{
-			autoSizeEnabled = value;
+				autoSizeEnabled = value;
+			}
 		}
-		}
-
-
 
 		public Image DisplayImage
 		{
 			get
 			{
-			return displayImage;
-		}
+				return displayImage;
+			}
 			set
 			{
-			displayImage = value;
+				displayImage = value;
+			}
 		}
-		}
-
-
 
 		protected override void OnVisibleChanged(EventArgs e)
 		{
