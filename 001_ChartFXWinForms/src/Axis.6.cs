@@ -144,7 +144,7 @@ namespace ChartFX.WinForms
                         {
                             // During hit testing the loop stops at the first scale that reports a
                             // hit, and that scale is returned.
-                            if (axisScale.To >= baseOffset || axisScale.From <= rangeEnd) 
+                            if (axisScale.To >= baseOffset && axisScale.From <= rangeEnd) 
                             {
                                 this.PaintAxis(painter, layout, axisScale, rects, repaint, flags, state);
                                 if (painter.m_hitTesting && layout.Cache != 0) 
