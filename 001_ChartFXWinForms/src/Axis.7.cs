@@ -100,7 +100,7 @@ namespace ChartFX.WinForms
 			else
 			{
 				rectangle2.X += num4 + 1;
-				if ((paneIfPossible.Axes.Count > 1 && flag4) || (axesStyle != AxesStyle.Math && axesStyle != AxesStyle.YAxisOnly))
+				if ((paneIfPossible != null && paneIfPossible.Axes.Count > 1 && flag4) || (axesStyle != AxesStyle.Math && axesStyle != AxesStyle.YAxisOnly))
 					rectangle3.Width -= num5;
 			}
 			// When the adjusted axis bounds and plot area don't overlap, both are added as
