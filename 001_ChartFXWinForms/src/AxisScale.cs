@@ -213,7 +213,7 @@ namespace ChartFX.WinForms
 		{
 			// Value is mapped to a label index relative to m_start; floored with tolerance so
 			// near-integers are not pushed down by rounding.
-			value = value * Scale.ScaleUnit / (double) Scale.LabelValue;
+			value = value * Scale.ScaleUnit;
 			int result = (int) GeometryHelper.FloorWithTolerance((value - m_start) / (double) Scale.LabelValue);
 
 			return result;
