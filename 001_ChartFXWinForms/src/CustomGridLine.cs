@@ -195,9 +195,9 @@ namespace ChartFX.WinForms
 			// When the chart has X data but does not use it for the scale, the axis counts points
 			// by index. Positions then snap to whole numbers.
 			bool integralSteps = si.m_useXData ? false : si.m_data.X.HasData;
-			// The step is never below 1. Dragging therefore cannot produce fractional values, even
-			// when the axis minor step is smaller than 1.
-			double step = integralSteps ? 1.0 : Math.Max(1.0, (double)scale.MinorStep);
+			// The step is the axis minor step, so axes with a minor step below 1 can still be
+			// adjusted in fractional steps.
+			double step = integralSteps ? 1.0 : (double)scale.MinorStep;
 
 			// The value only changes once the pointer has moved at least one step from the current
 			// value. This stops small mouse jitter from rewriting Value and the undo state on
@@ -510,7 +510,7 @@ namespace ChartFX.WinForms
 					m_Highlight = highlight;
 			}
 			if (writeOrResolve && !isSet)
-				m_Highlight = null;
+				m_Highlight = new ConditionalHighlightAttributes();
 
 			// Title is only present in files from version 20 on. Older files keep the current
 			// title untouched.
