@@ -493,7 +493,7 @@ namespace ChartFX.WinForms
 			{
 				try
 				{
-					newValue = axis.GetEffectiveFormat().Parse(text);
+					newValue = axis.GetEffectiveFormat().Parse(text) * axis.FindScaleByValue(oldValue).ScaleUnit;
 					if (newValue == oldValue)
 					{
 						return;
