@@ -115,14 +115,14 @@ namespace ChartFX.WinForms
                 }
                 cell.Height = this.bodyBounds.Y + BorderColors.GetPosition(row - this.columnCursor.First + 1, this.bodyBounds.Height, this.columnCursor.VisibleCount) - cell.Y;
                 AttributesBase attributes = item.GetAttributes(painter);
-                // Border style and width are reset on the attributes before the row header is
-                // drawn.
-                attributes.ResetAttribute(AttributeCode.Border_Style);
-                attributes.ResetAttribute(AttributeCode.Border_Width);
                 if (attributes == null)
                 {
                     break;
                 }
+                // Border style and width are reset on the attributes before the row header is
+                // drawn.
+                attributes.ResetAttribute(AttributeCode.Border_Style);
+                attributes.ResetAttribute(AttributeCode.Border_Width);
                 string text = (this.hasHorizontalLabel && this.isHighlighted) ? item.KeyText : item.LegendText;
                 bool alternate = this.interlaced == Interlaced.Horizontal && row % 2 == 1;
                 context.ComputeHighlightState(true, item.Index, item.Index, row, -1, ref cell, text, ref this.columnCursor, alternate, item.ShouldDrawLine(attributes), attributes);
@@ -157,7 +157,7 @@ namespace ChartFX.WinForms
             {
                 cellRect.Width = this.bodyBounds.X + BorderColors.GetPosition(column + 1, this.bodyBounds.Width, this.bodyTarget.VisibleCount) - cellRect.X;
                 lineRect.X = cellRect.X;
-                if (this.interlaced == Interlaced.Vertical && (column + this.bodyTarget.First) % 2 == 0)
+                if (this.interlaced == Interlaced.Vertical && (column + this.bodyTarget.First) % 2 == 1)
                 {
                     graphics.PaintRectangle(bandBrush, null,
                         lineRect.X + 1, this.bodyBounds.Y + 1, this.cellWidth, this.bodyBounds.Height - 1);
