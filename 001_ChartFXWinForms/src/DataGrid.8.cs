@@ -154,7 +154,7 @@ namespace ChartFX.WinForms
                 // Highlighted cells already took their style above. Other cells go to PaintCell,
                 // whose result decides whether the font and colour are reset.
                 if (highlightState != HighlightState.Highlighted)
-                    restore = owner.PaintCell(graphics, x, y, rect, ref currentFont, ref dimColor);
+                    restore |= owner.PaintCell(graphics, x, y, rect, ref currentFont, ref dimColor);
 
                 if (text != null)
                 {
