@@ -554,7 +554,11 @@ namespace ChartFX.WinForms
 						if (newPoints <= allocationBlock)
 							pointsAllocated = allocationBlock;
 						else
-							pointsAllocated *= 2;
+						{
+							pointsAllocated = Math.Max(pointsAllocated, allocationBlock);
+							while (pointsAllocated < newPoints)
+								pointsAllocated *= 2;
+						}
 					}
 					else
 						pointsAllocated = (newPoints / allocationBlock + 1) * allocationBlock;
@@ -1162,6 +1166,9 @@ namespace ChartFX.WinForms
 			// Second pass replays the same tick sequence from the same start, so it must produce
 			// exactly the count found above; both passes must stay in step.
 			position = start;
+			labelFlag = false;
+			tickState = 0d;
+			labelState = -1d;
 			int first = 0;
 			int pointIndex = 0;
 			stepSize = calculator.GetLabelOffset(start, start, (double)step, axisX.Scale, ref labelFlag, ref labelState);

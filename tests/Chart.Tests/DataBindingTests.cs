@@ -159,5 +159,21 @@ namespace Chart.Tests
 				Assert.Equal(string.Empty, chart.ExpandMacros("%v", 0, 2, true).Trim());
 			}
 		}
+
+		[Fact]
+		public void AggressiveAllocationMakesRoomForEveryPoint()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.Create())
+			{
+				chart.Data.AggressiveAllocation = true;
+				chart.Data.Series = 1;
+				chart.Data.Points = 10;
+				chart.Data[0, 0] = 1;
+				// A write past the last point grows the data to hold it.
+				chart.Data[0, 299] = 7;
+				Assert.Equal(300, chart.Data.Points);
+				Assert.Equal(7.0, (double)chart.Data[0, 299]);
+			}
+		}
 	}
 }
