@@ -348,12 +348,12 @@ namespace ChartFX.WinForms
 			else
 				borderPen = new Pen(brush);
 
-			if (!attributes.Enabled)
+			if (!attributes.Enabled && border != BorderEffect.Raised)
 				return;
 
 			// With shadows off, only a flat side brush is made and no top brush, so Plane and
 			// PlaneSequence fall back to the caller's brush.
-			if (((IEngine3D) this).Shadow == Shadow.None)
+			if (attributes.Enabled && ((IEngine3D) this).Shadow == Shadow.None)
 			{
 				leftBrush = new SolidBrush(color);
 				leftPen = new Pen(leftBrush);
@@ -1545,10 +1545,10 @@ namespace ChartFX.WinForms
 			{
 				count = BuildRing(slices, centerX, to.y, centerZ, radiusX, radiusZ, lowerRing, out step, to.x);
 
-				for (int i = 0; i < slices; i++)
+				for (int i = 0; i < count; i++)
 					upperRing[i] = lowerRing[i];
 
-				for (int i = 0; i < slices; i++)
+				for (int i = 0; i < count; i++)
 					upperRing[i].y = from.y;
 			}
 			else
