@@ -157,6 +157,7 @@ namespace ChartFX.WinForms.Galleries
             {
                 template = propertyManager.Reset<VectorBubbleValue>(KeyIndex.Second, (VectorBubbleValue)VectorBubbleTemplate.Default);
             }
+            dataTemplate = null;
         }
 
         private bool ShouldSerializeMaximumBubbleSize()
@@ -351,9 +352,12 @@ namespace ChartFX.WinForms.Galleries
                 template = propertyManager.Set<VectorBubbleValue>(value, KeyIndex.Second);
                 dataTemplate = null;
                 // A template change can change bubble extents, so this repaint also signals a size
-                // change and not just an invalidation. The ambient must already be set when this
-                // runs.
-                ambient.Repaint(RepaintFlags.SizeChanged | RepaintFlags.Invalidate | RepaintFlags.RefreshSpecialObjects);
+                // change and not just an invalidation. Before an ambient is attached, the value is
+                // stored without any repaint.
+                if (ambient != null)
+                {
+                    ambient.Repaint(RepaintFlags.SizeChanged | RepaintFlags.Invalidate | RepaintFlags.RefreshSpecialObjects);
+                }
             }
         }
 
