@@ -173,6 +173,7 @@ namespace ChartFX.WinForms.Galleries
 			{
 				VectorCurveValue value = (VectorCurveValue) reader.ReadObject("Template", this.template, typeof (VectorCurveValue), out ok);
 				if (ok) this.template = this.propertyManager.Set<VectorCurveValue>(value, CurveConstants.SecondIndex);
+				if (ok) this.dataTemplate = null;
 			}
 
 			if (nested && !ok) this.ResetTemplate();
@@ -216,6 +217,7 @@ namespace ChartFX.WinForms.Galleries
 		public void ResetTemplate()
 		{
 			this.template = this.propertyManager.Reset<VectorCurveValue>(CurveConstants.SecondIndex, (VectorCurveValue)VectorCurveTemplate.CurveDefault);
+			this.dataTemplate = null;
 
 			this.Invalidate();
 		}
