@@ -371,12 +371,15 @@ namespace ChartFX.WinForms.Galleries
 
 			// A doughnut without an explicitly set template switches to the doughnut default; this
 			// replaces the pie template for later paints as well.
-			if (!ShouldSerializeTemplate() && attributes[0].gallery == Gallery.Doughnut)
+			if (!ShouldSerializeTemplate() && attributes[0].gallery == Gallery.Doughnut && (VectorPieTemplate)template != VectorPieTemplate.DoughnutDefault)
+			{
 				template = (VectorPieValue)VectorPieTemplate.DoughnutDefault;
+				dataTemplate = null;
+			}
 
 			DataTemplate sliceTemplate = DataTemplate;
 			lastLabelY = 0;
-			leftLabels = rightLabels = false;
+			leftLabels = rightLabels = outsideLabels;
 
 			// Inside labels that do not fit spill outside, so a measuring pass finds which sides
 			// need room, the layout is recomputed for those sides, and with only one side the
@@ -981,7 +984,7 @@ namespace ChartFX.WinForms.Galleries
 				// both measured along the mouse angle.
 				if (distance <= outerRadius && distance >= innerRadius)
 					return paint.SetHitPoint(pointAttributes.seriesIndex, pointAttributes.pointIndex, true, seriesAttributes.typeProp);
-				if (!paint.IsFlag(AttributesFlags.Show3D) || !(angle >= Math.PI) || y + (edgeY - centerY) > depth)
+				if (!paint.IsFlag(AttributesFlags.Show3D) || !(angle >= 180d) || y + (edgeY - centerY) > depth)
 					return null;
 				return paint.SetHitPoint(pointAttributes.seriesIndex, pointAttributes.pointIndex, true, seriesAttributes.typeProp);
 			}
