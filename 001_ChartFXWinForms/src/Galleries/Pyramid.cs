@@ -172,6 +172,7 @@ namespace ChartFX.WinForms.Galleries
 				// afterwards.
 				m_template = PropertyManager.Reset(PropertyIndex.Template2, (VectorPyramidValue)VectorPyramidTemplate.Default);
 			}
+			m_dataTemplate = null;
 		}
 
         #region Miscellaneous support functions for propertygrid
