@@ -705,7 +705,7 @@ namespace ChartFX.WinForms.Galleries
 					firstY = y;
 				}
 
-				if (!PaintSegment(paint, pointAttributes, labelPoints, x, y, firstX, firstY, seriesIndex, seriesIndex, paint.m_lastPoint, firstHidden, centerX, centerY, ref hitSeries, ref hitPoint, ref hitOnSegment))
+				if (!PaintSegment(paint, pointAttributes, labelPoints, x, y, firstX, firstY, seriesIndex, paint.m_lastPoint, paint.m_lastPoint, firstHidden, centerX, centerY, ref hitSeries, ref hitPoint, ref hitOnSegment))
 				{
 					hit = true;
 					break;
@@ -723,10 +723,9 @@ namespace ChartFX.WinForms.Galleries
 			foreach (PlotPoint labelPoint in labelPoints)
 				PaintPointLabel(paint, labelPoint);
 
-			// The hit is reported with the attributes of the last point visited, which is where
-			// the loop stopped.
+			// The hit is reported with the series and point recorded when the hit was found.
 			if (hit)
-				paint.SetHitPoint(pointAttributes.seriesIndex, pointAttributes.pointIndex, !hitOnSegment, pointAttributes.typeProp);
+				paint.SetHitPoint(hitSeries, hitPoint, !hitOnSegment, pointAttributes.typeProp);
 		}
 
 		#endregion
