@@ -406,6 +406,8 @@ namespace ChartFX.WinForms
 		{
 			// Requires an ambient that implements IDisplayAmbient; the cast fails when iAmbient is
 			// another type.
+			if ( this.iAmbient == null )
+				return Color.Empty;
 			return ((IDisplayAmbient)this.iAmbient).GetElementColor(ElementColor.AxesAlternate);
 		}
 
