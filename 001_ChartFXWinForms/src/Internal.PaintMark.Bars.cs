@@ -81,9 +81,8 @@ namespace ChartFX.WinForms {
         li[iSegmentStart].flags |= LogicalItemFlags.SegmentDefaultColor;
       }
       segmentPainter(this, aPrevPoint, li, iSegmentStart, iSegmentEnd);
-      // Only the line and color segment flags are cleared after painting; SegmentDefaultWidth
-      // stays set on the start item.
-      li[iSegmentStart].flags &= ~(LogicalItemFlags.SegmentDefaultLine | LogicalItemFlags.SegmentDefaultColor);
+      // The segment flags are cleared after painting.
+      li[iSegmentStart].flags &= ~(LogicalItemFlags.SegmentDefaultWidth | LogicalItemFlags.SegmentDefaultLine | LogicalItemFlags.SegmentDefaultColor);
       // Returning true stops EnumerateSegments, so hit testing ends at the first segment whose
       // last point matches.
       return HitTestPointSegment(a.seriesIndex, li[iSegmentEnd].pointIndex, (a.typeProp & GalleryProp.Marker) != 0);
