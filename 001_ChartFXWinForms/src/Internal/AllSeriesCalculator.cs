@@ -136,9 +136,11 @@ namespace ChartFX.WinForms.Internal {
 				if (!calcs[i].GetHasValues ())
 					continue;
 
-				// Each series array was sorted in place by its own calcStats, which GetStatistic
-				// below triggers; merging before that call for the first series with values relies
-				// on sorting done by an earlier request.
+				// Each series array is sorted in place by its own calcStats, which GetStatistic
+				// triggers, so it is called before the arrays are merged.
+				averageY += calcs[i].GetStatistic (StepKind.One);
+				averageX += calcs[i].GetStatistic (StepKind.Six);
+
 				if (yTempValues == null)
 					yTempValues = calcs[i].GetYValues ();
 				else
@@ -148,12 +150,11 @@ namespace ChartFX.WinForms.Internal {
 					xTempValues = calcs[i].GetXValues ();
 				else
 					xTempValues = MergeSortedArrays (xTempValues, calcs[i].GetXValues ());
-
-				averageY += calcs[i].GetStatistic (StepKind.One);
-				averageX += calcs[i].GetStatistic (StepKind.Six);
 			}
 
-			// If no series has values, yTempValues is still null here and this throws.
+			// If no series has values, there is nothing to merge and the results stay as they are.
+			if (yTempValues == null)
+				return;
 			int total = yTempValues.Length;
 			results[3] = (total % 2 == 0) ? (yTempValues[total / 2 ] + yTempValues[total / 2 - 1  ]) / 2 : yTempValues[total / 2 ];
 			results[8] = (total % 2 == 0) ? (xTempValues[total / 2 ] + xTempValues[total / 2 - 1  ]) / 2 : xTempValues[total / 2 ];
