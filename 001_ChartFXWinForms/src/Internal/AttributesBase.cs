@@ -286,9 +286,9 @@ namespace ChartFX.WinForms.Internal {
           gallery= (Gallery) thisValue;
           break;
         case AttributeCode.Pattern:
-          // Pattern must arrive as a boxed short, not a HatchStyle, and is then widened to the
-          // enum.
-          pattern= (HatchStyle) (short) thisValue;
+          // Pattern may arrive as a boxed HatchStyle or as a boxed short, which is then widened to
+          // the enum.
+          pattern= (thisValue is HatchStyle) ? (HatchStyle) thisValue : (HatchStyle) (short) thisValue;
           break;
         case AttributeCode.Visible:
           // Visible true clears HideSeries, and false sets it.
