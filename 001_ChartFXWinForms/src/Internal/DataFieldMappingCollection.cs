@@ -49,10 +49,12 @@ namespace ChartFX.WinForms.Internal
           // guess the unspecified fields
           usage = FieldUsageFromType(dataField, style);
         }
+        DataFieldUsage fieldUsage = usage;
         PropertyDescriptor[] pds = schema.PropertyDescriptors;
         for (int pdIndex = 0; pdIndex < pds.Length; ++pdIndex)
         {
           PropertyDescriptor pd = pds[pdIndex];
+          usage = fieldUsage;
           if (usage == DataFieldUsage.XValue)
           {
             // Only the first x value column is kept; later ones are skipped because
