@@ -17,6 +17,7 @@ namespace ChartFX.WinForms.Internal
 		private ValueRange x;
 		private IGalleryDesign gallery;
 		private double[] galleryValues;
+		private int galleryPoint = -1;
 		private RandomDataStyles style;
 		private bool fromValues;
 		private IDataProvider source;
@@ -55,7 +56,10 @@ namespace ChartFX.WinForms.Internal
 			this.gallery.SetRange(this.y.Minimum, this.y.Maximum);
 			int desiredPoints = this.gallery.DesiredPoints;
 			if (desiredPoints != -1)
+			{
 				this.nPoints = desiredPoints;
+				this.x.Configure((Axis)attributes.axisX, this.nPoints, true, allowNegative);
+			}
 		}
 
         ItemProperties IDataProvider.GetItemProperties()
@@ -211,11 +215,11 @@ namespace ChartFX.WinForms.Internal
 
             if (this.galleryValues == null)
                 this.galleryValues = new double[this.nSeries];
-            // Series 0 drives each point. Its value seeds the array, and the gallery fills in
-            // every series at once. The other series only read the stored values, so series 0 has
-            // to be asked first for each point.
-            if (_seriesIndex == 0)
+            // The first y field asked for a point drives it. Its value seeds the array, and the
+            // gallery fills in every series at once. The other series only read the stored values.
+            if (_pointIndex != this.galleryPoint)
             {
+                this.galleryPoint = _pointIndex;
                 this.galleryValues[0] = value;
                 this.gallery.GetRandomData(this.galleryValues, _rnd, this.nSeries, _pointIndex, this.nPoints);
             }
