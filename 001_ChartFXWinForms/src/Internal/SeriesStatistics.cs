@@ -201,21 +201,25 @@ namespace ChartFX.WinForms.Internal {
 			results[11] = avg - slope * avgX;
 
 			// Calculating median and quartiles
-			Array.Sort (values);
-			Array.Sort (xTempValues);
+			double[] sortedY = new double[n];
+			double[] sortedX = new double[n];
+			Array.Copy (values, sortedY, n);
+			Array.Copy (xTempValues, sortedX, n);
+			Array.Sort (sortedY);
+			Array.Sort (sortedX);
 
-			// Median: for n = 4 it averages values[2] and values[1]; for n = 5 it takes values[2].
-			results[0] = n % 2 == 0 ? (values[n / 2] + values[n / 2 - 1]) / 2 : values[n / 2];
-			// Lower quartile uses the same rule at n / 4: n = 8 averages values[2] and values[1];
-			// n = 5 takes values[1].
-			results[3] = n % 4 == 0 ? (values[n / 4] + values[n / 4 - 1]) / 2 : values[n / 4];
-			// Upper quartile at 3n / 4: n = 4 averages values[3] and values[2]; n = 5 takes
-			// values[3].
-			results[4] = (n * 3) % 4 == 0 ? (values[(n * 3) / 4] + values[((n * 3) / 4) - 1]) / 2 : values[(n * 3) / 4];
+			// Median: for n = 4 it averages sortedY[2] and sortedY[1]; for n = 5 it takes sortedY[2].
+			results[0] = n % 2 == 0 ? (sortedY[n / 2] + sortedY[n / 2 - 1]) / 2 : sortedY[n / 2];
+			// Lower quartile uses the same rule at n / 4: n = 8 averages sortedY[2] and sortedY[1];
+			// n = 5 takes sortedY[1].
+			results[3] = n % 4 == 0 ? (sortedY[n / 4] + sortedY[n / 4 - 1]) / 2 : sortedY[n / 4];
+			// Upper quartile at 3n / 4: n = 4 averages sortedY[3] and sortedY[2]; n = 5 takes
+			// sortedY[3].
+			results[4] = (n * 3) % 4 == 0 ? (sortedY[(n * 3) / 4] + sortedY[((n * 3) / 4) - 1]) / 2 : sortedY[(n * 3) / 4];
 
-			results[5] = n % 2 == 0 ? (xTempValues[n / 2] + xTempValues[n / 2 - 1]) / 2 : xTempValues[n / 2];
-			results[8] = n % 4 == 0 ? (xTempValues[n / 4] + xTempValues[n / 4 - 1]) / 2 : xTempValues[n / 4];
-			results[9] = (n * 3) % 4 == 0 ? (xTempValues[(n * 3) / 4] + xTempValues[((n * 3) / 4) - 1]) / 2 : xTempValues[(n * 3) / 4];
+			results[5] = n % 2 == 0 ? (sortedX[n / 2] + sortedX[n / 2 - 1]) / 2 : sortedX[n / 2];
+			results[8] = n % 4 == 0 ? (sortedX[n / 4] + sortedX[n / 4 - 1]) / 2 : sortedX[n / 4];
+			results[9] = (n * 3) % 4 == 0 ? (sortedX[(n * 3) / 4] + sortedX[((n * 3) / 4) - 1]) / 2 : sortedX[(n * 3) / 4];
 		}
 
 		/// <summary> 
