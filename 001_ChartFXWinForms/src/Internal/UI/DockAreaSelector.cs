@@ -466,9 +466,10 @@ namespace ChartFX.WinForms.Internal.UI {
                     offset = 3;
                 // Adding 3 modulo 4 steps back one area, so Left and Up walk the areas in reverse.
                 // The loop skips areas whose anchor is not in AllowedAnchors.
-                do
-                    selectedArea = (DockArea)(((Int32)selectedArea + offset) % 4);
-                while ((GetAnchorsFor(selectedArea) & anchor) == 0);
+                if ((anchor & (AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right | AnchorStyles.Bottom)) != 0)
+                    do
+                        selectedArea = (DockArea)(((Int32)selectedArea + offset) % 4);
+                    while ((GetAnchorsFor(selectedArea) & anchor) == 0);
             }
             Invalidate();
             // Raised for every arrow key, even when the selection ends on the same cell it started
