@@ -78,7 +78,7 @@ namespace ChartFX.WinForms.Internal.UI
 				// is in fixed mode.
 				this.fromCalculationDropdown.SelectedIndex = 0;
 				this.toCalculationDropdown.SelectedIndex = 0;
-				this.seriesDropdown.SelectedIndex = 0;
+				this.seriesDropdown.SelectedIndex = this.seriesDropdown.Items.Count > 0 ? 0 : -1;
 
 				if(useSeries)
 				{
@@ -97,13 +97,12 @@ namespace ChartFX.WinForms.Internal.UI
 			}
 			else
 			{
-				// Calls before this have already filled the lists; Items are not cleared here, so
-				// repeated loads append to them.
+				// The lists are cleared and refilled on every load.
 				this.FillCalculationLists(typeof(CustomGridLineCalculation));
 				this.FillSeriesList(this.Chart);
 
 				this.fromCalculationDropdown.SelectedIndex = 0;
-				this.seriesDropdown.SelectedIndex = 0;
+				this.seriesDropdown.SelectedIndex = this.seriesDropdown.Items.Count > 0 ? 0 : -1;
 
 				// CustomGridLines only have one of these values. Enable drop-down and textbox respectively
 				// if one or the other has been selected as the value.
@@ -152,8 +151,8 @@ namespace ChartFX.WinForms.Internal.UI
 			foreach(SeriesAttributes sa in chart.Series)
 				this.seriesDropdown.Items.Add(string.Format(sa.ToString()));
 
-			// Throws if the chart has no series, since index 0 does not exist on an empty list.
-			this.seriesDropdown.SelectedIndex = 0;
+			// An empty list has no index 0, so no entry is selected when the chart has no series.
+			this.seriesDropdown.SelectedIndex = this.seriesDropdown.Items.Count > 0 ? 0 : -1;
 		}
 
 		private void FillCalculationLists(Type type)
@@ -164,6 +163,8 @@ namespace ChartFX.WinForms.Internal.UI
 
 			// The first value of the enumeration (None) is not listed.
 			bool isAxisSection = type == typeof(AxisSectionCalculation);
+			this.fromCalculationDropdown.Items.Clear();
+			this.toCalculationDropdown.Items.Clear();
 			Array values = Enum.GetValues(type);
 			// Starting at 1 skips the first enum value, None.
 			for(int i = 1; i < values.Length; ++i)
