@@ -119,6 +119,12 @@ namespace ChartFX.WinForms.Internal.UI
         {
             e.DrawBackground();
 
+            if (e.Index < 0)
+            {
+                e.DrawFocusRectangle();
+                return;
+            }
+
             string name = m_selectedFontName.Items[e.Index].ToString();
             // Each entry is previewed in its own family at this control's font size. The temporary
             // font is released in the finally block even if drawing throws.
