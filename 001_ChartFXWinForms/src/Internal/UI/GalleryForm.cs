@@ -18,6 +18,8 @@ namespace ChartFX.WinForms.Internal.UI
 		private bool m_hasItems;
 		private bool m_itemsLoaded;
 		private static Image s_galleryImage;
+		private static int s_galleryImageUsers;
+		private bool m_usesGalleryImage;
 		private bool m_toggling;
 		private System.ComponentModel.IContainer components = null;
 		private FlowLayoutPanel m_2D3DRadiosPanel;
@@ -173,6 +175,11 @@ namespace ChartFX.WinForms.Internal.UI
 		{
 			if (s_galleryImage == null)
 				s_galleryImage = ImageResources.GalleryStripBitmap;
+			if (!m_usesGalleryImage)
+			{
+				m_usesGalleryImage = true;
+				s_galleryImageUsers++;
+			}
 			InitializeComponent();
 			LoadItems();
 			m_imageList2D.AddSelectionChanged(new EventHandler(this.ImageList_ItemClick));
@@ -185,10 +192,15 @@ namespace ChartFX.WinForms.Internal.UI
 			{
 				if (components != null)
 					components.Dispose();
-				if (s_galleryImage != null)
+				if (m_usesGalleryImage)
 				{
-					// The strip image is static and shared, so disposing one form clears it for
-					// all; the next InitializeForm reloads it.
+					m_usesGalleryImage = false;
+					s_galleryImageUsers--;
+				}
+				if (s_galleryImage != null && s_galleryImageUsers <= 0)
+				{
+					// The strip image is static and shared, so it is released only when the last
+					// form using it is disposed; the next InitializeForm reloads it.
 					s_galleryImage.Dispose();
 					s_galleryImage = null;
 				}
