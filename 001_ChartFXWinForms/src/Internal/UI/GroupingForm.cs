@@ -261,6 +261,8 @@ namespace ChartFX.WinForms.Internal.UI
 			{
 				foreach (DataField.IGroupMembership membership in selectedField.GroupMembershipList)
 				{
+					if (membership == null)
+						continue;
 					m_dropDownGroupMembership.Items.Add(new DropDownButtonOption() { Value = membership, Text = membership.Name } );
 					// The null check skips a null entry in the list, so it is never compared with
 					// the current membership.
