@@ -54,18 +54,20 @@ namespace ChartFX.WinForms.Internal.UI
             int num = 0;
             int count = _m_imageListSwatches.Images.Count;
             // Room left for thumbnails once both scroll buttons are taken out; num4 is how many
-            // 46-pixel slots fit in it.
+            // 54-pixel slots (image plus padding) fit in it.
             int num3 = this.Width - (button1.Width + button2.Width);
-            int num4 = num3 / ImageWidth;
+            int num4 = num3 / (ImageWidth + 8);
             // Never show more boxes than remain after the first visible index, so the last page
             // can hold fewer thumbnails.
             int num5 = Math.Min(num4, count - this._firstShowingImageIndex);
             int shown = 0;
-            // Boxes are built once, on the first call with images present; images added by later
-            // AddImageStrip calls get no boxes of their own.
-            if (this.m_showingPictureBoxes == null)
+            // Boxes are built on the first call with images present and rebuilt whenever later
+            // AddImageStrip calls change the image count.
+            if (this.m_showingPictureBoxes == null || this.m_showingPictureBoxes.Length != count)
             {
+                bool hadSelection = this._m_pictureBoxCurrentSelected != null;
                 this.m_showingPictureBoxes = CreatePictureArray(count);
+                if (hadSelection) this._m_pictureBoxCurrentSelected = this.m_showingPictureBoxes[this.m_currentImageKey];
             }
             foreach (PictureBox box in this.m_showingPictureBoxes)
             {
@@ -112,9 +114,8 @@ namespace ChartFX.WinForms.Internal.UI
                     if (showingPB != _m_pictureBoxCurrentSelected) showingPB.BackColor = Color.Empty;
                     else return;
                 });
-                // Read at the offset current when the array is built; at construction the offset
-                // is 0, so box i shows image i.
-                Image img1 = _m_imageListSwatches.Images[i + this._firstShowingImageIndex];
+                // Box i always shows image i, whatever the current offset.
+                Image img1 = _m_imageListSwatches.Images[i];
                 showingPB.Image = img1;
                 showingPB.Size = img1.Size;
                 // Eight extra pixels make room for the 4-pixel padding on each side, which shows
@@ -151,12 +152,11 @@ namespace ChartFX.WinForms.Internal.UI
 
         private void button2_Click(object sender, MouseEventArgs e)
         {
-            // The swatch list is set in the constructor; if m_showingPictureBoxes is still null,
-            // the Length read below throws.
-            if (_m_imageListSwatches == null) return;
+            // Nothing to scroll until the boxes have been built.
+            if (m_showingPictureBoxes == null) return;
 
             int num = this.Width - (button1.Width + button2.Width);
-            int num2 = num / ImageWidth;
+            int num2 = num / (ImageWidth + 8);
             int num3 = m_showingPictureBoxes.Length;
             // Scrolling right stops once the last image is in the final visible slot, e.g. 10
             // boxes with 4 slots allows offsets 0 to 6.
@@ -286,14 +286,14 @@ namespace ChartFX.WinForms.Internal.UI
             set
             {
                 // Builds the boxes on demand; with no images loaded the array stays null and the
-                // Length check below throws.
+                // highlight is skipped.
                 if (m_showingPictureBoxes == null)
                 {
                     UpdateImages();
                 }
                 // Out-of-range values only skip the highlight; the value is still stored and the
                 // event still fires.
-                if (value < m_showingPictureBoxes.Length)
+                if (m_showingPictureBoxes != null && value < m_showingPictureBoxes.Length)
                 {
                     if (_m_pictureBoxCurrentSelected != null)
                     {
