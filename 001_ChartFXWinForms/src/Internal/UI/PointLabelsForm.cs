@@ -46,8 +46,8 @@ namespace ChartFX.WinForms.Internal.UI
 				}
 				if (o is IHitTestElement)
 				{
-					// This cast throws if Context is not null and not a SeriesPointIndex.
-					SeriesPointIndex spi = (SeriesPointIndex)((IHitTestElement)o).Context;
+					// spi is null if Context is not a SeriesPointIndex.
+					SeriesPointIndex spi = ((IHitTestElement)o).Context as SeriesPointIndex;
 					if (spi != null && spi.series < base.Chart.Series.Count && spi.series >= 0)
 					{
 						return base.Chart.Series[spi.series].PointLabels;
