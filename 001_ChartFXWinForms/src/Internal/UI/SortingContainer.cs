@@ -184,9 +184,9 @@ namespace ChartFX.WinForms.Internal.UI
             {
                 m_dataFieldCollection.Add(m_dataField);
                 ItemContainer.ContextMenu.MenuItems.Remove(m_menuItem);
-                // Inserts at the field's new index in the sort collection, which is 0 after the
-                // Add above, so the menu item moves to the top of the context menu.
-                ItemContainer.ContextMenu.MenuItems.Insert(IndexOfSelectedDataField, m_menuItem);
+                // Inserts one past the field's new index in the sort collection, which is 0 after
+                // the Add above, so the menu item follows the leading menu entry as in MoveItem.
+                ItemContainer.ContextMenu.MenuItems.Insert(IndexOfSelectedDataField + 1, m_menuItem);
                 UpdateButtonImage();
                 ItemContainer.ContextMenu.RecalcItemLocation();
                 ItemContainer.ContextMenu.Invalidate();
