@@ -77,8 +77,8 @@ namespace ChartFX.WinForms
 		}
 		
 		/// <summary>
-		/// Returns null for any index outside the list, before any mapping, so the range check uses
-		/// the caller's index.
+		/// Returns null for any index outside the list, checked on the caller's index and again on
+		/// the mapped index.
 		/// </summary>
 		protected override String GetStringItem(int index, bool isUserIndex) {
 			if(index < 0 || index >= this.Count){
@@ -87,6 +87,9 @@ namespace ChartFX.WinForms
 			// With UseData set, a caller position is mapped to its data point index before lookup.
 			if(m_useData && isUserIndex && Ambient != null){
 				index = Ambient.ScaleInfo.m_data.GetPointIndex(index);
+				if(index < 0 || index >= this.Count){
+					return null;
+				}
 			}
 			return base[index]; 
 		}
