@@ -215,7 +215,7 @@ namespace ChartFX.WinForms {
 					AxisCollection=m_propertyStore.Set<AxisYCollection>(axes,PropertyIds.Axes2);
 			}
 			if (saveDefaultValues && !isAssigned)
-				AxisCollection=m_propertyStore.Reset<AxisYCollection>(PropertyIds.Axes2,null);
+				AxisCollection=m_propertyStore.Reset<AxisYCollection>(PropertyIds.Axes2,new AxisYCollection(m_ambient,this));
 
 			if ((fileContents & FileContents.Titles) != 0) {
 				isAssigned=false;
