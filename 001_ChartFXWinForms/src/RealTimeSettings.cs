@@ -343,10 +343,10 @@ namespace ChartFX.WinForms
 
     internal int GetLogicalIndex(int index, bool raw)
     {
-      // C# % keeps the sign of the dividend, so an index below BufferHead gives a negative result
-      // here rather than wrapping up into range.
+      // C# % keeps the sign of the dividend, so bufferSize is added first to keep an index below
+      // BufferHead wrapping up into range.
       if (raw) return index;
-      else return (index - BufferHead) % bufferSize;
+      else return (index - BufferHead + bufferSize) % bufferSize;
     }
 
     /// <summary>
@@ -555,14 +555,14 @@ namespace ChartFX.WinForms
           {
             if (append)
             {
-              // Both directions raise DataOffset by the batch size. Only the scroll direction
-              // differs: positive for an append, negative for an insert.
+              // An append raises DataOffset by the batch size and an insert lowers it, matching
+              // the scroll direction: positive for an append, negative for an insert.
               DataOffset += AddedPoints;
               ambient.ScrollPlotArea(AddedPoints, scrollLabels, false);
             }
             else
             {
-              DataOffset += AddedPoints;
+              DataOffset -= AddedPoints;
               ambient.ScrollPlotArea(-AddedPoints, scrollLabels, false);
             }
 
