@@ -237,7 +237,7 @@ namespace ChartFX.WinForms
 					multipleSelectedPoint = loadedPoints;
 			}
 			if (fullLoad && !read)
-				multipleSelectedPoint = null;
+				multipleSelectedPoint = new List<int>();
 
 			read = false;
 			if (propertyManager.ShouldSerialize(reader, PropertyIds.MultipleSelectedSeriesId))
@@ -247,7 +247,7 @@ namespace ChartFX.WinForms
 					multipleSelectedSeries = loadedSeries;
 			}
 			if (fullLoad && !read)
-				multipleSelectedSeries = null;
+				multipleSelectedSeries = new List<int>();
 			#endregion
 		}
 
