@@ -72,9 +72,12 @@ namespace ChartFX.WinForms
                 {
                     this.ambient = ambient;
 
-                    this.ambient.OnDataFieldAdded(x);
-                    this.ambient.OnDataFieldAdded(y);
-                    this.ambient.OnDataFieldAdded(yFrom);
+                    if (this.ambient != null)
+                    {
+                        this.ambient.OnDataFieldAdded(x);
+                        this.ambient.OnDataFieldAdded(y);
+                        this.ambient.OnDataFieldAdded(yFrom);
+                    }
                 }
             }
 
