@@ -78,9 +78,9 @@ namespace ChartFX.WinForms
 							RemoveAt(i);
 							Insert(last + 1, attr);
 						}
-						// Records i, not last + 1, so after a move the next comparison uses the
-						// old position of the series just moved.
-						last = i;
+						// Records the position the series now occupies, so the next bound series
+						// is placed right after it.
+						last = Math.Min(last + 1, i);
 					}
 				}
 			}
