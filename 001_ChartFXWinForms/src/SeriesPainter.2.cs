@@ -287,7 +287,7 @@ namespace ChartFX.WinForms
         {
             // No break is computed for the first item or when both ends share the same zones. A
             // segment fully inside, or fully beyond the same edge, never crosses a border.
-            if ((loopIdx == 0) || (prevClippingInfo.zones == clippingInfo.zones))
+            if ((loopIdx == 0) || (prevClippingInfo == null) || (prevClippingInfo.zones == clippingInfo.zones))
             {
                 return;
             }
