@@ -90,8 +90,13 @@ namespace ChartFX.WinForms
 				if (result.alternateColor != at.alternateColor)
 					result.alternateColor = this.ApplyOpacity(result.alternateColor);
 			}
-			// Monochrome styling runs on every result, including the shared instance returned when
-			// no layer changed it.
+			// Monochrome styling runs on every result; when no layer changed the shared instance,
+			// a copy of it is styled instead.
+			if (result == at)
+			{
+				result = at.Clone();
+				result.pointIndex = pointIndex;
+			}
 			this.ApplyMonochromeStyle(result);
 			return result;
 		}
