@@ -149,10 +149,10 @@ namespace ChartFX.WinForms {
 
 				int hitSeries = 0;
 				// When every series is visible and there is no multi-gallery, the cell maps
-				// straight to a series by dividing by the series each item needs; otherwise
+				// straight to a series by multiplying by the series each item needs; otherwise
 				// visible series are counted one by one, each step skipping RequiredSeries slots.
 				if (!IsMulti(MultiFlag.Gallery) && (m_scaleInfo.m_visibleSeriesCount == seriesCount)) {
-					hitSeries = hitPoint / m_attributesGlobal.GetReqSeries();
+					hitSeries = hitPoint * m_attributesGlobal.GetReqSeries();
 				} else {
 					int visibleIndex = 0;
 					while (hitSeries < seriesCount) {
