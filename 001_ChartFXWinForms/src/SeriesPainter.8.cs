@@ -98,7 +98,7 @@ namespace ChartFX.WinForms
 				if (IsBorderPenCurrent(attr, index))
 				{
 					if (slots[index].markerPen == null)
-						slots[index].markerPen = CreateMarkerPen(attr, ref slots[level].originalPen);
+						slots[index].markerPen = CreateMarkerPen(attr, ref slots[index].originalPen);
 					return slots[index].markerPen;
 				}
 				--index;
