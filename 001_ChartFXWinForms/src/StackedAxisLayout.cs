@@ -110,7 +110,7 @@ namespace ChartFX.WinForms
 			// Passing -1 turns off counting the visible points before the cursor.
 			if (realValue != -1) {
 				realValue = 0;
-				for (int index = 0; index < from; index++) {
+				for (int index = 0; index < Math.Min(from, count); index++) {
 					if (!DataUnit.IsValueHidden(data[index])) {
 						realValue++;
 					}
