@@ -114,9 +114,9 @@ namespace SysaVo.WinForms.Internal
 								try
 								{
 									// Duplicate names throw ArgumentException and are skipped, so
-									// the first entry wins. An item with no children throws a
-									// different exception, which is not caught here.
-									xmlResources.Add(name, item.ChildNodes[0].InnerText);
+									// the first entry wins. An item with no children is skipped.
+									if (item.HasChildNodes)
+										xmlResources.Add(name, item.ChildNodes[0].InnerText);
 								}
 								catch (ArgumentException)
 								{
