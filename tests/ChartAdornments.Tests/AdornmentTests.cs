@@ -109,7 +109,7 @@ namespace ChartAdornments.Tests
 
 		[Theory]
 		[InlineData("", 0, 255, 255, 255)]
-		[InlineData("10,20,30", 0, 10, 20, 30)]
+		[InlineData("10,20,30", 255, 10, 20, 30)]
 		[InlineData("128,10,20,30", 128, 10, 20, 30)]
 		public void AdornmentColorsParseThreeOrFourParts(string text, int a, int r, int g, int b)
 		{

@@ -70,12 +70,11 @@ namespace ChartFX.WinForms.Adornments
             string[] strArray = text.Split(',');
             int index;
             int alpha;
-            // With three parts alpha stays 0, so "255,0,0" yields a fully transparent red, not
-            // opaque.
+            // With three parts alpha is 255, so "255,0,0" yields an opaque red.
             if (strArray.Length == 3)
             {
                 index = 0;
-                alpha = 0;
+                alpha = 255;
             }
             else if (strArray.Length == 4)
             {
