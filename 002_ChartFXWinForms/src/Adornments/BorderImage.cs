@@ -307,8 +307,10 @@ namespace ChartFX.WinForms.Adornments {
 				int rscEnd = qualifier.IndexOf(';', rscPosition);
 				int len = (rscEnd == -1) ? l - rscPosition : rscEnd - rscPosition;
 				String valuePart = qualifier.Substring(rscPosition, len);
-				// A null from Derive is added as is.
-				combinedManager.AddSource(defaultManager.Derive(valuePart));
+				// A null from Derive is skipped.
+				IBorderStyleSource derived = defaultManager.Derive(valuePart);
+				if (derived != null)
+					combinedManager.AddSource(derived);
 				if (rscEnd == -1)
 					break;
 				rscPosition = rscEnd + 1;
