@@ -492,10 +492,13 @@ namespace ChartFX.WinForms.Adornments
                 if (read)
                     this.colorCollection = this.propertyManager.Set(readColors, PropertyIndex.ColorsIndex);
             }
-            // Collections reset through the property manager with a null default, so after a load
+            // Position and Factor reset through the property manager with a null default, so after a load
             // with missing entries Position or Factor can be null again, as for a new instance.
             if (resetMissing && !read)
-                this.colorCollection = this.propertyManager.Reset<ColorCollection>(PropertyIndex.ColorsIndex, null);
+            {
+                this.colorCollection = this.propertyManager.Reset<ColorCollection>(PropertyIndex.ColorsIndex, new ColorCollection());
+                this.colorCollection.Host = this.host;
+            }
 
             read = false;
             if (this.propertyManager.ShouldSerialize(reader, PropertyIndex.PositionIndex))
@@ -678,9 +681,9 @@ namespace ChartFX.WinForms.Adornments
 				float[] positions = null;
 				float[] factors = null;
 
-				// A user position collection is used even if empty; without matching factors no
+				// A non-empty user position collection is used; without matching factors no
 				// Blend is built.
-				if (this.positionCollection != null)
+				if (this.positionCollection != null && this.positionCollection.Count > 0)
 				{
 					positions = new float[this.positionCollection.Count];
 					this.positionCollection.CopyTo(positions, 0);
@@ -692,7 +695,7 @@ namespace ChartFX.WinForms.Adornments
 					positions[2] = 1.0f;
 				}
 
-				if (this.factorCollection != null)
+				if (this.factorCollection != null && this.factorCollection.Count > 0)
 				{
 					factors = new float[this.factorCollection.Count];
 					this.factorCollection.CopyTo(factors, 0);
