@@ -39,8 +39,8 @@ internal sealed class AnnotationProperties
             , new int[] {0x0});
 
         /// <summary>
-        /// The constructor starts both alignments at Center, while ResetHorizontalAlignment and
-        /// ResetVerticalAlignment restore Near. A fresh object and a reset one therefore differ.
+        /// The constructor starts both alignments at Center, and ResetHorizontalAlignment and
+        /// ResetVerticalAlignment restore Center. A fresh object and a reset one therefore match.
         /// </summary>
         public AnnotationProperties() {
             _horizontalAlignment = _verticalAlignment = StringAlignment.Center;
@@ -110,7 +110,7 @@ internal sealed class AnnotationProperties
         [HiddenAPI()]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void ResetHorizontalAlignment() {
-            _horizontalAlignment = (StringAlignment) _propertyManager.Reset(4, StringAlignment.Near);
+            _horizontalAlignment = (StringAlignment) _propertyManager.Reset(4, StringAlignment.Center);
         }
 
         // PROPERTY: StringAlignment VerticalAlignment
@@ -129,7 +129,7 @@ internal sealed class AnnotationProperties
         [HiddenAPI()]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void ResetVerticalAlignment() {
-            _verticalAlignment = (StringAlignment) _propertyManager.Reset(5, StringAlignment.Near);
+            _verticalAlignment = (StringAlignment) _propertyManager.Reset(5, StringAlignment.Center);
         }
 
         // PROPERTY MANAGER PART
