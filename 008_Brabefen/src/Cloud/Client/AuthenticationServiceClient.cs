@@ -358,9 +358,10 @@ namespace Brabefen.Cloud.Client
         {
             EnsureAuthenticated();
 
-            if (_usersCache.Contains(CURRENT_USER_CACHE_KEY))
+            var currentUserKey = $"{CURRENT_USER_CACHE_KEY}_{SessionId}";
+            if (_usersCache.Contains(currentUserKey))
             {
-                return (UserDTO)_usersCache.Get(CURRENT_USER_CACHE_KEY);
+                return (UserDTO)_usersCache.Get(currentUserKey);
             }
 
             var userUri = _callContext.GetUri("GetCurrentUserInfo");
@@ -378,7 +379,7 @@ namespace Brabefen.Cloud.Client
 
             // Set replaces any existing current-user entry, unlike Add used for users looked up by
             // id.
-            _usersCache.Set(new CacheItem(CURRENT_USER_CACHE_KEY, user), new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.Now.Add(cacheDuration) });
+            _usersCache.Set(new CacheItem(currentUserKey, user), new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.Now.Add(cacheDuration) });
             return user;
         }
 
@@ -501,9 +502,14 @@ namespace Brabefen.Cloud.Client
                 if (sessionId != Guid.Empty)
                 {
                     // Blocks on the async session check so this method can stay synchronous; the
-                    // returned token is not used, as the manager's update is what changes the
-                    // stored tokens.
+                    // returned token replaces the stored tokens when it differs from them.
                     var accessToken = SessionManager.EnsureAsync(sessionId).ConfigureAwait(false).GetAwaiter().GetResult();
+                    if (accessToken != null && accessToken.Token != _callContext.AccessToken)
+                    {
+                        _callContext.AccessToken = accessToken.Token;
+                        _callContext.RefreshToken = accessToken.RefreshToken;
+                        OnTokenRefreshed(accessToken);
+                    }
                     return;
                 }
             }
