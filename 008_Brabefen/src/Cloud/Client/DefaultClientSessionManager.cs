@@ -120,14 +120,14 @@ namespace Brabefen.Cloud.Client
         /// <returns>The access token session reference</returns>
         public IAccessToken Get(Guid sessionId)
         {
-            // ContainsKey followed by the indexer is not atomic; if another thread removes the key
-            // in between, KeyNotFoundException can result.
-            if (!this._repo.ContainsKey(sessionId))
+            // TryGetValue reads the entry in one atomic step; a missing key gives null.
+            IAccessToken token;
+            if (!this._repo.TryGetValue(sessionId, out token))
             {
                 return null;
             }
 
-            return this._repo[sessionId];
+            return token;
         }
 
         /// <summary>
