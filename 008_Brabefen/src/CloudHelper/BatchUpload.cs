@@ -109,7 +109,7 @@ namespace Brabefen.CloudHelper
                     CorrelationID = Guid.NewGuid();
                     client.DefaultRequestHeaders.Add(WellKnownCorrelationScopeKey, CorrelationID.ToString());
 
-                    using (var fileStream = System.IO.File.OpenRead(tempFile))
+                    using (var fileStream = new FileStream(tempFile, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete, 4096, FileOptions.DeleteOnClose))
                     {
 
                         StreamContent data = new StreamContent(fileStream);
@@ -183,7 +183,7 @@ namespace Brabefen.CloudHelper
                     CorrelationID = Guid.NewGuid();
                     client.DefaultRequestHeaders.Add(WellKnownCorrelationScopeKey, CorrelationID.ToString());
 
-                    using (var fileStream = System.IO.File.OpenRead(tempFile))
+                    using (var fileStream = new FileStream(tempFile, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete, 4096, FileOptions.DeleteOnClose))
                     {
 
                         StreamContent data = new StreamContent(fileStream);
@@ -191,7 +191,7 @@ namespace Brabefen.CloudHelper
                         try
                         {
                             client.Timeout = new TimeSpan(0, 10, 0);
-                            return await client.PostAsync("/api/v1.1/batchfileupload", content).ConfigureAwait(false);
+                            return await client.PostAsync($"/api/v{(string.IsNullOrEmpty(endPointVersion) ? "1.1" : endPointVersion)}/batchfileupload", content).ConfigureAwait(false);
                         }
                         catch
                         {
