@@ -88,7 +88,7 @@ namespace Brabefen.CloudHelper
                 if (scopeparts.Length == 2)
                 {
                     // A repeated key makes Dictionary.Add throw ArgumentException.
-                    _paramsValues.Add(scopeparts[0].Trim(new[]{'\"'}), scopeparts[1].Trim(new[] { '\"' }));
+                    _paramsValues.Add(scopeparts[0].Trim().Trim(new[]{'\"'}), scopeparts[1].Trim().Trim(new[] { '\"' }));
                 }
             }
 
