@@ -166,9 +166,9 @@ namespace ObviRo.WebParts.AlertList {
 			// staying first.
 			ddlServer.Items.Insert(0, new ListItem("Entire Farm", "0"));
 
-			if (Request.QueryString["ServerID"] != null) {
+			if (Request.QueryString["ServerID"] != null && ddlServer.Items.FindByValue(Request.QueryString["ServerID"]) != null) {
 				// Setting SelectedValue to a value that is not in the list makes DataBind or
-				// rendering throw, so an unknown ServerID in the URL breaks the page.
+				// rendering throw, so only a ServerID present in the list is selected.
 				ddlServer.SelectedValue = Request.QueryString["ServerID"];
 			}
 			else {
@@ -201,7 +201,7 @@ namespace ObviRo.WebParts.AlertList {
 					// The AlertID value is wrapped in single quotes and ServerQueryID opens a
 					// quote it never closes; the details page reads them as they stand here.
 					var url = "/_Layouts/15/BrabefenSPDM_Dashboard/AlertDetails.aspx?AlertID='"+DataBinder.Eval(e.Row.DataItem, "AlertId").ToString()+"'&ServerQueryID='"+DataBinder.Eval(e.Row.DataItem, "ServerQueryID").ToString();
-					hlnkSummary.Attributes.Add("onclick", "javascript:window.open('" + Helper.getRelativePath(SPContext.Current.Site.ServerRelativeUrl, url) + "')");
+					hlnkSummary.Attributes.Add("onclick", "javascript:window.open('" + Helper.getRelativePath(SPContext.Current.Site.ServerRelativeUrl, url).Replace("'", "\\'") + "')");
 				}
 
 				var lblUTCOccurrenceDateTime = (Label)e.Row.FindControl("lblUTCOccurrenceDateTime");
