@@ -54,6 +54,7 @@ namespace Microsoft.SharePoint
                 foreach (XmlElement siteElement in appElement.SelectNodes("Site"))
                 {
                     var site = new SPSite { Url = Required(siteElement, "url"), WebApplication = webApplication };
+                    site.ID = IdFor("Site/" + site.Url);
                     XmlElement rootWebElement = siteElement.SelectSingleNode("Web") as XmlElement;
                     site.RootWeb = LoadWeb(rootWebElement ?? siteElement, site, site.Url);
                     webApplication.Sites.Add(site);

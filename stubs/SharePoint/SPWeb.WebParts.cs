@@ -20,7 +20,7 @@ namespace Microsoft.SharePoint
 
     public partial class SPWeb
     {
-        private SPPropertyBag properties;
+        internal SPPropertyBag properties;
 
         public SPPropertyBag Properties
         {

@@ -26,8 +26,13 @@ namespace ObviRo.WebParts.CSConfiguration
         {
             if (!Page.IsValid)
                 return;
+            Guid siteId = SPContext.Current.Site.ID;
+            Guid webId = web.ID;
             SPSecurity.RunWithElevatedPrivileges(delegate()
             {
+                using (SPSite elevatedSite = new SPSite(siteId))
+                using (SPWeb web = elevatedSite.OpenWeb(webId))
+                {
                 bool isPropertyUpdated = false;
                 web.AllowUnsafeUpdates = true;
 
@@ -69,6 +74,7 @@ namespace ObviRo.WebParts.CSConfiguration
                 {
                     string sHelper = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
                     Response.Redirect(ObviRo.Utility.Helper.getRelativePath(Microsoft.SharePoint.SPContext.Current.Site.ServerRelativeUrl, sHelper));
+                }
                 }
             });
 
