@@ -85,7 +85,7 @@ namespace Brabefen.Cloud.Core.Server.Interfaces
 
         private async Task AuthorizeRequestAsync(IRequest request)
         {
-            if (!string.IsNullOrEmpty(request.Authorization) && _sessionMgr != null && _sessionId != Guid.Empty)
+            if (_sessionMgr != null && _sessionId != Guid.Empty)
             {
                 var session = await _sessionMgr.EnsureSessionAsync(_sessionId).ConfigureAwait(false);
                 // The caller's request object is changed in place.
