@@ -161,7 +161,7 @@ namespace Brabefen.Cloud.Core.Server.Interfaces.Models
 
         /// <summary>
         /// Gets a value indicating whether this instance is a container. 
-        /// Cloud attachments are reported as containers.
+        /// Cloud attachments are not containers.
         /// </summary>
         /// <value>
         /// <c>true</c> if this instance is container; otherwise, <c>false</c>.
@@ -169,9 +169,9 @@ namespace Brabefen.Cloud.Core.Server.Interfaces.Models
         [DataMember]
         public bool IsContainer
         {
-            // Always true whatever was stored; the empty setter lets the serializer assign this
+            // Always false whatever was stored; the empty setter lets the serializer assign this
             // member on load without failing.
-            get { return true; }
+            get { return false; }
             set { } // Do nothing. This property is set to readonly and cannot be changed.
         }
 
