@@ -72,7 +72,7 @@ namespace Brabefen.Cloud.Core.Server.Interfaces.Models
         /// <summary>
         /// Copies the scalar fields but shares the same Incidents list, so adding or removing
         /// incidents on the clone changes the original too. AppId, AppVersion, Tenant, Created and
-        /// LastModified are not copied and stay null on the clone.
+        /// LastModified are copied as well.
         /// </summary>
         public ServiceCatalog Clone()
         {
@@ -85,7 +85,12 @@ namespace Brabefen.Cloud.Core.Server.Interfaces.Models
                 IsActive = IsActive,
                 Type = Type,
                 TargetEnvironment = TargetEnvironment,
-                ServiceVersion = ServiceVersion
+                ServiceVersion = ServiceVersion,
+                AppId = AppId,
+                AppVersion = AppVersion,
+                Tenant = Tenant,
+                Created = Created,
+                LastModified = LastModified
             };
         }
     }
