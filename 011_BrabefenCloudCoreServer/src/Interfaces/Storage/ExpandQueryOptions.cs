@@ -149,6 +149,10 @@ namespace Brabefen.Cloud.Core.Server.Interfaces.Storage
         public ExpandQueryOptions(IExpandQueryOptions expandQueryOptions) : 
             this(expandQueryOptions.Select, expandQueryOptions.Where, expandQueryOptions.OrderBy, expandQueryOptions.NavigationProperty, expandQueryOptions.Top, expandQueryOptions.Skip)
         {            
+            foreach (IExpandQueryOptions nestedOptions in expandQueryOptions.Expand)
+            {
+                _expandClause.Add(nestedOptions);
+            }
         }
 
         /// <summary>
