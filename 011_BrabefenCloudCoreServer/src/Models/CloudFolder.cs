@@ -295,6 +295,12 @@ namespace Brabefen.Cloud.Core.Server.Models
             return returnVal;
         }
 
+        [OnDeserialized]
+        private void OnDeserializedEnsureProperties(StreamingContext context)
+        {
+            if (_properties == null) _properties = new Dictionary<String, Object>();
+        }
+
         #endregion
 
     }
