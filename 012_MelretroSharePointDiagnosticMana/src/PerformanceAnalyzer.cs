@@ -493,7 +493,7 @@ namespace Melretro.SharePoint.DiagnosticManager.ComponentAnalysis
                     res.Append("<TD style='word-wrap:break-word;'>");
                     if (row1[column].ToString().Trim().Length > 0)
                     {
-                        res.Append(row1[column]);
+                        res.Append(HttpUtility.HtmlEncode(row1[column].ToString()));
                     }
                     else
                     {
@@ -534,7 +534,10 @@ namespace Melretro.SharePoint.DiagnosticManager.ComponentAnalysis
                     CredentialCache rkCache = new CredentialCache();
                     rkCache.Add(wRequest.RequestUri, "NTLM", CredentialCache.DefaultNetworkCredentials);
                     rkCache.Add(wRequest.RequestUri, "Negotiate", CredentialCache.DefaultCredentials.GetCredential(wRequest.RequestUri, "Negotiate"));
-                    wRequest.Credentials = rkCache;
+                    if (IsSiteHost(wRequest.RequestUri, SPContext.Current.Web.Url))
+                    {
+                        wRequest.Credentials = rkCache;
+                    }
                     wRequest.UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 5.1; zh-TW; rv:1.9.2.12) Gecko/20101026 Firefox/3.6.12 GTB7.1 ( .NET CLR 3.5.30729)";
                     wRequest.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
                     wRequest.Method = "GET";
