@@ -234,10 +234,10 @@ namespace TelleRix.WebParts.AlertList
             // rest of the control treats index 0 as the farm-wide view.
             ddlServer.Items.Insert(0, new ListItem("Entire Farm", "0"));
 
-            if (Request.QueryString["ServerID"] != null)
+            if (Request.QueryString["ServerID"] != null && ddlServer.Items.FindByValue(Request.QueryString["ServerID"]) != null)
             {
-                // Setting SelectedValue to a ServerID that is not in the list throws during
-                // binding.
+                // Only a ServerID present in the list is selected; any other value falls back to
+                // the farm-wide entry.
                 ddlServer.SelectedValue = Request.QueryString["ServerID"];
             }
             else
