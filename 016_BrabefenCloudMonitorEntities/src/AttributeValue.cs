@@ -40,7 +40,7 @@ namespace Brabefen.Cloud.Monitor.Entities
                 // The stored time is rebuilt using its DateTimeKind. An unspecified kind takes the
                 // reading machine's local offset, so 10:00 comes back with that offset, not
                 // +02:00.
-                if (DateTimeValueSet != null) return new DateTimeOffset(DateTimeValueSet.Value);
+                if (DateTimeValueSet != null && DateTimeValueSet.Value != DateTime.MinValue) return new DateTimeOffset(DateTimeValueSet.Value);
                 else return new DateTimeOffset(new DateTime(), TimeSpan.Zero);
             }
         }
