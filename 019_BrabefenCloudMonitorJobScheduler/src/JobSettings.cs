@@ -74,6 +74,7 @@ namespace Brabefen.Cloud.Monitor.Job.Scheduler
                 jobSettingsDTO.Timeout = (jobSettings as JobSettings).Timeout;
 
                 repository.Insert<JobSettingsDTO>(jobSettingsDTO);
+                (jobSettings as JobSettings).jobSettingsID = jobSettingsDTO.JobSettingsDTOID;
             }
         }
     }
