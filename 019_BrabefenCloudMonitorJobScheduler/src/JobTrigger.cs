@@ -158,10 +158,9 @@ namespace Brabefen.Cloud.Monitor.Job.Scheduler
                 return false;
             }
             int week = CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(dateTime, CultureInfo.InvariantCulture.DateTimeFormat.CalendarWeekRule, FirstDayOfWeek);
-            // After a firing, the earliest allowed week is the last firing's week plus
-            // RecurEveryWeeks; before any firing, it is Start's week.
-            int lastTimeWeek = lastTimeTriggered > SqlDateTime.MinValue.Value ? CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(lastTimeTriggered, CultureInfo.InvariantCulture.DateTimeFormat.CalendarWeekRule, FirstDayOfWeek) +
-                                                 RecurEveryWeeks :
+            // After a firing, the earliest allowed week is the last firing's week, so the other
+            // selected weekdays of that week still fire; before any firing, it is Start's week.
+            int lastTimeWeek = lastTimeTriggered > SqlDateTime.MinValue.Value ? CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(lastTimeTriggered, CultureInfo.InvariantCulture.DateTimeFormat.CalendarWeekRule, FirstDayOfWeek) :
                                                CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(Start, CultureInfo.InvariantCulture.DateTimeFormat.CalendarWeekRule, FirstDayOfWeek);
             // Start's date with the current time of day; comparing it with Start holds off firing
             // until Start's time of day is reached.
@@ -356,6 +355,7 @@ namespace Brabefen.Cloud.Monitor.Job.Scheduler
                     jobTriggerDTO.RecurEveryMonthWeekDays = (int)(jobTrigger as JobTrigger).RecurEveryMonthWeekDays;
 
                     repository.Insert<JobTriggerDTO>(jobTriggerDTO);
+                    (jobTrigger as JobTrigger).jobTriggerID = jobTriggerDTO.JobTriggerDTOID;
                 }
             }
         }

@@ -28,6 +28,8 @@ namespace Cloud.Tests
             {
                 var daily = new JobTrigger(JobTriggerType.Daily) { Start = DateTime.Parse("2024-03-01 02:00"), RecurEveryDays = 2 };
                 JobTrigger.Save(repository, new List<IJobTrigger> { daily }, jobId);
+                // Saved again, the new trigger updates its row.
+                JobTrigger.Save(repository, new List<IJobTrigger> { daily }, jobId);
 
                 var loaded = JobTrigger.Load(repository, jobId).Single();
                 Assert.Equal(JobTriggerType.Daily, loaded.Type);
@@ -40,6 +42,7 @@ namespace Cloud.Tests
 
                 var settings = JobSettings.Load(repository, jobId);
                 settings.Timeout = 90;
+                JobSettings.Save(repository, settings, jobId);
                 JobSettings.Save(repository, settings, jobId);
                 var storedSettings = JobSettings.Load(repository, jobId);
                 storedSettings.RunOnDemand = true;
@@ -94,11 +97,11 @@ namespace Cloud.Tests
             {
                 Start = DateTime.Parse("2024-03-04 08:00"),
                 RecurEveryWeeks = 2,
-                RecurEveryWeekDays = JobTriggerWeekDay.Monday
+                RecurEveryWeekDays = JobTriggerWeekDay.Monday | JobTriggerWeekDay.Wednesday
             };
 
-            Assert.Equal(new[] { true, false, false, false, true },
-                Poll(trigger, "2024-03-04 08:00", "2024-03-04 09:00", "2024-03-05 08:00", "2024-03-11 08:00", "2024-03-18 08:00"));
+            Assert.Equal(new[] { true, false, false, true, false, true },
+                Poll(trigger, "2024-03-04 08:00", "2024-03-04 09:00", "2024-03-05 08:00", "2024-03-06 08:00", "2024-03-11 08:00", "2024-03-18 08:00"));
         }
 
         [Fact]
