@@ -183,20 +183,24 @@ namespace Brabefen.Cloud.Monitor.OData.Client
 			{
 				while (operations.Count > 0)
 				{
-					// Each Execute call dequeues up to operationsPerBatch operations and sends
+					// Each pass dequeues up to operationsPerBatch operations and sends
 					// them as one batch. Example: 25 queued with 10 per batch gives batches of 10,
 					// 10 and 5. If operationsPerBatch is zero or less, nothing is dequeued and the
 					// loop never ends.
+					var current = new List<Action<IBatch>>();
+					for (var i = 0; i < this.operationsPerBatch && operations.Count > 0; i++)
+					{
+						current.Add(operations.Dequeue());
+					}
+
 					this.Execute(c =>
 					{
 						var batch = new SimpleODataBatch(c);
 
-						for (var i = 0; i < this.operationsPerBatch && operations.Count > 0; i++)
+						// The same operations are used again on the retry after token renewal.
+						foreach (var current_operation in current)
 						{
-							// Operations are dequeued before the batch runs, so on the retry after
-							// token renewal the first batch's operations are gone and the retry
-							// takes the next ones.
-							operations.Dequeue()(batch);
+							current_operation(batch);
 						}
 
 						batch.ExecuteAsync().Wait();

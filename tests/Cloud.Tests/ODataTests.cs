@@ -74,7 +74,7 @@ namespace Cloud.Tests
         }
 
         [Fact]
-        public void ExecuteBatch_OnAnExpiredToken_SignsInAgainAndGoesOnWithTheNextOperations()
+        public void ExecuteBatch_OnAnExpiredToken_SignsInAgainAndSendsTheFailedBatchAgain()
         {
             using (var cloud = Cloud.Start())
             {
@@ -95,9 +95,9 @@ namespace Cloud.Tests
 
                 connection.ExecuteBatch(queue);
 
-                // The first batch was dequeued before it failed; only the later ones reached the service.
-                Assert.Equal(2, connection.GetSuccessfullyPosted(operations).Count());
-                Assert.Equal(operations.Skip(2), connection.GetSuccessfullyPosted(operations));
+                // The first batch is built again after signing in, so all four entities reach the service.
+                Assert.Equal(6, operations.Count);
+                Assert.Equal(operations, connection.GetSuccessfullyPosted(operations));
             }
         }
 
