@@ -81,8 +81,9 @@ namespace Brabefen.Cloud.Monitor.Pages.Provider
             }
             if (!String.IsNullOrEmpty(Url.LocalPath) && Url.LocalPath != "/")
             {
-                // This removes every occurrence of the path text, not only its trailing position.
-                absoluteurl = absoluteurl.Replace(Url.LocalPath, "");
+                // This removes the path text found after the scheme and authority, leaving the host intact.
+                int pathStart = absoluteurl.IndexOf(Url.LocalPath, Url.GetLeftPart(UriPartial.Authority).Length, StringComparison.Ordinal);
+                if (pathStart >= 0) { absoluteurl = absoluteurl.Remove(pathStart, Url.LocalPath.Length); }
             }
             if (!String.IsNullOrEmpty(Url.Fragment) && Url.Fragment != "/")
             {
@@ -127,6 +128,7 @@ namespace Brabefen.Cloud.Monitor.Pages.Provider
                 // This is stored before the request so that SetAuthenticationTokens in a subclass
                 // can read it.
                 AccessToken = accessToken;
+                isRedirected = false;
 
                 Stopwatch sw = new Stopwatch();
                 // This sets a process-wide callback, so it affects every HTTPS request in the
@@ -158,9 +160,9 @@ namespace Brabefen.Cloud.Monitor.Pages.Provider
                         CheckForRedirect(new Uri(pageURL), response);
                         if (!isRedirected)
                         {
-                            // GetEncoding throws on a missing or unknown charset. The general
-                            // catch then handles it.
-                            Encoding encoding = Encoding.GetEncoding(response.CharacterSet);
+                            // A missing charset falls back to UTF-8. GetEncoding throws on an
+                            // unknown charset. The general catch then handles it.
+                            Encoding encoding = String.IsNullOrEmpty(response.CharacterSet) ? Encoding.UTF8 : Encoding.GetEncoding(response.CharacterSet);
                             using (Stream stream = response.GetResponseStream())
                             {
                                 using (StreamReader reader = new StreamReader(stream, encoding))
