@@ -84,7 +84,7 @@ namespace Brabefen.Cloud.Monitor.Pages.Provider.Brabefen
                  getClientId(_RedirectEncoded);
                 if (_SourceUrl != _RedirectUrl)
                 {
-                    if (!String.IsNullOrEmpty(Repsonse.ResponseUri.LocalPath))
+                    if (!String.IsNullOrEmpty(Repsonse.ResponseUri.LocalPath) && Repsonse.ResponseUri.LocalPath != "/")
                     {
                         // Removing the path leaves only scheme and host, which becomes the
                         // authentication base address.
