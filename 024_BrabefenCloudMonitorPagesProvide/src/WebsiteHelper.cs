@@ -95,7 +95,7 @@ namespace Brabefen.Cloud.Monitor.Pages.Provider.SpOnPrem
             var req = (HttpWebRequest)WebRequest.Create(url);
             req.PreAuthenticate = true;
 
-            req.Credentials = userName != null && userPassword != null ? BuildCredentials(nblUrl, userName, userPassword, null) : CredentialCache.DefaultNetworkCredentials;
+            req.Credentials = userName != null && userPassword != null ? BuildCredentials(url, userName, userPassword, null) : CredentialCache.DefaultNetworkCredentials;
 
             if (ignoreCertChain)
             {
@@ -165,9 +165,9 @@ namespace Brabefen.Cloud.Monitor.Pages.Provider.SpOnPrem
                 }
 
                 req.Credentials = new CredentialCache();
-                req.CookieContainer = (Authenticate(nblUrl, userName, userPassword, "/15", "") ??
-                    Authenticate(nblUrl, userName, userPassword, string.Empty, "")) ??
-                    Authenticate(nblUrl, userName, userPassword, "/16", "");
+                req.CookieContainer = (Authenticate(url, userName, userPassword, "/15", sourceUrl.Host) ??
+                    Authenticate(url, userName, userPassword, string.Empty, sourceUrl.Host)) ??
+                    Authenticate(url, userName, userPassword, "/16", sourceUrl.Host);
 
                 if (req.CookieContainer == null)
                 {
