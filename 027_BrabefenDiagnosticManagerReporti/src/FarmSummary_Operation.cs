@@ -72,7 +72,7 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
 				Report.ReportParameters.Add(new ReportParameter("SharePointVersion", ReportParameterType.String, "N/A"));
 				Report.ReportParameters.Add(new ReportParameter("SharePointBuild", ReportParameterType.String, "N/A"));
                 Report.ReportParameters.Add(new ReportParameter("TotalServers", ReportParameterType.String, "0"));
-                Report.ReportParameters.Add(new ReportParameter("TotalWfe", ReportParameterType.String, "0"));
+                Report.ReportParameters.Add(new ReportParameter("TotalWfes", ReportParameterType.String, "0"));
 			}
 			else
 			{
@@ -132,7 +132,7 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
 				Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("SharePointVersion", "N/A"));
 				Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("SharePointBuild", "N/A"));
 				Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("TotalServers", "0"));
-				Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("TotalWfe", "0"));
+				Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("TotalWfes", "0"));
 			}
 			else
 			{

@@ -126,7 +126,7 @@ namespace Reporting.Tests
         [Theory]
         [InlineData(901, "3", "SharePoint Server 2016 16.0", "16.0.4351.1000", "TotalWfes")]
         [InlineData(902, "1", "N/A ", "", "TotalWfes")]
-        [InlineData(999, "0", "N/A", "N/A", "TotalWfe")]
+        [InlineData(999, "0", "N/A", "N/A", "TotalWfes")]
         public void FarmSummaryStateComesFromActiveAlertsAndAnUnknownFarmGivesPlaceholders(int farm, string status, string version, string build, string wfeParameter)
         {
             var report = new FarmSummary_Report { FarmID = farm };
