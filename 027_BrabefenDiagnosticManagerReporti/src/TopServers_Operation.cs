@@ -207,10 +207,9 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
             Report.ReportParameters.Add(new ReportParameter("FarmName", ReportParameterType.String, report.FarmName));
             Report.ReportParameters.Add(new ReportParameter("NumServers", ReportParameterType.String, report.NumServers.ToString()));
             Report.ReportParameters.Add(new ReportParameter("DateRange", ReportParameterType.String, string.Format("{0} - {1}", localStart.ToShortDateString(), localEnd.ToShortDateString())));
-            // The start and end are the fixed strings shown here, not values taken from
-            // Report.Start or Report.End.
-            Report.ReportParameters.Add(new ReportParameter("UTCStart", ReportParameterType.String, "2010/01/01 09:00:00"));
-            Report.ReportParameters.Add(new ReportParameter("UTCEnd", ReportParameterType.String, "2011/01/01 09:00:00"));
+            // The start and end are taken from Report.Start and Report.End.
+            Report.ReportParameters.Add(new ReportParameter("UTCStart", ReportParameterType.String, Report.Start.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)));
+            Report.ReportParameters.Add(new ReportParameter("UTCEnd", ReportParameterType.String, Report.End.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)));
             Report.ReportParameters.Add(new ReportParameter("Period", ReportParameterType.String, "1"));
 
             // Adding data sources here depends on the dictionary created in getReportDataRemote.
@@ -236,8 +235,8 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("FarmName", report.FarmName));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("NumServers", report.NumServers.ToString()));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("DateRange", string.Format("{0} - {1}", localStart.ToShortDateString(), localEnd.ToShortDateString())));
-            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCStart", "2010/01/01 09:00:00"));
-            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCEnd", "2011/01/01 09:00:00"));
+            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCStart", Report.Start.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)));
+            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCEnd", Report.End.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("Period", "1"));
 
             // This adds to the same dictionary under the same default key as
