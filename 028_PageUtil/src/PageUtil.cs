@@ -157,13 +157,13 @@ namespace PageUtil
                      * urls now, so if the url starts with http, we will just
                      * use it.
                      */
-                    if (list.DefaultViewUrl.StartsWith("http://"))
+                    if (list.DefaultViewUrl.StartsWith("http://") || list.DefaultViewUrl.StartsWith("https://"))
                     {
                         addPage(doc, list.Title, list.DefaultViewUrl);
                     }
                     else
                     {
-                        addPage(doc, list.Title, siteURL + list.DefaultViewUrl);
+                        addPage(doc, list.Title, new Uri(new Uri(siteURL), list.DefaultViewUrl).ToString());
                     }
                 }
             }
