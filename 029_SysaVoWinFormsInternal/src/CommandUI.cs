@@ -32,10 +32,10 @@ namespace SysaVo.WinForms.Internal
             menu.Location = ((Control)objSource).PointToScreen(ptLocation);
             menu.PrepareLayout();
 
-            // handlerClosed is invoked here, before the menu is shown, with the menu as the
-            // sender.
+            // handlerClosed is attached here, before the menu is shown, and runs when the menu
+            // closes.
             if (handlerClosed != null)
-                handlerClosed(menu, EventArgs.Empty);
+                menu.Closed += handlerClosed;
 
             menu.Show((Control)objSource);
             // handlerClosing is attached after Show returns.
