@@ -214,6 +214,7 @@ namespace SysaVo.WinForms.Internal
             parent.Move       -= new EventHandler(OnFormMove);
 
             ( (Control)_Owner ).MouseClick -= new MouseEventHandler(OnOutsideClick);
+            ( (Control)_Owner ).VisibleChanged -= new EventHandler( this.OnOwnerVisibleChanged );
         }
 
         internal void OnFormMove(Object sender, EventArgs evntArg)
@@ -789,6 +790,7 @@ namespace SysaVo.WinForms.Internal
 
         protected override void Dispose( Boolean disposing )
         {
+            if ( disposing ) ( (Control)_Owner ).VisibleChanged -= new EventHandler( this.OnOwnerVisibleChanged );
             base.Dispose( disposing );
         }
     
