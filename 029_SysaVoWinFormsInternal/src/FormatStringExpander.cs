@@ -768,9 +768,9 @@ namespace SysaVo.WinForms.Internal
 		object ICloneable.Clone()
 		{
 			var clone = new FormatStringExpander(m_formatString);
-			// The clone shares the parsed token list, so it does not reparse. It does not take
-			// over the layout tree or the expander.
-			clone.m_tokens = m_tokens;
+			// The clone parses its own tokens. It does not take over the layout tree or the
+			// expander.
+			clone.m_tokens = null;
 			return clone;
 		}
 
@@ -881,7 +881,8 @@ namespace SysaVo.WinForms.Internal
             {
                 while (reader.Read())
                 {
-                    XmlNodeType nodeType = reader.MoveToContent();
+                    XmlNodeType nodeType = (reader.NodeType == XmlNodeType.Whitespace || reader.NodeType == XmlNodeType.SignificantWhitespace) && node is BlockBox
+                        ? XmlNodeType.Text : reader.MoveToContent();
                     if (nodeType == XmlNodeType.Text)
                     {
                         int first = m_tokens.Count;
@@ -947,8 +948,8 @@ namespace SysaVo.WinForms.Internal
                                 float size;
                                 // A size that is missing or cannot be parsed keeps the size
                                 // inherited from the enclosing attributes. Parsing uses the
-                                // current culture.
-                                if (!float.TryParse(reader.GetAttribute("size"), out size)) size = attributes.Size;
+                                // invariant culture.
+                                if (!float.TryParse(reader.GetAttribute("size"), NumberStyles.Float, CultureInfo.InvariantCulture, out size)) size = attributes.Size;
 
                                 TextAttributes fontAttributes = new TextAttributes();
                                 fontAttributes.Name = face;
@@ -1000,9 +1001,9 @@ namespace SysaVo.WinForms.Internal
                                 string height = reader.GetAttribute("height");
                                 string padding = reader.GetAttribute("padding");
                                 float number;
-                                if (float.TryParse(width, out number)) cell.Width = number;
-                                if (float.TryParse(height, out number)) cell.Spacing = number;
-                                if (float.TryParse(padding, out number)) cell.Padding = number;
+                                if (float.TryParse(width, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) cell.Width = number;
+                                if (float.TryParse(height, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) cell.Spacing = number;
+                                if (float.TryParse(padding, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) cell.Padding = number;
                                 node.Children.Add(cell);
                                 nodeStack.Push(node);
                                 node = cell;
@@ -1189,6 +1190,7 @@ namespace SysaVo.WinForms.Internal
         public string Expand()
         {
             // tokenize the whole format
+            IList<Token> parsedTokens = m_tokens;
             m_tokens = new List<Token>();
             Tokenize(m_formatString);
 
@@ -1209,6 +1211,7 @@ namespace SysaVo.WinForms.Internal
                 sb.Append(item.RenderableItem.ToString());
             }
 
+            m_tokens = parsedTokens;
             return sb.ToString();
         }
 
