@@ -1635,10 +1635,10 @@ namespace SysaVo.WinForms.Internal
 						if( bAlpha == 0 )
 							continue;
 						byte bMask = Marshal.ReadByte(bdMask.Scan0, nMiddleOffset);
-						// The mask alpha replaces the drawn alpha rather than scaling it. A pixel
-						// drawn at alpha 128 under a mask alpha of 255 becomes fully opaque. The
+						// The mask alpha scales the drawn alpha. A pixel drawn at alpha 128 under
+						// a mask alpha of 255 keeps alpha 128. The
 						// color bytes stay as drawn.
-						byte bMergedAlpha = bMask;
+						byte bMergedAlpha = (byte) (bAlpha * bMask / 255);
 						Marshal.WriteByte(bdMiddle.Scan0, nMiddleOffset, bMergedAlpha);
 					}
 				}
