@@ -237,6 +237,8 @@ namespace SysaVo.WinForms.Internal
             IPersistReader reader = this.ReadInstallRegistryKey(null);
 
             name = company = null;
+            if (reader == null)
+                return;
 
             reader.Read("CompanyName", ref company);
             reader.Read("UserName", ref name);
