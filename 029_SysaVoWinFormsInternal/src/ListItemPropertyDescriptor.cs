@@ -70,9 +70,24 @@ namespace SysaVo.WinForms.Internal
 
         public override void SetValue(object component, object value)
         {
-            // Only the descriptor's reference is replaced; the parent collection is not updated
-            // and the old item's handlers stay attached.
+            // The parent collection slot is replaced and the change handlers move to the new item.
+            IList list = component as IList;
+            if (list != null)
+            {
+                list[this.index] = value;
+            }
+
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(this.instance))
+            {
+                property.RemoveValueChanged(this.instance, InstancePropertyChangedHandler);
+            }
+
             this.instance = value;
+
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(this.instance))
+            {
+                property.AddValueChanged(this.instance, InstancePropertyChangedHandler);
+            }
         }
 
         public override bool CanResetValue(object component)
