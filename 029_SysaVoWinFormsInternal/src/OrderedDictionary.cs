@@ -69,8 +69,16 @@ namespace SysaVo.WinForms.Internal
     {
       // The key is read from the item before it leaves the list, while Items[index] still holds
       // it.
-      keyedItems.Remove(GetKeyFromValue(Items[index]));
+      TKey key = GetKeyFromValue(Items[index]);
+      TValue current;
+      if (keyedItems.TryGetValue(key, out current) && EqualityComparer<TValue>.Default.Equals(current, Items[index]))
+        keyedItems.Remove(key);
       base.RemoveItem(index);
+      // Another item with the same key may remain in the list; it takes over the lookup entry.
+      if (!keyedItems.ContainsKey(key))
+        foreach (TValue other in Items)
+          if (other != null && keyedItems.Comparer.Equals(GetKeyFromValue(other), key))
+            keyedItems[key] = other;
     }
 
     protected override void SetItem(int index, TValue item)
