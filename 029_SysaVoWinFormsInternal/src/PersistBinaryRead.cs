@@ -435,7 +435,7 @@ namespace SysaVo.WinForms.Internal {
                 } catch { }
                 if(bw) {
                     br = ReadObjectList(bs, itemType, tc);
-                    if(!bf || br != bs) list.SetItem(ia, br);
+                    if(list != null && (!bf || br != bs)) list.SetItem(ia, br);
                 }
             }
             if(!bf && tl != null) tl.ClearOperations();
