@@ -327,9 +327,9 @@ namespace SysaVo.WinForms.Internal
 
 		private bool Write(Type type)
 		{
-			bool firstWrite;
+			bool firstWrite = false;
 
-			long typeId = typeIds.GetId(type, out firstWrite);
+			long typeId = ((object) type == null) ? 0 : typeIds.GetId(type, out firstWrite);
 
 			writer.Write(typeId);
 
