@@ -84,7 +84,8 @@ namespace SysaVo.WinForms.Internal
 		public override void Close()
 		{
 			base.Close ();
-			_mainkey.Close();
+			if (_mainkey != null)
+				_mainkey.Close();
 		}
 
 		public override bool Start(object mainObject, string signature)
