@@ -970,9 +970,13 @@ namespace SysaVo.WinForms.Internal
 				{
 					value = (ulong)(int)Enum.Parse(enumType, strval, true);
 				}
+				else if (Enum.GetUnderlyingType(enumType) == typeof(UInt64))
+				{
+					value = (ulong)Enum.Parse(enumType, strval, true);
+				}
 				else
 				{
-					value = (ulong)(long)Enum.Parse(enumType, strval, true);
+					value = (ulong)Convert.ToInt64(Enum.Parse(enumType, strval, true), CultureInfo.InvariantCulture);
 				}
 
 				wasRead = true;
@@ -1129,6 +1133,10 @@ namespace SysaVo.WinForms.Internal
 		public void CloseElement()
 		{
 			ElementEntry state = stack.Pop();
+			if (state.PushedAssembly)
+			{
+				stackAssembly.Pop();
+			}
 			CollapseNode(state.Node);
 		}
 		#endregion
