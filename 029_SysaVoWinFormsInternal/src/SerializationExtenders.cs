@@ -644,7 +644,7 @@ namespace SysaVo.WinForms.Internal
 				wasRead = reader.Read(propertyName, ref signedByte);
 				if (wasRead)
 				{
-					value = signedByte;
+					value = (sbyte)signedByte;
 				}
 				return value;
 			}
@@ -979,9 +979,12 @@ namespace SysaVo.WinForms.Internal
 			// read.
 			wasRead = true;
 			int count = 0;
-			// The result of OpenElement is not checked, so a missing element is read as a count of
-			// 0 and gives back an empty or cleared dictionary rather than leaving it alone.
-			reader.OpenElement(propertyName);
+			// A missing element leaves the dictionary as it was and reports nothing read.
+			if (!reader.OpenElement(propertyName))
+			{
+				wasRead = false;
+				return dictionary;
+			}
 			reader.Read("Count", ref count);
 			// A negative count is the marker WriteDictionary stores for a null dictionary, so
 			// reading it gives back null rather than an empty dictionary.
