@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace SysaVo.WinForms.Internal
 {
@@ -45,9 +46,10 @@ namespace SysaVo.WinForms.Internal
         [Conditional("TRACE")]
         public static void TraceEvent(TraceEventType eventType, int id, Exception e, string titleFormat, params object[] args)
         {
-            // The exception text is appended to the format string, so braces inside it are read as
-            // format items when args are given.
-            TraceEvent(eventType, id, titleFormat + "\n" + e.ToString(), args);
+            // The title is formatted with args first; the exception text is passed as an argument so
+            // braces inside it are not read as format items.
+            string title = args == null ? titleFormat : string.Format(CultureInfo.InvariantCulture, titleFormat, args);
+            TraceEvent(eventType, id, "{0}\n{1}", title, e.ToString());
         }
 
         /// <summary>
