@@ -612,7 +612,7 @@ namespace SysaVo.WinForms.Internal.UI
 
 			// Every key press is marked handled, so anything other than a digit is dropped and the
 			// text never changes except through the field logic.
-			if (char.IsNumber(ch))
+			if (ch >= '0' && ch <= '9')
 			{
 				this.AddCharacterToCurrentSegment(ch, m_txtDisplay.SelectionStart);
 			}
