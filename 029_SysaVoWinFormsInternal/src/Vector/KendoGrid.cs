@@ -183,10 +183,19 @@ namespace SysaVo.WinForms.Internal.Vector
         index++;
       }
 
-      // With only pixel tracks, the loop below is skipped, so offsets are not assigned on this
-      // pass.
+      // With only pixel tracks, the loop below is skipped, so offsets are assigned here instead.
       if (stars == 0.0f && !hasAuto)
+      {
+        float offset = 0.0f;
+
+        foreach (LengthDefinition definition in definitions)
+        {
+          definition.SetOffset(offset);
+          offset += definition.GetSize();
+        }
+
         return;
+      }
 
       // The remainder may be negative when fixed and auto tracks exceed the available space; star
       // tracks then get negative sizes.
@@ -336,7 +345,7 @@ namespace SysaVo.WinForms.Internal.Vector
 
         rect = VectorUtils.ApplyMargin(rect, child.m_margins);
 
-        result = child.GetPath(graph, ref calcbounds, ref def);
+        result = child.GetPath(graph, ref calcbounds, ref rect);
       }
 
       return result;
