@@ -85,6 +85,15 @@ namespace SysaVo.WinForms.Internal.Vector
       bool open = ((m_flags & Shape.Flags.Open) != 0);
       if (points != null)
       {
+        if (open)
+        {
+          using (GraphicsPath path = new GraphicsPath())
+          {
+            path.AddLines(points);
+            graphics.PaintPath(null, strokePen, path);
+          }
+          return;
+        }
         graphics.PaintPolygon(fillBrush, strokePen, points);
         return;
       }
@@ -92,7 +101,7 @@ namespace SysaVo.WinForms.Internal.Vector
       {
         return;
       }
-      // Only the integer point path checks the Open flag here.
+      // The integer point path checks the Open flag here as well.
       if (open)
       {
         graphics.DrawPolyLine(strokePen, intPoints);
