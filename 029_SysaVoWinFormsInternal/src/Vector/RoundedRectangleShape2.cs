@@ -274,8 +274,8 @@ namespace SysaVo.WinForms.Internal.Vector
 
         public override SizeF Measure(IGraphicsEx graphics, SizeF available)
         {
-            // Requires a child: m_content is used without a null check.
-            var v_size = m_content.Measure(graphics, available);
+            // Without a child, only the stroke and margins are counted.
+            var v_size = m_content != null ? m_content.Measure(graphics, available) : SizeF.Empty;
             // The stroke counts on both sides. A thickness of 0 is treated as 1 per side.
             float v_stroke = m_strokeThickness * 2;
             if (v_stroke == 0)
