@@ -276,7 +276,7 @@ namespace SysaVo.WinForms.Internal.Vector
 		{
 			// The pivot is a fraction of the bounds; the caller's center argument is not used
 			// here.
-			matrix.RotateAt(angle, new PointF(bounds.Left + this.center.X * bounds.Width, bounds.Top + this.center.Y * bounds.Height));
+			matrix.RotateAt(angle, new PointF(bounds.Left + this.center.X * bounds.Width, bounds.Top + this.center.Y * bounds.Height), MatrixOrder.Append);
 		}
 
 		public override string GetDescription()
