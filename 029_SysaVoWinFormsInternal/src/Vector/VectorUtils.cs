@@ -406,7 +406,7 @@ namespace SysaVo.WinForms.Internal.Vector
 			for (int i = 0; i < length; )
 			{
 				// Passing 'A' makes every point absolute, so ptCurr carries no offset.
-				ptCurr = (PointF)ReadPoint(text, ref i, 'A', ptCurr);
+				ptCurr = ReadPointF(text, ref i, 'A', ptCurr);
 				pts.Add(ptCurr);
 			}
 			return pts.ToArray();
