@@ -45,8 +45,8 @@ namespace SysaVo.WinForms.Internal.Vector
     {
       x -= centerX;
       y -= centerY;
-      // When the point lies on either axis the slope can't be used, and the larger radius is
-      // returned instead.
+      // When the point lies on either axis the slope can't be used, and the radius along that
+      // axis is used instead; at the center the larger radius is returned.
       if (x != 0 && y != 0)
       {
         double num1 = (double) y / (double) x;
@@ -59,6 +59,10 @@ namespace SysaVo.WinForms.Internal.Vector
         // for radii 10 and 5 at 45 degrees the edge sits about 6.32 from the center.
         return Math.Sqrt(num5 * num6 / (num5 * num3 * num3 + num6 * num4 * num4)) - Math.Sqrt((double) x * (double) x + (double) y * (double) y);
       }
+      if (x == 0 && y != 0)
+        return (double) radiusY - Math.Abs((double) y);
+      if (y == 0 && x != 0)
+        return (double) radiusX - Math.Abs((double) x);
       return (double) Math.Max(radiusX, radiusY);
     }
 
