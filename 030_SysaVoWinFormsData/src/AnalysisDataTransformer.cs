@@ -191,6 +191,7 @@ namespace SysaVo.WinForms.Data
 
 			IEnumerable transformedItems = null;
 			bool itemsProcessed = false;
+			var addedSortingFields = new List<DataField>();
 			if (!returnLeaves && (this.HasPivoting || this.HasGrouping))
 			{
 				if (this.HasPivoting)
@@ -220,7 +221,10 @@ namespace SysaVo.WinForms.Data
 					for (int i = 0; i < this.Grouping.Count; i++)
 					{
 						if (!this.Sorting.Contains(this.Grouping[i]))
+						{
 							this.Sorting.Insert(i, this.Grouping[i]);
+							addedSortingFields.Add(this.Grouping[i]);
+						}
 					}
 					m_sortingFields.CollectionChanged += this.OnDataChanged;
 				}
@@ -232,7 +236,7 @@ namespace SysaVo.WinForms.Data
 				{
 					//Restore Sorting fields.
 					m_sortingFields.CollectionChanged -= this.OnDataChanged;
-					foreach (DataField field in this.Grouping)
+					foreach (DataField field in addedSortingFields)
 						this.Sorting.Remove(field);
 					m_sortingFields.CollectionChanged += this.OnDataChanged;
 				}
@@ -566,6 +570,7 @@ namespace SysaVo.WinForms.Data
 				return;
 
 			m_groupedData = null;
+			m_thresholdGroup = null;
 
 			// The same field list drives the grouping sort, the break tests and the tree depth.
 			var groupingFields = GetGroupingFields();
