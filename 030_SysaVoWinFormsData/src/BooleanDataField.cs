@@ -256,6 +256,7 @@ namespace SysaVo.WinForms.Data
 				// argument is allowed through and leaves the field unset.
 				if( value != null && m_aggregationMethod == null )
 					throw new ArgumentException(string.Format("Invalid argument type, {0} expected, but {1} found",typeof(IAggregationMethod<System.Nullable<bool>>),value.GetType()));
+				if( m_aggregationMethod == null ) { InvalidateData(); return; }
 				// Entries are matched by DisplayName. A match is replaced in place so its list
 				// position stays the same. Otherwise the method is appended. Either path
 				// invalidates cached data.
