@@ -90,9 +90,8 @@ namespace SysaVo.WinForms.Data
         {
             if (m_transformers != null)
             {
-                // Every restored transformer is cast to AnalysisDataTransformer, so any other
-                // IDataTransformer type in a loaded collection throws InvalidCastException here.
-                foreach (AnalysisDataTransformer transformer in m_transformers)
+                // Every restored transformer is subscribed to data changes, whatever its type.
+                foreach (IDataTransformer transformer in m_transformers)
                     transformer.DataChanged += m_dataChangedHandler;
                 // A loaded collection replaces the one the Transformers getter hooked up, so its
                 // change listener has to be attached again.
@@ -493,7 +492,7 @@ namespace SysaVo.WinForms.Data
             // When transformers exist, they page the data themselves. Otherwise paging only
             // happens for random-access providers, and any other provider returns all items.
             IEnumerable result = DataProvider;
-            if (m_transformers != null)
+            if (m_transformers != null && m_transformers.Count > 0)
             {
                 foreach (IDataTransformer transformer in m_transformers)
                 {
