@@ -101,17 +101,17 @@ namespace SysaVo.WinForms.Data {
                 var dfc = new DataFieldCollection();
                 // The split keeps empty entries, so the IDs must match those written by ConvertTo,
                 // which adds no spaces.
-                var ids = s.Split(',');
-                // With a context, each ID is resolved against the host's own fields so the
+                var ids = s.Length == 0 ? new string[0] : s.Split(',');
+                // With a host context, each ID is resolved against the host's own fields so the
                 // collection holds the same field objects the host exposes.
-                if (context != null) {
-                    var container = context.Instance as IDataFieldContainer;
+                var container = context != null ? context.Instance as IDataFieldContainer : null;
+                if (container != null) {
                     foreach (var id in ids) {
                         dfc.Add(container.DataFields.Find(id));
                     }
                 }
                 else {
-                    // Without a context there is no host to look fields up in, so each ID becomes
+                    // Without a host context there is no host to look fields up in, so each ID becomes
                     // a placeholder reference that holds only the ID.
                     foreach (var id in ids) {
                         dfc.Add(new ReferenceDataField(id));
@@ -140,7 +140,13 @@ namespace SysaVo.WinForms.Data {
             if (dfc == null)
                 return base.GetStandardValues(context);
 
-            return new StandardValuesCollection((ICollection)dfc.DataFields);
+            var values = new List<DataFieldCollection>();
+            foreach (DataField field in (ICollection)dfc.DataFields) {
+                var single = new DataFieldCollection();
+                single.Add(field);
+                values.Add(single);
+            }
+            return new StandardValuesCollection(values);
         }
 
         /// <summary>
