@@ -121,6 +121,7 @@ namespace SysaVo.WinForms.Data
 				// unhooks and rehooks it, so handlers are never doubled. Null only unhooks.
 				WireTableChanges(value);
 				m_dataTable = value;
+				OnDataChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
 			}
 		}
 
