@@ -1850,10 +1850,9 @@ namespace SysaVo.WinForms.Data
 				{
 					Operand = new DateTimeLeaf { Value = leafValue }
 				};
-				// The month term is left out only when both MergeMonths and MergeYears are set.
-				// GetKeyFromValue drops it whenever MergeMonths is set, so keep these two in step
-				// when changing either one.
-				if (!this.MergeMonths || !this.MergeYears)
+				// The month term is left out whenever MergeMonths is set, as GetKeyFromValue does,
+				// so keep these two in step when changing either one.
+				if (!this.MergeMonths)
 				{
 					retVal = new Addition
 					{
@@ -1953,6 +1952,10 @@ namespace SysaVo.WinForms.Data
 				// first day of the same month, plus one. Example: with week 23 for the value and
 				// week 21 for the 1st, the part added here is 3.
 				int dayDiff = Week(value) - Week(value.AddDays(1 - value.Day));
+				// In January the 1st may still count in the prior year's last week, so both dates
+				// are then moved on by a week, which keeps their distance in weeks.
+				if (dayDiff < 0)
+					dayDiff = Week(value.AddDays(7)) - Week(value.AddDays(8 - value.Day));
 				key += dayDiff + 1;
 				return key;
 			}
