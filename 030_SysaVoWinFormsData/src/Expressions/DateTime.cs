@@ -81,8 +81,13 @@ namespace SysaVo.WinForms.Data.Expressions
             DateTime firstOfMonth = now.AddDays(1 - now.Day);
             // Both calls use the current culture's week rule, so the result can differ between
             // machines with different cultures.
-            return (c.GetWeekOfYear(now, CultureInfo.CurrentCulture.DateTimeFormat.CalendarWeekRule, CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek) -
-                    c.GetWeekOfYear(firstOfMonth, CultureInfo.CurrentCulture.DateTimeFormat.CalendarWeekRule, CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek) + 1);
+            int nowWeek = c.GetWeekOfYear(now, CultureInfo.CurrentCulture.DateTimeFormat.CalendarWeekRule, CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek);
+            int firstWeek = c.GetWeekOfYear(firstOfMonth, CultureInfo.CurrentCulture.DateTimeFormat.CalendarWeekRule, CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek);
+            // In January the 1st can belong to the last week of the previous year; that week
+            // then counts as the week before week 1.
+            if (firstWeek > nowWeek)
+                firstWeek = 0;
+            return (nowWeek - firstWeek + 1);
         }
     }
 
