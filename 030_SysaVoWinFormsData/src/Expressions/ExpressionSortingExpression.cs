@@ -178,7 +178,7 @@ namespace SysaVo.WinForms.Data.Expressions
 			// columns.
 			Tree.UpdateDataFields(dataFields);
 			// The result is returned as IComparable, so the tree's value must implement it.
-			return Tree.GetValue(dataRow);
+			return (System.IComparable)Tree.GetValue(dataRow);
 		}
 		#endregion
 	}
