@@ -250,14 +250,17 @@ namespace SysaVo.WinForms.Data.Internal {
 			// With a single condition type there is nothing to pick, so the drop-down is disabled.
 			Boolean enabled = Editors.Count > 1;
 			m_dropDownConditionType.Enabled = enabled;
-			foreach (ConditionEditorBase editor in Editors) {
-				m_dropDownConditionType.Items.Add(
-					new DropDownButtonOption() {
-						Value = editor,
-						Text = editor.DisplayString
-					}
-				);
+			if (m_dropDownConditionType.Items.Count == 0) {
+				foreach (ConditionEditorBase editor in Editors) {
+					m_dropDownConditionType.Items.Add(
+						new DropDownButtonOption() {
+							Value = editor,
+							Text = editor.DisplayString
+						}
+					);
+				}
 			}
+			m_dropDownConditionType.SelectedValueChanged -= ConditionModeComboSelectedIndexChanged;
 			m_dropDownConditionType.SelectedValueChanged += ConditionModeComboSelectedIndexChanged;
 		}
 		#endregion
@@ -307,7 +310,8 @@ namespace SysaVo.WinForms.Data.Internal {
 				ConditionEditorBase editor = Editors[i];
 				// All editors start hidden; the CurrentEditor setter shows only the selected one.
 				editor.Visible = false;
-				editor.ConditionChanged += (o, e) => OnConditionChanged(e);
+				editor.ConditionChanged -= editor_ConditionChanged;
+				editor.ConditionChanged += editor_ConditionChanged;
 				editor.Margin = new Padding(0);
 				m_editorContainer.Controls.Add(editor);
 				// The first editor is picked only when none is current and no condition is being
