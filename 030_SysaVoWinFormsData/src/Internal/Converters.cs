@@ -57,9 +57,22 @@ namespace SysaVo.WinForms.Data.Internal
 
 			protected override double? ConvertToDoubleNotNull(object value, IFormatProvider formatProvider)
 			{
-				// Unboxing to byte throws InvalidCastException for an sbyte value, even though
-				// FromType routes SByte here.
+				// Unboxing to byte throws InvalidCastException for an sbyte value, so FromType
+				// routes SByte to its own converter.
 				return (byte)value;
+			}
+		}
+
+		private sealed class SByteToDoubleConverter : NumericConverter
+		{
+			protected override object ConvertFromDoubleNotNull(double value, IFormatProvider formatProvider)
+			{
+				return (sbyte)value;
+			}
+
+			protected override double? ConvertToDoubleNotNull(object value, IFormatProvider formatProvider)
+			{
+				return (sbyte)value;
 			}
 		}
 
@@ -262,6 +275,7 @@ namespace SysaVo.WinForms.Data.Internal
 			case TypeCode.Boolean:
 				return new BooleanToDoubleConverter();
 			case TypeCode.SByte:
+				return new SByteToDoubleConverter();
 			case TypeCode.Byte:
 				return new ByteToDoubleConverter();
 			case TypeCode.Char:
@@ -291,9 +305,9 @@ namespace SysaVo.WinForms.Data.Internal
 			}
 
 			// TimeSpan has no TypeCode of its own and falls through the switch as Object, so it is
-			// tested by type. The original type is compared, so a TimeSpan? field does not match
+			// tested by type. The underlying type is compared, so a TimeSpan? field also matches
 			// here.
-			if (type==typeof(TimeSpan))
+			if (DataField.GetUnderlyingType(type)==typeof(TimeSpan))
 				return new TimeSpanToDoubleConverter();
 			
 			// Any other type converts to and from null rather than throwing.
