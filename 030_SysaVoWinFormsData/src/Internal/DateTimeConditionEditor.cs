@@ -95,8 +95,8 @@ namespace SysaVo.WinForms.Data.Internal {
                 return m_picker.Visible;
             }
             set {
-                // The count input appears only in edit mode, and only for presets above index 15.
-                m_numberPicker.Visible = value && m_dateTypeCombo.SelectedIndex > 15;
+                // The count input appears only in edit mode, and only for presets from index 15 on.
+                m_numberPicker.Visible = value && m_dateTypeCombo.SelectedIndex >= 15;
                 // Each label sits over its input at nearly the same position, so the inputs and
                 // the labels are toggled as opposite sets.
                 m_picker.Visible = m_dateTypeCombo.Visible = value;
@@ -110,6 +110,8 @@ namespace SysaVo.WinForms.Data.Internal {
         private void Initialize() {
             // Throws InvalidCastException unless DataField is a DateTimeDataField.
             m_levelEditor.SetDataField((DateTimeDataField) DataField);
+            if (m_initialized) return;
+            m_initialized = true;
             m_levelEditor.Pickers.Add(m_picker);
             m_levelEditor.AlwaysPaintBorderAndArrow = false;
             // Whenever something else changes the level editor's back colour, it is set back to
@@ -171,7 +173,7 @@ namespace SysaVo.WinForms.Data.Internal {
             // The date picker is editable only for the preset at index 0.
             m_picker.Enabled = m_dateTypeCombo.SelectedIndex == 0;
             m_dateTypeLabel.Text = m_dateTypeCombo.Text;
-            m_numberPicker.Visible = m_picker.Visible && m_dateTypeCombo.SelectedIndex > 15;
+            m_numberPicker.Visible = m_picker.Visible && m_dateTypeCombo.SelectedIndex >= 15;
             m_xValueText.Text = m_numberPicker.Value == 0 || m_dateTypeCombo.SelectedIndex < 15 ? string.Empty : m_numberPicker.Value.ToString();
             // Writing Value back raises Picker_ValueChanged when the date differs, so one
             // selection change can raise ConditionChanged twice.
@@ -236,6 +238,7 @@ namespace SysaVo.WinForms.Data.Internal {
         }
 
         private IContainer components;
+        private bool m_initialized;
         private DateTimePicker m_picker;
         private DateTimeLevelEditor m_levelEditor;
         private Label m_label;
