@@ -94,6 +94,7 @@ namespace SysaVo.WinForms.Data.Internal
             m_editTextBox.Multiline = true;
             m_editTextBox.LostFocus += EditTextBox_LostFocus;
             m_editTextBox.KeyDown += EditTextBox_KeyDown;
+            ShowCheckBox = true;
 
             HorizontalScrollbar = true;
 
@@ -114,10 +115,14 @@ namespace SysaVo.WinForms.Data.Internal
 
         private void EditTextBox_KeyDown(Object sender, KeyEventArgs e)
         {
-            // Only hides the box; the LostFocus that follows does the hide, refocus and
-            // ItemTextChanged, because HideEditTextBox checks visibility first and so Escape does
-            // not raise the event.
-            if (e.KeyData == Keys.Return || e.KeyData == Keys.Escape)
+            // Return commits through HideEditTextBox; Escape only hides the box, and because
+            // HideEditTextBox checks visibility first, the LostFocus that follows does not raise
+            // the event.
+            if (e.KeyData == Keys.Return)
+            {
+                HideEditTextBox();
+            }
+            else if (e.KeyData == Keys.Escape)
             {
                 m_editTextBox.Visible = false;
             }
