@@ -49,8 +49,8 @@ namespace SysaVo.WinForms.Data.Internal
             // check.
             if (data.RawValue == null || data.RawValue is DBNull)
             {
-                // A null is refused only for AssumeValue fields. Other null usages accept it.
-                if (data.DataField.NullUsage == NullUsage.AssumeValue)
+                // A null is refused only for AssumeValue fields with no NullValue. Other null usages accept it.
+                if (data.DataField.NullUsage == NullUsage.AssumeValue && data.DataField.NullValue == null)
                 {
                     throw new ArgumentException("Cannot add a null value when the field does not accept it.");
                 }
