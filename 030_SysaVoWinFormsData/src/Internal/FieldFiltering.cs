@@ -246,7 +246,7 @@ namespace SysaVo.WinForms.Data.Internal
 			}
 			if (shouldReset && !propertyLoaded)
 				Conditions = Properties.Reset(PropertyIndex.Conditions, 
-					(MonitoredCollection<TreeFieldFilteringConditionContainer>)null);
+					new MonitoredCollection<TreeFieldFilteringConditionContainer>());
 			propertyLoaded = false;
 			if (Properties.ShouldSerialize(reader, PropertyIndex.DataField))
 			{
