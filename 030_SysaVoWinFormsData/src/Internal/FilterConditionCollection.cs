@@ -271,6 +271,7 @@ namespace SysaVo.WinForms.Data.Internal
 				m_conditionsByField = Properties.Reset(PropertyIndex.ConditionsByField, (FieldFilteringCollection)null);
 
 			AfterLoad(reader);
+			OnConditionsChanged(this, EventArgs.Empty);
 		}
 
 		public event EventHandler ConditionsChanged;
