@@ -302,9 +302,9 @@ namespace SysaVo.WinForms.Data.Internal
 			}
 			else
 			{
-				// Unchecked press writes BackColor, which is also UnCheckedBackColor; the resting
-				// colour is lost until UnCheckedBackColor is set again.
-				this.BackColor = this.UnCheckedMouseDownBackColor;
+				// Unchecked press writes FlatAppearance.MouseDownBackColor, so BackColor (which is
+				// also UnCheckedBackColor) keeps its resting value.
+				this.FlatAppearance.MouseDownBackColor = this.UnCheckedMouseDownBackColor;
 				this.FlatAppearance.BorderColor = this.UnCheckedMouseDownBorderColor;
 			}
 		}
