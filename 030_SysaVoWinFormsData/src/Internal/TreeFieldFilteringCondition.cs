@@ -61,7 +61,7 @@ namespace SysaVo.WinForms.Data.Internal
         {
             get
             {
-                // Built once and cached; a later DataField change does not rebuild it, and a null
+                // Built once and cached until DataField changes; a null
                 // DataField throws here.
                 if (m_fieldLeaf == null)
                     m_fieldLeaf = DataField.CreateLeafOperand();
@@ -123,6 +123,8 @@ namespace SysaVo.WinForms.Data.Internal
                 m_dataField = Properties.Set(value, PropertyIndex.DataField);
                 if (m_dataField != null)
                     m_dataField.SetDirty();
+                m_fieldLeaf = null;
+                ConditionChanged = true;
             }
         }
 
