@@ -58,6 +58,7 @@ namespace SysaVo.WinForms.Data
                 return new ItemProperties(properties);
             }
 
+            AttachDetachChangeEvents(true);
             return new ItemProperties(properties);
         }
 
