@@ -34,11 +34,13 @@ namespace SysaVo.WinForms.Data
             // column named Field0.
             if (Type.GetTypeCode(itemType) == TypeCode.Object)
             {
-                // Only the first item is inspected, so the columns come from it alone; an empty
-                // source passes null to TypeDescriptor.
+                // Only the first non-null item is inspected, so the columns come from it alone; an
+                // empty source passes null to TypeDescriptor.
                 object obj = null;
                 foreach (object o in m_enumerable)
                 {
+                    if (o == null)
+                        continue;
                     obj = o;
                     break;
                 }
