@@ -2020,13 +2020,19 @@ namespace SysaVo.WinForms.Data
                 EnsureChildrenProperties();
                 m_children = new SqlServerDataGroupItem[m_count];
                 IDataReader reader = m_command.ExecuteReader();
-                int fieldCount = reader.FieldCount;
-                int childIndex = 0;
-                while (reader.Read())
+                try
                 {
-                    yield return GetGroupItem(reader, fieldCount, childIndex++);
+                    int fieldCount = reader.FieldCount;
+                    int childIndex = 0;
+                    while (reader.Read())
+                    {
+                        yield return GetGroupItem(reader, fieldCount, childIndex++);
+                    }
                 }
-                reader.Close();
+                finally
+                {
+                    reader.Close();
+                }
             }
 
             private IEnumerator<IDataGroupItem> GetYieldEnumerator()
@@ -2490,8 +2496,8 @@ namespace SysaVo.WinForms.Data
         {
             // The list fills as the enumeration proceeds, so a partial enumeration leaves partial
             // data.
-            m_data = new List<object>();
             ReadDataIfNeeded();
+            m_data = new List<object>();
             int fieldCount = m_reader.FieldCount;
             while (m_reader.Read())
             {
@@ -2576,14 +2582,16 @@ namespace SysaVo.WinForms.Data
                     conn.Open();
                 // The delete commits only if at least one row was affected; otherwise it rolls
                 // back. Any exception is reported as false.
-                IDbTransaction transaction = conn.BeginTransaction(IsolationLevel.RepeatableRead);
-                command.Transaction = transaction;
-                int retVal = command.ExecuteNonQuery();
-                result = retVal > 0;
-                if (result)
-                    transaction.Commit();
-                else
-                    transaction.Rollback();
+                using (IDbTransaction transaction = conn.BeginTransaction(IsolationLevel.RepeatableRead))
+                {
+                    command.Transaction = transaction;
+                    int retVal = command.ExecuteNonQuery();
+                    result = retVal > 0;
+                    if (result)
+                        transaction.Commit();
+                    else
+                        transaction.Rollback();
+                }
             }
             catch
             {
@@ -2638,14 +2646,15 @@ namespace SysaVo.WinForms.Data
                         conn.Open();
                     // Each row runs in its own serializable transaction and commits only if it
                     // affected rows. An exception stops the loop and the count so far is returned.
-                    IDbTransaction transaction = conn.BeginTransaction(IsolationLevel.Serializable);
-                    command.Transaction = transaction;
-                    int retVal = command.ExecuteNonQuery();
-                    if (retVal > 0)
-                        transaction.Commit();
-                    else
-                        transaction.Rollback();
-                    transaction.Dispose();
+                    using (IDbTransaction transaction = conn.BeginTransaction(IsolationLevel.Serializable))
+                    {
+                        command.Transaction = transaction;
+                        int retVal = command.ExecuteNonQuery();
+                        if (retVal > 0)
+                            transaction.Commit();
+                        else
+                            transaction.Rollback();
+                    }
                     result++;
                 }
             }
