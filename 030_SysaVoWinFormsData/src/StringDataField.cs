@@ -410,8 +410,9 @@ namespace SysaVo.WinForms.Data
                     {
                         GroupMembershipList.RemoveAt(i);
                         GroupMembershipList.Insert(i, m_groupMembership);
-                        // Replacing an entry with the same name returns without InvalidateData;
-                        // only adding a new entry invalidates.
+                        // Replacing an entry with the same name invalidates, as adding a new
+                        // entry does.
+                        InvalidateData();
                         return;
                     }
                 }
