@@ -158,9 +158,9 @@ namespace SysaVo.WinForms.Data
                     if (valueAsDouble || m_useColumnNames)
                     {
                         m_firstLine = m_reader.ReadLine ();
-                        // If the file ends after the header, ReadLine returns null and this
-                        // dereference throws.
-                        maxCharIndex = m_firstLine.Length;
+                        // If the file ends after the header, ReadLine returns null and the
+                        // header column types are kept.
+                        maxCharIndex = m_firstLine == null ? 0 : m_firstLine.Length;
                         currentCharIndex = 0;
                         col = 0;
                         if (firstColumn)
@@ -169,7 +169,7 @@ namespace SysaVo.WinForms.Data
                             ++col;
                         }
 
-                        while (col < m_columnCount)
+                        while (m_firstLine != null && col < m_columnCount)
                         {
                             TokenType tt = ProcessToken (m_firstLine, maxCharIndex, ref currentCharIndex, true, out val);
                             Type type = GetColumnType (tt, val);
@@ -291,6 +291,7 @@ namespace SysaVo.WinForms.Data
                         else
                         {
                             m_buffer.Append ('t');
+                            ++currentOutPutIndex;
                         }
                         isPotentialNumber = false;
                         break;
@@ -382,11 +383,12 @@ namespace SysaVo.WinForms.Data
                 {
                     ((IDataProvider)this).GetItemProperties ();
                 }
-                if (m_values != null)
-                    m_values.Clear ();
-                // Enumeration starts from the cached first line, so the line already read for
-                // typing is still returned as a row.
-                for (string str = m_firstLine; str != null; str = m_reader.ReadLine ())
+                int cached = m_values == null ? 0 : m_values.Count;
+                for (int k = 0; k < cached; ++k)
+                    yield return m_values[k];
+                // Rows already read are returned first; otherwise enumeration starts from the
+                // cached first line, so the line already read for typing is still returned as a row.
+                for (string str = cached == 0 ? m_firstLine : m_reader.ReadLine (); str != null; str = m_reader.ReadLine ())
                 {
                     int currentCharIndex = 0;
                     int maxCharIndex = str.Length;
