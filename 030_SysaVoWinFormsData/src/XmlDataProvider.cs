@@ -195,6 +195,14 @@ namespace SysaVo.WinForms.Data
                 default: throw new Exception (m_ambient.GetStringFromTable ("InvalidColumnType"));
             }
         }
+
+        private static XmlNode NextRow (XmlNode node)
+        {
+            do
+                node = node.NextSibling;
+            while (node != null && node.Name != "ROW");
+            return node;
+        }
         #endregion
 
         #region IEnumerable Members
@@ -207,7 +215,7 @@ namespace SysaVo.WinForms.Data
                     yield return xn;
             }
             else
-                for (XmlNode row = m_xmlDocument.DocumentElement["ROW"]; row != null; row = row.NextSibling)
+                for (XmlNode row = m_xmlDocument.DocumentElement["ROW"]; row != null; row = NextRow (row))
                     yield return row;
         }
 
@@ -230,7 +238,7 @@ namespace SysaVo.WinForms.Data
                 int count = 0;
                 // Counts by walking the siblings on every call, so the cost grows with the number
                 // of rows.
-                for (XmlNode row = m_xmlDocument.DocumentElement["ROW"]; row != null; row = row.NextSibling)
+                for (XmlNode row = m_xmlDocument.DocumentElement["ROW"]; row != null; row = NextRow (row))
                     ++count;
                 return count;
             }
@@ -250,7 +258,7 @@ namespace SysaVo.WinForms.Data
 
                 int count = 0;
                 // Random access here is a linear walk; an index past the end returns null.
-                for (XmlNode row = m_xmlDocument.DocumentElement["ROW"]; row != null; row = row.NextSibling)
+                for (XmlNode row = m_xmlDocument.DocumentElement["ROW"]; row != null; row = NextRow (row))
                 {
                     if (count == index)
                         return row;

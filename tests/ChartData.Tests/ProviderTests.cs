@@ -85,7 +85,7 @@ namespace ChartData.Tests
         {
             var xml = new XmlDataProvider();
             xml.LoadXml("<DATA><COLUMNS><COLUMN NAME=\"Region\" TYPE=\"String\"/><COLUMN NAME=\"Amount\" TYPE=\"Double\"/><COLUMN NAME=\"Date\" TYPE=\"Date\"/></COLUMNS>" +
-                "<ROW Region=\"North\" Amount=\"10\" Date=\"1/3/2024\"/><ROW Region=\"South\" Amount=\"20\" Date=\"1/20/2024\"/><ROW Region=\"North\" Amount=\"5\" Date=\"2/9/2024\"/></DATA>");
+                "<ROW Region=\"North\" Amount=\"10\" Date=\"1/3/2024\"/><NOTE/><ROW Region=\"South\" Amount=\"20\" Date=\"1/20/2024\"/><ROW Region=\"North\" Amount=\"5\" Date=\"2/9/2024\"/></DATA>");
             var consumer = new TestConsumer { DataSource = xml };
             AssertSales(consumer);
             Assert.Equal(new DateTime(2024, 1, 20), consumer.Column("Date")[1]);
