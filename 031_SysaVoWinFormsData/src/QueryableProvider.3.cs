@@ -50,7 +50,7 @@ namespace SysaVo.WinForms.Data
 						}
 					// Expression.Constant rejects null with a non-nullable value type, so int
 					// becomes int? and so on.
-					if (type != null && type.IsValueType)
+					if (type != null && type.IsValueType && Nullable.GetUnderlyingType(type) == null)
 						type = typeof(Nullable<>).MakeGenericType(type);
 					}
 				return Expression.Constant(val, type);
@@ -183,7 +183,7 @@ namespace SysaVo.WinForms.Data
 				case "dateOfDateTime":
 					if (children[0].Type.Equals(typeof(Nullable<DateTime>)))
 						{
-						children[0] = Expression.Property(children[0], "Value");
+						children[0] = Expression.Property(Expression.Property(children[0], "Value"), "Date");
 						ConvertArgumentsToType(ref children, typeof(Nullable<DateTime>), true);
 						return children[0];
 						}
@@ -209,7 +209,7 @@ namespace SysaVo.WinForms.Data
 						children[0] = Expression.Property(children[0], "Value");
 					if (children[1].Type.Equals(typeof(Nullable<DateTime>)))
 						children[1] = Expression.Property(children[1], "Value");
-					return Expression.And(Expression.Equal(Expression.Property(children[0], "Date"), Expression.Property(children[1], "Date")),
+					return Expression.And(Expression.And(Expression.Equal(Expression.Property(children[0], "Date"), Expression.Property(children[1], "Date")), Expression.Equal(Expression.Property(children[0], "Hour"), Expression.Property(children[1], "Hour"))),
 									Expression.Equal(Expression.Divide(Expression.Convert(Expression.Property(Expression.Property(children[0], "TimeOfDay"), "Minutes"), typeof(int)), Expression.Constant(15)),
 												  Expression.Divide(Expression.Convert(Expression.Property(Expression.Property(children[1], "TimeOfDay"), "Minutes"), typeof(int)), Expression.Constant(15))));
 				case "sameWeek":
