@@ -59,7 +59,7 @@ namespace SysaVo.WinForms.Data
 				{
 					var exp = exps[i];
 					Type optionType = exp.Type;
-					if (!isNullable && exp.Type.IsGenericType && exp.Type.GetGenericTypeDefinition().Equals(typeof(Nullable<>)))
+					if (exp.Type.IsGenericType && exp.Type.GetGenericTypeDefinition().Equals(typeof(Nullable<>)))
 					{
 						isNullable = true;
 						optionType = exp.Type.GetGenericArguments()[0];
@@ -210,6 +210,8 @@ namespace SysaVo.WinForms.Data
 
 		bool IQueryableDataProvider.ApplyGroupping(IIndexableEnumerable<DataField> groups, IIndexableEnumerable<DataField> availableFields)
 		{
+			// Cleared first, so an early false return leaves no group levels from an earlier call.
+			cachedItems = null;
 			dataFields = new DataFieldCollection();
 			dataFields.AddRange(availableFields);
 			ResetModifiedQuery();
