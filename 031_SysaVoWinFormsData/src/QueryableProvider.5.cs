@@ -35,6 +35,7 @@ namespace SysaVo.WinForms.Data {
             Type elementType = baseQuery != null ? baseQuery.ElementType : Query.ElementType;
 
             ResetModifiedQuery();
+            groupFilter = null;
 
             LambdaFilteringCondition lambdaCondition = group as LambdaFilteringCondition;
             if (lambdaCondition != null) {
@@ -57,6 +58,7 @@ namespace SysaVo.WinForms.Data {
             Type elementType = baseQuery != null ? baseQuery.ElementType : Query.ElementType;
 
             ResetModifiedQuery();
+            filterExpression = null;
 
             LambdaFilteringCondition lambdaCondition = condition as LambdaFilteringCondition;
             if (lambdaCondition != null) {
