@@ -242,7 +242,7 @@ namespace SysaVo.WinForms.Data
                     case System.Linq.Expressions.ExpressionType.NegateChecked:
                     case System.Linq.Expressions.ExpressionType.ArrayLength:
                     case System.Linq.Expressions.ExpressionType.ConvertChecked:
-                        result = this.Visit(((UnaryExpression)expression).Operand);
+                        result = this.VisitUnary((UnaryExpression)expression);
                         break;
                     case System.Linq.Expressions.ExpressionType.Call:
                         result = this.VisitMethodCall((MethodCallExpression)expression);
