@@ -105,7 +105,7 @@ namespace SysaVo.WinForms.Data
                         // When no overload takes a selector of this type, or for First on a bool,
                         // the selector-less overload is used and the property is read from the
                         // item it returns.
-                        if (methods.Length == 0 || (field.AggregationMethod.Key.Equals("First") && isBoolean))
+                        if (methods.Length == 0 || (methodName.Equals("First") && isBoolean))
                         {
                             methods = FindMatchingMethods(typeof(Enumerable), methodNames, new Type[] { typeof(IEnumerable<>) });
                             hasSelector = false;
