@@ -136,7 +136,7 @@ namespace SysaVo.WinForms.Data {
                         needsProjection = true;
                         Expression property = Expression.Property(p, field.DataPath);
                         value = Expression.Condition(
-                            Expression.Equal(property, Expression.Constant(null)),
+                            Expression.Equal(property, Expression.Constant(null, property.Type)),
                             Expression.Convert(Expression.Constant(field.NullValue, field.NullValue.GetType()), property.Type),
                             property);
                     } else {
@@ -169,7 +169,7 @@ namespace SysaVo.WinForms.Data {
                 // groupings in the same order as the sort fields did.
                 for (int i = 0; i < GetGroupLevels().Length; i++) {
                     DataField field = GetGroupLevels()[i].Field;
-                    string path = field.DataPath;
+                    string path = field.ID;
                     TreeGroupingExpression g = field.GroupMembership.GetGroupExpression(GetSortFields(), field.SortDirection, out _) as TreeGroupingExpression;
                     if (g != null) {
                         path = "_GroupKey" + (keyIndex++);
