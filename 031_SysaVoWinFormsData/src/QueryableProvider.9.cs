@@ -24,6 +24,9 @@ namespace SysaVo.WinForms.Data {
       /// element.Price only if Price is a decimal.
       /// </summary>
       protected override Expression VisitParameter(ParameterExpression node) {
+        if (elementType == node.Type) {
+          return parameter;
+        }
         if (elementType != node.Type) {
           var propinfos = elementType.GetProperties();
           foreach (var propinfo in propinfos) {
