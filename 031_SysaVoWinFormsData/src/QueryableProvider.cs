@@ -62,8 +62,8 @@ namespace SysaVo.WinForms.Data
         {
             get
             {
-                // The translated expression is built once from the grouping levels and the filter
-                // current at that time, then reused.
+                // The translated expression is built from the grouping levels and the filter
+                // current at that time, then reused until ResetModifiedQuery clears it.
                 if (this.cachedExpression == null)
                 {
                     List<CachedRow> array = new List<CachedRow>();
@@ -197,10 +197,11 @@ namespace SysaVo.WinForms.Data
 
         public void ResetModifiedQuery()
         {
-            // Clearing both forces ModifiedQuery to be rebuilt and the items to be enumerated
-            // again on next access.
+            // Clearing these forces ModifiedQuery and the first-value expression to be rebuilt
+            // and the items to be enumerated again on next access.
             this.baseQuery = null;
             this.cachedItems2 = null;
+            this.cachedExpression = null;
         }
 
         #endregion
