@@ -76,8 +76,8 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
             Report.ReportParameters.Add(new ReportParameter("executionStart", ReportParameterType.String, DateTime.Now.ToString()));
 
             Report.ReportParameters.Add(new ReportParameter("DateRange", ReportParameterType.String, string.Format("{0} - {1}", start.ToShortDateString(), end.ToShortDateString())));
-            Report.ReportParameters.Add(new ReportParameter("UTCStart", ReportParameterType.String, "2010/01/01 09:00:00"));
-            Report.ReportParameters.Add(new ReportParameter("UTCEnd", ReportParameterType.String, "2011/01/01 09:00:00"));
+            Report.ReportParameters.Add(new ReportParameter("UTCStart", ReportParameterType.String, report1.Start.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)));
+            Report.ReportParameters.Add(new ReportParameter("UTCEnd", ReportParameterType.String, report1.End.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)));
             Report.ReportParameters.Add(new ReportParameter("UTCOffset", ReportParameterType.String, "0"));
 
             Report.ReportParameters.Add(new ReportParameter("Interval", ReportParameterType.String, report1.Interval.ToString()));
@@ -119,8 +119,8 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("executionStart", DateTime.Now.ToString()));
 
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("DateRange", string.Format("{0} - {1}", start.ToShortDateString(), end.ToShortDateString())));
-            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCStart", "2010/01/01 09:00:00"));
-            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCEnd", "2011/01/01 09:00:00"));
+            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCStart", report1.Start.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)));
+            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCEnd", report1.End.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCOffset", "0"));
 
             // The RDL list gets a fixed Interval and an empty MetricList instead of the report's

@@ -107,6 +107,17 @@ namespace Reporting.Tests
         }
 
         [Fact]
+        public void TheUtcStartAndEndAreTheRequestedRange()
+        {
+            foreach (var report in new Report[] { new TopServers_Report { FarmID = 901, NumServers = 2 }, new CannedCustomReport_Report { BuiltinReport = true, CustomReportID = 1, ServerID = 9001, Interval = 60 } })
+            {
+                Run(report);
+                Assert.Equal(service.Start.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), Telerik(report, "UTCStart"));
+                Assert.Equal(service.End.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), Telerik(report, "UTCEnd"));
+            }
+        }
+
+        [Fact]
         public void PageStatusRatesEachServersLatestLoadAgainstThePagesThresholds()
         {
             var operation = (PageStatus_Operation)Run(new PageStatus_Report { PageIDs = new List<int> { 9001, 9002, 9003, 999 } });
