@@ -6,7 +6,7 @@
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 out=${DM_OUT:-$here/../../out}
-dotnet build "$here/../../012_MelretroSharePointDiagnosticMana/ComponentAnalysis.csproj" -nologo -v q
+dotnet build "$here/../../Melretro.SharePoint.DiagnosticManager.ComponentAnalysis/ComponentAnalysis.csproj" -nologo -v q
 dotnet build "$here/../../stubs/AspNetHost/AspNetHost.csproj" -nologo -v q
 site=$out/site/ComponentAnalysisPage
 mkdir -p "$site/bin"

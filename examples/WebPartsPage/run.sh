@@ -13,10 +13,10 @@ out=${DM_OUT:-$root/out}
 port=${PORT:-8090}
 site=${SITE:-$out/site/WebPartsPage}
 bin=${BIN:-$out/bin}
-src=$root/009_ObviRoWebParts/src
+src=$root/ObviRo.WebParts/src
 
 if [ -z "${NOBUILD:-}" ]; then
-    dotnet build "$root/009_ObviRoWebParts/ObviRo.WebParts.csproj" -nologo -v q
+    dotnet build "$root/ObviRo.WebParts/ObviRo.WebParts.csproj" -nologo -v q
     dotnet build "$root/stubs/AspNetHost/AspNetHost.csproj" -nologo -v q
 fi
 rm -rf "$site"
