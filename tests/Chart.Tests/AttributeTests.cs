@@ -6,7 +6,7 @@ using Xunit;
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 2: series and point attributes, AllSeries, Points and ConditionalAttributes. The legend
+	/// Series and point attributes, AllSeries, Points and ConditionalAttributes. The legend
 	/// box shows what the series look like (its marks take the series colours).
 	/// </summary>
 	public class AttributeTests

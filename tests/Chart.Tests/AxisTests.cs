@@ -7,7 +7,7 @@ using Xunit;
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 3: axes (automatic min/max/step, log and date scales, axis titles, panes), the legend
+	/// Axes (automatic min/max/step, log and date scales, axis titles, panes), the legend
 	/// box and titles.
 	/// </summary>
 	public class AxisTests

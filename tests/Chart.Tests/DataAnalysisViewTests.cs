@@ -8,7 +8,7 @@ using Xunit;
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 9: data analysis views group (pivot, sort ...) the bound data; they are saved and read
+	/// Data analysis views group (pivot, sort ...) the bound data; they are saved and read
 	/// back.
 	/// </summary>
 	public class DataAnalysisViewTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 4: DataSource with a DataTable and a list, the DataSourceSettings field map, RandomData
+	/// DataSource with a DataTable and a list, the DataSourceSettings field map, RandomData
 	/// and real-time points.
 	/// </summary>
 	public class DataBindingTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 5: binary, template, XML and text round trips give back the same settings and data; the
+	/// Binary, template, XML and text round trips give back the same settings and data; the
 	/// bitmap export writes a picture; broken input is refused.
 	/// </summary>
 	public class ExportImportTests

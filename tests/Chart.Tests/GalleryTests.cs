@@ -5,7 +5,7 @@ using Xunit;
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 1: a gallery takes the chart's data and renders to a bitmap (behind the unkeyed licence
+	/// A gallery takes the chart's data and renders to a bitmap (behind the unkeyed licence
 	/// the chart area shows the notice and no gallery paints; the legend follows the gallery).
 	/// </summary>
 	public class GalleryTests

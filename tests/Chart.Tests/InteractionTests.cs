@@ -9,7 +9,7 @@ using Xunit;
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 8: zoom, crosshairs, tooltips, highlight, selection, undo/redo, and the mouse reaching
+	/// Zoom, crosshairs, tooltips, highlight, selection, undo/redo, and the mouse reaching
 	/// the chart's extensions.
 	/// </summary>
 	public class InteractionTests

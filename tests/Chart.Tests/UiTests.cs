@@ -11,7 +11,7 @@ using ContextMenu = SysaVo.WinForms.Internal.ContextMenu;
 namespace Chart.Tests
 {
 	/// <summary>
-	/// Job 7: the DataGrid shows the chart's data; the toolbar, menu bar and context menus show
+	/// The DataGrid shows the chart's data; the toolbar, menu bar and context menus show
 	/// their commands, and a command applies.
 	/// </summary>
 	public class UiTests

@@ -72,7 +72,7 @@ namespace ChartAdornments.Tests
 			ChartFixture.Click(annotations.ToolBar.Commands, annotations.ToolBar, (int)id, subId);
 		}
 
-		// ~ Job 2: paint, attach, move and resize, hit test ------------------------------------------
+		// ~ paint, attach, move and resize, hit test ------------------------------------------
 
 		[Fact]
 		public void AnnotationsPaintAtTheirBounds()
@@ -266,7 +266,7 @@ namespace ChartAdornments.Tests
 			Assert.True(arrow.Rectangle.Width < 0);
 		}
 
-		// ~ Job 3: toolbar commands -----------------------------------------------------------------
+		// ~ toolbar commands -----------------------------------------------------------------
 
 		[Fact]
 		public void ToolbarCommandsActOnTheSelection()
@@ -374,7 +374,7 @@ namespace ChartAdornments.Tests
 			}
 		}
 
-		// ~ Job 4: saved and loaded with the chart -------------------------------------------------
+		// ~ saved and loaded with the chart -------------------------------------------------
 
 		[Fact]
 		public void AnnotationsRoundTripThroughChartExport()

@@ -10,7 +10,7 @@ using SysaVo.WinForms.Data.Internal;
 
 namespace ChartData.Tests
 {
-    /// <summary>Job 6: the group-membership and interval editors open (under Xvfb), show a field's groups and apply an edit.</summary>
+    /// <summary>The group-membership and interval editors open (under Xvfb), show a field's groups and apply an edit.</summary>
     public class EditorTests
     {
         private static IEnumerable<Control> All(Control control)

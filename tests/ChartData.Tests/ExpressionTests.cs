@@ -11,7 +11,7 @@ using SysaVo.WinForms.Data.Internal;
 
 namespace ChartData.Tests
 {
-    /// <summary>Job 3: filtering conditions, sorting expressions and grouping trees applied to rows.</summary>
+    /// <summary>Filtering conditions, sorting expressions and grouping trees applied to rows.</summary>
     public class ExpressionTests
     {
         public class Call

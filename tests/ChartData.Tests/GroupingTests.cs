@@ -8,7 +8,7 @@ using SysaVo.WinForms.Data.Internal;
 
 namespace ChartData.Tests
 {
-    /// <summary>Job 2: data fields group their values and aggregate each group.</summary>
+    /// <summary>Data fields group their values and aggregate each group.</summary>
     public class GroupingTests
     {
         internal static DataTable Visits()

@@ -18,7 +18,7 @@ namespace ChartData.Tests
         public DateTime Date { get; set; }
     }
 
-    /// <summary>Job 1: each provider fills the fields from its schema and reads its rows back.</summary>
+    /// <summary>Each provider fills the fields from its schema and reads its rows back.</summary>
     public class ProviderTests
     {
         internal static DataTable SalesTable()

@@ -9,7 +9,7 @@ using SysaVo.WinForms.Data.Internal;
 
 namespace ChartData.Tests
 {
-    /// <summary>Job 4: a LINQ query as data source; filter, sort and group go into the query.</summary>
+    /// <summary>A LINQ query as data source; filter, sort and group go into the query.</summary>
     public class QueryableTests
     {
         private static TestConsumer Consumer(out QueryableProvider provider)

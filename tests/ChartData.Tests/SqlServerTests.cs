@@ -11,7 +11,7 @@ using SysaVo.WinForms.Data.Internal;
 namespace ChartData.Tests
 {
     /// <summary>
-    /// Job 5: SqlServerDataProvider reads the schema through its adapter's connection and builds
+    /// SqlServerDataProvider reads the schema through its adapter's connection and builds
     /// T-SQL for grouping, filtering and paging. SQL Server can't be had: an in-memory SQLite
     /// database (Mono's provider, whose schema tables have SQL Server's shape and which reads
     /// [bracketed] names and row_number) gives the schema and runs what it can of the T-SQL; the

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WebParts.Tests
 {
-    /// <summary>The service's ICoreWebInterface (CoreWebService) against repository rows (job 6), in-process.</summary>
+    /// <summary>The service's ICoreWebInterface (CoreWebService) against repository rows, in-process.</summary>
     public class CoreWebServiceTests : IClassFixture<Rows>
     {
         private readonly Rows rows;

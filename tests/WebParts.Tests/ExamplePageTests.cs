@@ -73,7 +73,7 @@ namespace WebParts.Tests
         }
     }
 
-    /// <summary>Jobs 1-3 as the example page shows them: the web parts, CSConfiguration and AboutUs in the ASP.NET host.</summary>
+    /// <summary>The example page: the web parts, CSConfiguration and AboutUs in the ASP.NET host.</summary>
     public class ExamplePageTests : IClassFixture<Site>
     {
         private const string Configuration = "/_Layouts/15/BrabefenSPDM_Dashboard/CSConfiguration.aspx";

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WebParts.Tests
 {
-    /// <summary>The feature receiver's web.config modifications on the stand-in's web application (job 4).</summary>
+    /// <summary>The feature receiver's web.config modifications on the stand-in's web application.</summary>
     public class FeatureReceiverTests : IDisposable
     {
         private readonly SPWebApplication app;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WebParts.Tests
 {
-    /// <summary>ObviRo.Utility.Helper's rules (job 5) and its connection check (jobs 1, 2) in a request to the stand-in farm.</summary>
+    /// <summary>ObviRo.Utility.Helper's rules and its connection check in a request to the stand-in farm.</summary>
     public class HelperTests : IClassFixture<Rows>, IDisposable
     {
         public HelperTests(Rows rows)
