@@ -201,7 +201,7 @@ namespace ChartFX.WinForms
 		/// Rotates a point given relative to the view centre (y up) by AngleY around the vertical
 		/// axis and then by AngleX around the horizontal one.
 		/// </summary>
-		internal void a(ref Point3D point)
+		internal void RotatePoint(ref Point3D point)
 		{
 			double ay = GeometryHelper.ToRadians(angleY);
 			double ax = GeometryHelper.ToRadians(angleX);
@@ -219,7 +219,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// A detached copy of the view that casts no shadow.
 		/// </summary>
-		internal Attributes3D j()
+		internal Attributes3D CloneWithoutShadow()
 		{
 			Attributes3D copy = (Attributes3D)MemberwiseClone();
 			copy.ambient = null;

@@ -102,7 +102,7 @@ namespace ChartFX.WinForms {
 					gl = this.Grids.Minor;
 				}
 
-				colors.a((ChartFX.WinForms.Internal.PaintMarkBase)gd, gl, av.Highlight, IsMainAxis);
+				colors.PrepareGridLine((ChartFX.WinForms.Internal.PaintMarkBase)gd, gl, av.Highlight, IsMainAxis);
 				colors.g = major;
 				if (gd.m_measureOnly || av.IsSelected == ((Style & AxisStyles.GridFront) != 0))
 					colors.HasGrid = false;

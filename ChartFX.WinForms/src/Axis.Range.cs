@@ -37,7 +37,7 @@ namespace ChartFX.WinForms
 			totalProportion = 0;
 			foreach( AxisScale scale in scales )
 			{
-				scale.a( minValue, maxValue, ShouldDrawLabels( info.m_useXData ) );
+				scale.SetViewRange( minValue, maxValue, ShouldDrawLabels( info.m_useXData ) );
 				totalProportion += scale.Proportion;
 			}
 		}
@@ -481,7 +481,7 @@ namespace ChartFX.WinForms
 			layout.LabelStart = ( layout.LabelEnd < 0 ) ? -layout.LabelStart : layout.LabelStart;
 			if( title != null )
 			{
-				layout.Level = title.a( graphics );
+				layout.Level = title.GetThickness( graphics );
 			}
 			else
 			{

@@ -29,8 +29,8 @@ namespace ChartFX.WinForms {
             }
 
             if (dimmed) {
-                textColor = DimColorEffect.a(textColor);
-                lineColor = DimColorEffect.a(lineColor);
+                textColor = DimColorEffect.DimTextColor(textColor);
+                lineColor = DimColorEffect.DimTextColor(lineColor);
             }
             return state;
         }
@@ -168,7 +168,7 @@ namespace ChartFX.WinForms {
                 HighlightState state;
                 HighlightState labelState;
                 section.GetHighlightStates(painter, out state, out labelState);
-                section.a(painter, this, state);
+                section.PaintBand(painter, this, state);
             }
         }
 

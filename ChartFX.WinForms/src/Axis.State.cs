@@ -505,7 +505,7 @@ namespace ChartFX.WinForms
 					scaleSize -= MarginFromMax;
 				}
 
-				scale.a(scaleInfo, minValue, maxValue, scaleSize);
+				scale.LayoutScale(scaleInfo, minValue, maxValue, scaleSize);
 				scale.Offset = (int)scaleOffset;
 				scaleOffset += scale.Size + ScaleSeparation;
 			}

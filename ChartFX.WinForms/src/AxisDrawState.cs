@@ -67,7 +67,7 @@ namespace ChartFX.WinForms
 			NoSmoothing = GridLine.Width <= 1 && GridLine.DashStyle == System.Drawing.Drawing2D.DashStyle.Solid;
 		}
 
-		public void a(PaintMarkBase painter, GridLine line, HighlightState state, bool mainAxis)
+		public void PrepareGridLine(PaintMarkBase painter, GridLine line, HighlightState state, bool mainAxis)
 		{
 			PrepareLine(painter as SeriesPainter, line, line.TickMark, mainAxis, state);
 		}

@@ -328,7 +328,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Takes the range of values the axis shows before the scale is laid out.
 		/// </summary>
-		internal void a(double min, double max, bool categories)
+		internal void SetViewRange(double min, double max, bool categories)
 		{
 			rangeMin = min;
 			rangeMax = max;
@@ -339,7 +339,7 @@ namespace ChartFX.WinForms
 		/// part of that range outside From and To of a scale among several is left to the other
 		/// scales).
 		/// </summary>
-		internal void a(ScaleInfoBase scaleInfo, double min, double max, int pixels)
+		internal void LayoutScale(ScaleInfoBase scaleInfo, double min, double max, int pixels)
 		{
 			double low = min;
 			double high = max;

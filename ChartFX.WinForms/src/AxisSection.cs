@@ -252,7 +252,7 @@ namespace ChartFX.WinForms
 		/// Paints the section over the plot area in its interlaced colour when the section is not
 		/// interlaced between marks.
 		/// </summary>
-		internal void a(SeriesPainter painter, Axis owner, HighlightState state)
+		internal void PaintBand(SeriesPainter painter, Axis owner, HighlightState state)
 		{
 			if (!visible || painter.m_hitTesting || !Grids.ShouldSerializeInterlacedColor() || Grids.Interlaced)
 				return;

@@ -57,7 +57,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Keeps value inside [min, max] (the limits may come in either order).
 		/// </summary>
-		internal static double a(double value, double min, double max)
+		internal static double Clamp(double value, double min, double max)
 		{
 			if (min > max)
 				Swap(ref min, ref max);
@@ -67,7 +67,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Grows max to hold size in both directions.
 		/// </summary>
-		internal static void a(Size size, ref Size max)
+		internal static void GrowSize(Size size, ref Size max)
 		{
 			max = new Size(Math.Max(size.Width, max.Width), Math.Max(size.Height, max.Height));
 		}
@@ -75,7 +75,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// The colour with the given alpha.
 		/// </summary>
-		internal static Color a(Color color, int alpha)
+		internal static Color WithAlpha(Color color, int alpha)
 		{
 			return Color.FromArgb(Math.Max(0, Math.Min(255, alpha)), color);
 		}
@@ -108,7 +108,7 @@ namespace ChartFX.WinForms
 		/// The four shades of a 3D face: light and bright go towards white, shade and dark towards
 		/// black.
 		/// </summary>
-		internal static void a(Color color, out Color light, out Color shade, out Color dark, out Color bright)
+		internal static void GetFaceShades(Color color, out Color light, out Color shade, out Color dark, out Color bright)
 		{
 			light = Blend(color, Color.White, 0.3f);
 			bright = Blend(color, Color.White, 0.6f);
@@ -119,7 +119,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Two shades of a colour: the first lighter, the second darker.
 		/// </summary>
-		internal static void b(Color color, out Color light, out Color dark)
+		internal static void GetLightAndDark(Color color, out Color light, out Color dark)
 		{
 			light = Blend(color, Color.White, 0.3f);
 			dark = Blend(color, Color.Black, 0.3f);
@@ -141,7 +141,7 @@ namespace ChartFX.WinForms
 		/// Centre and radii of the ellipse inside bounds; with square set, bounds is first reduced
 		/// to a centred square.
 		/// </summary>
-		internal static void a(ref Rectangle bounds, out int centerX, out int centerY, out int radiusX, out int radiusY, bool square)
+		internal static void GetEllipse(ref Rectangle bounds, out int centerX, out int centerY, out int radiusX, out int radiusY, bool square)
 		{
 			if (square)
 			{

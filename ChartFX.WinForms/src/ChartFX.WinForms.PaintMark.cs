@@ -199,7 +199,7 @@ namespace ChartFX.WinForms
 		{
 			if (axo != null)
 			{
-				axo.a(text, location, attributes, alignment, lineAlignment);
+				axo.AddLabel(text, location, attributes, alignment, lineAlignment);
 				return;
 			}
 			// The current object is cleared while the label is drawn and restored afterwards, so

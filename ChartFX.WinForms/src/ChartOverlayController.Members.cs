@@ -58,20 +58,20 @@ namespace ChartFX.WinForms
 		}
 
 		/// <summary>Shows text as the tooltip at the mouse.</summary>
-		internal void a(string text)
+		internal void ShowTooltip(string text)
 		{
 			Tooltips.ShowTooltipText(text);
 		}
 
 		/// <summary>Hides the tooltip.</summary>
-		internal void n()
+		internal void HideTooltip()
 		{
 			if (tooltips != null)
 				tooltips.ClearTooltip();
 		}
 
 		/// <summary>Hides the tooltip and stops waiting for a hover while an item is tracked.</summary>
-		internal void c()
+		internal void StopTooltipTracking()
 		{
 			if (tooltips != null)
 				tooltips.StopTracking();
@@ -126,7 +126,7 @@ namespace ChartFX.WinForms
 					((OverlayItemBase)t).EndTrack(-1, -1);
 				bcy.Repaint(RepaintFlags.Invalidate);
 			}
-			n();
+			HideTooltip();
 		}
 
 		/// <summary>Paints the item being tracked (zoom rectangle, crosshair) over the chart.</summary>
@@ -273,7 +273,7 @@ namespace ChartFX.WinForms
 
 		void IDockableBarMouse.OnMouseDown(MouseEventArgs e)
 		{
-			c();
+			StopTooltipTracking();
 			if (tracker != null)
 				return;
 			IHitTestElement element = HitTest(e.Location);
@@ -386,7 +386,7 @@ namespace ChartFX.WinForms
 		void IDockableBarMouse.OnMouseLeave()
 		{
 			mouseInside = false;
-			n();
+			HideTooltip();
 			IHighlightManager highlight = bcz.HighlightManager;
 			if (highlight != null && highlight.Enabled)
 				highlight.OnMouseLeave(this);

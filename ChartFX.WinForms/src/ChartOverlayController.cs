@@ -37,11 +37,11 @@ namespace ChartFX.WinForms
       public override void ResizeTrack(int dh, int di)
       {
         base.MouseTracking(dh, di);
-        this.e.c();
+        this.e.StopTooltipTracking();
         // From here on dh and di are offsets from the point returned by base.g(), not screen
         // coordinates.
-        dh = dh - base.g().X;
-        di = di - base.g().Y;
+        dh = dh - base.GetStartPoint().X;
+        di = di - base.GetStartPoint().Y;
         // Holding Shift gives a square: both offsets take the one with the smaller magnitude, sign
         // included. For example, dh = 30 and di = -10 both become -10.
         if ((Control.ModifierKeys & Keys.Shift) != 0)
@@ -62,13 +62,13 @@ namespace ChartFX.WinForms
         {
           dh = Math.Abs(dh);
           di = Math.Abs(di);
-          this.bdt = new Rectangle(base.g().X - dh, base.g().Y - di, dh * 2, di * 2);
+          this.bdt = new Rectangle(base.GetStartPoint().X - dh, base.GetStartPoint().Y - di, dh * 2, di * 2);
         }
         else
         {
           // Negative drags are normalised so width and height never go negative. For example,
           // anchor X 100 with dh = -20 gives X 80 and width 20.
-          this.bdt = new Rectangle(dh < 0 ? base.g().X + dh : base.g().X, di < 0 ? base.g().Y + di : base.g().Y, Math.Abs(dh), Math.Abs(di));
+          this.bdt = new Rectangle(dh < 0 ? base.GetStartPoint().X + dh : base.GetStartPoint().X, di < 0 ? base.GetStartPoint().Y + di : base.GetStartPoint().Y, Math.Abs(dh), Math.Abs(di));
         }
 
         // Clip to the plot-area bounds taken at construction. A rectangle with no overlap becomes
@@ -82,7 +82,7 @@ namespace ChartFX.WinForms
         base.EndMouseTrack(dh, di);
         // The zoom is applied only when the two points differ, so a click without a drag does not
         // zoom.
-        if (!base.g().Equals(base.e()))
+        if (!base.GetStartPoint().Equals(base.GetCurrentPoint()))
         {
           this.e.bcy.ZoomAxes(this.bdt.X, this.bdt.Y, this.bdt.Right, this.bdt.Bottom);
         }
@@ -161,7 +161,7 @@ namespace ChartFX.WinForms
           // way.
           if (this.bdw.Contains(x, y))
           {
-            this.d.a(s);
+            this.d.ShowTooltip(s);
           }
         }
 
@@ -173,7 +173,7 @@ namespace ChartFX.WinForms
         base.EndMouseTrack(x, y);
         if (this.c)
         {
-          this.d.n();
+          this.d.HideTooltip();
         }
 
         this.d.bcy.Repaint(RepaintFlags.OverlayItems);
@@ -184,7 +184,7 @@ namespace ChartFX.WinForms
         Brush brush = new SolidBrush(this.bdv);
         try
         {
-          Point point = base.e();
+          Point point = base.GetCurrentPoint();
           // Each line is drawn only while the pointer lies within the chart area, with both edges
           // included.
           if (point.Y >= this.bdw.Y && point.Y <= this.bdw.Bottom)

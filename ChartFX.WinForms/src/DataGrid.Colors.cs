@@ -164,7 +164,7 @@ namespace ChartFX.WinForms {
 			// -1 marks no cell targeted yet. The scroll arithmetic treats -1 as unset.
 			bodyTarget.VisibleCount = columnCursor.VisibleCount = -1;
 			xValuesAsHeaders = true;
-			bodyTarget.i = columnCursor.i = -1;
+			bodyTarget.CursorIndex = columnCursor.CursorIndex = -1;
 			maxSizePercent = 25;
 			readOnly = true;
 			contentLayout = ContentLayout.Spread;
@@ -177,7 +177,7 @@ namespace ChartFX.WinForms {
 		}
 
 		private void ApplyLayout() {
-			c();
+			InvalidateLayout();
 		}
 
 		protected override void Dispose(bool disposing) {
@@ -198,7 +198,7 @@ namespace ChartFX.WinForms {
 
 		private void LoadState(IPersistReader reader) {
 			isHighlighted = IsVertical;
-			c();
+			InvalidateLayout();
 		}
 
 		private void Repaint2(RepaintFlags flags) {
@@ -222,9 +222,9 @@ namespace ChartFX.WinForms {
 
 		void IScrollBarContainer.UpdateScrollPosition(EmbeddedScrollBar bar) {
 			if (bar.Horizontal)
-				bodyTarget.First = (int)Math.Floor(bar.Position / bodyTarget.b() + 0.5);
+				bodyTarget.First = (int)Math.Floor(bar.Position / bodyTarget.ScrollStep() + 0.5);
 			else
-				columnCursor.First = (int)Math.Floor(bar.Position / columnCursor.b() + 0.5);
+				columnCursor.First = (int)Math.Floor(bar.Position / columnCursor.ScrollStep() + 0.5);
 			RepaintGrid();
 		}
 
@@ -320,9 +320,9 @@ namespace ChartFX.WinForms {
 					// The scroll is applied to both axes together, and the grid is repainted once.
 					if (columnOffset != 0 || rowOffset != 0) {
 						bodyTarget.First += columnOffset;
-						bodyTarget.c();
+						bodyTarget.ClampFirst();
 						columnCursor.First += rowOffset;
-						columnCursor.c();
+						columnCursor.ClampFirst();
 						RepaintGrid();
 						return;
 					}

@@ -71,21 +71,21 @@ namespace ChartFX.WinForms
 			// Row 0 holds the series labels, the header column holds the point labels, and every
 			// other cell holds a value. The value is scaled down by the axis scale unit so it
 			// matches what the axis shows.
-			if (bodyTarget.i == 0)
+			if (bodyTarget.CursorIndex == 0)
 			{
 				int divisor = (isHorizontal && !isHighlighted) ? 2 : 1;
 				ChartFX.WinForms.Internal.ILabelCollection labels = GetLabelCollection(!isHighlighted);
-				text = labels[GetWrappedIndex(showHeader ? columnCursor.i - 1 : columnCursor.i, true) / divisor];
+				text = labels[GetWrappedIndex(showHeader ? columnCursor.CursorIndex - 1 : columnCursor.CursorIndex, true) / divisor];
 			}
-			else if (columnCursor.i == 0 && showHeader)
+			else if (columnCursor.CursorIndex == 0 && showHeader)
 			{
 				int divisor = (isHorizontal && isHighlighted) ? 2 : 1;
 				ChartFX.WinForms.Internal.ILabelCollection labels = GetLabelCollection(isHighlighted);
-				text = labels[GetWrappedIndex(bodyTarget.i - 1, false) / divisor];
+				text = labels[GetWrappedIndex(bodyTarget.CursorIndex - 1, false) / divisor];
 			}
 			else
 			{
-				double value = GetAxisValue(showHeader ? columnCursor.i - 1 : columnCursor.i, bodyTarget.i - 1, out axis, true);
+				double value = GetAxisValue(showHeader ? columnCursor.CursorIndex - 1 : columnCursor.CursorIndex, bodyTarget.CursorIndex - 1, out axis, true);
 				if (DataUnit.IsValueHidden(value))
 				{
 					text = null;
@@ -109,11 +109,11 @@ namespace ChartFX.WinForms
 			ChartFX.WinForms.Internal.ILegendItemCollection items;
 			if (useRows == isHighlighted)
 			{
-				items = bodyTarget.e;
+				items = bodyTarget.HeaderItems;
 			}
 			else
 			{
-				items = columnCursor.e;
+				items = columnCursor.HeaderItems;
 			}
 			AxisX axis = items as AxisX;
 			if (axis == null)
@@ -139,13 +139,13 @@ namespace ChartFX.WinForms
 					break;
 				case Keys.Escape:
 					e.Handled = true;
-					if (columnCursor.i != -1)
+					if (columnCursor.CursorIndex != -1)
 					{
 						highlightAttributes.Lock(-1);
 					}
 					// Escape clears both cursors before focus leaves. The lost-focus handler then
 					// finds no cell and commits nothing, so the edit is dropped.
-					bodyTarget.i = columnCursor.i = -1;
+					bodyTarget.CursorIndex = columnCursor.CursorIndex = -1;
 					ambient.SetFocus();
 					break;
 				case Keys.Tab:
@@ -183,8 +183,8 @@ namespace ChartFX.WinForms
 		/// </summary>
 		private bool HandleNavigationKey(TextBox editor, Keys keyCode, Keys modifiers)
 		{
-			int column = columnCursor.i;
-			int row = bodyTarget.i;
+			int column = columnCursor.CursorIndex;
+			int row = bodyTarget.CursorIndex;
 			if (!showHeader)
 			{
 				column++;
@@ -226,7 +226,7 @@ namespace ChartFX.WinForms
 					}
 					// Right on the label row (row 0) does not move, because it only steps through
 					// data rows.
-					if (bodyTarget.i > 0)
+					if (bodyTarget.CursorIndex > 0)
 					{
 						rowStep = 1;
 						// At the last row, Right wraps to row 1 of the next column, the mirror of
@@ -244,7 +244,7 @@ namespace ChartFX.WinForms
 				case Keys.Down:
 					// When the header column is shown, Down from it does not move the cursor into
 					// the data columns.
-					if (columnCursor.i > 0 || !showHeader)
+					if (columnCursor.CursorIndex > 0 || !showHeader)
 					{
 						columnStep = 1;
 					}
@@ -275,8 +275,8 @@ namespace ChartFX.WinForms
 			// The edit is committed before the cursor indices change, because CommitEdit reads
 			// them to find the target cell.
 			this.CommitEdit(editor.Text);
-			columnCursor.i = columnCursor.i + columnStep;
-			bodyTarget.i = bodyTarget.i + rowStep;
+			columnCursor.CursorIndex = columnCursor.CursorIndex + columnStep;
+			bodyTarget.CursorIndex = bodyTarget.CursorIndex + rowStep;
 			// The scroll offset changes only when the new cell falls outside the visible window
 			// (auk, auk + aul]. It is then clamped to 0..auj - aul, so it can never scroll past
 			// either end.
@@ -285,7 +285,7 @@ namespace ChartFX.WinForms
 				columnCursor.First = columnCursor.First + columnStep;
 				columnCursor.First = Math.Max(columnCursor.First, 0);
 				columnCursor.First = Math.Min(columnCursor.First, columnCursor.TotalCount - columnCursor.VisibleCount);
-				columnCursor.c();
+				columnCursor.ClampFirst();
 				this.RepaintGrid();
 			}
 			if (rowStep != 0 && (row <= bodyTarget.First || row > bodyTarget.First + bodyTarget.VisibleCount))
@@ -293,7 +293,7 @@ namespace ChartFX.WinForms
 				bodyTarget.First = bodyTarget.First + rowStep;
 				bodyTarget.First = Math.Max(bodyTarget.First, 0);
 				bodyTarget.First = Math.Min(bodyTarget.First, bodyTarget.TotalCount - bodyTarget.VisibleCount);
-				bodyTarget.c();
+				bodyTarget.ClampFirst();
 				this.RepaintGrid();
 			}
 			Axis axis;
@@ -307,15 +307,15 @@ namespace ChartFX.WinForms
 
 		private void PositionEditor(TextBox editor)
 		{
-			if (columnCursor.i < 0 || columnCursor.i > columnCursor.TotalCount)
+			if (columnCursor.CursorIndex < 0 || columnCursor.CursorIndex > columnCursor.TotalCount)
 			{
 				return;
 			}
-			if (bodyTarget.i < 0 || bodyTarget.i > bodyTarget.TotalCount)
+			if (bodyTarget.CursorIndex < 0 || bodyTarget.CursorIndex > bodyTarget.TotalCount)
 			{
 				return;
 			}
-			Rectangle rectangle = GetCellRectangle(columnCursor.i, bodyTarget.i);
+			Rectangle rectangle = GetCellRectangle(columnCursor.CursorIndex, bodyTarget.CursorIndex);
 			editor.Location = rectangle.Location;
 			editor.Size = rectangle.Size;
 		}
@@ -330,11 +330,11 @@ namespace ChartFX.WinForms
 			CommitEdit(editor.Text);
 			UpdateHighlight(false);
 			highlightAttributes.HighlightManager.Ignore(this);
-			if (columnCursor.i != -1)
+			if (columnCursor.CursorIndex != -1)
 			{
 				highlightAttributes.Lock(-1);
 			}
-			bodyTarget.i = columnCursor.i = -1;
+			bodyTarget.CursorIndex = columnCursor.CursorIndex = -1;
 			// The unhooking and the removal each have their own guard, so a SecurityException in
 			// one does not skip the focus reset or the other step.
 			try
@@ -367,20 +367,20 @@ namespace ChartFX.WinForms
 			{
 				int seriesIndex;
 				int pointIndex;
-				ComputeLabelBounds(columnCursor.i, bodyTarget.i, out seriesIndex, out pointIndex);
-				highlightAttributes.a(ambient as Chart, seriesIndex, pointIndex);
+				ComputeLabelBounds(columnCursor.CursorIndex, bodyTarget.CursorIndex, out seriesIndex, out pointIndex);
+				highlightAttributes.HighlightCell(ambient as Chart, seriesIndex, pointIndex);
 				return;
 			}
-			highlightAttributes.j();
+			highlightAttributes.ClearCellHighlight();
 		}
 
 		private bool BeginEdit()
 		{
-			if (columnCursor.i < 0)
+			if (columnCursor.CursorIndex < 0)
 			{
 				return false;
 			}
-			if (bodyTarget.i < 0)
+			if (bodyTarget.CursorIndex < 0)
 			{
 				return false;
 			}
@@ -394,7 +394,7 @@ namespace ChartFX.WinForms
 			editor.BorderStyle = System.Windows.Forms.BorderStyle.None;
 			Color backColor;
 			Color textColor;
-			if (columnCursor.i == 0 && this.showHeader)
+			if (columnCursor.CursorIndex == 0 && this.showHeader)
 			{
 				backColor = BackColorHeader;
 				textColor = TextColorHeader;
@@ -406,7 +406,7 @@ namespace ChartFX.WinForms
 			}
 			Color lightColor;
 			Color darkColor;
-			BorderColors.b(backColor, out lightColor, out darkColor);
+			BorderColors.GetLightAndDark(backColor, out lightColor, out darkColor);
 			editor.CausesValidation = false;
 			editor.ForeColor = textColor;
 			if (lightColor.A == byte.MaxValue)
@@ -444,11 +444,11 @@ namespace ChartFX.WinForms
 
 		private void CommitEdit(string text)
 		{
-			if (columnCursor.i < 0)
+			if (columnCursor.CursorIndex < 0)
 			{
 				return;
 			}
-			if (bodyTarget.i < 0)
+			if (bodyTarget.CursorIndex < 0)
 			{
 				return;
 			}
@@ -460,7 +460,7 @@ namespace ChartFX.WinForms
 			}
 			int seriesIndex;
 			int pointIndex;
-			ComputeLabelBounds(columnCursor.i, bodyTarget.i, out seriesIndex, out pointIndex);
+			ComputeLabelBounds(columnCursor.CursorIndex, bodyTarget.CursorIndex, out seriesIndex, out pointIndex);
 			// Label cells: the index that is not -1 chooses the label, and a handled event vetoes
 			// the change.
 			if (seriesIndex == -1 || pointIndex == -1)
@@ -477,7 +477,7 @@ namespace ChartFX.WinForms
 				return;
 			}
 			Axis axis;
-			double oldValue = ResolveAxisValue(showHeader ? columnCursor.i - 1 : columnCursor.i, bodyTarget.i - 1, out axis, out seriesIndex, out pointIndex, true);
+			double oldValue = ResolveAxisValue(showHeader ? columnCursor.CursorIndex - 1 : columnCursor.CursorIndex, bodyTarget.CursorIndex - 1, out axis, out seriesIndex, out pointIndex, true);
 			if (RaiseDataChanged(ref text, seriesIndex, pointIndex, axis))
 			{
 				return;

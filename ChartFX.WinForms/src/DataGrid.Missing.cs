@@ -25,48 +25,48 @@ namespace ChartFX.WinForms
 		internal sealed class GridIndex
 		{
 			/// <summary>The cell under the keyboard cursor, -1 for none.</summary>
-			internal int i = -1;
+			internal int CursorIndex = -1;
 			internal int First;
 			internal int VisibleCount;
 			internal int TotalCount;
 			/// <summary>Width of the fixed label column.</summary>
 			internal int Size;
 			/// <summary>The items heading the rows or columns.</summary>
-			internal ILegendItemCollection e;
+			internal ILegendItemCollection HeaderItems;
 			internal IEnumerable<ILegendItem> Items;
 			/// <summary>Space kept for the series marker before the text.</summary>
-			internal int g;
+			internal int MarkerSpace;
 			/// <summary>The scroll bar while not everything fits.</summary>
-			internal EmbeddedScrollBar h;
+			internal EmbeddedScrollBar ScrollBar;
 
 			/// <summary>The scroll bar position one index scrolls.</summary>
-			internal double b()
+			internal double ScrollStep()
 			{
 				int hidden = TotalCount - VisibleCount;
 				return hidden > 0 ? 1.0 / hidden : 1.0;
 			}
 
 			/// <summary>Keeps First within range and the scroll bar in step with it.</summary>
-			internal void c()
+			internal void ClampFirst()
 			{
 				First = Math.Min(First, TotalCount - VisibleCount);
 				First = Math.Max(First, 0);
-				if (h != null)
-					h.Position = First * b();
+				if (ScrollBar != null)
+					ScrollBar.Position = First * ScrollStep();
 			}
 
 			internal void EnsureScrollBar(IScrollBarContainer owner, bool horizontal)
 			{
-				if (h == null)
-					h = new EmbeddedScrollBar(owner);
+				if (ScrollBar == null)
+					ScrollBar = new EmbeddedScrollBar(owner);
 				int hidden = Math.Max(1, TotalCount - VisibleCount);
-				h.Initialize(TotalCount, (double)VisibleCount / hidden, 1.0 / hidden, horizontal ? EmbeddedScrollBar.Flags.Horz : 0);
-				h.Position = First * b();
+				ScrollBar.Initialize(TotalCount, (double)VisibleCount / hidden, 1.0 / hidden, horizontal ? EmbeddedScrollBar.Flags.Horz : 0);
+				ScrollBar.Position = First * ScrollStep();
 			}
 		}
 
 		/// <summary>The grid lays out again before its next paint.</summary>
-		private void c()
+		private void InvalidateLayout()
 		{
 			layoutDirty = true;
 		}
@@ -104,9 +104,9 @@ namespace ChartFX.WinForms
 		/// <summary>Transposes the grid: points become rows and series columns.</summary>
 		private void InvertHeaders()
 		{
-			ILegendItemCollection headers = columnCursor.e;
-			columnCursor.e = bodyTarget.e;
-			bodyTarget.e = headers;
+			ILegendItemCollection headers = columnCursor.HeaderItems;
+			columnCursor.HeaderItems = bodyTarget.HeaderItems;
+			bodyTarget.HeaderItems = headers;
 			IEnumerable<ILegendItem> items = columnCursor.Items;
 			columnCursor.Items = bodyTarget.Items;
 			bodyTarget.Items = items;
@@ -143,8 +143,8 @@ namespace ChartFX.WinForms
 			columnCursor.VisibleCount = Math.Min(rows, columnCursor.TotalCount);
 			if (isSeriesTrimmed && scale != null)
 				bodyTarget.First = scale.m_scrollPosition;
-			bodyTarget.c();
-			columnCursor.c();
+			bodyTarget.ClampFirst();
+			columnCursor.ClampFirst();
 
 			int bodyWidth = bodyTarget.VisibleCount * width + barSpacing;
 			int bodyHeight = columnCursor.VisibleCount * height;
@@ -153,7 +153,7 @@ namespace ChartFX.WinForms
 		}
 
 		/// <summary>Places the cells in r before painting.</summary>
-		private void a(Rectangle r)
+		private void EnsureLayout(Rectangle r)
 		{
 			if (ambient != null && (dataBounds.Location != r.Location || layoutDirty))
 				UpdateBounds(ambient.ScaleInfo, ref r);
@@ -351,7 +351,7 @@ namespace ChartFX.WinForms
 			set
 			{
 				bodyTarget.First = value;
-				bodyTarget.c();
+				bodyTarget.ClampFirst();
 				RepaintGrid();
 			}
 		}

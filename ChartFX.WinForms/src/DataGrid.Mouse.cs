@@ -34,7 +34,7 @@ namespace ChartFX.WinForms
             if (isArmed == false) return;
             // The hit cell is written straight into the cursor fields so that BeginEdit works on
             // that cell; a miss leaves nothing to edit.
-            if (HitTestCell(e.Location, out columnCursor.i, out bodyTarget.i) == false) return;
+            if (HitTestCell(e.Location, out columnCursor.CursorIndex, out bodyTarget.CursorIndex) == false) return;
             if (BeginEdit() == false) return;
             ((IDisplayAmbient)ambient).Repaint(dataBounds);
         }
@@ -45,19 +45,19 @@ namespace ChartFX.WinForms
             ambient.SetFocus();
             // The scroll bar under the pointer takes the drag; bodyTarget.h is tested first, so if
             // both report a hit, it wins.
-            if (bodyTarget.h != null)
+            if (bodyTarget.ScrollBar != null)
             {
-                if (bodyTarget.h.IsHit(e.X, e.Y)) {
-                    scrollBar = bodyTarget.h;
+                if (bodyTarget.ScrollBar.IsHit(e.X, e.Y)) {
+                    scrollBar = bodyTarget.ScrollBar;
                     scrollBar.BeginTrack(e.X, e.Y);
                     ((IDisplayAmbient)ambient).Repaint(dataBounds);
                     return;
                 }
             }
-            if (columnCursor.h != null)
+            if (columnCursor.ScrollBar != null)
             {
-                if (columnCursor.h.IsHit(e.X, e.Y)) {
-                    scrollBar = columnCursor.h;
+                if (columnCursor.ScrollBar.IsHit(e.X, e.Y)) {
+                    scrollBar = columnCursor.ScrollBar;
                     scrollBar.BeginTrack(e.X, e.Y);
                     ((IDisplayAmbient)ambient).Repaint(dataBounds);
                 }
@@ -74,7 +74,7 @@ namespace ChartFX.WinForms
             else
             {
                 // Highlight tracking runs only while columnCursor.i is -1.
-                if (columnCursor.i == -1) {
+                if (columnCursor.CursorIndex == -1) {
                     highlightAttributes.OnMouseMove(mouseArgs, (IHighlightSource)this);
                 }
             }
@@ -90,7 +90,7 @@ namespace ChartFX.WinForms
                     scrollBar = null;
                     ((IDisplayAmbient)ambient).Repaint(dataBounds);
                 }
-                if (columnCursor.i == -1) {
+                if (columnCursor.CursorIndex == -1) {
                     highlightAttributes.OnMouseUp(mouseArgs, (IHighlightSource)this);
                 }
             }
@@ -102,7 +102,7 @@ namespace ChartFX.WinForms
             // the bar while the thumb is held.
             if (scrollBar == null)
             {
-                if (columnCursor.i == -1) {
+                if (columnCursor.CursorIndex == -1) {
                     highlightAttributes.UpdateHighlightFigure((IHighlightSource)this);
                 }
             }
@@ -110,7 +110,7 @@ namespace ChartFX.WinForms
 
         protected override void OnMouseEnter()
         {
-            if (columnCursor.i == -1) {
+            if (columnCursor.CursorIndex == -1) {
                 highlightAttributes.SetHighlightFigure((IHighlightSource)this);
             }
         }
@@ -375,7 +375,7 @@ namespace ChartFX.WinForms
         void PaintContent(SeriesPainter paintLgd, Rectangle r, bool drawHeaders)
         {
             // calculate the layout
-            a(r);
+            EnsureLayout(r);
             // store the graphics
             IGraphicsEx gx = paintLgd.m_gx;
             // get the paint attributes for the grid

@@ -60,7 +60,7 @@ sealed public partial class DataGrid : DockableBar,
 		}
 		else
 		{
-			bodyTarget.h = null;
+			bodyTarget.ScrollBar = null;
 		}
 
 		if( this.CanAdvanceVertical() )
@@ -69,7 +69,7 @@ sealed public partial class DataGrid : DockableBar,
 		}
 		else
 		{
-			columnCursor.h = null;
+			columnCursor.ScrollBar = null;
 		}
 
 		gx.CurrentObject = null;
@@ -106,7 +106,7 @@ sealed public partial class DataGrid : DockableBar,
 		Rectangle dest = new Rectangle( bodyBounds.X, bodyBounds.Bottom,
 			bodyBounds.Width, 8 );
 			bodyTarget.EnsureScrollBar( this, true );
-			bodyTarget.h.Paint( gx, BackColorData,
+			bodyTarget.ScrollBar.Paint( gx, BackColorData,
 				HorizontalGridColor, ref dest );
 	}
 
@@ -115,7 +115,7 @@ sealed public partial class DataGrid : DockableBar,
 		Rectangle dest = new Rectangle( bodyBounds.Right, bodyBounds.Y,
 			8, bodyBounds.Height );
 			columnCursor.EnsureScrollBar( this, false );
-			columnCursor.h.Paint( gx, BackColorData,
+			columnCursor.ScrollBar.Paint( gx, BackColorData,
 					VerticalGridColor, ref dest );
 	}
 
@@ -330,10 +330,10 @@ sealed public partial class DataGrid : DockableBar,
 		bodyTarget.TotalCount = count;
 
 		MeasureColumns( gx, font, scale, seriesCount );
-		columnCursor.e = GetHeadersGallery( true );
-		columnCursor.Items = columnCursor.e.GetItems( false, false, this.showHiddenSeries || isHighlighted );
-		bodyTarget.e = GetHeadersGallery( false );
-		bodyTarget.Items = bodyTarget.e.GetItems( false, false, this.showHiddenSeries || !isHighlighted );
+		columnCursor.HeaderItems = GetHeadersGallery( true );
+		columnCursor.Items = columnCursor.HeaderItems.GetItems( false, false, this.showHiddenSeries || isHighlighted );
+		bodyTarget.HeaderItems = GetHeadersGallery( false );
+		bodyTarget.Items = bodyTarget.HeaderItems.GetItems( false, false, this.showHiddenSeries || !isHighlighted );
 
 		if( isHighlighted )
 		{
@@ -370,11 +370,11 @@ sealed public partial class DataGrid : DockableBar,
 
 			ambient.GetSeriesAxes( seriesIndex, out axisXObj, out axisYObj );
 			Size newSize = axisYObj.MeasureLabels( gx, fontHeaders, true );
-			ChartFX.WinForms.BorderColors.a( newSize, ref maxSize );
+			ChartFX.WinForms.BorderColors.GrowSize( newSize, ref maxSize );
 			if( isHorizontal )
 			{
 				newSize = axisXObj.MeasureLabels( gx, fontHeaders, true );
-				ChartFX.WinForms.BorderColors.a( newSize, ref maxSize );
+				ChartFX.WinForms.BorderColors.GrowSize( newSize, ref maxSize );
 			}
 
 			seriesIndex++;
@@ -389,16 +389,16 @@ sealed public partial class DataGrid : DockableBar,
 
 		if( showMarkers == false )
 		{
-			bodyTarget.g = 0;
-			columnCursor.g = 0;
+			bodyTarget.MarkerSpace = 0;
+			columnCursor.MarkerSpace = 0;
 			return;
 		}
 
 		bool markerOnRows = (scale.m_dwTypeProp & ChartFX.WinForms.Internal.GalleryProp.OneSeries) != 0
 			|| scale.IsFlag( ChartFX.WinForms.Internal.AttributesFlags.EachBar );
 		int markerSpace = rowHeight + rowOffset + rowHeight / 4 * 4;
-		columnCursor.g = markerOnRows == false ? markerSpace : 0;
-		bodyTarget.g = markerOnRows ? markerSpace : 0;
+		columnCursor.MarkerSpace = markerOnRows == false ? markerSpace : 0;
+		bodyTarget.MarkerSpace = markerOnRows ? markerSpace : 0;
 	}
 
 	private void MeasureRows( SysaVo.WinForms.Internal.IGraphicsEx gx,
@@ -409,7 +409,7 @@ sealed public partial class DataGrid : DockableBar,
 		bool refine;
 		Size sizeAveDecimal;
 
-		Size sizeAveInteger = bodyTarget.e.GetTextExtent( gx,
+		Size sizeAveInteger = bodyTarget.HeaderItems.GetTextExtent( gx,
 			fontHeaders, out refine, out sizeAveDecimal );
 		hasHorizontalLabel = !sizeAveDecimal.IsEmpty;
 		if( hasHorizontalLabel )
@@ -418,11 +418,11 @@ sealed public partial class DataGrid : DockableBar,
 		}
 
 		int maxWidth = sizeAveInteger.Width;
-		sizeAveInteger = columnCursor.e.GetTextExtent
+		sizeAveInteger = columnCursor.HeaderItems.GetTextExtent
 			( gx, fontHeaders, out refine, out sizeAveDecimal );
 		columnCursor.Size = sizeAveInteger.Width;
-		maxWidth += bodyTarget.g + rowOffset * 4;
-		columnCursor.Size += columnCursor.g + rowOffset * 4;
+		maxWidth += bodyTarget.MarkerSpace + rowOffset * 4;
+		columnCursor.Size += columnCursor.MarkerSpace + rowOffset * 4;
 
 		if( showHeader )
 		{

@@ -66,7 +66,7 @@ namespace ChartFX.WinForms
                 {
                     highlightObject = new CellStyle(dataGrid.highlightAttributes.HighlightManager);
                     highlightObject.c = currentFont;
-                    dataGrid.highlightAttributes.a(highlightObject);
+                    dataGrid.highlightAttributes.FillCellStyle(highlightObject);
                 }
 
                 // One SeriesPointInfo serves every cell; Series and Point are overwritten before
@@ -170,20 +170,20 @@ namespace ChartFX.WinForms
                     {
                         // With ci.g = 12, the text starts 11 units further right and is 12 units
                         // narrower.
-                        rect.X += ci.g - 1;
-                        rect.Width -= ci.g;
+                        rect.X += ci.MarkerSpace - 1;
+                        rect.Width -= ci.MarkerSpace;
                     }
 
                     if (seriesBkgn)
                     {
                         if (dimmed)
-                            dimColor = DimColorEffect.a(secondaryDrawText.Color);
+                            dimColor = DimColorEffect.DimTextColor(secondaryDrawText.Color);
                         secondaryDrawText.DrawString(graphics, currentFont, text, ref rect, dimColor);
                     }
                     else
                     {
                         if (dimmed)
-                            dimColor = DimColorEffect.a(primaryDrawText.Color);
+                            dimColor = DimColorEffect.DimTextColor(primaryDrawText.Color);
                         primaryDrawText.DrawString(graphics, currentFont, text, ref rect, dimColor);
                     }
 
@@ -191,7 +191,7 @@ namespace ChartFX.WinForms
                     rect = saved;
                     if (highlight)
                     {
-                        if (ci.g != 0)
+                        if (ci.MarkerSpace != 0)
                             owner.DrawMarker(chartRef, pa, rect, logicalOffsetY, backPlane);
                         chartRef.m_gx.CurrentObject = null;
                     }

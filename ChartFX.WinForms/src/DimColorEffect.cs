@@ -13,7 +13,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// The colour faded to the alpha used for dimmed text.
 		/// </summary>
-		internal static Color a(Color color)
+		internal static Color DimTextColor(Color color)
 		{
 			return Color.FromArgb(color.A * DimAlpha / 255, color);
 		}
@@ -22,7 +22,7 @@ namespace ChartFX.WinForms
 		/// Fades the fill and border colours of the attributes to alpha; without transparency the
 		/// colours are blended towards white instead.
 		/// </summary>
-		internal static void a(AttributesBase attributes, int alpha, bool useAlpha)
+		internal static void DimAttributes(AttributesBase attributes, int alpha, bool useAlpha)
 		{
 			attributes.color = Fade(attributes.color, alpha, useAlpha);
 			attributes.alternateColor = Fade(attributes.alternateColor, alpha, useAlpha);

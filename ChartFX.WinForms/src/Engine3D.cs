@@ -78,7 +78,7 @@ namespace ChartFX.WinForms
 			if (((IEngine3D) this).Shadow == Shadow.None)
 				return this;
 
-			Engine3D engine = new Engine3D(attributes.j());
+			Engine3D engine = new Engine3D(attributes.CloneWithoutShadow());
 			engine.screenCenterX = screenCenterX;
 			engine.screenCenterY = screenCenterY;
 			engine.scaleX = scaleX;
@@ -165,7 +165,7 @@ namespace ChartFX.WinForms
 			{
 				point.x = point.x - screenCenterX;
 				point.y = screenCenterY - point.y;
-				attributes.a(ref point);
+				attributes.RotatePoint(ref point);
 				ApplyPerspective(ref point);
 				point.x = point.x + screenCenterX;
 				point.y = screenCenterY - point.y;
@@ -281,7 +281,7 @@ namespace ChartFX.WinForms
 			else
 			{
 				result.x = x; result.y = y; result.z = z;
-				attributes.a(ref result);
+				attributes.RotatePoint(ref result);
 				ApplyPerspective(ref result);
 			}
 
@@ -366,7 +366,7 @@ namespace ChartFX.WinForms
 					return;
 
 				Color lightColor, shadeColor, darkColor, brightColor;
-				BorderColors.a(color, out lightColor, out shadeColor, out darkColor, out brightColor);
+				BorderColors.GetFaceShades(color, out lightColor, out shadeColor, out darkColor, out brightColor);
 				highlightPen = new Pen(lightColor);
 				shadowPen = new Pen(darkColor);
 				return;
@@ -375,7 +375,7 @@ namespace ChartFX.WinForms
 			if (((IEngine3D) this).Shadow == Shadow.Fixed || !attributes.Rotated)
 			{
 				Color topColor, sideColor;
-				BorderColors.b(color, out topColor, out sideColor);
+				BorderColors.GetLightAndDark(color, out topColor, out sideColor);
 				leftBrush = new SolidBrush(sideColor);
 				bottomBrush = new SolidBrush(topColor);
 			}
@@ -1449,7 +1449,7 @@ namespace ChartFX.WinForms
 				return brush;
 
 			Color lightColor, shadeColor, darkColor, brightColor;
-			BorderColors.a(baseColor, out lightColor, out shadeColor, out darkColor, out brightColor);
+			BorderColors.GetFaceShades(baseColor, out lightColor, out shadeColor, out darkColor, out brightColor);
 
 			if (sideBlend == null)
 			{
@@ -1874,7 +1874,7 @@ namespace ChartFX.WinForms
 			path.Dispose();
 
 			Color lightColor, shadeColor, darkColor, brightColor;
-			BorderColors.a(color, out lightColor, out shadeColor, out darkColor, out brightColor);
+			BorderColors.GetFaceShades(color, out lightColor, out shadeColor, out darkColor, out brightColor);
 			gradient.CenterColor = brightColor;
 			gradient.CenterPoint = new PointF(x + width / 2, y + height / 3);
 			gradient.SurroundColors = new Color[] {shadeColor};
@@ -1956,7 +1956,7 @@ namespace ChartFX.WinForms
 			Color lightColor, shadeColor, darkColor, brightColor;
 
 			// The border pen is set to inset so outlines stay within the slice bounds.
-			BorderColors.a(baseColor, out lightColor, out shadeColor, out darkColor, out brightColor);
+			BorderColors.GetFaceShades(baseColor, out lightColor, out shadeColor, out darkColor, out brightColor);
 			pen.Alignment = PenAlignment.Inset;
 
 			if (!attributes.Enabled)

@@ -58,7 +58,7 @@ namespace ChartFX.WinForms
 		}
 
 		/// <summary>Highlights the series / point of the cell being edited.</summary>
-		internal void a(Chart chart, int series, int point)
+		internal void HighlightCell(Chart chart, int series, int point)
 		{
 			IHighlightManager manager = HighlightManager;
 			if (manager == null || chart == null)
@@ -68,8 +68,8 @@ namespace ChartFX.WinForms
 			manager.HighlightItem(this, args);
 		}
 
-		/// <summary>Removes the highlight set by a(chart, series, point).</summary>
-		internal void j()
+		/// <summary>Removes the highlight set by HighlightCell.</summary>
+		internal void ClearCellHighlight()
 		{
 			IHighlightManager manager = HighlightManager;
 			if (manager != null)
@@ -77,7 +77,7 @@ namespace ChartFX.WinForms
 		}
 
 		/// <summary>Fills the style highlighted cells are painted with.</summary>
-		internal void a(CellStyle style)
+		internal void FillCellStyle(CellStyle style)
 		{
 			Color back = BackColor;
 			if (back.IsEmpty)

@@ -266,7 +266,7 @@ namespace ChartFX.WinForms {
       }
       a.color = m_lo.GetDefaultSeriesColor(defIndex1);
       if (alpha != 255) {
-        a.color = BorderColors.a(a.color, alpha);
+        a.color = BorderColors.WithAlpha(a.color, alpha);
       }
       // A global alternate color wins over the one derived from the series color.
       if (!m_attributesGlobal.alternateColor.IsEmpty) {
@@ -339,7 +339,7 @@ namespace ChartFX.WinForms {
         // fade more strongly.
         int alpha = (m_attributesGlobal.typeProp & GalleryProp.OneSeries) != 0 ? 96 : 32;
         bool hasAlpha = (m_attributesGlobal.typeProp & GalleryProp.NoTransparency) == 0;
-        DimColorEffect.a(a, alpha, hasAlpha);
+        DimColorEffect.DimAttributes(a, alpha, hasAlpha);
       }
     }
 

@@ -367,7 +367,7 @@ namespace ChartFX.WinForms {
 			int y=0;
 
 			if (m_title != null)
-				y = this.m_title.a(graphics);
+				y = this.m_title.GetThickness(graphics);
 
 			// y is zero both when there is no title and when the title measures nothing, so an
 			// empty title still takes the minimum side margin.

@@ -266,13 +266,13 @@ public sealed class PointAttributesCollection : MarshalByRefObject, IListPersist
 			this.collection = collection;
 		}
 
-		public ag[] ToItemArray() {
+		public PointAttributesDebugItem[] ToItemArray() {
 			Dictionary<SeriesPointIndex, PointAttributes> items = collection.dictionary;
-			ag[] array = new ag[items.Count];
+			PointAttributesDebugItem[] array = new PointAttributesDebugItem[items.Count];
 			// Filled from the end, so the view lists entries in reverse enumeration order.
 			int index = array.Length - 1;
 			foreach (var kvp in collection.dictionary) {
-				array[index] = new ag(items, kvp.Key, kvp.Value);
+				array[index] = new PointAttributesDebugItem(items, kvp.Key, kvp.Value);
 				index--;
 			}
 			return array;

@@ -7,13 +7,13 @@ namespace ChartFX.WinForms
 	/// One entry of the debugger view of a PointAttributesCollection: its key and attributes.
 	/// </summary>
 	[DebuggerDisplay("[{Key.series}, {Key.point}]")]
-	internal sealed class ag
+	internal sealed class PointAttributesDebugItem
 	{
 		public SeriesPointIndex Key;
 
 		public PointAttributes Value;
 
-		public ag(Dictionary<SeriesPointIndex, PointAttributes> items, SeriesPointIndex key, PointAttributes value)
+		public PointAttributesDebugItem(Dictionary<SeriesPointIndex, PointAttributes> items, SeriesPointIndex key, PointAttributes value)
 		{
 			Key = key;
 			Value = value;

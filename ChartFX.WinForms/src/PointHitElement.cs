@@ -397,7 +397,7 @@ namespace ChartFX.WinForms
 			{
 				xOffset = num - scaleInfo.m_data.X[seriesIndex, pointIndex];
 			}
-			chart.AllSeries.PointLabelOrganizer.h();
+			chart.AllSeries.PointLabelOrganizer.Suspend();
 			if (scaleInfo.m_useXData)
 			{
 				return UITrackDirection.Both;
@@ -464,7 +464,7 @@ namespace ChartFX.WinForms
 					{
 						text = axisY.GetEffectiveFormat().FormatNumber(num2);
 					}
-					chart.ChartArea.a(text);
+					chart.ChartArea.ShowTooltip(text);
 				}
 				// With X data both coordinates can move, so the whole chart and the data grid are
 				// repainted instead of a single point.
@@ -485,9 +485,9 @@ namespace ChartFX.WinForms
 			trackArea = Rectangle.Empty;
 			if (scaleInfo.IsStyle(ChartStyles.ToolTips))
 			{
-				chart.ChartArea.n();
+				chart.ChartArea.HideTooltip();
 			}
-			chart.AllSeries.PointLabelOrganizer.f();
+			chart.AllSeries.PointLabelOrganizer.Resume();
 		}
 
 		bool IHighlightObject.IsHighlight(Chart owner, object context, HighlightEventArgs args)

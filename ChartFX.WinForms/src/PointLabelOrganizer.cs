@@ -63,7 +63,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Starts collecting the labels of a paint pass.
 		/// </summary>
-		internal void i()
+		internal void BeginPass()
 		{
 			pending.Clear();
 		}
@@ -71,7 +71,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Ends the paint pass, dropping what was not painted.
 		/// </summary>
-		internal void e()
+		internal void EndPass()
 		{
 			pending.Clear();
 		}
@@ -79,7 +79,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Stops arranging while the user drags a point.
 		/// </summary>
-		internal void h()
+		internal void Suspend()
 		{
 			suspended++;
 		}
@@ -87,7 +87,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Arranges again after a drag.
 		/// </summary>
-		internal void f()
+		internal void Resume()
 		{
 			if (suspended > 0)
 				suspended--;
@@ -96,7 +96,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Keeps a label to paint at the end of the pass.
 		/// </summary>
-		internal void a(string text, Point location, AttributesBase attributes, StringAlignment alignment, StringAlignment lineAlignment)
+		internal void AddLabel(string text, Point location, AttributesBase attributes, StringAlignment alignment, StringAlignment lineAlignment)
 		{
 			PendingLabel label;
 			label.Text = text;
@@ -110,7 +110,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// Paints the labels kept so far, moving each one clear of those painted before it.
 		/// </summary>
-		internal void a(SeriesPainter painter, bool connected)
+		internal void PaintLabels(SeriesPainter painter, bool connected)
 		{
 			IGraphicsEx graphics = painter.m_gx;
 			List<Rectangle> placed = new List<Rectangle>();

@@ -182,7 +182,7 @@ namespace ChartFX.WinForms
 			axo = chartModel.AllSeries.PointLabelOrganizer;
 
 			if (axo.Enabled)
-				axo.i();
+				axo.BeginPass();
 			else
 				axo = null;
 
@@ -199,7 +199,7 @@ namespace ChartFX.WinForms
 
 			if (axo != null)
 			{
-				axo.e();
+				axo.EndPass();
 				axo=null;
 			}
 
@@ -223,7 +223,7 @@ namespace ChartFX.WinForms
 			{
 				if (state == HighlightState.Dimmed || state == HighlightState.Never)
 				{
-					color = DimColorEffect.a(color);
+					color = DimColorEffect.DimTextColor(color);
 				}
 			}
 			return color;
@@ -231,7 +231,7 @@ namespace ChartFX.WinForms
 
 		public static Color DimColor( Color color )
 		{
-			return DimColorEffect.a( color );
+			return DimColorEffect.DimTextColor( color );
 		}
 
 		public override string GetAxisLabelFromEvent(Axis axis, string label)

@@ -92,8 +92,8 @@ namespace ChartFX.WinForms
 			axis.GetRange(out axisMin, out axisMax);
 			// Both band limits are passed through BorderColors.a together with the axis range
 			// before the empty-band check.
-			bandedMin = BorderColors.a(bandedMin, axisMin, axisMax);
-			bandedMax = BorderColors.a(bandedMax, axisMin, axisMax);
+			bandedMin = BorderColors.Clamp(bandedMin, axisMin, axisMax);
+			bandedMax = BorderColors.Clamp(bandedMax, axisMin, axisMax);
 
 			// A band that collapses to a single value has no area, so nothing is filled.
 			if (bandedMin == bandedMax)

@@ -310,7 +310,7 @@ namespace ChartFX.WinForms {
 					slotOffsets[layoutColumn].b += m_seriesSign;
 			}
 			if (!m_hitTesting && (axo != null))
-				axo.a(this, (m_attributesGlobal.typeProp & GalleryProp.Connected) != 0);
+				axo.PaintLabels(this, (m_attributesGlobal.typeProp & GalleryProp.Connected) != 0);
 		}
 	}
 }

@@ -283,7 +283,7 @@ namespace ChartFX.WinForms
 		/// The thickness the title takes across its dock side: text height plus separation on both
 		/// sides; 0 without text.
 		/// </summary>
-		internal int a(IGraphicsEx graphics)
+		internal int GetThickness(IGraphicsEx graphics)
 		{
 			Size size = GetSize(graphics, false);
 			if (size.IsEmpty)
@@ -300,7 +300,7 @@ namespace ChartFX.WinForms
 		{
 			if (string.IsNullOrEmpty(text))
 				return;
-			int thickness = a(painter.m_gx);
+			int thickness = GetThickness(painter.m_gx);
 			Rectangle r = bounds;
 			if (margins != null)
 				r = GetDockedBounds(margins, thickness);

@@ -34,7 +34,7 @@ namespace ChartFX.WinForms
 			RepaintFlags side = DockToMargin(Dock);
 			if ((flags & side) == 0)
 				return;
-			int thickness = a(graphics);
+			int thickness = GetThickness(graphics);
 			if (thickness == 0)
 				return;
 			DockOffset = GetSide(margins, side);

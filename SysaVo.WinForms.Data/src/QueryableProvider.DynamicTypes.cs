@@ -278,7 +278,7 @@ namespace SysaVo.WinForms.Data {
       string IDataGroup.Title {
         get {
           if (definition == null) {
-            b();
+            CreateDefinition();
           }
 
           return definition.Title;
@@ -301,12 +301,12 @@ namespace SysaVo.WinForms.Data {
       }
 
       System.Collections.Generic.IEnumerator<IDataGroupItem> System.Collections.Generic.IEnumerable<IDataGroupItem>.GetEnumerator() {
-        a();
+        EnsureItems();
         return items.AsEnumerable().GetEnumerator();
       }
 
       IEnumerator IEnumerable.GetEnumerator() {
-        a();
+        EnsureItems();
         return items.GetEnumerator();
       }
     }

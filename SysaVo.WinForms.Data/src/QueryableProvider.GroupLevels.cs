@@ -117,7 +117,7 @@ namespace SysaVo.WinForms.Data
             /// <summary>
             /// Loads the group's source rows once, on first use.
             /// </summary>
-            private void a()
+            private void EnsureItems()
             {
                 if (items != null)
                     return;
@@ -136,7 +136,7 @@ namespace SysaVo.WinForms.Data
             /// <summary>
             /// Builds the group definition (title) from this group's value of its field.
             /// </summary>
-            private void b()
+            private void CreateDefinition()
             {
                 definition = field.GroupMembership.CreateGroupFromValue(field.GetValue(this), field.SortDirection, fields);
                 definition.Group = this;
@@ -151,7 +151,7 @@ namespace SysaVo.WinForms.Data
                 {
                     if (groupProperty != null)
                         return Convert.ToInt32(groupProperty.GetValue(source));
-                    a();
+                    EnsureItems();
                     return items.Length;
                 }
             }
@@ -160,7 +160,7 @@ namespace SysaVo.WinForms.Data
             {
                 get
                 {
-                    a();
+                    EnsureItems();
                     return items[index];
                 }
             }

@@ -306,7 +306,7 @@ namespace ChartFX.WinForms.Galleries
 				bounds.Height -= marginY * 2;
 				bounds.Y += marginY;
 			}
-			BorderColors.a(ref bounds, out centerX, out centerY, out radiusX, out radiusY, (flags & PieFlags.Square2) != 0);
+			BorderColors.GetEllipse(ref bounds, out centerX, out centerY, out radiusX, out radiusY, (flags & PieFlags.Square2) != 0);
 			AdjustPieBounds(paint, attributes, ref bounds, out depth, ref centerX, ref centerY, ref radiusX, ref radiusY, out separation);
 			return bounds;
 		}

@@ -568,7 +568,7 @@ namespace ChartFX.WinForms.Galleries
 			int centerX, centerY, radiusX, radiusY;
 			// The radii are clamped to at least 1 so a tiny plot area still gives a usable scale
 			// and no division by zero.
-			BorderColors.a(ref bounds, out centerX, out centerY, out radiusX, out radiusY, true);
+			BorderColors.GetEllipse(ref bounds, out centerX, out centerY, out radiusX, out radiusY, true);
 			radiusX = Math.Max(radiusX, 1);
 			radiusY = Math.Max(radiusY, 1);
 			bool useXData = paint.m_scaleInfo.m_useXData;

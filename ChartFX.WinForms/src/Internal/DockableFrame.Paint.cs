@@ -56,7 +56,7 @@ namespace ChartFX.WinForms.Internal
 		/// "drawn by the border" marks are cleared; after the border is drawn a title the border
 		/// did not draw again is let go.
 		/// </summary>
-		private void a(bool beforePaint)
+		private void UpdateTitleMarks(bool beforePaint)
 		{
 			if (title == null)
 				return;

@@ -462,7 +462,7 @@ namespace ChartFX.WinForms.Internal
 				paintInfo.paintBar = paintBar | (ChartFX.WinForms.Adornments.Internal.PaintBar)32;
 				if (((IFrame)this).Title != null)
 				{
-					this.a(true);
+					this.UpdateTitleMarks(true);
 				}
 				if (adornment == null)
 				{
@@ -502,7 +502,7 @@ namespace ChartFX.WinForms.Internal
 			}
 			if (((IFrame)this).Title != null)
 			{
-				this.a(false);
+				this.UpdateTitleMarks(false);
 			}
 			paintInfo.paintBar = paintBar | (ChartFX.WinForms.Adornments.Internal.PaintBar)32 | (ChartFX.WinForms.Adornments.Internal.PaintBar)16;
 			if (fullBorder)

@@ -71,13 +71,13 @@ namespace ChartFX.WinForms.Internal
 		}
 
 		/// <summary>Where tracking started.</summary>
-		protected Point g()
+		protected Point GetStartPoint()
 		{
 			return start;
 		}
 
 		/// <summary>Where the mouse is now.</summary>
-		protected Point e()
+		protected Point GetCurrentPoint()
 		{
 			return current;
 		}
