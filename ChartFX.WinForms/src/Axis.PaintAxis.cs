@@ -103,7 +103,7 @@ namespace ChartFX.WinForms {
 				}
 
 				colors.PrepareGridLine((ChartFX.WinForms.Internal.PaintMarkBase)gd, gl, av.Highlight, IsMainAxis);
-				colors.g = major;
+				colors.IsMajor = major;
 				if (gd.m_measureOnly || av.IsSelected == ((Style & AxisStyles.GridFront) != 0))
 					colors.HasGrid = false;
 

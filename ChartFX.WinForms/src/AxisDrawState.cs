@@ -43,7 +43,7 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// The marks being walked are major ones.
 		/// </summary>
-		public bool g;
+		public bool IsMajor;
 
 		public AxisDrawState Clone()
 		{

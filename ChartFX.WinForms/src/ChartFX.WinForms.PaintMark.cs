@@ -145,9 +145,9 @@ namespace ChartFX.WinForms
 			// below its base.
 			bool negative = item.yValue < item.yFromValue;
 			bool autoArrange = false;
-			if (axo != null)
+			if (m_labelOrganizer != null)
 			{
-				autoArrange = axo.AutoArrange;
+				autoArrange = m_labelOrganizer.AutoArrange;
 			}
 			Point offset = GetLabelOffset(attributes, negative, m_scaleInfo.m_ySign, autoArrange);
 			StringAlignment alignment;
@@ -197,9 +197,9 @@ namespace ChartFX.WinForms
 
 		public override void PaintPointLabelAtLocation(AttributesBase attributes, StringAlignment alignment, StringAlignment lineAlignment, string text, Point location)
 		{
-			if (axo != null)
+			if (m_labelOrganizer != null)
 			{
-				axo.AddLabel(text, location, attributes, alignment, lineAlignment);
+				m_labelOrganizer.AddLabel(text, location, attributes, alignment, lineAlignment);
 				return;
 			}
 			// The current object is cleared while the label is drawn and restored afterwards, so

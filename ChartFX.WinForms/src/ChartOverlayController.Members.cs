@@ -17,13 +17,13 @@ namespace ChartFX.WinForms
 	internal sealed partial class ChartOverlayController
 	{
 		/// <summary>The chart.</summary>
-		private readonly Chart bcy;
+		private readonly Chart chart;
 
 		/// <summary>The chart as its parts see it.</summary>
-		private readonly IAmbient bcz;
+		private readonly IAmbient ambient;
 
 		/// <summary>The chart's scale state.</summary>
-		private readonly ChartScaleInfo bda;
+		private readonly ChartScaleInfo scaleInfo;
 
 		private HoverTooltipController tooltips;
 		private Control toolTipContentPanel;
@@ -36,9 +36,9 @@ namespace ChartFX.WinForms
 
 		internal ChartOverlayController(Chart chart)
 		{
-			bcy = chart;
-			bcz = chart;
-			bda = (ChartScaleInfo)((IAmbient)chart).ScaleInfo;
+			this.chart = chart;
+			ambient = chart;
+			scaleInfo = (ChartScaleInfo)((IAmbient)chart).ScaleInfo;
 		}
 
 		#region Tooltips
@@ -49,7 +49,7 @@ namespace ChartFX.WinForms
 			{
 				if (tooltips == null)
 				{
-					tooltips = new HoverTooltipController(bcy, this);
+					tooltips = new HoverTooltipController(chart, this);
 					if (toolTipContentPanel != null)
 						tooltips.SetOwner(toolTipContentPanel);
 				}
@@ -124,7 +124,7 @@ namespace ChartFX.WinForms
 				UnregisterOverlay();
 				if (t is OverlayItemBase)
 					((OverlayItemBase)t).EndTrack(-1, -1);
-				bcy.Repaint(RepaintFlags.Invalidate);
+				chart.Repaint(RepaintFlags.Invalidate);
 			}
 			HideTooltip();
 		}
@@ -140,7 +140,7 @@ namespace ChartFX.WinForms
 		{
 			if (trackerOverlay != null)
 			{
-				bcz.UnregisterOverlayItem(trackerOverlay);
+				ambient.UnregisterOverlayItem(trackerOverlay);
 				trackerOverlay = null;
 			}
 		}
@@ -167,9 +167,9 @@ namespace ChartFX.WinForms
 		{
 			hitType = HitType.Background;
 			IHitTestElement element = null;
-			if (bda.m_chartAreaBounds.Contains(location))
+			if (scaleInfo.m_chartAreaBounds.Contains(location))
 			{
-				SeriesPainter painter = new SeriesPainter(bcy, true);
+				SeriesPainter painter = new SeriesPainter(chart, true);
 				element = painter.HitTest(location.X, location.Y, out hitType);
 			}
 			lastHit = element ?? this;
@@ -203,17 +203,17 @@ namespace ChartFX.WinForms
 
 		Color IVisualHitTestElement.BackColor
 		{
-			get { return ((IDisplayAmbient)bcy).GetElementColor(ElementColor.Background); }
+			get { return ((IDisplayAmbient)chart).GetElementColor(ElementColor.Background); }
 		}
 
 		Color IVisualHitTestElement.ForeColor
 		{
-			get { return ((IDisplayAmbient)bcy).GetElementColor(ElementColor.AxisLabels); }
+			get { return ((IDisplayAmbient)chart).GetElementColor(ElementColor.AxisLabels); }
 		}
 
 		Font IVisualHitTestElement.Font
 		{
-			get { return ((IDisplayAmbient)bcy).AmbientFont; }
+			get { return ((IDisplayAmbient)chart).AmbientFont; }
 		}
 
 		#endregion
@@ -247,14 +247,14 @@ namespace ChartFX.WinForms
 			int series = point.GetSeriesIndex();
 			int index = point.GetPointIndex();
 			context = point;
-			expander = bcy.CreateMacroExpander(Math.Max(series, 0), Math.Max(index, 0));
-			SeriesAttributes attributes = bcy.GetSeries(Math.Max(series, 0));
-			return bcy.GetTooltipText(attributes, ((IHitTestElement)point).HitType);
+			expander = chart.CreateMacroExpander(Math.Max(series, 0), Math.Max(index, 0));
+			SeriesAttributes attributes = chart.GetSeries(Math.Max(series, 0));
+			return chart.GetTooltipText(attributes, ((IHitTestElement)point).HitType);
 		}
 
 		bool IMacroExpander.IsExpandable
 		{
-			get { return tracker == null && bcy.ToolTips; }
+			get { return tracker == null && chart.ToolTips; }
 		}
 
 		void IMacroExpander.Reset()
@@ -283,14 +283,14 @@ namespace ChartFX.WinForms
 			ITrackableHitTestElement trackable = element as ITrackableHitTestElement;
 			if (trackable != null && trackable != (object)this && trackable.MouseTrack(e.X, e.Y))
 			{
-				if (!(trackable is PointHitElement) || bcy.AllowDrag)
+				if (!(trackable is PointHitElement) || chart.AllowDrag)
 				{
 					StartTracking(trackable, e);
 					return;
 				}
 			}
 
-			if (bcy.Zoom && bda.m_plotAreaBounds.Contains(e.Location))
+			if (chart.Zoom && scaleInfo.m_plotAreaBounds.Contains(e.Location))
 			{
 				ZoomOverlayItem zoom = new ZoomOverlayItem(this);
 				trackerOverlay = zoom;
@@ -298,7 +298,7 @@ namespace ChartFX.WinForms
 				return;
 			}
 
-			if (bcy.Crosshairs && bda.m_chartAreaBounds.Contains(e.Location))
+			if (chart.Crosshairs && scaleInfo.m_chartAreaBounds.Contains(e.Location))
 			{
 				CrosshairOverlayItem crosshair = new CrosshairOverlayItem(this);
 				trackerOverlay = crosshair;
@@ -310,19 +310,19 @@ namespace ChartFX.WinForms
 			HitTestEventArgs args = new HitTestEventArgs(element.HitType,
 				point != null ? point.GetSeriesIndex() : -1, point != null ? point.GetPointIndex() : -1,
 				element.Context, e.Button);
-			if (bcy.Selection.HandleMouseHit(args))
-				bcy.Repaint(RepaintFlags.Invalidate);
+			if (chart.Selection.HandleMouseHit(args))
+				chart.Repaint(RepaintFlags.Invalidate);
 		}
 
 		private void StartTracking(ITrackableHitTestElement trackable, MouseEventArgs e)
 		{
 			tracker = trackable;
 			if (trackerOverlay != null)
-				bcz.RegisterOverlayItem(trackerOverlay);
+				ambient.RegisterOverlayItem(trackerOverlay);
 			if (!(trackable is OverlayItemBase))
-				((IReversibleOperationProvider)bcy).BeginOperation();
+				((IReversibleOperationProvider)chart).BeginOperation();
 			trackable.BeginMouseTrack(e.X, e.Y);
-			bcy.Capture = true;
+			chart.Capture = true;
 		}
 
 		void IDockableBarMouse.OnMouseMove(MouseEventArgs e)
@@ -330,15 +330,15 @@ namespace ChartFX.WinForms
 			if (tracker != null)
 			{
 				tracker.MouseTracking(e.X, e.Y);
-				bcy.Repaint(RepaintFlags.OverlayItems);
+				chart.Repaint(RepaintFlags.OverlayItems);
 				return;
 			}
 			if (!initialized)
 				return;
-			IHighlightManager highlight = bcz.HighlightManager;
+			IHighlightManager highlight = ambient.HighlightManager;
 			if (highlight != null && highlight.Enabled)
 				highlight.OnMouseMove(e.Location, this);
-			if (bcy.ToolTips)
+			if (chart.ToolTips)
 				Tooltips.TrackMouse(e.Location);
 		}
 
@@ -350,17 +350,17 @@ namespace ChartFX.WinForms
 				tracker = null;
 				t.EndMouseTrack(e.X, e.Y);
 				UnregisterOverlay();
-				bcy.Capture = false;
+				chart.Capture = false;
 				if (!(t is OverlayItemBase))
-					((IReversibleOperationProvider)bcy).EndOperation("Drag");
-				bcy.Repaint(RepaintFlags.Invalidate);
+					((IReversibleOperationProvider)chart).EndOperation("Drag");
+				chart.Repaint(RepaintFlags.Invalidate);
 				return;
 			}
 			if (e.Button == MouseButtons.Right)
 			{
 				IHitTestElement element = lastHit ?? HitTest(e.Location);
 				ICommandContext context = element as ICommandContext;
-				((IDisplayAmbient)bcy).ShowContextMenu(e.Location, context);
+				((IDisplayAmbient)chart).ShowContextMenu(e.Location, context);
 			}
 		}
 
@@ -371,14 +371,14 @@ namespace ChartFX.WinForms
 		void IDockableBarMouse.OnMouseDoubleClick(MouseEventArgs e)
 		{
 			PointHitElement point = HitTest(e.Location) as PointHitElement;
-			if (point != null && bcy.DrillDownType != DrillDownType.None)
-				bcy.PerformDrillDown(point.GetSeriesIndex(), point.GetPointIndex());
+			if (point != null && chart.DrillDownType != DrillDownType.None)
+				chart.PerformDrillDown(point.GetSeriesIndex(), point.GetPointIndex());
 		}
 
 		void IDockableBarMouse.OnMouseEnter()
 		{
 			mouseInside = true;
-			IHighlightManager highlight = bcz.HighlightManager;
+			IHighlightManager highlight = ambient.HighlightManager;
 			if (highlight != null && highlight.Enabled)
 				highlight.OnMouseEnter(this);
 		}
@@ -387,7 +387,7 @@ namespace ChartFX.WinForms
 		{
 			mouseInside = false;
 			HideTooltip();
-			IHighlightManager highlight = bcz.HighlightManager;
+			IHighlightManager highlight = ambient.HighlightManager;
 			if (highlight != null && highlight.Enabled)
 				highlight.OnMouseLeave(this);
 		}
@@ -406,27 +406,27 @@ namespace ChartFX.WinForms
 		private sealed partial class ZoomOverlayItem
 		{
 			/// <summary>Zoom spans the anchor on both sides (ChartStyles.CenteredZoom).</summary>
-			private bool bds;
+			private bool centered;
 			/// <summary>The plot area the rectangle is clipped to.</summary>
-			private Rectangle bdu;
+			private Rectangle plotArea;
 			/// <summary>The rectangle colour.</summary>
-			private Color d;
+			private Color color;
 			/// <summary>The chart area.</summary>
-			private ChartOverlayController e;
+			private ChartOverlayController controller;
 			/// <summary>The zoom rectangle.</summary>
-			private Rectangle bdt;
+			private Rectangle zoomRectangle;
 		}
 
 		private sealed partial class CrosshairOverlayItem
 		{
 			/// <summary>The chart area.</summary>
-			private ChartOverlayController d;
+			private ChartOverlayController controller;
 			/// <summary>The line colour.</summary>
-			private Color bdv;
+			private Color color;
 			/// <summary>The chart area rectangle the lines span.</summary>
-			private Rectangle bdw;
+			private Rectangle chartArea;
 			/// <summary>Tooltips show the values under the crosshair.</summary>
-			private bool c;
+			private bool showValues;
 		}
 	}
 }

@@ -13,10 +13,10 @@ namespace ChartFX.WinForms
     {
       public ZoomOverlayItem(ChartOverlayController ca) : base()
       {
-        this.bds = ca.bcy.HasStyle(ChartStyles.CenteredZoom);
-        this.bdu = ca.bda.m_plotAreaBounds;
-        this.d = ((IDisplayAmbient)ca.bcz).GetElementColor(ElementColor.CustomGridLines);
-        this.e = ca;
+        this.centered = ca.chart.HasStyle(ChartStyles.CenteredZoom);
+        this.plotArea = ca.scaleInfo.m_plotAreaBounds;
+        this.color = ((IDisplayAmbient)ca.ambient).GetElementColor(ElementColor.CustomGridLines);
+        this.controller = ca;
       }
 
       [global::System.Runtime.CompilerServices.SpecialName]
@@ -30,14 +30,14 @@ namespace ChartFX.WinForms
         base.BeginMouseTrack(dj, dk);
         // Start with a zero-size rectangle so that a paint before the first resize draws nothing
         // of any size.
-        this.bdt = new Rectangle(dj, dk, 0, 0);
+        this.zoomRectangle = new Rectangle(dj, dk, 0, 0);
         return UITrackDirection.None;
       }
 
       public override void ResizeTrack(int dh, int di)
       {
         base.MouseTracking(dh, di);
-        this.e.StopTooltipTracking();
+        this.controller.StopTooltipTracking();
         // From here on dh and di are offsets from the point returned by base.g(), not screen
         // coordinates.
         dh = dh - base.GetStartPoint().X;
@@ -58,23 +58,23 @@ namespace ChartFX.WinForms
 
         // A centred zoom spans the anchor on both sides. For example, anchor (100, 50) with
         // offsets 5 and -3 gives the rectangle (95, 47, 10, 6).
-        if (this.bds)
+        if (this.centered)
         {
           dh = Math.Abs(dh);
           di = Math.Abs(di);
-          this.bdt = new Rectangle(base.GetStartPoint().X - dh, base.GetStartPoint().Y - di, dh * 2, di * 2);
+          this.zoomRectangle = new Rectangle(base.GetStartPoint().X - dh, base.GetStartPoint().Y - di, dh * 2, di * 2);
         }
         else
         {
           // Negative drags are normalised so width and height never go negative. For example,
           // anchor X 100 with dh = -20 gives X 80 and width 20.
-          this.bdt = new Rectangle(dh < 0 ? base.GetStartPoint().X + dh : base.GetStartPoint().X, di < 0 ? base.GetStartPoint().Y + di : base.GetStartPoint().Y, Math.Abs(dh), Math.Abs(di));
+          this.zoomRectangle = new Rectangle(dh < 0 ? base.GetStartPoint().X + dh : base.GetStartPoint().X, di < 0 ? base.GetStartPoint().Y + di : base.GetStartPoint().Y, Math.Abs(dh), Math.Abs(di));
         }
 
         // Clip to the plot-area bounds taken at construction. A rectangle with no overlap becomes
         // empty.
-        this.bdt.Intersect(this.bdu);
-        this.e.bcy.Repaint(RepaintFlags.OverlayItems);
+        this.zoomRectangle.Intersect(this.plotArea);
+        this.controller.chart.Repaint(RepaintFlags.OverlayItems);
       }
 
       public override void EndTrack(int dh, int di)
@@ -84,16 +84,16 @@ namespace ChartFX.WinForms
         // zoom.
         if (!base.GetStartPoint().Equals(base.GetCurrentPoint()))
         {
-          this.e.bcy.ZoomAxes(this.bdt.X, this.bdt.Y, this.bdt.Right, this.bdt.Bottom);
+          this.controller.chart.ZoomAxes(this.zoomRectangle.X, this.zoomRectangle.Y, this.zoomRectangle.Right, this.zoomRectangle.Bottom);
         }
       }
 
       public void Paint(IGraphicsEx edr)
       {
-        Pen pen = new Pen(this.d);
+        Pen pen = new Pen(this.color);
         try
         {
-          edr.PaintRectangle(null, pen, this.bdt);
+          edr.PaintRectangle(null, pen, this.zoomRectangle);
         }
         finally
         {
@@ -124,10 +124,10 @@ namespace ChartFX.WinForms
     {
       public CrosshairOverlayItem(ChartOverlayController ca) : base()
       {
-        this.d = ca;
-        this.bdv = ((IDisplayAmbient)ca.bcz).GetElementColor(ElementColor.CustomGridLines);
-        this.bdw = ca.bda.m_chartAreaBounds;
-        this.c = ca.bcy.ToolTips;
+        this.controller = ca;
+        this.color = ((IDisplayAmbient)ca.ambient).GetElementColor(ElementColor.CustomGridLines);
+        this.chartArea = ca.scaleInfo.m_chartAreaBounds;
+        this.showValues = ca.chart.ToolTips;
       }
 
       [global::System.Runtime.CompilerServices.SpecialName]
@@ -139,62 +139,62 @@ namespace ChartFX.WinForms
       public override void UpdateToolTip(int x, int y)
       {
         base.MouseTracking(x, y);
-        if (this.c)
+        if (this.showValues)
         {
-          if (this.d.bda.m_horizontalChart)
+          if (this.controller.scaleInfo.m_horizontalChart)
           {
             // For horizontal charts, x and y are adjusted by reference before they are turned into
             // axis values.
             BorderColors.Swap(ref x, ref y);
           }
 
-          string s = string.Format(this.d.bcy.Culture, "{0}, {1}", this.d.bcy.AxisX.GetEffectiveFormat().FormatNumber(this.d.bcy.AxisX.PixelToValue(x)), this.d.bcy.AxisY.GetEffectiveFormat().FormatNumber(this.d.bcy.AxisY.PixelToValue(y)));
+          string s = string.Format(this.controller.chart.Culture, "{0}, {1}", this.controller.chart.AxisX.GetEffectiveFormat().FormatNumber(this.controller.chart.AxisX.PixelToValue(x)), this.controller.chart.AxisY.GetEffectiveFormat().FormatNumber(this.controller.chart.AxisY.PixelToValue(y)));
           // With GetTipDrag set, the host may replace the text through the GetTip event.
-          if (this.d.bcy.HasStyle(ChartStyles.GetTipDrag))
+          if (this.controller.chart.HasStyle(ChartStyles.GetTipDrag))
           {
             GetTipEventArgs gtea = new GetTipEventArgs(this, s);
-            this.d.bcy.OnGetTip(gtea);
+            this.controller.chart.OnGetTip(gtea);
             s = gtea.Text;
           }
 
           // The tooltip is shown only inside the chart area, but the overlay is repainted either
           // way.
-          if (this.bdw.Contains(x, y))
+          if (this.chartArea.Contains(x, y))
           {
-            this.d.ShowTooltip(s);
+            this.controller.ShowTooltip(s);
           }
         }
 
-        this.d.bcy.Repaint(RepaintFlags.OverlayItems);
+        this.controller.chart.Repaint(RepaintFlags.OverlayItems);
       }
 
       public override void EndTrack(int x, int y)
       {
         base.EndMouseTrack(x, y);
-        if (this.c)
+        if (this.showValues)
         {
-          this.d.HideTooltip();
+          this.controller.HideTooltip();
         }
 
-        this.d.bcy.Repaint(RepaintFlags.OverlayItems);
+        this.controller.chart.Repaint(RepaintFlags.OverlayItems);
       }
 
       public void Paint(IGraphicsEx edr)
       {
-        Brush brush = new SolidBrush(this.bdv);
+        Brush brush = new SolidBrush(this.color);
         try
         {
           Point point = base.GetCurrentPoint();
           // Each line is drawn only while the pointer lies within the chart area, with both edges
           // included.
-          if (point.Y >= this.bdw.Y && point.Y <= this.bdw.Bottom)
+          if (point.Y >= this.chartArea.Y && point.Y <= this.chartArea.Bottom)
           {
-            edr.PaintRectangle(brush, null, this.bdw.Left, point.Y, this.bdw.Width, 1);
+            edr.PaintRectangle(brush, null, this.chartArea.Left, point.Y, this.chartArea.Width, 1);
           }
 
-          if (point.X >= this.bdw.X && point.X <= this.bdw.Right)
+          if (point.X >= this.chartArea.X && point.X <= this.chartArea.Right)
           {
-            edr.PaintRectangle(brush, null, point.X, this.bdw.Top, 1, this.bdw.Height);
+            edr.PaintRectangle(brush, null, point.X, this.chartArea.Top, 1, this.chartArea.Height);
           }
         }
         finally

@@ -20,16 +20,16 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// The chart this scale information belongs to.
 		/// </summary>
-		private Chart bbz;
+		private Chart chart;
 
 		/// <summary>
 		/// The margins of the plot area inside the chart area, in logical units.
 		/// </summary>
-		private AreaMargins bca;
+		private AreaMargins plotMargins;
 
 		internal ChartScaleInfo(Chart A_0)
 		{
-			bbz			= A_0;
+			chart			= A_0;
 			m_logicalUnitsX = m_logicalUnitsY = 	0;
 			m_scrollPosition	= m_zMax = 0;
 			m_pendingUpdates	=
@@ -54,13 +54,13 @@ namespace ChartFX.WinForms
 		bool RecalcLayout(IGraphicsEx A_0, ref Rectangle A_1, bool A_2)
 		{
 			m_pendingUpdates &= ~RepaintFlags.SizeChanged;
-			GlobalAttributes a = bbz.AllSeries;
+			GlobalAttributes a = chart.AllSeries;
 			m_dwTypeProp	= a.TypeProp;
 			m_multiMask	= a.Attributes.multiMask;
 			m_attributesFlags	= a.Attributes.flags;
 			m_useXData	= UseXData;
-			m_chartAllowChanges = bbz.AllowChanges;
-			m_wallWidth = bbz.View3D.BoxThickness;
+			m_chartAllowChanges = chart.AllowChanges;
+			m_wallWidth = chart.View3D.BoxThickness;
 			m_seriesCount = m_data.Series;
 			m_pointCount = m_data.Points;
 			m_stacked = a.Stacked;
@@ -125,8 +125,8 @@ namespace ChartFX.WinForms
 			CalculateSigns3D();
 			m_visibleSeriesCount = m_seriesCount;
 
-			if (bbz.SeriesAttributes != null)
-				m_pivotGroupCount = bbz.SeriesAttributes.CountActive();
+			if (chart.SeriesAttributes != null)
+				m_pivotGroupCount = chart.SeriesAttributes.CountActive();
 			else
 				m_pivotGroupCount = 0;
 
@@ -151,10 +151,10 @@ namespace ChartFX.WinForms
 				// offsets and the 3D engine is sized from the plot width. This path skips depth,
 				// paging and margin adjustment.
 				if (!m_data.Y.HasData || (m_dwTypeProp & GalleryProp.Axis) == 0) {
-					bbz.AxisX.LayoutScales(this);
-					bbz.AxisX.CalculateScaleLayout(this, 0, 0);
-					bbz.AxisY.LayoutScales(this);
-					bbz.AxisY.CalculateScaleLayout(this, 0, 0);
+					chart.AxisX.LayoutScales(this);
+					chart.AxisX.CalculateScaleLayout(this, 0, 0);
+					chart.AxisY.LayoutScales(this);
+					chart.AxisY.CalculateScaleLayout(this, 0, 0);
 					m_engine3D.Resize(ref m_chartAreaBounds, 0, BorderColors.MulDiv(m_plotAreaBounds.Width, m_depth3D, 100), m_clusterCount);
 					return false;
 				}
@@ -171,16 +171,16 @@ namespace ChartFX.WinForms
 					BorderColors.Swap(ref width, ref height);
 
 				Calculate3DDepth((int)a.Attributes.volume, ref width, ref height);
-				bbz.AxisXCollection.Resize(this, A_0, width, height - 1, 0, 0, !axesAdjusted);
-				bbz.PaneCollection.Resize(this, A_0, width - 1, height - 1, !axesAdjusted);
+				chart.AxisXCollection.Resize(this, A_0, width, height - 1, 0, 0, !axesAdjusted);
+				chart.PaneCollection.Resize(this, A_0, width - 1, height - 1, !axesAdjusted);
 				UpdatePaneBounds();
 
 				// With X data the X axis is continuous, so scrolling cannot be counted in whole
 				// points. Here the visible range decides the points per page. For a range 10.2 to
 				// 20.7, Ceiling(10.5) gives 11 points.
-				if (!m_useXData && bbz.AxisX.HasScroll) {
+				if (!m_useXData && chart.AxisX.HasScroll) {
 					double start, end;
-					bbz.AxisX.GetRange(out start, out end);
+					chart.AxisX.GetRange(out start, out end);
 					int pointsPP = (int)Math.Ceiling(end - start);
 					bool fewerPoints = pointsPP < m_pointsPerPage;
 					m_pointsPerPage = pointsPP;
@@ -224,7 +224,7 @@ namespace ChartFX.WinForms
 			if ((m_dwTypeProp & GalleryProp.No3D) != 0)
 				m_attributesFlags &= ~AttributesFlags.Show3D;
 
-			a3d = bbz.View3D;
+			a3d = chart.View3D;
 			m_depth3D = a3d.Depth;
 
 			if ((m_dwTypeProp & GalleryProp.No3DView) != 0 && m_rotatedView) {
@@ -261,12 +261,12 @@ namespace ChartFX.WinForms
 			m_visibleSeriesCount = m_seriesCount;
 
 			int panes = 0;
-			if ((m_dwTypeProp & GalleryProp.Axis) != 0 && bbz.ShouldSerializePanes())
-				panes = bbz.Panes.Count;
+			if ((m_dwTypeProp & GalleryProp.Axis) != 0 && chart.ShouldSerializePanes())
+				panes = chart.Panes.Count;
 
 			bool multiplePanes = panes > 0;
 			m_paneInfo = new PaneScaleInfo[multiplePanes ? panes : 1];
-			GlobalAttributes a = bbz.AllSeries;
+			GlobalAttributes a = chart.AllSeries;
 
 			m_multiStacked	= IsMulti(MultiFlag.Stacked);
 			m_horizontalChart = a.IsHorizontalChart();
@@ -286,7 +286,7 @@ namespace ChartFX.WinForms
 				// helper series as one. A hidden group removes its whole size from the visible
 				// count.
 				for (int i = 0; i < m_seriesCount; i += bHelperCount) {
-					SeriesAttributes	pAttr = bbz.GetSeries(i);
+					SeriesAttributes	pAttr = chart.GetSeries(i);
 					Gallery g = pAttr.Gallery;
 					GalleryProp dwTypeProp = pAttr.TypeProp;
 
@@ -304,7 +304,7 @@ namespace ChartFX.WinForms
 						}
 
 						for (int t = i + 1; t < end; t++) {
-							SeriesAttributes	pNext = bbz.GetSeries(t);
+							SeriesAttributes	pNext = chart.GetSeries(t);
 
 							if (pNext.Gallery != g) {	
 								isRegular = false;
@@ -387,7 +387,7 @@ namespace ChartFX.WinForms
 					if (cycles > m_seriesCount || m_seriesCount % cycles != 0)
 						isRegular = false;
 
-					bbz.AllSeries.ApplyGalleryDefaults();
+					chart.AllSeries.ApplyGalleryDefaults();
 				}
 
 				// This counts groups, rounding up. For example, 7 series with 2 required gives 4
@@ -440,7 +440,7 @@ namespace ChartFX.WinForms
 		void UpdatePaneBounds()
 		{
 			for (int i = 0; i < m_paneInfo.Length; i++) {
-				Pane p = bbz.Panes[i];
+				Pane p = chart.Panes[i];
 
 				m_paneInfo[i].bounds = p.GetPlotRectangle(this);
 				m_paneInfo[i].multipleScales = false;
@@ -511,7 +511,7 @@ namespace ChartFX.WinForms
 				// fixed 40 logical units is used instead.
 				depth = (int)(A_1 / (m_pointsPerPage + r));
 
-				if ((m_clusterCount == 1 && IsMulti(MultiFlag.Gallery)) || (bbz.AllSeries.TypeProp & GalleryProp.Connected) != 0)
+				if ((m_clusterCount == 1 && IsMulti(MultiFlag.Gallery)) || (chart.AllSeries.TypeProp & GalleryProp.Connected) != 0)
 					depth = Math.Max(depth, LogicalToPhysical(40));
 			}
 
@@ -599,7 +599,7 @@ namespace ChartFX.WinForms
 
 		internal IDataEx GetData()
 		{
-			IDualData idd = bbz;
+			IDualData idd = chart;
 			IDataEx idx = idd.RawData;
 			m_dataRaw = idx;
 			m_data = idd.Data;
@@ -635,16 +635,16 @@ namespace ChartFX.WinForms
 			}
 
 			// Margins are kept in logical units and turned into pixels here, on every pass.
-			m_plotAreaBounds.X = m_chartAreaBounds.Left + LogicalToPhysical(bca.Left);
-			m_plotAreaBounds.Y = m_chartAreaBounds.Top + LogicalToPhysical(bca.Top);
-			m_plotAreaBounds.Width = m_chartAreaBounds.Width - LogicalToPhysical(bca.Right + bca.Left);
-			m_plotAreaBounds.Height = m_chartAreaBounds.Height - LogicalToPhysical(bca.Bottom + bca.Top);
+			m_plotAreaBounds.X = m_chartAreaBounds.Left + LogicalToPhysical(plotMargins.Left);
+			m_plotAreaBounds.Y = m_chartAreaBounds.Top + LogicalToPhysical(plotMargins.Top);
+			m_plotAreaBounds.Width = m_chartAreaBounds.Width - LogicalToPhysical(plotMargins.Right + plotMargins.Left);
+			m_plotAreaBounds.Height = m_chartAreaBounds.Height - LogicalToPhysical(plotMargins.Bottom + plotMargins.Top);
 		}
 
 		void ProcessCommands()
 		{
 			if ((m_pendingUpdates & RepaintFlags.CommandsAll) != 0) {
-				bbz.UpdateCommands(m_pendingUpdates);
+				chart.UpdateCommands(m_pendingUpdates);
 				m_pendingUpdates &= ~RepaintFlags.CommandsAll;
 			}
 		}
@@ -654,12 +654,12 @@ namespace ChartFX.WinForms
 			IDataEx	dataRaw	= GetData();
 			bool	dataChanged = false;
 
-			if (!bbz.IsDesignMode) {
+			if (!chart.IsDesignMode) {
 				if ((m_pendingUpdates & RepaintFlags.DataBind) != 0) {
 					m_pendingUpdates &= ~RepaintFlags.DataBind;
 
-					if (bbz.DataSourceSettings.DataProvider != null) {
-						bbz.DataSourceSettings.ReadData();
+					if (chart.DataSourceSettings.DataProvider != null) {
+						chart.DataSourceSettings.ReadData();
 						dataChanged = true;
 					}
 				}
@@ -673,26 +673,26 @@ namespace ChartFX.WinForms
 				dataChanged = dataRaw.CommitChanges();
 			}
 
-			if (bbz.SeriesAttributes != null) {
-				bbz.SeriesAttributes.SyncWithData(m_data);
+			if (chart.SeriesAttributes != null) {
+				chart.SeriesAttributes.SyncWithData(m_data);
 			}
 
 			m_seriesCount = m_data.Series;
 			m_pointCount = m_data.Points;
 
-			if (bbz.Selection.SelectedPoint >= m_pointCount || bbz.Selection.SelectedSeries >= m_seriesCount)
-				bbz.Selection.ClearSelection();
+			if (chart.Selection.SelectedPoint >= m_pointCount || chart.Selection.SelectedSeries >= m_seriesCount)
+				chart.Selection.ClearSelection();
 
 			return dataChanged;
 		}
 
 		internal bool AutoLoadPersonalize()
 		{
-			if (bbz.Personalize.AutoLoad) {
-				if ((m_flags & ScaleFlags.AutoLoaded) == 0 && !bbz.IsDesignMode) {
-					bbz.Personalize.SetAsDefault();
+			if (chart.Personalize.AutoLoad) {
+				if ((m_flags & ScaleFlags.AutoLoaded) == 0 && !chart.IsDesignMode) {
+					chart.Personalize.SetAsDefault();
 					m_flags	|= ScaleFlags.AutoLoaded|ScaleFlags.PersLoading;
-					bbz.Personalize.Load();
+					chart.Personalize.Load();
 					m_flags	&= ~ScaleFlags.PersLoading;
 					return true;
 				}
@@ -702,11 +702,11 @@ namespace ChartFX.WinForms
 
 		bool GetChartAreaRectangle(IGraphicsEx A_0, ref Rectangle A_1, bool A_2)
 		{
-			if (bbz.ShouldSerializeExtensions()) {
+			if (chart.ShouldSerializeExtensions()) {
 				m_flags |= ScaleFlags.IgnoreInvalDraw;
 
-				if (bbz.Extensions.Invoke(LoadStage.Stage1, IPaintXMethod.PaintRecalc, new object[] { A_0, A_1, A_2 })) {
-					Rectangle mrc = bbz.Frame.InsideRectangle;
+				if (chart.Extensions.Invoke(LoadStage.Stage1, IPaintXMethod.PaintRecalc, new object[] { A_0, A_1, A_2 })) {
+					Rectangle mrc = chart.Frame.InsideRectangle;
 					BorderColors.MergeRectangle(out A_1, ref mrc);
 				}
 
@@ -719,7 +719,7 @@ namespace ChartFX.WinForms
 		{
 			if ((m_pendingUpdates & RepaintFlags.RecalcScale) != 0) {
 				m_pendingUpdates &= ~RepaintFlags.RecalcScale;
-				bbz.RecalculateScaleNow((IDataEx)m_data);
+				chart.RecalculateScaleNow((IDataEx)m_data);
 				return true;
 			}
 			return false;
@@ -728,11 +728,11 @@ namespace ChartFX.WinForms
 		void Update3DFlags()
 		{
 			if ((m_pendingUpdates & RepaintFlags.Update3D) != 0) {
-				GlobalAttributes	aa	= bbz.AllSeries;
+				GlobalAttributes	aa	= chart.AllSeries;
 
 				Attributes			attr = aa.Attributes;
-				attr.SetFlag(AttributesFlags.Show3D, bbz.View3D.Enabled);
-				attr.SetFlag(AttributesFlags.Cluster, bbz.View3D.Cluster);
+				attr.SetFlag(AttributesFlags.Show3D, chart.View3D.Enabled);
+				attr.SetFlag(AttributesFlags.Cluster, chart.View3D.Cluster);
 				m_attributesFlags = attr.flags;
 				m_pendingUpdates &= ~RepaintFlags.Update3D;
 			}
@@ -740,13 +740,13 @@ namespace ChartFX.WinForms
 
 		internal void ReorderSeriesByOrder()
 		{	// resort series
-			if ((m_pendingUpdates & RepaintFlags.ReorderSeries) != 0 && bbz.SeriesAttributes != null) {
+			if ((m_pendingUpdates & RepaintFlags.ReorderSeries) != 0 && chart.SeriesAttributes != null) {
 				m_pendingUpdates	&= ~RepaintFlags.ReorderSeries;
-				int[] indexes = new int[bbz.SeriesAttributes.Count];
+				int[] indexes = new int[chart.SeriesAttributes.Count];
 				int index = 0;
 				bool isRegular = true;
 				bool isOriginalOrder = true;
-				foreach (SeriesAttributes	a in bbz.SeriesAttributes) {
+				foreach (SeriesAttributes	a in chart.SeriesAttributes) {
 					int series = a.Series;
 
 					if (series != index) {
@@ -760,11 +760,11 @@ namespace ChartFX.WinForms
 						isOriginalOrder = false;
 				}
 				if (!isRegular) {
-					this.bbz.AllSeries.Attributes.multiMask |= MultiFlag.SeriesOrder;
+					this.chart.AllSeries.Attributes.multiMask |= MultiFlag.SeriesOrder;
 					((IDataEx) m_data).ReorderSeries(indexes);
 				}
 				else if (isOriginalOrder)
-					this.bbz.AllSeries.Attributes.multiMask &= ~MultiFlag.SeriesOrder;
+					this.chart.AllSeries.Attributes.multiMask &= ~MultiFlag.SeriesOrder;
 			}
 		}
 
@@ -772,13 +772,13 @@ namespace ChartFX.WinForms
 		{
 			get
 			{
-				if ((bbz.ExtraStyle & ChartStyles.ForceDataDriven) != 0)
+				if ((chart.ExtraStyle & ChartStyles.ForceDataDriven) != 0)
 					return false;
 
 				if (!m_data.X.HasData)
 					return false;
 
-				return (bbz.AllSeries.TypeProp & GalleryProp.XY) != 0L;
+				return (chart.AllSeries.TypeProp & GalleryProp.XY) != 0L;
 			}
 		}
 
@@ -787,11 +787,11 @@ namespace ChartFX.WinForms
 			Rectangle	a = m_chartAreaBounds,
 				b = m_plotAreaBounds;
 
-			return ChartRectangles.BuildFrameRegions(ref a, ref b, bbz.NagMessageHeight);
+			return ChartRectangles.BuildFrameRegions(ref a, ref b, chart.NagMessageHeight);
 		}
 
 		public override void GetSeriesRange(int A_0, out int A_1, out int A_2) {
-			bbz.MapSeriesIndex(A_0, out A_1, out A_2);
+			chart.MapSeriesIndex(A_0, out A_1, out A_2);
 		}
 
 		void CalculateMargins()
@@ -808,13 +808,13 @@ namespace ChartFX.WinForms
 
 			Rectangle rc	= new Rectangle(0, 0, 0, 0);
 
-			bool hasAxis	= (bbz.AllSeries.TypeProp & GalleryProp.Axis) != 0;
+			bool hasAxis	= (chart.AllSeries.TypeProp & GalleryProp.Axis) != 0;
 
 			if (hasAxis) {
 				if (!m_hideYAxes)
-					bbz.PaneCollection.AdjustMargins(this, g, f, ref rc);
+					chart.PaneCollection.AdjustMargins(this, g, f, ref rc);
 
-				bbz.AxisXCollection.AdjustMargins(this, g, f, ref rc);
+				chart.AxisXCollection.AdjustMargins(this, g, f, ref rc);
 
 				if (IsFlag(AttributesFlags.Show3D)) {
 					delta = LogicalToPhysical(m_wallWidth);
@@ -826,12 +826,12 @@ namespace ChartFX.WinForms
 						u = Math.Max(delta, 8);
 
 					if (m_x3DSig >= 0)
-						rc.Width += (bbz.AxisY.AutoScroll) ? u : delta;
+						rc.Width += (chart.AxisY.AutoScroll) ? u : delta;
 					else
-						rc.X += (bbz.AxisY.AutoScroll) ? u : delta;
+						rc.X += (chart.AxisY.AutoScroll) ? u : delta;
 
 					if (HasFloor)
-						rc.Height += (bbz.AxisX.AutoScroll) ? u : delta;
+						rc.Height += (chart.AxisX.AutoScroll) ? u : delta;
 
 					if (!m_rotatedView) {
 						int shift = (int)(delta * 0.35355);
@@ -844,7 +844,7 @@ namespace ChartFX.WinForms
 					if (labels != null) {
 						Size topMargin;
 						bool r;
-						topMargin = labels.GetTextExtent(g, bbz.AxisX.Font, false, out r);
+						topMargin = labels.GetTextExtent(g, chart.AxisX.Font, false, out r);
 
 						if (!r)
 							topMargin.Width = LogicalToPhysical(topMargin.Width);
@@ -854,10 +854,10 @@ namespace ChartFX.WinForms
 				}
 			}
 
-			if (bbz.TitleCollection != null)
-				bbz.TitleCollection.Repaint4(g, f, ref rc);
+			if (chart.TitleCollection != null)
+				chart.TitleCollection.Repaint4(g, f, ref rc);
 
-			AreaMargins cmRequested = bbz.Frame.Margins;
+			AreaMargins cmRequested = chart.Frame.Margins;
 			AreaMargins cmDefault;
 
 			if (hasAxis) {
@@ -870,7 +870,7 @@ namespace ChartFX.WinForms
 			// space, and the default is used only when both are zero. The result is never smaller
 			// than the measured space.
 			if ((f & RepaintFlags.LeftMargin) != 0) {
-				int i =	bbz.PlotAreaMargin.Left;
+				int i =	chart.PlotAreaMargin.Left;
 
 				if (i == 0) {
 					i = cmRequested.Left;
@@ -880,11 +880,11 @@ namespace ChartFX.WinForms
 					else
 						i += rc.X;
 				}
-				bca.Left = Math.Max(i, rc.X);
+				plotMargins.Left = Math.Max(i, rc.X);
 			}
 
 			if ((f & RepaintFlags.TopMargin) != 0) {
-				int i =	bbz.PlotAreaMargin.Top;
+				int i =	chart.PlotAreaMargin.Top;
 
 				if (i == 0) {
 					i =	cmRequested.Top;
@@ -894,11 +894,11 @@ namespace ChartFX.WinForms
 					else
 						i += rc.Y;
 				}
-				bca.Top = Math.Max(i, rc.Y);
+				plotMargins.Top = Math.Max(i, rc.Y);
 			}
 
 			if ((f & RepaintFlags.RightMargin) != 0) {
-				int i =	bbz.PlotAreaMargin.Right;
+				int i =	chart.PlotAreaMargin.Right;
 
 				if (i == 0) {
 					i =	cmRequested.Right;
@@ -909,14 +909,14 @@ namespace ChartFX.WinForms
 						i += rc.Width;
 				}
 
-				bca.Right = Math.Max(i, rc.Width);
+				plotMargins.Right = Math.Max(i, rc.Width);
 			}
 
 			if ((f & RepaintFlags.BottomMargin) != 0) {
 				// The bottom also reserves the nag message height.
-				rc.Height += bbz.NagMessageHeight;
+				rc.Height += chart.NagMessageHeight;
 
-				int i =	bbz.PlotAreaMargin.Bottom;
+				int i =	chart.PlotAreaMargin.Bottom;
 
 				if (i == 0) {
 					i =	cmRequested.Bottom;
@@ -927,7 +927,7 @@ namespace ChartFX.WinForms
 						i += rc.Height;
 				}
 
-				bca.Bottom =Math.Max(i, rc.Height);
+				plotMargins.Bottom =Math.Max(i, rc.Height);
 			}
 			((IDisposable)g).Dispose();
 		}
@@ -937,10 +937,10 @@ namespace ChartFX.WinForms
 			if ((m_pendingUpdates & RepaintFlags.Margins) != 0)
 				CalculateMargins();
 
-			A_1.Width = bca.Left;
-			A_1.Height = bca.Top;
-			A_2.Width = bca.Right;
-			A_2.Height = bca.Bottom;
+			A_1.Width = plotMargins.Left;
+			A_1.Height = plotMargins.Top;
+			A_2.Width = plotMargins.Right;
+			A_2.Height = plotMargins.Bottom;
 		}
 
 		void CalculateDirections()
@@ -971,7 +971,7 @@ namespace ChartFX.WinForms
 			if ((m_firstSeries < m_lastSeries) != (m_seriesSign > 0))
 				BorderColors.Swap(ref m_firstSeries, ref m_lastSeries);
 
-			if (bbz.AxisX.Inverted)
+			if (chart.AxisX.Inverted)
 				m_pointSign = (short)-m_pointSign;
 		}
 
@@ -979,7 +979,7 @@ namespace ChartFX.WinForms
 		{
 			bool controlPoints = false;
 			int extremesFontHeight = LogicalToPhysical(1);
-			Attributes attr = bbz.AllSeries.Attributes;
+			Attributes attr = chart.AllSeries.Attributes;
 
 			// The quick estimate of label and marker space works only when every series shares one
 			// label and marker style. Otherwise a measuring pass paints the series to find their
@@ -988,12 +988,12 @@ namespace ChartFX.WinForms
 				(attr.multiMask & (MultiFlag.MarkerShape | MultiFlag.MarkerSize | MultiFlag.PointLabelAlignment |
 					MultiFlag.PointLabelAngle | MultiFlag.AxisY | MultiFlag.Gallery | MultiFlag.PointLabels |
 					MultiFlag.PointLabelBorderWidth | MultiFlag.PointLabelFont | MultiFlag.MarkerFont)) == 0 &&
-				!bbz.AllSeries.PointLabelOrganizer.AutoArrange &&
+				!chart.AllSeries.PointLabelOrganizer.AutoArrange &&
 				attr.pointLabels.format == null &&
 				attr.GetReqSeries() <= 1;
 
 			if (singleLabelStyle) {
-				Axis[] axes = bbz.GetAllAxes(false);
+				Axis[] axes = chart.GetAllAxes(false);
 
 				for (int i = 0; i < axes.Length; i++) {
 					AxisY y = (AxisY)axes[i];
@@ -1015,7 +1015,7 @@ namespace ChartFX.WinForms
 						// scale's unit.
 						string displayValue = attr.axisY.GetEffectiveFormat().FormatNumber(attr.axisY.DataMax / attr.axisY.Scales[attr.axisY.Scales.Count - 1].ScaleUnit);
 						DrawText d = new DrawText(attr.pointLabels.textColor, horzAlign, vertAlign, DrawTextStyles.NoClipping, attr.pointLabels.angle * 10);
-						Font labelFont = (attr.pointLabels.font != null) ? attr.pointLabels.font : bbz.Font;
+						Font labelFont = (attr.pointLabels.font != null) ? attr.pointLabels.font : chart.Font;
 						Rectangle rc;
 						d.GetTextBounds(A_0, labelFont, displayValue, Point.Empty, out rc);
 						d.Dispose();
@@ -1062,10 +1062,10 @@ namespace ChartFX.WinForms
 			}
 
 			// Measure painting is skipped for 3D charts and scrolled X axes.
-			if (IsFlag(AttributesFlags.Show3D) || bbz.AxisX.HasScroll)
+			if (IsFlag(AttributesFlags.Show3D) || chart.AxisX.HasScroll)
 				return false;
 
-			SeriesPainter	painter	= new SeriesPainter(bbz, null, default(PaintBar));
+			SeriesPainter	painter	= new SeriesPainter(chart, null, default(PaintBar));
 			painter.m_measureOnly = true;
 
 			MeasureBoundsGraphics[] measureBoundsGraphicsArray = new MeasureBoundsGraphics[m_paneInfo.Length];
@@ -1078,7 +1078,7 @@ namespace ChartFX.WinForms
 				painter.ReleasePaintResources();
 			}
 
-			foreach (AxisY y in bbz.GetAllAxes(false)) {
+			foreach (AxisY y in chart.GetAllAxes(false)) {
 				if (y.HasScroll)
 					continue;
 
@@ -1114,7 +1114,7 @@ namespace ChartFX.WinForms
 
 		public override bool LegendBoxVisible
 		{
-			get { return bbz.ShouldSerializeLegendBox() ? bbz.LegendBox.Visible : false; }
+			get { return chart.ShouldSerializeLegendBox() ? chart.LegendBox.Visible : false; }
 		}
 		
 		public override ILabelCollection GetZAxisLabels() {
@@ -1129,8 +1129,8 @@ namespace ChartFX.WinForms
 			if (LegendBoxVisible)
 				return null;
 			ILabelCollection r;
-			if (bbz.HasGallery())
-				r = bbz.Series as ILabelCollection;
+			if (chart.HasGallery())
+				r = chart.Series as ILabelCollection;
 			else
 				r = null;
 			if (r == null || r.Count == 0)
@@ -1149,13 +1149,13 @@ namespace ChartFX.WinForms
 			if (A_0 < 0)
 				A_0 = -A_0;
 			
-			if (bbz.ShouldSerializeDataGrid() && bbz.DataGrid.UseChartSize) {
-				bbz.DataGrid.ScrollPosition = A_0;
+			if (chart.ShouldSerializeDataGrid() && chart.DataGrid.UseChartSize) {
+				chart.DataGrid.ScrollPosition = A_0;
 			}
 
-			if (bbz.ShouldSerializeLegendBox()) {
-				if (((ILegendItemCollection)bbz.AxisX).ShowInLegend)
-					bbz.Repaint(RepaintFlags.LegendBox);
+			if (chart.ShouldSerializeLegendBox()) {
+				if (((ILegendItemCollection)chart.AxisX).ShowInLegend)
+					chart.Repaint(RepaintFlags.LegendBox);
 			}
 		}
 	}

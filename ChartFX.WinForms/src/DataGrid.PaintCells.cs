@@ -188,9 +188,9 @@ sealed public partial class DataGrid : DockableBar,
 		ref Color textColor,
 		CellStyle style )
 	{
-		font = style.c;
-		textColor = style.d;
-		DrawCellBorder( gx, rc, style.bfo, style.b );
+		font = style.font;
+		textColor = style.textColor;
+		DrawCellBorder( gx, rc, style.backBrush, style.borderPen );
 	}
 
 	private static void DrawCellBorder( SysaVo.WinForms.Internal.IGraphicsEx gx, Rectangle rc,

@@ -65,7 +65,7 @@ namespace ChartFX.WinForms
                 if ((highlightMode & HighlightModes.On) != 0)
                 {
                     highlightObject = new CellStyle(dataGrid.highlightAttributes.HighlightManager);
-                    highlightObject.c = currentFont;
+                    highlightObject.font = currentFont;
                     dataGrid.highlightAttributes.FillCellStyle(highlightObject);
                 }
 
@@ -137,14 +137,14 @@ namespace ChartFX.WinForms
                 {
                     seriesPointInfo.Series = series;
                     seriesPointInfo.Point = point;
-                    highlightState = highlightObject.f.GetState(highlightType, seriesPointInfo);
+                    highlightState = highlightObject.manager.GetState(highlightType, seriesPointInfo);
 
                     if (highlightState == HighlightState.Highlighted)
                     {
                         restore = true;
                         DataGrid.ApplyCellStyle(graphics, rect, ref currentFont, ref dimColor, highlightObject);
                     }
-                    else if (highlightState == HighlightState.Dimmed && highlightObject.g)
+                    else if (highlightState == HighlightState.Dimmed && highlightObject.dimOthers)
                     {
                         restore = true;
                         dimmed = true;

@@ -82,43 +82,43 @@ namespace ChartFX.WinForms
 			Color back = BackColor;
 			if (back.IsEmpty)
 				back = Color.FromArgb(64, SystemColors.Highlight);
-			style.bfo = new SolidBrush(back);
-			style.b = new Pen(SystemColors.Highlight);
+			style.backBrush = new SolidBrush(back);
+			style.borderPen = new Pen(SystemColors.Highlight);
 			Color text = TextColor;
-			style.d = text.IsEmpty ? SystemColors.ControlText : text;
-			style.g = (style.f.Mode & HighlightModes.Dimmed) != 0;
+			style.textColor = text.IsEmpty ? SystemColors.ControlText : text;
+			style.dimOthers = (style.manager.Mode & HighlightModes.Dimmed) != 0;
 		}
 	}
 
 	/// <summary>
-	/// How the data grid paints a highlighted cell: font (c), text colour (d), background (bfo),
-	/// border (b) and whether other cells dim (g), for the manager f.
+	/// How the data grid paints a highlighted cell: font, text colour, background, border and
+	/// whether other cells dim, for the highlight manager.
 	/// </summary>
 	internal sealed class CellStyle : IDisposable
 	{
-		internal IHighlightManager f;
-		internal Font c;
-		internal Color d;
-		internal Brush bfo;
-		internal Pen b;
-		internal bool g;
+		internal IHighlightManager manager;
+		internal Font font;
+		internal Color textColor;
+		internal Brush backBrush;
+		internal Pen borderPen;
+		internal bool dimOthers;
 
 		internal CellStyle(IHighlightManager manager)
 		{
-			f = manager;
+			this.manager = manager;
 		}
 
 		public void Dispose()
 		{
-			if (bfo != null)
+			if (backBrush != null)
 			{
-				bfo.Dispose();
-				bfo = null;
+				backBrush.Dispose();
+				backBrush = null;
 			}
-			if (b != null)
+			if (borderPen != null)
 			{
-				b.Dispose();
-				b = null;
+				borderPen.Dispose();
+				borderPen = null;
 			}
 		}
 	}

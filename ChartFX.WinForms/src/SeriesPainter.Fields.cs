@@ -31,12 +31,12 @@ namespace ChartFX.WinForms
 		/// <summary>
 		/// The 3D engine saved while the painter works with another one.
 		/// </summary>
-		private IEngine3D axn;
+		private IEngine3D m_savedEngine3D;
 
 		/// <summary>
 		/// The point label organizer active during the paint pass (null when it is off).
 		/// </summary>
-		private PointLabelOrganizer axo;
+		private PointLabelOrganizer m_labelOrganizer;
 
 		private IHitTestElement hitElement;
 

@@ -179,12 +179,12 @@ namespace ChartFX.WinForms
 			else
 				m_brushClipped = Brushes.Gray;
 
-			axo = chartModel.AllSeries.PointLabelOrganizer;
+			m_labelOrganizer = chartModel.AllSeries.PointLabelOrganizer;
 
-			if (axo.Enabled)
-				axo.BeginPass();
+			if (m_labelOrganizer.Enabled)
+				m_labelOrganizer.BeginPass();
 			else
-				axo = null;
+				m_labelOrganizer = null;
 
 			return true;
 		}
@@ -197,10 +197,10 @@ namespace ChartFX.WinForms
 			if (m_engine3D!=null)
 				m_engine3D.EndPaint();
 
-			if (axo != null)
+			if (m_labelOrganizer != null)
 			{
-				axo.EndPass();
-				axo=null;
+				m_labelOrganizer.EndPass();
+				m_labelOrganizer=null;
 			}
 
 			m_markBarBase.Dispose();
@@ -251,14 +251,14 @@ namespace ChartFX.WinForms
         private void Reset3DEngine()
         {
             // Only galleries marked No3D painted with 3D on get a temporary default engine and 3D
-            // cleared; RestoreEngine3D undoes this only when axn was saved.
+            // cleared; RestoreEngine3D undoes this only when an engine was saved.
             if (!IsFlag(AttributesFlags.Show3D) || (m_attributesGlobal.typeProp & GalleryProp.No3D) == 0)
             {
-                axn = null;
+                m_savedEngine3D = null;
                 return;
             }
 
-            axn = m_engine3D;
+            m_savedEngine3D = m_engine3D;
 
             m_engine3D = Engine3D.CreateDefault();
             m_attributesGlobal.flags &= ~AttributesFlags.Show3D;
@@ -266,11 +266,11 @@ namespace ChartFX.WinForms
 
         private void RestoreEngine3D()
         {
-            if (axn==null)
+            if (m_savedEngine3D==null)
                 return;
 
             m_attributesGlobal.flags |= AttributesFlags.Show3D;
-            m_engine3D = axn;
+            m_engine3D = m_savedEngine3D;
         }
 
 		/// <summary>

@@ -23,12 +23,12 @@ namespace ChartFX.WinForms {
 			for (int pane = 0; pane < slotOffsets.Length; pane++) {
 				// Walking series backwards starts the depth and side-by-side slots at the far end
 				// of the pane and counts down.
-				slotOffsets[pane].b = (m_seriesSign > 0) ? 0 : m_scaleInfo.m_paneInfo[pane].depth - 1;
-				slotOffsets[pane].a = (m_seriesSign > 0) ? 0 : m_scaleInfo.m_paneInfo[pane].sideBySide - 1;
+				slotOffsets[pane].depth = (m_seriesSign > 0) ? 0 : m_scaleInfo.m_paneInfo[pane].depth - 1;
+				slotOffsets[pane].sideBySide = (m_seriesSign > 0) ? 0 : m_scaleInfo.m_paneInfo[pane].sideBySide - 1;
 				// Without depth rows the side slot begins one step before the first, because each
 				// side-by-side group adds m_seriesSign before it reads its slot.
 				if (m_scaleInfo.m_paneInfo[pane].depth <= 1)
-					slotOffsets[pane].a -= m_seriesSign;
+					slotOffsets[pane].sideBySide -= m_seriesSign;
 			}
 			IData data = m_scaleInfo.m_data;
 			Dictionary<AxisY, StackValues[]> reals = null;
@@ -45,10 +45,10 @@ namespace ChartFX.WinForms {
 						// percent, so the normalised values come out as percentages.
 						bool percent = (m_attributesGlobal.stacked == Stacked.Stacked100) && !m_attributesGlobal.axisY.LabelsFormat.IsPercentage;
 						for (int pointColumn = 0, point = m_firstPoint; point * m_pointSign <= m_lastPoint * m_pointSign; pointColumn++, point += m_pointSign) {
-							this.SumAxisValues(point, axisY, data, out reals_axis[pointColumn].c, out reals_axis[pointColumn].d);
+							this.SumAxisValues(point, axisY, data, out reals_axis[pointColumn].positiveTotal, out reals_axis[pointColumn].negativeTotal);
 							if (percent) {
-								reals_axis[pointColumn].c /= 100;
-								reals_axis[pointColumn].d /= 100;
+								reals_axis[pointColumn].positiveTotal /= 100;
+								reals_axis[pointColumn].negativeTotal /= 100;
 							}
 						}
 					}
@@ -98,7 +98,7 @@ namespace ChartFX.WinForms {
 				int sideBySide = m_scaleInfo.m_paneInfo[layoutColumn].sideBySide;
 				bool centered = ((serColTypeProp & GalleryProp.Centered) != 0);
 				bool stacked = m_scaleInfo.IsSeriesStacked(series);
-				int depthSlot = slotOffsets[layoutColumn].b;
+				int depthSlot = slotOffsets[layoutColumn].depth;
 				double depthWithScroller = (double)m_scaleInfo.m_zMax / (double)localDepth;
 				double slotDepth = (localDepth > 1) ? depthWithScroller * volume : depthWithScroller;
 				int slotDepthPixels = (int)slotDepth;
@@ -126,7 +126,7 @@ namespace ChartFX.WinForms {
 					}
 				}
 				int axesLeft = axes.Count;
-				int sideSlot = slotOffsets[layoutColumn].a;
+				int sideSlot = slotOffsets[layoutColumn].sideBySide;
 				for (int axisIndex = 0; !finished && (axisIndex < axes.Count); axisIndex++) {
 					// In 3D the scales are visited in reverse when the view looks from the front
 					// or the axis is inverted, so nearer scales are painted later.
@@ -151,7 +151,7 @@ namespace ChartFX.WinForms {
 					// Each scale repaints the same batch, so the series index and side slot are
 					// rewound.
 					series = series_save;
-					slotOffsets[layoutColumn].a = sideSlot;
+					slotOffsets[layoutColumn].sideBySide = sideSlot;
 					for (int localSeries = 0; (localSeries < serCount); localSeries++) {
 						localSeriesAttrs[localSeries] = GetSeriesAttributes(series);
 						if (!localSeriesAttrs[localSeries].IsFlag(AttributesFlags.HideSeries)) {
@@ -161,8 +161,8 @@ namespace ChartFX.WinForms {
 							// The side slot moves once for each group of series, not once for each
 							// member.
 							if (sideBySideSlot && (localSeries % groupCount == 0))
-								slotOffsets[layoutColumn].a += m_seriesSign;
-							int slot = slotOffsets[layoutColumn].a;
+								slotOffsets[layoutColumn].sideBySide += m_seriesSign;
+							int slot = slotOffsets[layoutColumn].sideBySide;
 							// A lone bar or Gantt series with nothing stacked above or below and
 							// no clustering is shifted into the next slot.
 							if (((serAttrs.Gallery == Gallery.Bar) || (serAttrs.Gallery == Gallery.Gantt)) && !IsFlag(AttributesFlags.Cluster) && !sideBySideSlot && (sideBySide == 1) && !m_scaleInfo.HasSeriesAbove(series) && !m_scaleInfo.HasSeriesBelow(series))
@@ -203,9 +203,9 @@ namespace ChartFX.WinForms {
 								// series stacks on it.
 								if (stacked) {
 									if (value < 0)
-										value_from = reals_current[position].b;
+										value_from = reals_current[position].negativeTop;
 									else
-										value_from = reals_current[position].a;
+										value_from = reals_current[position].positiveTop;
 									value += value_from;
 								}
 								else if (useARC && !DataUnit.IsValueHidden(data.YFrom[series, point]))
@@ -214,15 +214,15 @@ namespace ChartFX.WinForms {
 									value_from = yOrigin;
 								if (reals_current != null) {
 									if (value < 0) {
-										reals_current[position].b = value;
-										items[localIndex].pointTotal = reals_current[position].d;
+										reals_current[position].negativeTop = value;
+										items[localIndex].pointTotal = reals_current[position].negativeTotal;
 									}
 									else {
-										reals_current[position].a = value;
-										items[localIndex].pointTotal = reals_current[position].c;
+										reals_current[position].positiveTop = value;
+										items[localIndex].pointTotal = reals_current[position].positiveTotal;
 									}
 									if (m_attributesGlobal.stacked == Stacked.Stacked100) {
-										double total = reals_current[position].c - reals_current[position].d;
+										double total = reals_current[position].positiveTotal - reals_current[position].negativeTotal;
 										// For example totals c=60 and d=-20 give 80, so a top of
 										// 40 becomes 0.5.
 										value /= total;
@@ -307,10 +307,10 @@ namespace ChartFX.WinForms {
 				}
 				// In cluster mode each batch moves one depth row further.
 				if (!finished && IsFlag(AttributesFlags.Cluster))
-					slotOffsets[layoutColumn].b += m_seriesSign;
+					slotOffsets[layoutColumn].depth += m_seriesSign;
 			}
-			if (!m_hitTesting && (axo != null))
-				axo.PaintLabels(this, (m_attributesGlobal.typeProp & GalleryProp.Connected) != 0);
+			if (!m_hitTesting && (m_labelOrganizer != null))
+				m_labelOrganizer.PaintLabels(this, (m_attributesGlobal.typeProp & GalleryProp.Connected) != 0);
 		}
 	}
 }

@@ -13,15 +13,15 @@ namespace SysaVo.WinForms.Data.Expressions
 		/// Every call on this condition goes through this evaluator, and it is assigned only in the
 		/// constructor, so the wrapped lambda cannot change after construction.
 		/// </summary>
-		private LambdaEvaluator<bool> em;
+		private LambdaEvaluator<bool> evaluator;
 
 		public LambdaFilteringCondition(LambdaExpression expression) {
-			this.em = new LambdaEvaluator<bool>(expression);  }
+			this.evaluator = new LambdaEvaluator<bool>(expression);  }
 
 		/// <summary>
 		/// Gets the <see cref="LambdaExpression"/> that represents the condition.
 		/// </summary>
-		public LambdaExpression Expression { get { return this.em.GetLambda(); } }
+		public LambdaExpression Expression { get { return this.evaluator.GetLambda(); } }
 
 		/// <summary>
 		/// Evaluates the condition on the specified data row.
@@ -31,6 +31,6 @@ namespace SysaVo.WinForms.Data.Expressions
 		public bool Evaluate(object dataRow, DataFieldCollection dataFields) {
 			// The field collection is passed on each call so field references inside the lambda
 			// resolve against the caller's current fields.
-			return this.em.EvaluateWithFields(dataRow, dataFields); }
+			return this.evaluator.EvaluateWithFields(dataRow, dataFields); }
     }
 }

@@ -66,25 +66,25 @@ namespace SysaVo.WinForms.Internal.Vector
 	}
 
 	/// <summary>
-	/// Where and in which colours a gradient brush is built for one shape. c and d are the points
-	/// the brush uses, kf and b the points laid out from the bounds, h and i the first and last
-	/// colours.
+	/// Where and in which colours a gradient brush is built for one shape. Start and End are the
+	/// points the brush uses, LayoutStart and LayoutEnd the points laid out from the bounds,
+	/// StartColor and EndColor the first and last colours.
 	/// </summary>
 	internal class GradientInfo
 	{
-		public PointF c;
-		public PointF d;
-		public PointF kf;
-		public PointF b;
-		public Color h;
-		public Color i;
-		public float e;
-		public float f;
-		public float g;
+		public PointF Start;
+		public PointF End;
+		public PointF LayoutStart;
+		public PointF LayoutEnd;
+		public Color StartColor;
+		public Color EndColor;
+		public float FirstRadius;
+		public float LastRadius;
+		public float RadiusSpan;
 		/// <summary>The brush is built as a GraphicsEx.FixedLinearBrush.</summary>
-		public bool k;
+		public bool FixedLinear;
 		/// <summary>The gradient is linear.</summary>
-		public bool l;
+		public bool Linear;
 
 		public GradientInfo(GradientBrushBase owner)
 		{
@@ -92,8 +92,8 @@ namespace SysaVo.WinForms.Internal.Vector
 
 		public GradientInfo(GradientBrushBase owner, PointF start, PointF end)
 		{
-			kf = c = start;
-			b = d = end;
+			LayoutStart = Start = start;
+			LayoutEnd = End = end;
 		}
 	}
 
@@ -104,10 +104,10 @@ namespace SysaVo.WinForms.Internal.Vector
 	internal abstract class GradientBrushBase : VectorBrush
 	{
 		/// <summary>Start and end points of a linear gradient.</summary>
-		protected PointF d;
-		protected PointF e;
+		protected PointF startPoint;
+		protected PointF endPoint;
 		/// <summary>The stops run from the centre outwards, the opposite of a GDI+ path gradient blend.</summary>
-		protected bool h;
+		protected bool stopsFromCenter;
 
 		private List<GradientStop> stops = new List<GradientStop>();
 		private float opacity = 1f;
@@ -155,8 +155,8 @@ namespace SysaVo.WinForms.Internal.Vector
 			ColorBlend blend = CreateBlend(brushAlpha);
 			if (blend.Colors.Length != 0)
 			{
-				info.h = blend.Colors[0];
-				info.i = blend.Colors[blend.Colors.Length - 1];
+				info.StartColor = blend.Colors[0];
+				info.EndColor = blend.Colors[blend.Colors.Length - 1];
 			}
 			Brush brush = CreateBrush(gx, blend, info, Transform.GetMatrix(transform, bounds, PointF.Empty), brushAlpha);
 			shouldDispose = true;
@@ -199,7 +199,7 @@ namespace SysaVo.WinForms.Internal.Vector
 					positions.Add(1f);
 				}
 			}
-			if (h)
+			if (stopsFromCenter)
 			{
 				colors.Reverse();
 				positions.Reverse();

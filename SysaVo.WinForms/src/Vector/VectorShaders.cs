@@ -15,8 +15,8 @@ namespace SysaVo.WinForms.Internal.Vector
 		public VectorLinearGradient()
 		{
 			// Default gradient runs from the top-left to the bottom-right corner of the bounds.
-			d = new PointF(0f, 0f);
-			e = new PointF(1f, 1f);
+			startPoint = new PointF(0f, 0f);
+			endPoint = new PointF(1f, 1f);
 		}
 
 		public override bool ParseValue(string name, string value)
@@ -25,11 +25,11 @@ namespace SysaVo.WinForms.Internal.Vector
 			{
 			case "S":
 			case "StartPoint":
-				d = VectorUtils.ParseCoordinatePair(value);
+				startPoint = VectorUtils.ParseCoordinatePair(value);
 				return true;
 			case "E":
 			case "EndPoint":
-				e = VectorUtils.ParseCoordinatePair(value);
+				endPoint = VectorUtils.ParseCoordinatePair(value);
 				return true;
 			case "M":
 			case "MappingMode":
@@ -52,8 +52,8 @@ namespace SysaVo.WinForms.Internal.Vector
 
 		public override Brush CreateBrush(IGraphicsEx graphics, ColorBlend blend, GradientInfo info, Matrix transform, float opacity)
 		{
-			PointF start = info.c;
-			PointF end = info.d;
+			PointF start = info.Start;
+			PointF end = info.End;
 			if (blend != null)
 			{
 				Color[] colors = blend.Colors;
@@ -68,9 +68,9 @@ namespace SysaVo.WinForms.Internal.Vector
 					return new SolidBrush(colors[0]);
 				}
 			}
-			// When k is set, a FixedLinearBrush is built from the blend and takes the opacity; the
+			// When FixedLinear is set, a FixedLinearBrush is built from the blend and takes the opacity; the
 			// GDI+ path below never applies opacity.
-			if (info.k)
+			if (info.FixedLinear)
 			{
 				GraphicsEx.FixedLinearBrush fixedLinearBrush = new GraphicsEx.FixedLinearBrush(start, end, blend);
 				if (transform != null)
@@ -84,9 +84,9 @@ namespace SysaVo.WinForms.Internal.Vector
 			// start colour is used.
 			if (start == end)
 			{
-				return new SolidBrush(info.h);
+				return new SolidBrush(info.StartColor);
 			}
-			LinearGradientBrush linearGradientBrush = new LinearGradientBrush(start, end, info.h, info.i);
+			LinearGradientBrush linearGradientBrush = new LinearGradientBrush(start, end, info.StartColor, info.EndColor);
 			if (hasWrapMode)
 			{
 				linearGradientBrush.WrapMode = wrapMode;
@@ -106,22 +106,22 @@ namespace SysaVo.WinForms.Internal.Vector
 		{
 			// Start and end are fractions of the bounds: with bounds at (10,20) sized 100x50, the
 			// default end point (1,1) maps to (110,70).
-			PointF point = new PointF(d.X * bounds.Width + bounds.Left, d.Y * bounds.Height + bounds.Top);
-			PointF point2 = new PointF(e.X * bounds.Width + bounds.Left, e.Y * bounds.Height + bounds.Top);
+			PointF point = new PointF(startPoint.X * bounds.Width + bounds.Left, startPoint.Y * bounds.Height + bounds.Top);
+			PointF point2 = new PointF(endPoint.X * bounds.Width + bounds.Left, endPoint.Y * bounds.Height + bounds.Top);
 			GradientInfo info = new GradientInfo(this, point, point2);
 			// In Absolute mode the raw markup coordinates are used as they stand, not scaled into
 			// the bounds.
 			if (isAbsolute)
 			{
-				info.c = d;
-				info.d = e;
+				info.Start = startPoint;
+				info.End = endPoint;
 			}
 			else
 			{
-				info.c = point;
-				info.d = point2;
+				info.Start = point;
+				info.End = point2;
 			}
-			info.l = true;
+			info.Linear = true;
 			return info;
 		}
 	}
@@ -152,7 +152,7 @@ namespace SysaVo.WinForms.Internal.Vector
 			Center = new PointF(0.5f, 0.5f);
 			RadiusX = 0.5f;
 			RadiusY = 0.5f;
-			h = true;
+			stopsFromCenter = true;
 		}
 
 		public override bool ParseValue(string name, string value)
@@ -206,13 +206,13 @@ namespace SysaVo.WinForms.Internal.Vector
 				return null;
 			}
 			GraphicsPath graphicsPath = new GraphicsPath();
-			graphicsPath.AddEllipse(info.c.X, info.c.Y, width, height);
+			graphicsPath.AddEllipse(info.Start.X, info.Start.Y, width, height);
 			PathGradientBrush pathGradientBrush = new PathGradientBrush(graphicsPath);
-			// The centre is set only when c or d differ from kf or b; otherwise the brush keeps
+			// The centre is set only when Start or End differ from LayoutStart or LayoutEnd; otherwise the brush keeps
 			// the centre GDI+ chooses for the ellipse.
-			if (info.c != info.kf || info.d != info.b)
+			if (info.Start != info.LayoutStart || info.End != info.LayoutEnd)
 			{
-				PointF center = new PointF(info.c.X + radialInfo.HalfWidth, info.c.Y + radialInfo.HalfHeight);
+				PointF center = new PointF(info.Start.X + radialInfo.HalfWidth, info.Start.Y + radialInfo.HalfHeight);
 				pathGradientBrush.CenterPoint = center;
 			}
 			pathGradientBrush.InterpolationColors = blend;
@@ -235,13 +235,13 @@ namespace SysaVo.WinForms.Internal.Vector
 			RadialGradientInfo info = new RadialGradientInfo(this, halfWidth, halfHeight);
 			float centerX = bounds.Left + bounds.Width * Center.X;
 			float centerY = bounds.Top + bounds.Height * Center.Y;
-			// c and d hold the top-left and bottom-right corners of the ellipse's bounding box,
+			// Start and End hold the top-left and bottom-right corners of the ellipse's bounding box,
 			// which CreateBrush uses as the ellipse origin.
-			info.c = new PointF(centerX - halfWidth, centerY - halfHeight);
-			info.d = new PointF(centerX + halfWidth, centerY + halfHeight);
-			info.e = halfWidth;
-			info.f = halfWidth;
-			info.g = info.f - info.e;
+			info.Start = new PointF(centerX - halfWidth, centerY - halfHeight);
+			info.End = new PointF(centerX + halfWidth, centerY + halfHeight);
+			info.FirstRadius = halfWidth;
+			info.LastRadius = halfWidth;
+			info.RadiusSpan = info.LastRadius - info.FirstRadius;
 			return info;
 		}
 	}
