@@ -353,9 +353,9 @@ namespace ChartFX.WinForms
         /// The explicit interface member forwards to the protected virtual method, so a derived
         /// chart's override also runs when the call comes through IPropertyManagerContainer.
         /// </summary>
-        void IPropertyManagerContainer.ResolveNestedProperties(BinaryWriter A_0, int A_1, int A_2, bool A_3, out bool A_4, out bool A_5)
+        void IPropertyManagerContainer.ResolveNestedProperties(BinaryWriter savedPropertyManagers, int level, int index, bool reverseOperations, out bool isAnyPropertySet, out bool isAnyPropertyDirty)
         {
-            ResolveNestedProperties(A_0, A_1, A_2, A_3, out A_4, out A_5);
+            ResolveNestedProperties(savedPropertyManagers, level, index, reverseOperations, out isAnyPropertySet, out isAnyPropertyDirty);
         }
 
         [CLSCompliant(false)]
@@ -369,9 +369,9 @@ namespace ChartFX.WinForms
             BuildPropertyContainers().RestorePropertyManagers(ref this.propertyManager, savedPropertyManagers, level + 1, 0, reverseOperations);
         }
 
-        void IPropertyManagerContainer.RestorePropertyManagers(BinaryReader A_0, int A_1, int A_2, bool A_3)
+        void IPropertyManagerContainer.RestorePropertyManagers(BinaryReader savedPropertyManagers, int level, int index, bool reverseOperations)
         {
-            RestorePropertyManagers(A_0, A_1, A_2, A_3);
+            RestorePropertyManagers(savedPropertyManagers, level, index, reverseOperations);
         }
 
         protected virtual void ResetDirty()
@@ -402,9 +402,9 @@ namespace ChartFX.WinForms
         /// IPersistable.Save goes through the class's own Save method, so persisting through the
         /// interface and calling Save directly write the same data.
         /// </summary>
-        void IPersistable.Save(IPersistWriter A_0)
+        void IPersistable.Save(IPersistWriter writer)
         {
-            Save(A_0);
+            Save(writer);
         }
 
         #endregion Methods 

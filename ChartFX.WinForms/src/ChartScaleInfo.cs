@@ -27,9 +27,9 @@ namespace ChartFX.WinForms
 		/// </summary>
 		private AreaMargins plotMargins;
 
-		internal ChartScaleInfo(Chart A_0)
+		internal ChartScaleInfo(Chart chart)
 		{
-			chart			= A_0;
+			this.chart			= chart;
 			m_logicalUnitsX = m_logicalUnitsY = 	0;
 			m_scrollPosition	= m_zMax = 0;
 			m_pendingUpdates	=
@@ -39,19 +39,19 @@ namespace ChartFX.WinForms
 				RepaintFlags.Commands3D | RepaintFlags.CommandsAxis;
 		}
 
-		internal void UpdateLayout(IGraphicsEx A_0, bool A_1, ref Rectangle A_2)
+		internal void UpdateLayout(IGraphicsEx graphics, bool measure, ref Rectangle bounds)
 		{
 			// SizeChanged is checked twice because the first RecalcLayout pass can set it again
 			// (for example through a gallery resize or the extension hook), so one extra pass lets
 			// the layout settle; a flag raised during the second pass waits for the next paint.
 			if ((m_pendingUpdates & RepaintFlags.SizeChanged) != 0)
-				RecalcLayout(A_0, ref A_2, A_1);
+				RecalcLayout(graphics, ref bounds, measure);
 
 			if ((m_pendingUpdates & RepaintFlags.SizeChanged) != 0)
-				RecalcLayout(A_0, ref A_2, A_1);
+				RecalcLayout(graphics, ref bounds, measure);
 		}
 
-		bool RecalcLayout(IGraphicsEx A_0, ref Rectangle A_1, bool A_2)
+		bool RecalcLayout(IGraphicsEx graphics, ref Rectangle bounds, bool measure)
 		{
 			m_pendingUpdates &= ~RepaintFlags.SizeChanged;
 			GlobalAttributes a = chart.AllSeries;
@@ -67,7 +67,7 @@ namespace ChartFX.WinForms
 			Update3DFlags();
 			ProcessCommands();
 			m_flags &= ~ScaleFlags.Measured;
-			GetChartAreaRectangle(A_0, ref A_1, A_2);
+			GetChartAreaRectangle(graphics, ref bounds, measure);
 
 			if ((m_dwTypeProp & GalleryProp.Horz) == 0)
 				m_attributesFlags &= ~AttributesFlags.Horizontal;
@@ -139,12 +139,12 @@ namespace ChartFX.WinForms
 			// margins were widened for labels and markers. Each repeat recomputes the plot area
 			// from the chart area, so earlier shrinking from 3D projection never piles up.
 			while (true) {
-				if (A_2)
+				if (measure)
 					m_flags |= ScaleFlags.Print;
 				else
 					m_flags &= ~ScaleFlags.Print;
 
-				m_chartAreaBounds = A_1;
+				m_chartAreaBounds = bounds;
 				CalculatePlotArea();
 
 				// Without Y data, or for galleries without axes, axes are still laid out at zero
@@ -171,8 +171,8 @@ namespace ChartFX.WinForms
 					BorderColors.Swap(ref width, ref height);
 
 				Calculate3DDepth((int)a.Attributes.volume, ref width, ref height);
-				chart.AxisXCollection.Resize(this, A_0, width, height - 1, 0, 0, !axesAdjusted);
-				chart.PaneCollection.Resize(this, A_0, width - 1, height - 1, !axesAdjusted);
+				chart.AxisXCollection.Resize(this, graphics, width, height - 1, 0, 0, !axesAdjusted);
+				chart.PaneCollection.Resize(this, graphics, width - 1, height - 1, !axesAdjusted);
 				UpdatePaneBounds();
 
 				// With X data the X axis is continuous, so scrolling cannot be counted in whole
@@ -206,14 +206,14 @@ namespace ChartFX.WinForms
 				// Axis margins are adjusted at most once per layout. axesAdjusted also stops the
 				// axis and pane Resize calls from being told to recompute their margins on the
 				// repeat.
-				if (!axesAdjusted && AdjustAxesMargins(A_0)) {
+				if (!axesAdjusted && AdjustAxesMargins(graphics)) {
 					axesAdjusted = true;
 					continue;
 				}
 
 				// A gallery type can ask for another pass by returning true from ScaleResize.
 				// Without such a gallery the layout ends here.
-				if (a.GalleryTypeEx == null || !a.GalleryTypeEx.ScaleResize(A_0, ref A_1, A_2))
+				if (a.GalleryTypeEx == null || !a.GalleryTypeEx.ScaleResize(graphics, ref bounds, measure))
 					return false;
 			}
 		}
@@ -484,7 +484,7 @@ namespace ChartFX.WinForms
 				m_flags |= ScaleFlags.Floor;
 		}
 
-		void Calculate3DDepth(int A_0, ref int A_1, ref int A_2)
+		void Calculate3DDepth(int volume, ref int width, ref int height)
 		{
 			double r = 0, dDX = 1;
 			int	depth;
@@ -496,7 +496,7 @@ namespace ChartFX.WinForms
 				// and scaled by volume. For example, depth 50, volume 79 and 2 series give 0.5 /
 				// (2 * 1.25) = 0.2.
 				if (m_clusterCount == 1)
-					dDX /= m_sideBySideCount * (100d / (A_0 + 1));
+					dDX /= m_sideBySideCount * (100d / (volume + 1));
 
 				// 0.35355 is about 0.5 * cos 45°, the oblique projection factor for an unrotated
 				// 3D view. It sets how far the depth shifts the plot up and to the right.
@@ -509,14 +509,14 @@ namespace ChartFX.WinForms
 			else {
 				// Each point, plus the projected depth r, shares the plot width. With X data a
 				// fixed 40 logical units is used instead.
-				depth = (int)(A_1 / (m_pointsPerPage + r));
+				depth = (int)(width / (m_pointsPerPage + r));
 
 				if ((m_clusterCount == 1 && IsMulti(MultiFlag.Gallery)) || (chart.AllSeries.TypeProp & GalleryProp.Connected) != 0)
 					depth = Math.Max(depth, LogicalToPhysical(40));
 			}
 
 			int dx = (int)(depth * r);
-			int av = (9 * A_2) / 10;
+			int av = (9 * height) / 10;
 
 			// The projection shift is capped at 90% of the plot height. When it is capped, the
 			// depth per point is worked back from that cap.
@@ -532,8 +532,8 @@ namespace ChartFX.WinForms
 			m_plotAreaBounds.Height -= dx;
 			m_plotAreaBounds.Width -= dx;
 			m_3DProyectionWaste = dx;
-			A_2 -= dx;
-			A_1 -= dx;
+			height -= dx;
+			width -= dx;
 
 			if (!IsFlag(AttributesFlags.Show3D)) {
 				m_zMax = 0;
@@ -700,14 +700,14 @@ namespace ChartFX.WinForms
 			return false;
 		}
 
-		bool GetChartAreaRectangle(IGraphicsEx A_0, ref Rectangle A_1, bool A_2)
+		bool GetChartAreaRectangle(IGraphicsEx graphics, ref Rectangle bounds, bool measure)
 		{
 			if (chart.ShouldSerializeExtensions()) {
 				m_flags |= ScaleFlags.IgnoreInvalDraw;
 
-				if (chart.Extensions.Invoke(LoadStage.Stage1, IPaintXMethod.PaintRecalc, new object[] { A_0, A_1, A_2 })) {
+				if (chart.Extensions.Invoke(LoadStage.Stage1, IPaintXMethod.PaintRecalc, new object[] { graphics, bounds, measure })) {
 					Rectangle mrc = chart.Frame.InsideRectangle;
-					BorderColors.MergeRectangle(out A_1, ref mrc);
+					BorderColors.MergeRectangle(out bounds, ref mrc);
 				}
 
 				m_flags &= ~ScaleFlags.IgnoreInvalDraw;
@@ -790,8 +790,8 @@ namespace ChartFX.WinForms
 			return ChartRectangles.BuildFrameRegions(ref a, ref b, chart.NagMessageHeight);
 		}
 
-		public override void GetSeriesRange(int A_0, out int A_1, out int A_2) {
-			chart.MapSeriesIndex(A_0, out A_1, out A_2);
+		public override void GetSeriesRange(int seriesIndex, out int seriesStart, out int seriesCount) {
+			chart.MapSeriesIndex(seriesIndex, out seriesStart, out seriesCount);
 		}
 
 		void CalculateMargins()
@@ -932,15 +932,15 @@ namespace ChartFX.WinForms
 			((IDisposable)g).Dispose();
 		}
 
-		internal void GetAreaMargins(IGraphicsEx A_0, ref Size A_1, ref Size A_2)
+		internal void GetAreaMargins(IGraphicsEx graphics, ref Size leftTop, ref Size rightBottom)
 		{
 			if ((m_pendingUpdates & RepaintFlags.Margins) != 0)
 				CalculateMargins();
 
-			A_1.Width = plotMargins.Left;
-			A_1.Height = plotMargins.Top;
-			A_2.Width = plotMargins.Right;
-			A_2.Height = plotMargins.Bottom;
+			leftTop.Width = plotMargins.Left;
+			leftTop.Height = plotMargins.Top;
+			rightBottom.Width = plotMargins.Right;
+			rightBottom.Height = plotMargins.Bottom;
 		}
 
 		void CalculateDirections()
@@ -975,7 +975,7 @@ namespace ChartFX.WinForms
 				m_pointSign = (short)-m_pointSign;
 		}
 
-		bool AdjustAxesMargins(IGraphicsEx A_0)
+		bool AdjustAxesMargins(IGraphicsEx graphics)
 		{
 			bool controlPoints = false;
 			int extremesFontHeight = LogicalToPhysical(1);
@@ -1017,7 +1017,7 @@ namespace ChartFX.WinForms
 						DrawText d = new DrawText(attr.pointLabels.textColor, horzAlign, vertAlign, DrawTextStyles.NoClipping, attr.pointLabels.angle * 10);
 						Font labelFont = (attr.pointLabels.font != null) ? attr.pointLabels.font : chart.Font;
 						Rectangle rc;
-						d.GetTextBounds(A_0, labelFont, displayValue, Point.Empty, out rc);
+						d.GetTextBounds(graphics, labelFont, displayValue, Point.Empty, out rc);
 						d.Dispose();
 						rc.Offset(offset);
 
@@ -1138,19 +1138,19 @@ namespace ChartFX.WinForms
 			return r;
 		}
 
-		public override void ScrollDataTo(int A_0)
+		public override void ScrollDataTo(int position)
 		{
-			if (A_0 == m_scrollPosition) return;
+			if (position == m_scrollPosition) return;
 
 			// With X data the scroll position stays 0. A negative position is still passed on to
 			// the data grid as a positive one.
-			m_scrollPosition = m_useXData ? 0 : A_0;
+			m_scrollPosition = m_useXData ? 0 : position;
 
-			if (A_0 < 0)
-				A_0 = -A_0;
+			if (position < 0)
+				position = -position;
 			
 			if (chart.ShouldSerializeDataGrid() && chart.DataGrid.UseChartSize) {
-				chart.DataGrid.ScrollPosition = A_0;
+				chart.DataGrid.ScrollPosition = position;
 			}
 
 			if (chart.ShouldSerializeLegendBox()) {

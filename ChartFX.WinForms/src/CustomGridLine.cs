@@ -1038,7 +1038,7 @@ namespace ChartFX.WinForms
 			return curAttr;
 		}
 
-		bool ILegendItem.ShouldDrawLine(AttributesBase A_0)
+		bool ILegendItem.ShouldDrawLine(AttributesBase attributes)
 		{
 			return true;
 		}

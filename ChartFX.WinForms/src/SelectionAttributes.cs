@@ -74,9 +74,9 @@ namespace ChartFX.WinForms
 				savedPropertyManagers, level + 1, 0, reverseOperations, ref isAnyPropertySet, ref isAnyPropertyDirty);
 		}
 		/// <exclude />
-		void SysaVo.WinForms.Internal.IPropertyManagerContainer.ResolveNestedProperties(System.IO.BinaryWriter A_0, int A_1, int A_2, bool A_3, out bool A_4, out bool A_5)
+		void SysaVo.WinForms.Internal.IPropertyManagerContainer.ResolveNestedProperties(System.IO.BinaryWriter savedPropertyManagers, int level, int index, bool reverseOperations, out bool isAnyPropertySet, out bool isAnyPropertyDirty)
 		{
-			ResolveNestedProperties(A_0, A_1, A_2, A_3, out A_4, out A_5);
+			ResolveNestedProperties(savedPropertyManagers, level, index, reverseOperations, out isAnyPropertySet, out isAnyPropertyDirty);
 		}
 
 		/// <exclude />
@@ -89,9 +89,9 @@ namespace ChartFX.WinForms
 			NestedContainers().RestorePropertyManagers(ref propertyManager, savedPropertyManagers, level + 1, 0, reverseOperations);
 		}
 		/// <exclude />
-		void SysaVo.WinForms.Internal.IPropertyManagerContainer.RestorePropertyManagers(System.IO.BinaryReader A_0, int A_1, int A_2, bool A_3)
+		void SysaVo.WinForms.Internal.IPropertyManagerContainer.RestorePropertyManagers(System.IO.BinaryReader savedPropertyManagers, int level, int index, bool reverseOperations)
 		{
-			RestorePropertyManagers(A_0, A_1, A_2, A_3);
+			RestorePropertyManagers(savedPropertyManagers, level, index, reverseOperations);
 		}
 
 		/// <exclude />
@@ -116,9 +116,9 @@ namespace ChartFX.WinForms
 			MakeSetDirty();
 		}
 		#endregion
-		void SysaVo.WinForms.Internal.IPersistable.Save(SysaVo.WinForms.Internal.IPersistWriter A_0)
+		void SysaVo.WinForms.Internal.IPersistable.Save(SysaVo.WinForms.Internal.IPersistWriter writer)
 		{
-			Save(A_0);
+			Save(writer);
 		}
 
 		/// <exclude />
@@ -146,9 +146,9 @@ namespace ChartFX.WinForms
 			#endregion
 		}
 		
-		void SysaVo.WinForms.Internal.IPersistable.Load(SysaVo.WinForms.Internal.IPersistReader A_0)
+		void SysaVo.WinForms.Internal.IPersistable.Load(SysaVo.WinForms.Internal.IPersistReader reader)
 		{
-			Load(A_0);
+			Load(reader);
 		}
 
 		/// <exclude />
@@ -335,10 +335,10 @@ namespace ChartFX.WinForms
 		}
 
 		/// <exclude />
-		void IRequiresAmbient.SetAmbient(IAmbient A_0)
+		void IRequiresAmbient.SetAmbient(IAmbient ambient)
 		{
 			#region Set ambient
-			ambient = A_0;
+			this.ambient = ambient;
 			#endregion
 
 		}
@@ -385,17 +385,17 @@ namespace ChartFX.WinForms
 		/// area clears an existing selection, and a click on a point or between points selects it.
 		/// The result is true when the selection changed.
 		/// </summary>
-		internal bool HandleMouseHit(HitTestEventArgs A_0)
+		internal bool HandleMouseHit(HitTestEventArgs e)
 		{
 			#region Select item
-			if (A_0.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
 				if (enabled)
 				{
 					// HitElement is recorded for every handled left click, even one that changes
 					// nothing.
-					HitElement = A_0.Context as IHitTestElement;
-					switch (A_0.HitType)
+					HitElement = e.Context as IHitTestElement;
+					switch (e.HitType)
 					{
 					case HitType.Background:
 					case HitType.BackgroundAllSeries:
@@ -408,7 +408,7 @@ namespace ChartFX.WinForms
 						break;
 					case HitType.Between:
 					case HitType.Point:
-						return Select(A_0.Series, A_0.Point);
+						return Select(e.Series, e.Point);
 					}
 				}
 			}
@@ -487,7 +487,7 @@ namespace ChartFX.WinForms
 		/// the top. The cast requires the ambient to be a Control.
 		/// </summary>
 		[Conditional("CLIENT")]
-		internal void SyncBindingPosition(int A_0)
+		internal void SyncBindingPosition(int position)
 		{
 			#region Set binding manager position
 			Control ctrl = (Control)ambient;
@@ -499,7 +499,7 @@ namespace ChartFX.WinForms
 			{
 				BindingManagerBase managerBase = ctrl.BindingContext[ctrl, "All"];
 				if (managerBase != null)
-					managerBase.Position = A_0;
+					managerBase.Position = position;
 			}
 			if (ctrl.BindingContext.Contains(ctrl, "Current"))
 			{
@@ -816,12 +816,12 @@ namespace ChartFX.WinForms
 		/// and the provider fields use 2. This matches SelectionRow, where the data item is stored
 		/// after the extender items.
 		/// </summary>
-		internal PropertyDescriptor[] GetDataProperties(SysaVo.WinForms.Data.Internal.IDataProvider A_0, ExtensionCollection A_1)
+		internal PropertyDescriptor[] GetDataProperties(SysaVo.WinForms.Data.Internal.IDataProvider provider, ExtensionCollection extensions)
 		{
 			int nDataProperties = 0;
 			List<PropertyDescriptor> list = new List<PropertyDescriptor>();
 			IDataExtenderX extender;
-			foreach (object obj in A_1)
+			foreach (object obj in extensions)
 			{
 				extender = obj as IDataExtenderX;
 				if (extender != null)
@@ -831,31 +831,31 @@ namespace ChartFX.WinForms
 					nDataProperties++;
 				}
 			}
-			if (A_0 != null)
+			if (provider != null)
 			{
 				// With no extenders, the provider's descriptors are returned unwrapped, because
 				// there is no SelectionRow to index into.
 				if (list.Count == 0)
 				{
 					// no data extender is implemented..
-					list.AddRange(A_0.GetItemProperties());
+					list.AddRange(provider.GetItemProperties());
 				}
 				else
 				{
-					foreach (PropertyDescriptor pd in A_0.GetItemProperties())
+					foreach (PropertyDescriptor pd in provider.GetItemProperties())
 						list.Add(new SelectionRow.SelectedDataItemDescriptor(pd, nDataProperties));
 				}
 			}
 			return list.ToArray();
 		}
 
-		internal object WrapDataItem(object A_0, SysaVo.WinForms.Data.Internal.IDataProvider A_1, ExtensionCollection A_2)
+		internal object WrapDataItem(object item, SysaVo.WinForms.Data.Internal.IDataProvider provider, ExtensionCollection extensions)
 		{
 			List<object> dataObjects = new List<object>();
-			if (A_2 != null)
+			if (extensions != null)
 			{
 				IDataExtenderX ext;
-				foreach (object obj in A_2)
+				foreach (object obj in extensions)
 				{
 					ext = obj as IDataExtenderX;
 					if (ext != null)
@@ -865,8 +865,8 @@ namespace ChartFX.WinForms
 			// Without any extender, the raw data item is returned as is; a SelectionRow is built
 			// only when there is extender data.
 			if (dataObjects.Count != 0)
-				return new SelectionRow(GetDataProperties(A_1, A_2), selectedPoint, A_0, dataObjects.ToArray());
-			return A_0;
+				return new SelectionRow(GetDataProperties(provider, extensions), selectedPoint, item, dataObjects.ToArray());
+			return item;
 		}
 
 		internal class SelectionRow

@@ -32,9 +32,9 @@ namespace ChartFX.WinForms.Internal.UI
             this.rotationButton.SelectedValue = this.CurrentAxis.LabelAngle;
         }
 
-        protected override void LoadStrings(IAmbient A_0)
+        protected override void LoadStrings(IAmbient ambient)
         {
-            this.rotationLabel.Text = ((IStringAmbient) A_0).GetStringFromTable("Rotation");
+            this.rotationLabel.Text = ((IStringAmbient) ambient).GetStringFromTable("Rotation");
         }
 
         internal static void ApplyLabelSettings(Axis axis, Font font, Color color, short angle)
@@ -80,9 +80,9 @@ namespace ChartFX.WinForms.Internal.UI
             ApplyLabelSettings(this.CurrentAxis, this.fontPicker.SelectedFont, this.fontPicker.SelectedColor, labelAngle);
         }
 
-        public override void LoadState(object A_0)
+        public override void LoadState(object state)
         {
-            base.LoadState(A_0);
+            base.LoadState(state);
             // Settings are loaded before the handlers are attached, so filling the controls here
             // does not write the same values back to the axis.
             this.LoadSettings();
@@ -111,13 +111,13 @@ namespace ChartFX.WinForms.Internal.UI
         public override System.Drawing.Size DefaultSize => 
             new System.Drawing.Size(0xcc, 0xe7);
 
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0 && (this.components != null))
+            if (disposing && (this.components != null))
             {
                 this.components.Dispose();
             }
-            base.Dispose(A_0);
+            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

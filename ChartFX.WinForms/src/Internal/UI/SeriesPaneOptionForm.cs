@@ -49,18 +49,18 @@ namespace ChartFX.WinForms.Internal.UI
 			}
 		}
 
-		protected override void LoadStrings(IAmbient A_0)
+		protected override void LoadStrings(IAmbient ambient)
 		{
-			label.Text = ((IStringAmbient)A_0).GetStringFromTable("MoveSeriesTo");
+			label.Text = ((IStringAmbient)ambient).GetStringFromTable("MoveSeriesTo");
 		}
 
 		public SeriesPaneOptionForm()
 		{
 		}
 
-		public override void LoadState(object A_0)
+		public override void LoadState(object state)
 		{
-			base.LoadState(A_0);
+			base.LoadState(state);
 			paneLayoutPanel.OwnerChart = Chart;
 			// This may be null when the click did not hit a series.
 			paneLayoutPanel.Attributes = SelectedSeries;
@@ -81,13 +81,13 @@ namespace ChartFX.WinForms.Internal.UI
 			InitializeComponent();
 		}
 
-		protected override void Dispose(bool A_0)
+		protected override void Dispose(bool disposing)
 		{
-			if (A_0 && components != null)
+			if (disposing && components != null)
 			{
 				components.Dispose();
 			}
-			base.Dispose(A_0);
+			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()
