@@ -1,6 +1,7 @@
 // Part of the Microsoft.SharePoint stand-in (Microsoft.SharePoint.dll is not served here): what the
-// web parts (ObviRo.WebParts, ObviRo.Utility) call on sites, webs and users. A web's property bag lives with the in-memory
-// farm for the life of the process; Properties and AllProperties are two views of the same values.
+// web parts (ObviRo.WebParts, ObviRo.Utility) call on sites, webs and users. A web's property bag
+// lives with the in-memory farm for the life of the process; Properties and AllProperties are two
+// views of the same values.
 using System;
 using System.Collections;
 using System.Collections.Generic;
