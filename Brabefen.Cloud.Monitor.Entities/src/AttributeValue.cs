@@ -32,15 +32,13 @@ namespace Brabefen.Cloud.Monitor.Entities
         [DataMember]
         public DateTimeOffset DateTimeValue
         {
-            // Keeps only the clock time and drops the offset. For example, 10:00 +02:00 is stored
-            // as 10:00 with an unspecified kind.
-            set {  DateTimeValueSet = value.DateTime; }
+            // Stored as UTC. For example, 10:00 +02:00 is stored as 08:00.
+            set {  DateTimeValueSet = value.UtcDateTime; }
             get
             {
-                // The stored time is rebuilt using its DateTimeKind. An unspecified kind takes the
-                // reading machine's local offset, so 10:00 comes back with that offset, not
-                // +02:00.
-                if (DateTimeValueSet != null && DateTimeValueSet.Value != DateTime.MinValue) return new DateTimeOffset(DateTimeValueSet.Value);
+                // The stored time is read as UTC, so 10:00 +02:00 comes back as 08:00 +00:00, the
+                // same instant.
+                if (DateTimeValueSet != null && DateTimeValueSet.Value != DateTime.MinValue) return new DateTimeOffset(DateTime.SpecifyKind(DateTimeValueSet.Value, DateTimeKind.Utc));
                 else return new DateTimeOffset(new DateTime(), TimeSpan.Zero);
             }
         }

@@ -32,24 +32,20 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
         {
             WebApplicationSummary_Report curRep = Report as WebApplicationSummary_Report;
              
-            // These four queries run before the farm is filled in below, so they receive the
-            // FarmID exactly as the caller set it, including 0.
-            _webApplicationSummaryDataSet = RemoteControl.Report_WebApplicationSummary(curRep.FarmID, curRep.WebAppID, Report.End);
-            _webApplicationSummaryGraphDataSet = RemoteControl.Report_WebApplicationSummaryGraph(curRep.WebAppID, Report.Start, Report.End);
-            _webAppSiteCollectionSummaryDataSet = RemoteControl.Report_WebAppSiteCollectionSummary(curRep.FarmID, curRep.WebAppID, Report.End);
-            _webAppCDBSummaryDataSet = RemoteControl.Report_WebAppCDBSummary(curRep.FarmID, curRep.WebAppID);
-            
-            // Fetched after the data queries, and used both for the farm lookup and for the
-            // parameter values.
+            // Used both for the farm lookup and for the parameter values.
             _webApp = RemoteControl.GetSPWebApplication(curRep.WebAppID);
-            // A FarmID of 0 takes the farm of the web application. Only the parameters see the
-            // result.
+            // A FarmID of 0 takes the farm of the web application, before the queries below.
             if (curRep.FarmID == 0)
             {
                 _farm = RemoteControl.GetFarm(_webApp.SPFarmID);
                 curRep.FarmID = _farm.SPFarmID;
                 curRep.FarmName = _farm.FarmNameFriendly;
             }
+
+            _webApplicationSummaryDataSet = RemoteControl.Report_WebApplicationSummary(curRep.FarmID, curRep.WebAppID, Report.End);
+            _webApplicationSummaryGraphDataSet = RemoteControl.Report_WebApplicationSummaryGraph(curRep.WebAppID, Report.Start, Report.End);
+            _webAppSiteCollectionSummaryDataSet = RemoteControl.Report_WebAppSiteCollectionSummary(curRep.FarmID, curRep.WebAppID, Report.End);
+            _webAppCDBSummaryDataSet = RemoteControl.Report_WebAppCDBSummary(curRep.FarmID, curRep.WebAppID);
 
             Report.ReportDataSources = new Dictionary<string, DataTable>();
             // The same first table is registered under two keys, so layouts binding either name

@@ -523,14 +523,14 @@ namespace ChartFX.WinForms
             // Shows the move command as checked while the axis is at the far position.
             Ambient.GetCommand(CommandId.MoveUpDown).Checked = Position == AxisPosition.Far;
             // Grouping and filtering commands are offered only when the data-analysis UI is
-            // enabled. Otherwise only the row/column swap is listed.
+            // enabled. Otherwise the row/column swap and the move are listed.
             if (chart.DataSourceSettings.ShowDataAnalysisTransformerUI)
             {
                 Ambient.GetCommand(CommandId.Grouping).Visible = chart.GroupingCommandVisible;
                 Ambient.GetCommand(CommandId.GroupFiltering).Visible = chart.GroupFilterCommandVisible;
                 return new int[] { (int)CommandId.Pivoting, (int)CommandId.MoveUpDown, (int)CommandId.GroupFiltering, (int)CommandId.Grouping};
             }
-            return new int[] { (int)CommandId.Pivoting };
+            return new int[] { (int)CommandId.Pivoting, (int)CommandId.MoveUpDown };
         }
         #region override _PDP
 

@@ -227,12 +227,12 @@ namespace ChartFX.WinForms
 
 			// Orders the corners so the range runs from low to high before pixels become values.
 			BorderColors.Normalize(ref x1, ref x2);
-			// In a horizontal chart the roles of x and y are swapped, so the pairs are normalized
-			// across.
+			BorderColors.Normalize(ref y1, ref y2);
+			// In a horizontal chart the roles of x and y are swapped.
 			if (scaleInfo.m_horizontalChart)
 			{
-				BorderColors.Normalize(ref x1, ref y1);
-				BorderColors.Normalize(ref x2, ref y2);
+				BorderColors.Swap(ref x1, ref y1);
+				BorderColors.Swap(ref x2, ref y2);
 			}
 
 			// BeginUpdate and EndUpdate group every axis zoom into one repaint.

@@ -227,7 +227,7 @@ namespace ChartFX.WinForms
 			a3d = chart.View3D;
 			m_depth3D = a3d.Depth;
 
-			if ((m_dwTypeProp & GalleryProp.No3DView) != 0 && m_rotatedView) {
+			if ((m_dwTypeProp & GalleryProp.No3DView) != 0 && a3d.Rotated) {
 				a3d = new Attributes3D(null);
 				a3d.Enabled = true;
 				m_rotatedView = false;

@@ -1835,7 +1835,7 @@ namespace SysaVo.WinForms.Data
 				m_mergeYears = Properties.Reset(PropertyIndex.MergeYears, false);
 			}
 
-			const int WeeksPerMonth = 5;
+			const int WeeksPerMonth = 6;
 			const int MonthsPerYear = 12;
 			private WeekGroupDefinition CreateGroupFromKeyPrivate(int? key, SortDirection sortDirection, FormatStringExpander formatStringExpander, DataFieldCollection dataFields)
 			{
@@ -1877,7 +1877,7 @@ namespace SysaVo.WinForms.Data
 							{
 								Operand = new DateTimeLeaf { Value = leafValue }
 							},
-							RightHandOperand = (NumericLeaf)MonthsPerYear
+							RightHandOperand = (NumericLeaf)(MonthsPerYear * WeeksPerMonth)
 						},
 						RightHandOperand = retVal
 					};
@@ -1935,13 +1935,12 @@ namespace SysaVo.WinForms.Data
 			protected override int? GetKeyFromValue(DateTime value)
 			{
 				int key = 0;
-				// Key packing: year*12 + month*5 + week-in-month, each part left out when merged.
-				// These parts can overlap between neighbouring months or years because 5 weeks
-				// times 12 months is more than 12. The expression built in GetExpression must stay
-				// equal to this arithmetic or filters will miss rows.
+				// Key packing: year*72 + month*6 + week-in-month (1 to 6), each part left out when
+				// merged, so no two weeks share a key. The expression built in GetExpression must
+				// stay equal to this arithmetic or filters will miss rows.
 				if (!this.MergeYears)
 				{
-					key += value.Year * MonthsPerYear;
+					key += value.Year * MonthsPerYear * WeeksPerMonth;
 				}
 				if (!this.MergeMonths)
 				{

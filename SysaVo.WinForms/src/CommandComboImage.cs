@@ -65,9 +65,10 @@ namespace SysaVo.WinForms.Internal
 
 		private void OnCommandSelect(Object a, CommandsEventArgs b)
 		{
-			// The chosen command id becomes the selected index, and the repaint runs before
-			// listeners hear of the change.
+			// The chosen command id becomes the selected index and the list counts as closed; the
+			// repaint runs before listeners hear of the change.
 			nCurIndex = b.nID;
+			bListOpen = false;
 			Refresh();
 			OnSelectionChangeCommitted(EventArgs.Empty);
 		}

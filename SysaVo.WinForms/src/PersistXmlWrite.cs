@@ -23,6 +23,7 @@ namespace SysaVo.WinForms.Internal
 		XmlWriter _iw;
 		Stack<ElementFrame> _stack;
 		Stack<Assembly> _assemblyStack;
+		Stack<bool> _writtenFrames;
 		CultureInfo _culture;
 		public CultureInfo Culture
 		{
@@ -48,6 +49,7 @@ namespace SysaVo.WinForms.Internal
 			Style = PersistableStyle.HumanReadable;
 			_stack = new Stack<ElementFrame>();
 			_assemblyStack = new Stack<Assembly>();
+			_writtenFrames = new Stack<bool>();
 			Culture = culture == null ? CultureInfo.CurrentCulture : culture;
 		}
 
@@ -64,6 +66,7 @@ namespace SysaVo.WinForms.Internal
 
 			_stack.Clear();
 			_assemblyStack.Clear();
+			_writtenFrames.Clear();
 			// The main assembly sits at the bottom of the assembly stack, so elements of its types
 			// never get an "assembly" attribute.
 			_assemblyStack.Push(MainAssembly); 
@@ -106,6 +109,8 @@ namespace SysaVo.WinForms.Internal
 			if (_stack.Count <= 0)
 			{
 				_iw.WriteEndElement();
+				if (_writtenFrames.Pop())
+					_assemblyStack.Pop();
 				return true;
 			}
 
@@ -115,6 +120,8 @@ namespace SysaVo.WinForms.Internal
 				// A full end tag: the reader takes an empty element's next sibling of the same name
 				// (the next array item) as already read.
 				_iw.WriteFullEndElement();
+				if (_writtenFrames.Pop())
+					_assemblyStack.Pop();
 				return true;
 			}
 
@@ -149,6 +156,7 @@ namespace SysaVo.WinForms.Internal
 			for(int i = nodes.Length-1; i >= 0; i--)
 			{
 				_iw.WriteStartElement(nodes[i].name);
+				_writtenFrames.Push(nodes[i].isEmpty);
 				if (nodes[i].attributes != null)
 				{
 					KeyValuePair<string, string>[] attributes = nodes[i].attributes;

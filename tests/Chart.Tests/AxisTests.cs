@@ -13,6 +13,13 @@ namespace Chart.Tests
 	public class AxisTests
 	{
 		[Fact]
+		public void TheXAxisMenuOffersTheMoveWithoutADataSource()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 5))
+				Assert.Contains((int)CommandId.MoveUpDown, ((IChartCommandContext)chart.AxisX).CommandIds);
+		}
+
+		[Fact]
 		public void TheScaleFollowsTheDataUpAndDown()
 		{
 			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 5))

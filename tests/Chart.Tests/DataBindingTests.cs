@@ -175,5 +175,16 @@ namespace Chart.Tests
 				Assert.Equal(7.0, (double)chart.Data[0, 299]);
 			}
 		}
+
+		[Fact]
+		public void ClearingSharedKeepsEachSeriesXValues()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(3, 4))
+			{
+				chart.Data.X[2, 1] = 5;
+				chart.Data.X.Shared = false;
+				Assert.Equal(5.0, (double)chart.Data.X[2, 1]);
+			}
+		}
 	}
 }

@@ -27,6 +27,22 @@ namespace Chart.Tests
 		}
 
 		[Fact]
+		public void AGalleryWithoutARotatedViewStaysUnrotatedOnEveryLayout()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(1, 6))
+			{
+				chart.AllSeries.Gallery = Gallery.Pareto;
+				chart.View3D.Enabled = true;
+				chart.View3D.Rotated = true;
+				for (int i = 0; i < 2; i++)
+				{
+					ChartFixture.Render(chart).Dispose();
+					Assert.False((bool)ChartFixture.Get(ChartFixture.Get(chart, "scaleInfo"), "m_rotatedView"));
+				}
+			}
+		}
+
+		[Fact]
 		public void PieLikeGalleriesListThePointsInTheLegendOthersTheSeries()
 		{
 			using (ChartFX.WinForms.Chart lines = ChartFixture.CreateWithData(2, 6))

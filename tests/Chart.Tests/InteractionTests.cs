@@ -34,6 +34,26 @@ namespace Chart.Tests
 		}
 
 		[Fact]
+		public void AHorizontalChartZoomsItsValuesAcrossAndItsPointsDown()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 10))
+			{
+				chart.Size = new Size(300, 600);
+				chart.AllSeries.Gallery = Gallery.Bar;
+				chart.AllSeries.Horizontal = true;
+				Rectangle plot = ChartFixture.PlotArea(chart);
+				double range = (double)chart.AxisY.Max - (double)chart.AxisY.Min;
+				// The left half of the plot, top to bottom.
+				chart.ZoomToWindow(plot.Left, plot.Top, plot.Left + plot.Width / 2, plot.Bottom);
+				DataUnit min, max;
+				chart.AxisY.GetScrollView(out min, out max);
+				Assert.InRange((double)max - (double)min, range * 0.4, range * 0.6);
+				chart.AxisX.GetScrollView(out min, out max);
+				Assert.True((double)max - (double)min > 8);
+			}
+		}
+
+		[Fact]
 		public void CrosshairsFollowTheMouseInsideThePlotArea()
 		{
 			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 5))

@@ -105,6 +105,23 @@ namespace ChartBase.Tests
 		}
 
 		[Fact]
+		public void XmlSiblingsFromAnotherAssemblyEachNameIt()
+		{
+			MemoryStream stream = new MemoryStream();
+			PersistXmlWrite writer = new PersistXmlWrite(stream, CultureInfo.InvariantCulture);
+			// The main object's assembly is mscorlib, so Part comes from another one.
+			writer.Start("main", Signature);
+			writer.WriteObject("First", new Part { Label = "a" }, null);
+			writer.WriteObject("Second", new Part { Label = "b" }, null);
+			writer.Dispose();
+
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			doc.LoadXml(Encoding.UTF8.GetString(stream.ToArray()).TrimStart('\uFEFF'));
+			Assert.Equal("ChartBase.Tests", doc.DocumentElement["first"].GetAttribute("assembly"));
+			Assert.Equal("ChartBase.Tests", doc.DocumentElement["second"].GetAttribute("assembly"));
+		}
+
+		[Fact]
 		public void PersistInitEmptiesTheCollectionsItReaches()
 		{
 			Sample sample = Changed();

@@ -37,6 +37,30 @@ namespace ChartCommands.Tests
         }
 
         [Fact]
+        public void AComboOpensItsListAgainAfterAPick()
+        {
+            CommandCollection commands = CommandFixture.Create();
+            using (Form form = new Form())
+            {
+                CommandComboImage combo = new CommandComboImage(commands, CommandFixture.Colors - CommandFixture.First, 0);
+                form.Controls.Add(combo);
+                form.Show();
+                System.Reflection.MethodInfo press = typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                press.Invoke(combo, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0) });
+                ContextMenu first = ContextMenu.GetMenu(combo, false);
+                first.MenuItems[2].OnClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                first.Close();
+                Assert.Equal(2, combo.SelectedIndex);
+
+                press.Invoke(combo, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0) });
+                ContextMenu second = ContextMenu.GetMenu(combo, false);
+                Assert.NotSame(first, second);
+                Assert.True(second.Visible);
+                second.Close();
+            }
+        }
+
+        [Fact]
         public void AnExternalHandlerTakesTheChoiceAlone()
         {
             CommandCollection commands = CommandFixture.Create();

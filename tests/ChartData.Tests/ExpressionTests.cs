@@ -67,6 +67,21 @@ namespace ChartData.Tests
         }
 
         [Fact]
+        public void OnOrBeforeADayKeepsTheWholeDay()
+        {
+            Assert.Equal(new object[] { "Nora", "Sam" }, Read((t, f) => t.ItemsFilter = new DateTimeLessThanEqualEditor.LessThanEqualDateTimeCondition
+                { DataField = f.Find("At"), Value = new DateTime(2024, 3, 1, 10, 0, 0), Level = DateTimeLevel.Day }));
+        }
+
+        [Fact]
+        public void AWeekdayComparedWithADateTakesThatDatesWeekday()
+        {
+            // 4 March 2024 is a Monday.
+            Assert.Equal(new object[] { "Ada" }, Read((t, f) => t.ItemsFilter = FilterConditionCollection.Create(Where(new NumericEqual(
+                new DateTimeDayOfWeek((DateTimeDataField)f.Find("At")), new DateTimeDayOfWeek((DateTimeLeaf)new DateTime(2024, 3, 4)))), f)));
+        }
+
+        [Fact]
         public void NullChecksAndDurations()
         {
             Assert.Equal(new object[] { "Nils" }, Read((t, f) => t.ItemsFilter = Where(new NumericIsNull((NumericDataField)f.Find("Cost")))));

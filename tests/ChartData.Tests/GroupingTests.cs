@@ -105,6 +105,18 @@ namespace ChartData.Tests
         }
 
         [Fact]
+        public void WeeksOfDifferentMonthsAndYearsAreDifferentGroups()
+        {
+            var table = new DataTable();
+            table.Columns.Add("When", typeof(DateTime));
+            // The first week of December 2024 and the fourth of September 2025.
+            table.Rows.Add(new DateTime(2024, 12, 2));
+            table.Rows.Add(new DateTime(2025, 9, 22));
+            var groups = Groups(table, "When", c => c.DataFields.Find("When").GroupMembership = DateTimeDataField.GroupMemberships.Week, "Count");
+            Assert.Equal(2, groups.Count);
+        }
+
+        [Fact]
         public void TimeSpanMaximumPerBooleanGroup()
         {
             var groups = Groups(Visits(), "Paid", c =>

@@ -18,8 +18,8 @@ namespace ChartFX.WinForms.Galleries
 
 		protected override string GetTemplateFromResources(VectorRadarTemplate template)
 		{
-			// The resource name is "Bubble" followed by the preset's enum name.
-			return Chart.GetVectorTemplate("Bubble" + template.ToString());
+			// The resource name is "Radar" followed by the preset's enum name.
+			return Chart.GetVectorTemplate("Radar" + template.ToString());
 		}
 
 		// To make it simpler for end users

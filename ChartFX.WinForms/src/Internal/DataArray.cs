@@ -477,10 +477,10 @@ namespace ChartFX.WinForms.Internal
             {
                 this.shared = value;
 
-                if( this.seriesData != null )
+                if( value && this.seriesData != null )
                 {
-                    // Any change of the flag, on or off, resizes to one series while keeping the
-                    // point count, so clearing Shared does not bring back other series.
+                    // Setting the flag resizes to one series while keeping the point count;
+                    // clearing it keeps the series there are.
                     this.SetSize( 1, this.numPoints, true );
                 }
             }

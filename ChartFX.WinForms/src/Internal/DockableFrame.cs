@@ -641,9 +641,8 @@ namespace ChartFX.WinForms.Internal
 		{
 			DockArea dock = bar.Dock;
 			int size;
-			// Bits 1 and 2 are tested first, and the Height is taken off in that branch. The else
-			// branch, which tests bit 2, only runs when that first test fails.
-			if (((int)dock & 3) != 0)
+			// Top (1) and Bottom (3) take off their height, Left (0) and Right (2) their width.
+			if (((int)dock & 1) != 0)
 			{
 				size = bar.Height;
 				if (dock == DockArea.Top)
@@ -652,7 +651,7 @@ namespace ChartFX.WinForms.Internal
 				}
 				rect.Height -= size;
 			}
-			else if (((int)dock & 2) != 0)
+			else
 			{
 				size = bar.Width;
 				if (dock == DockArea.Left)

@@ -94,8 +94,8 @@ namespace SysaVo.WinForms.Data.Internal
 								};
 								break;
 							}
-						// A fixed value is moved to midnight one day earlier, e.g. 5 Mar 14:30
-						// becomes 4 Mar 00:00; variable dates pass their leaf unchanged.
+						// A fixed value is moved to the end of its day, e.g. 5 Mar 14:30 becomes
+						// the last tick of 5 Mar; variable dates pass their leaf unchanged.
 						case DateTimeLevel.Day:
 							{
 								tree = new Ex.DateTimeLessThanEqual
@@ -104,7 +104,7 @@ namespace SysaVo.WinForms.Data.Internal
 									RightHandOperand = Value.DateType == Ex.VariableDateTimeLeaf.VariableDateType.Fixed
 											? (Ex.IOperand<DateTime>)new Ex.DateTimeLeaf
 											{
-												Value = ((DateTime)this.Value).Subtract(((DateTime)this.Value).TimeOfDay.Add(new TimeSpan(1, 0, 0, 0)))
+												Value = ((DateTime)this.Value).Subtract(((DateTime)this.Value).TimeOfDay).AddDays(1).AddTicks(-1)
 											}
 											: Value.GetLeaf()
 								};

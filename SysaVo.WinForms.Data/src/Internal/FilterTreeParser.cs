@@ -502,8 +502,8 @@ namespace SysaVo.WinForms.Data.Internal
 
                     break;
                 case "dayOfWeek":
-                    // Weekday index must be 0..6. If the constant was a date and not a number, i
-                    // stays 0 and index 0 is selected.
+                    // Weekday index must be 0..6. A date constant gives its own weekday.
+                    if (dtVal.HasValue) i = (int)((DateTime)dtVal.Value).DayOfWeek;
                     if (i < 0 || i > 6) return null;
                     // Negation picks the "not" condition instead of inverting the flag set.
                     // Merging later keeps the two kinds apart.

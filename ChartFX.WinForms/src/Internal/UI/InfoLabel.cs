@@ -58,9 +58,8 @@ namespace ChartFX.WinForms.Internal.UI
                     case ListPart.Header:
                         _labelIcon.Image = IconStrip.GetIcon1();
                         Color foreColor = BorderColors.WithAlpha(SystemColors.ControlDark, 96);
-                        // Red comes from ControlLight while green and blue come from the blended
-                        // ControlDark colour.
-                        this.BackColor = Color.FromArgb(SystemColors.ControlLight.R, foreColor.G, foreColor.B);
+                        // All three channels come from the ControlDark colour.
+                        this.BackColor = Color.FromArgb(foreColor.R, foreColor.G, foreColor.B);
                         break;
 
                     case ListPart.Body:
