@@ -23,6 +23,7 @@ namespace SysaVo.WinForms.Internal
 		XmlWriter _iw;
 		Stack<ElementFrame> _stack;
 		Stack<Assembly> _assemblyStack;
+		// One entry per written, still open element: whether it pushed an assembly.
 		Stack<bool> _writtenFrames;
 		CultureInfo _culture;
 		public CultureInfo Culture

@@ -104,7 +104,7 @@ namespace SysaVo.WinForms.Data.Internal
 									RightHandOperand = Value.DateType == Ex.VariableDateTimeLeaf.VariableDateType.Fixed
 											? (Ex.IOperand<DateTime>)new Ex.DateTimeLeaf
 											{
-												Value = ((DateTime)this.Value).Subtract(((DateTime)this.Value).TimeOfDay).AddDays(1).AddTicks(-1)
+												Value = ((DateTime)this.Value).Date.AddDays(1).AddTicks(-1)
 											}
 											: Value.GetLeaf()
 								};
