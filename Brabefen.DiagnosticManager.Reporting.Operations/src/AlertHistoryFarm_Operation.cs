@@ -61,9 +61,6 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
 			AlertHistoryFarm_Report.ReportParameters.Add(new ReportParameter("ShowOnlyActive", ReportParameterType.String      , "false"));
 			AlertHistoryFarm_Report.ReportParameters.Add(new ReportParameter("Last24Hours", ReportParameterType.String          , "true"));
 			AlertHistoryFarm_Report.ReportParameters.Add(new ReportParameter("TwentyFourHoursAgo", ReportParameterType.String   , DateTime.Now.AddDays(-1.0).ToString()));
-			// executionStart is added a second time here, so the list holds two entries with that
-			// name.
-			Report.ReportParameters.Add(new ReportParameter("executionStart", ReportParameterType.String                        , DateTime.Now.ToString()));
 			AlertHistoryFarm_Report.ReportParameters.Add(new ReportParameter("UseCustomDateRange", ReportParameterType.String  , "true"));
 			AlertHistoryFarm_Report.ReportParameters.Add(new ReportParameter("columnSort", ReportParameterType.Integer          , AlertHistoryFarm_Report.ColumnSort));
 			AlertHistoryFarm_Report.ReportParameters.Add(new ReportParameter("asc", ReportParameterType.Boolean                , AlertHistoryFarm_Report.Asc));
@@ -98,9 +95,6 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
 			AlertHistoryFarm_Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("ShowOnlyActive", "false"));
 			AlertHistoryFarm_Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("Last24Hours", "true"));
 			AlertHistoryFarm_Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("TwentyFourHoursAgo", DateTime.Now.AddDays(-1.0).ToString()));
-			// This repeats executionStart in the WinForms list as well, with a separately read
-			// time.
-			AlertHistoryFarm_Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("executionStart", DateTime.Now.ToString()));
 			AlertHistoryFarm_Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UseCustomDateRange", "true"));
 			AlertHistoryFarm_Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("DateRange", start.ToShortDateString() + " - " + end.ToShortDateString()));
 			AlertHistoryFarm_Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("CustomDateBegin", start.ToString()));

@@ -141,9 +141,6 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
             Report.ReportParameters.Add(new ReportParameter("FarmID", ReportParameterType.String, report.FarmID.ToString()));
             Report.ReportParameters.Add(new ReportParameter("FarmName", ReportParameterType.String, report.FarmName));
             Report.ReportParameters.Add(new ReportParameter("NumPages", ReportParameterType.String, report.NumPages.ToString()));
-            // executionStart is added a second time here, so the list holds two parameters with
-            // that name.
-            Report.ReportParameters.Add(new ReportParameter("executionStart", ReportParameterType.String, DateTime.Now.ToString()));
             DateTime localStart = Report.Start.ToLocalTime();
             DateTime localEnd = Report.End.ToLocalTime();
             Report.ReportParameters.Add(new ReportParameter("DateRange", ReportParameterType.String, string.Format("{0} - {1}", localStart.ToShortDateString(), localEnd.ToShortDateString())));
@@ -162,7 +159,6 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("FarmID", report.FarmID.ToString()));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("FarmName", report.FarmName));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("NumPages", report.NumPages.ToString()));
-            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("executionStart", DateTime.Now.ToString()));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("DateRange", string.Format("{0} - {1}", localStart.ToShortDateString(), localEnd.ToShortDateString())));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCStart", Report.Start.ToString()));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("UTCEnd", Report.End.ToString()));

@@ -112,8 +112,6 @@ namespace Brabefen.DiagnosticManager.Reporting.Operations
             Report.ReportParametersRDL.Clear();
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("executionStart",
                 System.DateTime.Now.ToString()));
-            Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("executionStart",
-                System.DateTime.Now.ToString()));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("FarmID",
                 curRep.FarmID.ToString()));
             Report.ReportParametersRDL.Add(new Microsoft.Reporting.WinForms.ReportParameter("FarmName",

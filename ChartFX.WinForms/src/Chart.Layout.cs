@@ -181,7 +181,7 @@ namespace ChartFX.WinForms
 			// attributes; with a count of 3, series 7 maps to first 6.
 			sa=globalAttributes;				// use attributes from "global" variable
 			if (SeriesAttributes!=null)
-				sa=SeriesAttributes.ItemAt(series);
+				sa=SeriesAttributes.ItemAt(series) ?? globalAttributes;
 
 			stepSize=sa.ResolveSeriesCount();
 			if (stepSize!=1)

@@ -772,8 +772,9 @@ namespace ChartFX.WinForms
 		{
 			get
 			{
+				// Forcing data-driven mode uses the X values whatever the gallery, when there are any.
 				if ((chart.ExtraStyle & ChartStyles.ForceDataDriven) != 0)
-					return false;
+					return m_data.X.HasData;
 
 				if (!m_data.X.HasData)
 					return false;

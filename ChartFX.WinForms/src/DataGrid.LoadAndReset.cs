@@ -252,8 +252,8 @@ namespace ChartFX.WinForms {
                 }
             }
             // Unlike the other properties, Cells and Highlight are reset through the property
-            // manager directly with a null default. No Reset method runs, so no repaint is
-            // requested here.
+            // manager directly, Cells with a null default and Highlight keeping its object, which
+            // the mouse handlers use. No Reset method runs, so no repaint is requested here.
             if (resetMissing && !found) {
                 this.cellAttributes = propertyManager.Reset<ChartFX.WinForms.CellAttributesCollection>(18, null);
             }
@@ -268,7 +268,7 @@ namespace ChartFX.WinForms {
                 }
             }
             if (resetMissing && !found) {
-                this.highlightAttributes = propertyManager.Reset<ChartFX.WinForms.HighlightDataGridAttributes>(19, null);
+                this.highlightAttributes = propertyManager.Reset<ChartFX.WinForms.HighlightDataGridAttributes>(19, this.highlightAttributes);
             }
 
             found = false;

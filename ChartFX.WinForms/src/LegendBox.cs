@@ -221,7 +221,7 @@ namespace ChartFX.WinForms
 					highlight = properties.Set(value, LegendIndexes.HighlightIndex);
 			}
 			if (resetMissing && !exists)
-				highlight = properties.Reset<HighlightLegendAttributes>(LegendIndexes.HighlightIndex, null);
+				highlight = properties.Reset<HighlightLegendAttributes>(LegendIndexes.HighlightIndex, highlight);
 
 			exists = false;
 			if (properties.ShouldSerialize(reader, LegendIndexes.LegendDockAnchor))

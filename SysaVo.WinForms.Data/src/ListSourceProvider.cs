@@ -22,7 +22,7 @@ namespace SysaVo.WinForms.Data
             this.DataMember = dataMember;
         }
 
-        public IListSource ListSource { get; private set; }
+        public IListSource ListSource { get; set; }
 
         public string DataMember { get; set; }
 

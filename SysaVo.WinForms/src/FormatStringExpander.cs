@@ -305,8 +305,8 @@ namespace SysaVo.WinForms.Internal
             /// <param name="expander"></param>
             public override void Expand(MacroExpanderDelegate expander)
             {
-                if (expander != null)
-                    RenderableItem = expander(this);
+                // Without an expander a macro expands to no value, like an empty macro.
+                RenderableItem = expander != null ? expander(this) : new TextItem();
             }
 
             /// <summary>
@@ -1206,8 +1206,8 @@ namespace SysaVo.WinForms.Internal
                 // coverage by Tokenize, this gap is always empty.
                 sb.Append(m_formatString.Substring(previousOffset, item.OffsetWithinFormat - previousOffset));
                 previousOffset = item.OffsetWithinFormat + item.Lenght;
-                // This throws when no expander is set, or when the expander returns null, because
-                // the token then has no renderable item.
+                // This throws when the expander returns null, because the token then has no
+                // renderable item.
                 sb.Append(item.RenderableItem.ToString());
             }
 

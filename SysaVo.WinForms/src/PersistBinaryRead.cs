@@ -430,7 +430,7 @@ namespace SysaVo.WinForms.Internal {
                 bw = true;
                 try {
                     ia = (int[]) ReadArrayList(typeof(int[]), typeof(int));
-                    if(ia == null) bw = false;
+                    if(ia == null || ia.Length == 0) bw = false;
                     if(bf) bs = list.ItemFromIndex(ia);
                 } catch { }
                 if(bw) {
@@ -616,7 +616,7 @@ namespace SysaVo.WinForms.Internal {
                 break;
             case TypeCode.String:
                 for(i = 0; i < n; i++) {
-                    ss[ssi++] = mReader.ReadString();
+                    Read(null, ref ss[ssi++]);
                 }
                 a = ss;
                 break;

@@ -393,9 +393,9 @@ namespace SysaVo.WinForms.Internal
 
 					iListPersist.EnumeratedItemToIndex(item, out indexes, out indexHolder);
 
-					// Index lists write their index path first; a null path ends that item with no
-					// element following.
-					Write(indexes, typeof(int));
+					// Index lists write their index path first; a null path is written as an empty
+					// one and ends that item with no element following.
+					Write(indexes ?? new int[0], typeof(int));
 
 					if(indexes == null)
 						continue;
@@ -521,8 +521,9 @@ namespace SysaVo.WinForms.Internal
 			case TypeCode.String:
 				string[] stringArray = (string[]) array;
 
+				// Each string takes the null marker of single strings, so null elements are kept.
 				for(int i = 0; i < array.Length; i++)
-					writer.Write(stringArray[i]);
+					Write(null, stringArray[i]);
 				break;
 
 			default:

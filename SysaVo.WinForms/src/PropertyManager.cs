@@ -337,9 +337,10 @@ namespace SysaVo.WinForms.Internal
                 int childIndex = 0;
                 foreach (T item in _collection)
                 {
-                    // This cast assumes every item is a container; an item that is not one throws
-                    // here, unlike the filtered loop used when saving.
-                    IPropertyManagerContainer child = (IPropertyManagerContainer)item;
+                    // As when saving, items that are not containers are skipped and take no index.
+                    IPropertyManagerContainer child = item as IPropertyManagerContainer;
+                    if (child == null)
+                        continue;
                     child.RestorePropertyManagers(savedPropertyManagers, level + 1, childIndex++, reverseOperations);
                 }
             }
@@ -355,8 +356,9 @@ namespace SysaVo.WinForms.Internal
                     container.ResetDirty();
                 foreach (T item in _collection)
                 {
-                    IPropertyManagerContainer child = (IPropertyManagerContainer)item;
-                    child.ResetDirty();
+                    IPropertyManagerContainer child = item as IPropertyManagerContainer;
+                    if (child != null)
+                        child.ResetDirty();
                 }
             }
             public void MakeSetDirty()
@@ -368,8 +370,9 @@ namespace SysaVo.WinForms.Internal
                     container.MakeSetDirty();
                 foreach (T item in _collection)
                 {
-                    IPropertyManagerContainer child = (IPropertyManagerContainer)item;
-                    child.MakeSetDirty();
+                    IPropertyManagerContainer child = item as IPropertyManagerContainer;
+                    if (child != null)
+                        child.MakeSetDirty();
                 }
             }
         }

@@ -186,5 +186,30 @@ namespace Chart.Tests
 				Assert.Equal(5.0, (double)chart.Data.X[2, 1]);
 			}
 		}
+
+		[Fact]
+		public void ExtremesFollowTheValuesWhenTheyAreShiftedOrWrittenAfterAllWereHidden()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.Create())
+			{
+				chart.Data.Series = 1;
+				chart.Data.Points = 5;
+				double[] values = { 5, 1, 2, 3, 4 };
+				for (int p = 0; p < 5; p++)
+					chart.Data[0, p] = values[p];
+				Assert.Equal(5.0, (double)chart.Series[0].DataMax);
+				Assert.Equal(1.0, (double)chart.Series[0].DataMin);
+				// Each value moves up one slot and the first stays: 5 5 1 2 3.
+				((ChartFX.WinForms.Internal.IDataEx)chart.Data).ShiftData(1);
+				Assert.Equal(5.0, (double)chart.Series[0].DataMax);
+				Assert.Equal(1.0, (double)chart.Series[0].DataMin);
+
+				for (int p = 0; p < 5; p++)
+					chart.Data[0, p] = ChartFX.WinForms.Chart.Hidden;
+				Assert.True(double.IsNaN((double)chart.Series[0].DataMax));
+				chart.Data[0, 3] = 9;
+				Assert.Equal(9.0, (double)chart.Series[0].DataMax);
+			}
+		}
 	}
 }

@@ -187,5 +187,17 @@ namespace Chart.Tests
 				Assert.Equal(ChartFixture.Value(1, 4), (double)chart.Data[1, 4]);
 			}
 		}
+
+		[Fact]
+		public void AValueWrittenAfterAnImportAsksForTheScaleAgain()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 5))
+			using (ChartFX.WinForms.Chart copy = RoundTrip(chart, FileFormat.Binary))
+			{
+				copy.Data.RecalculateScale();
+				copy.Data[0, 2] = 1000;
+				Assert.NotEqual(PaintFlags.None, (PaintFlags)ChartFixture.Get(copy.Data, "flags") & PaintFlags.Flag7);
+			}
+		}
 	}
 }

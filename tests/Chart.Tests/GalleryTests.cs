@@ -55,5 +55,33 @@ namespace Chart.Tests
 				Assert.True(pie.LegendBox.ClientRectangle.Height > 2 * lines.LegendBox.ClientRectangle.Height);
 			}
 		}
+
+		[Fact]
+		public void ForcedDataDrivenBarsUseTheXValues()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(1, 4))
+			{
+				chart.AllSeries.Gallery = Gallery.Bar;
+				for (int p = 0; p < 4; p++)
+					chart.Data.X[0, p] = p * p;
+				ChartFixture.Render(chart).Dispose();
+				Assert.False((bool)ChartFixture.Get(ChartFixture.Get(chart, "scaleInfo"), "m_useXData"));
+				chart.ExtraStyle |= ChartStyles.ForceDataDriven;
+				ChartFixture.Render(chart).Dispose();
+				Assert.True((bool)ChartFixture.Get(ChartFixture.Get(chart, "scaleInfo"), "m_useXData"));
+			}
+		}
+
+		[Fact]
+		public void WithMixedGalleriesASeriesPastTheListMapsToItself()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 4))
+			{
+				chart.AllSeries.MultiMask |= ChartFX.WinForms.Internal.MultiFlag.Gallery;
+				int first, step;
+				chart.MapSeriesIndex(5, out first, out step);
+				Assert.Equal(new[] { 5, 1 }, new[] { first, step });
+			}
+		}
 	}
 }

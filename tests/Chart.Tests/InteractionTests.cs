@@ -185,5 +185,26 @@ namespace Chart.Tests
 				Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is SysaVo.WinForms.Internal.ContextMenu);
 			}
 		}
+
+		[Fact]
+		public void APressOutsideEveryBarLeavesNoBarHoldingTheMouse()
+		{
+			using (ChartFX.WinForms.Chart chart = ChartFixture.CreateWithData(2, 5))
+			using (Form form = ChartFixture.Show(chart))
+			{
+				Rectangle plot = ChartFixture.PlotArea(chart);
+				Rectangle legend = chart.LegendBox.ClientRectangle;
+				DockableFrame frame = (DockableFrame)ChartFixture.Get(chart, "frame");
+				Rectangle bar;
+				Point outside = new Point(chart.Width - 2, chart.Height - 2);
+				Assert.Null(frame.GetBarFromPoint(outside, out bar));
+
+				ChartFixture.Mouse(chart, "MouseDown", MouseButtons.Left, outside.X, outside.Y);
+				ChartFixture.Mouse(chart, "MouseUp", MouseButtons.Left, outside.X, outside.Y);
+				ChartFixture.Mouse(chart, "MouseMove", MouseButtons.None, legend.X + 20, legend.Y + 15);
+				ChartFixture.Mouse(chart, "MouseMove", MouseButtons.None, plot.X + plot.Width / 2, plot.Y + plot.Height / 2);
+				Assert.NotSame(chart.LegendBox, ChartFixture.Get(frame, "hoverBar"));
+			}
+		}
 	}
 }

@@ -201,5 +201,13 @@ namespace ChartBase.Tests
 				Assert.Equal(Color.Red.ToArgb(), saved.GetPixel(6, 4).ToArgb());
 			}
 		}
+
+		[Fact]
+		public void AMacroWithoutAnExpanderExpandsToNothing()
+		{
+			FormatStringExpander expander = new FormatStringExpander("Total {Sum} units");
+			Assert.Equal("Total  units", expander.Expand());
+			Assert.True(expander.Measure(TextFont).Width > 0);
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -264,6 +265,73 @@ namespace ChartBase.Tests
 			}
 			// Back to 1, 2, 3, then the two stored values over the first two.
 			Assert.Equal(new[] { 10, 20, 3 }, target.Values);
+		}
+
+		/// <summary>An index list that leaves items marked "skip" without an index path.</summary>
+		class Slots : List<string>, IListPersist
+		{
+			int IListPersist.GetIndexes(out string[] indexedPropertyNames)
+			{
+				indexedPropertyNames = new[] { "index" };
+				return 1;
+			}
+
+			void IListPersist.EnumeratedItemToIndex(object enumeratedItem, out int[] index, out object item)
+			{
+				item = enumeratedItem;
+				index = "skip".Equals(enumeratedItem) ? null : new[] { Math.Max(0, IndexOf((string)enumeratedItem)) };
+			}
+
+			object IListPersist.ItemFromIndex(int[] index) { return this[index[0]]; }
+
+			void IListPersist.SetItem(int[] index, object item)
+			{
+				while (Count <= index[0])
+					Add(null);
+				this[index[0]] = (string)item;
+			}
+		}
+
+		class Holder : IPersistable
+		{
+			public string[] Texts;
+			public Slots Slots = new Slots();
+
+			void IPersistable.Save(IPersistWriter writer)
+			{
+				writer.WriteArray("Texts", Texts, typeof(string[]), typeof(string));
+				writer.WriteCollection("Slots", Slots, typeof(Slots), typeof(string));
+			}
+
+			void IPersistable.Load(IPersistReader reader)
+			{
+				bool read;
+				Texts = (string[])reader.ReadArray("Texts", Texts, typeof(string[]), typeof(string), out read);
+				reader.ReadCollection("Slots", Slots, typeof(Slots), typeof(string), out read);
+			}
+		}
+
+		[Fact]
+		public void NullStringsAndItemsWithoutAnIndexPathRoundTripInBinary()
+		{
+			Holder saved = new Holder { Texts = new[] { "x", null, "" } };
+			saved.Slots.AddRange(new[] { "a", "skip", "c" });
+			MemoryStream stream = new MemoryStream();
+			using (PersistBinaryWrite writer = new PersistBinaryWrite(stream))
+			{
+				writer.Start(saved, Signature);
+				writer.WriteObject("Main", saved, typeof(Holder));
+			}
+			stream.Position = 0;
+			Holder loaded = new Holder();
+			using (PersistBinaryRead reader = new PersistBinaryRead(stream))
+			{
+				reader.Start(loaded, Signature);
+				bool read;
+				reader.ReadObject("Main", loaded, typeof(Holder), out read);
+			}
+			Assert.Equal(new[] { "x", null, "" }, loaded.Texts);
+			Assert.Equal(new[] { "a", null, "c" }, loaded.Slots);
 		}
 	}
 }

@@ -189,5 +189,27 @@ namespace ChartBase.Tests
 			// The reader stays on the record it stopped at, which is the one asked for next.
 			Assert.True(PropertyManager.SynchronizeReader(reader, 1, 2));
 		}
+
+		[Fact]
+		public void ACollectionSkipsItemsThatAreNotContainers()
+		{
+			Leaf first = new Leaf(), last = new Leaf();
+			PropertyManager.CollectionContainer<object> container = new PropertyManager.CollectionContainer<object>(new List<object> { first, "note", last });
+			last.Properties.Set(0);
+			MemoryStream saved = new MemoryStream();
+			bool isSet, isDirty;
+			container.ResolveNestedProperties(new BinaryWriter(saved), 0, 0, false, out isSet, out isDirty);
+
+			container.ResetDirty();
+			Assert.False(last.Properties.IsAnyDirty);
+			container.MakeSetDirty();
+			Assert.True(last.Properties.IsDirty(0));
+			container.ResetDirty();
+
+			saved.Position = 0;
+			container.RestorePropertyManagers(new BinaryReader(saved), 0, 0, false);
+			Assert.True(last.Properties.IsDirty(0));
+			Assert.False(first.Properties.IsAnyDirty);
+		}
 	}
 }

@@ -172,5 +172,16 @@ namespace ChartData.Tests
             Assert.IsType<DateTimeSameDay>(OperationBuilder.BuildOperation("sameDay", typeof(DateTime)));
             Assert.ThrowsAny<Exception>(() => OperationBuilder.BuildOperation("noSuchOperation", typeof(double)));
         }
+
+        [Fact]
+        public void MonthAndYearBoundsCompareWholeMonthsInOrder()
+        {
+            // All calls are in March 2024: February 2025 is a later month, April 2023 an earlier one.
+            var all = new object[] { "Nora", "Sam", "Nils", "Ada" };
+            Assert.Equal(all, Read((t, f) => t.ItemsFilter = new DateTimeLessThanEqualEditor.LessThanEqualDateTimeCondition
+                { DataField = f.Find("At"), Value = new DateTime(2025, 2, 1), Level = DateTimeLevel.MonthAndYear }));
+            Assert.Equal(all, Read((t, f) => t.ItemsFilter = new DateTimeGreaterThanEqualEditor.GreaterThanEqualDateTimeCondition
+                { DataField = f.Find("At"), Value = new DateTime(2023, 4, 1), Level = DateTimeLevel.MonthAndYear }));
+        }
     }
 }

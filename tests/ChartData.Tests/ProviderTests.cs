@@ -78,6 +78,7 @@ namespace ChartData.Tests
             set.Tables.Add(new DataTable("Other"));
             set.Tables.Add(SalesTable());
             AssertSales(new TestConsumer { DataSource = set, Member = "Sales" });
+            AssertSales(new TestConsumer { DataSource = new ListSourceProvider { ListSource = set, DataMember = "Sales" } });
         }
 
         [Fact]

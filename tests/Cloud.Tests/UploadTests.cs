@@ -62,6 +62,12 @@ namespace Cloud.Tests
                     var fileName = line.Split(',').Single(p => p.StartsWith("FileName:")).Substring("FileName:".Length);
                     Assert.Equal("rows of " + fileName, Encoding.UTF8.GetString(posted.BatchEntries[entryName]));
                 }
+
+                // The same batch is sent again, as after a failed try: one BatchFileName a line.
+                batch.SendFileBatch(cloud.BaseUri.AbsoluteUri, token).Wait();
+                var again = Encoding.ASCII.GetString(cloud.Uploads.Last().BatchEntries["Manifest.txt"]).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(2, again.Length);
+                Assert.All(again, line => Assert.Single(line.Split(','), p => p.StartsWith("BatchFileName:")));
             }
         }
 

@@ -102,8 +102,12 @@ namespace Reporting.Tests
             }
             string name = parameter.Substring(0, parameter.IndexOf('=')), value = parameter.Substring(name.Length + 1);
             Assert.Equal(value, Telerik(report, name));
+            Assert.Equal(report.ReportParameters.Count, report.ReportParameters.Select(p => p.Name).Distinct().Count());
             if (!(report is TopServers_Report))
+            {
                 Assert.Equal(value, Rdl(report, name));
+                Assert.Equal(report.ReportParametersRDL.Count, report.ReportParametersRDL.Select(p => p.Name).Distinct().Count());
+            }
         }
 
         [Fact]

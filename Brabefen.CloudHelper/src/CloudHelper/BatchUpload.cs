@@ -71,13 +71,10 @@ namespace Brabefen.CloudHelper
                 {
                     MemoryStream memStreamFile = new MemoryStream(file.UploadFile);
                     Guid newbatchid = Guid.NewGuid();
-                    // This appends to the file's own parameters, so sending the same SendFile
-                    // twice adds a second BatchFileName and the parameters setter then throws on
-                    // the duplicate key.
-                    file.AddParametertoSingleFile("BatchFileName", newbatchid.ToString());
                     // Manifest lines follow the same order as the zip entries, one line per file
-                    // in the form name:value,name2:value2.
-                    ParameterString.AppendLine(file.parameters);
+                    // in the form name:value,name2:value2. BatchFileName is added to the line
+                    // only, not to the file's parameters, so the batch can be sent again.
+                    ParameterString.AppendLine((file.parameters + ",BatchFileName:" + newbatchid).TrimStart(','));
                     ZipArchiveEntry zipArchiveEntry = archive.CreateEntry(newbatchid.ToString());
                     using (var entryStream = zipArchiveEntry.Open())
                     {
@@ -155,8 +152,7 @@ namespace Brabefen.CloudHelper
                 {
                     MemoryStream memStreamFile = new MemoryStream(file.UploadFile);
                     Guid newbatchid = Guid.NewGuid();
-                    file.AddParametertoSingleFile("BatchFileName", newbatchid.ToString());
-                    ParameterString.AppendLine(file.parameters);
+                    ParameterString.AppendLine((file.parameters + ",BatchFileName:" + newbatchid).TrimStart(','));
                     ZipArchiveEntry zipArchiveEntry = archive.CreateEntry(newbatchid.ToString());
                     using (var entryStream = zipArchiveEntry.Open())
                     {

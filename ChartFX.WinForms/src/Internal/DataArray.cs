@@ -134,8 +134,9 @@ namespace ChartFX.WinForms.Internal
 
             for( j = 0; j < count; j++ )
             {
-                // Each element is loaded in place in the array; the struct's change handlers are
-                // not restored here.
+                // Each element is loaded in place in the array and gets its change handler, as
+                // SetSize gives new series.
+                this.seriesData[ j ].AddChangeHandler( new EventHandler( this.OnSeriesChanged ) );
                 if( named )
                     this.seriesData[ j ].LoadNamed( reader, SeriesElementName( j ) );
                 else
@@ -632,9 +633,7 @@ namespace ChartFX.WinForms.Internal
 
                 if( this.maxIndex < 0 )
                 {
-                    // Unlike the minimum, the maximum falls back to index 0 when every value is
-                    // hidden, so it never stays -1 after a scan.
-                    this.maxIndex = 0;
+                    // As for the minimum, maxIndex stays -1 when every value is hidden.
                     maxValue = double.MinValue;
 
                     for( i = 0; i < values.Length; i++ )
@@ -711,15 +710,15 @@ namespace ChartFX.WinForms.Internal
             {
                 int i;
 
-                // A bound moves with its value; one that falls below offset has no matching slot
-                // after the shift and is invalidated.
-                if( this.minIndex >= offset )
-                    this.minIndex -= offset;
+                // A bound moves up with its value; one that is shifted past count has no
+                // matching slot after the shift and is invalidated.
+                if( this.minIndex >= 0 && this.minIndex + offset < count )
+                    this.minIndex += offset;
                 else
                     this.minIndex = -1;
 
-                if( this.maxIndex >= offset )
-                    this.maxIndex -= offset;
+                if( this.maxIndex >= 0 && this.maxIndex + offset < count )
+                    this.maxIndex += offset;
                 else
                     this.maxIndex = -1;
 

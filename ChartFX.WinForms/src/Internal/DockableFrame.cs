@@ -104,11 +104,16 @@ namespace ChartFX.WinForms.Internal
 				this.hoverBar = null;
 			}
 			// The hover bar is replaced, so the new bar gets the same message that made the old
-			// one lose hover. When no bar is hit, hoverBarRect is Rectangle.Empty.
+			// one lose hover. When no bar is hit, hoverBarRect is Rectangle.Empty and no bar
+			// holds the capture.
 			this.hoverBar = this.GetBarFromPoint(e.Location, out this.hoverBarRect);
 			if (this.hoverBar != null)
 			{
 				this.SendMouseMessage(this.hoverBar, message, e);
+			}
+			else
+			{
+				this.mouseCaptured = false;
 			}
 		}
 

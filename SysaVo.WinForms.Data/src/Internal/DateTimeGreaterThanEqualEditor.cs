@@ -86,8 +86,8 @@ namespace SysaVo.WinForms.Data.Internal
                                 }
                             };
                             break;
-                        // Month and year are each compared on their own and both must hold. With a
-                        // value of March 2020, February 2021 fails because 2 < 3.
+                        // Month and year are each compared on their own and both must hold, or the
+                        // year is later: with a value of March 2020, February 2021 matches.
                         case DateTimeLevel.MonthAndYear:
                             tree = new And()
                             {
@@ -103,6 +103,21 @@ namespace SysaVo.WinForms.Data.Internal
                                     }
                                 },
                                 RightHandOperand = new NumericGreaterThanEqual()
+                                {
+                                    LeftHandOperand = new DateTimeYear()
+                                    {
+                                        Operand = (DateTimeLeaf)FieldLeaf
+                                    },
+                                    RightHandOperand = new NumericLeaf()
+                                    {
+                                        Value = (double)Value.Year
+                                    }
+                                }
+                            };
+                            tree = new Or()
+                            {
+                                LeftHandOperand = tree,
+                                RightHandOperand = new NumericGreaterThan()
                                 {
                                     LeftHandOperand = new DateTimeYear()
                                     {

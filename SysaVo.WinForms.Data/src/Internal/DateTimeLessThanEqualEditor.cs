@@ -142,8 +142,8 @@ namespace SysaVo.WinForms.Data.Internal
 								};
 								break;
 							}
-						// Month and year are tested separately and joined with And, so a value of
-						// March 2020 matches February 2019 but not April 2019.
+						// Month and year are tested separately and joined with And, or the year is
+						// earlier: a value of March 2020 matches February 2019 and April 2019.
 						case DateTimeLevel.MonthAndYear:
 							{
 								tree = new Ex.And
@@ -160,6 +160,21 @@ namespace SysaVo.WinForms.Data.Internal
 											}
 										},
 									RightHandOperand = new Ex.NumericLessThanEqual
+										{
+											LeftHandOperand = new Ex.DateTimeYear
+												{
+													Operand = (Ex.DateTimeLeaf)FieldLeaf
+												},
+											RightHandOperand = new Ex.NumericLeaf
+											{
+												Value = Value.Year
+											}
+										}
+								};
+								tree = new Ex.Or
+								{
+									LeftHandOperand = tree,
+									RightHandOperand = new Ex.NumericLessThan
 										{
 											LeftHandOperand = new Ex.DateTimeYear
 												{
